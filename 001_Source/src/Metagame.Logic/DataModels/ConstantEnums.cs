@@ -1,0 +1,5 @@
+namespace HeliumMetagame.DataModels {
+	public enum CollectionEvent {
+		Add, Remove, Modify,
+	}
+}

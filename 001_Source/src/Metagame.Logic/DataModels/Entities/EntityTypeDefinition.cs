@@ -1,0 +1,5 @@
+namespace HeliumMetagame.DataModels.Entities {
+    public enum EntityTypeDefinition {
+        Tower, Spell
+    }
+}

@@ -1,0 +1,5 @@
+namespace HeliumMetagame.Util {
+    public enum Platform {
+        Unity, CloudScript
+    }
+}

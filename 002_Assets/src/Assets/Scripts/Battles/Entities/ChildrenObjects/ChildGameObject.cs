@@ -1,0 +1,10 @@
+using RalneVia;
+using UnityEngine;
+
+namespace Assets.Scripts.Battles.Entities.ChildrenObjects
+{
+	public class ChildGameObject : DJBehaviour
+	{
+
+	}
+}

@@ -1,0 +1,10 @@
+using RalneVia;
+using Spine.Unity;
+
+namespace Assets.Scripts.Battles.Entities.ChildrenObjects
+{
+	public class SkeletonObjectUI : DJUIBehaviour
+	{
+		public SkeletonGraphic SkeletonChildObject;
+	}
+}

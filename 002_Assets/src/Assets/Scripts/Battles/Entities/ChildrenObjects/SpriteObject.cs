@@ -1,0 +1,11 @@
+using RalneVia;
+using Spine.Unity;
+using UnityEngine;
+
+namespace Assets.Scripts.Battles.Entities.ChildrenObjects
+{
+	public class SpriteObject : DJBehaviour
+	{
+		public SpriteRenderer Renderer;
+	}
+}

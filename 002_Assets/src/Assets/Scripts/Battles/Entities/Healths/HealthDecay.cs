@@ -1,0 +1,35 @@
+using Assets.Scripts.Battles.BattleData;
+using Assets.Scripts.Battles.Players;
+using Assets.Scripts.Battles.Stats;
+using Assets.Scripts.Utilities;
+using RalneVia;
+using UnityEngine;
+using UnityEngine.Networking;
+
+namespace Assets.Scripts.Battles.Entities.Healths {
+    public class HealthDecay : DJBehaviour {
+        [SerializeField]
+        Stat damagePerSecond;
+
+        [ComponentRef]
+        SyncHealFloat syncHealth;
+
+        [ComponentRef]
+        StatLoader statLoader;
+
+        SyncEarners.Earner damage;
+
+        void Start() {
+            if (NetworkServer.active) {
+                var getDamagePerSecond = statLoader.GetValue(damagePerSecond);
+                damage = syncHealth.Register(getDamagePerSecond);
+            }
+        }
+
+        void OnDestroy() {
+            if (!App.Closing && NetworkServer.active && damage != null) {
+                syncHealth.Destroy(damage);
+            }
+        }
+    }
+}

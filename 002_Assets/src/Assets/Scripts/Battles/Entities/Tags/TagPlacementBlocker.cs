@@ -1,0 +1,11 @@
+using RalneVia;
+using RalneVia.Utils;
+
+namespace Assets.Scripts.Battles.Entities.Tags
+{
+    [TagComponent]
+    public class TagPlacementBlocker : DJBehaviour
+    {
+
+    }
+}

@@ -1,0 +1,12 @@
+using Assets.Scripts.Battles.Entities.Bootstrapping;
+using Assets.Scripts.Battles.Entities.Bootstrapping.Data;
+using Assets.Scripts.Battles.Teams.Components.TeamDamageWatchers;
+using RalneVia;
+using UnityEngine;
+
+namespace Assets.Scripts.Battles.Grids
+{
+    public class EntityGridSettings : DJBehaviour
+    {
+    }
+}

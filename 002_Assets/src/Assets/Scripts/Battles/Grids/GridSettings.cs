@@ -1,0 +1,22 @@
+namespace Assets.Scripts.Battles.Grids
+{
+  using RalneVia;
+  using RalneVia.Utils;
+
+  using UnityEngine;
+
+  public class GridSettings : DJBehaviour
+  {
+    public Direction GridDirection;
+
+    public LayerMask InvalidMask;
+
+    public bool OverrideVolume;
+
+    public bool OverrideOffset;
+
+    public bool OverrideGridNodeDistance;
+
+    public int GridNodeDistance;
+  }
+}

@@ -1,0 +1,15 @@
+using RalneVia;
+using UnityEngine;
+
+namespace Assets.Scripts.Battles.Spells
+{
+    public partial class SpawnEffect : DJBehaviour
+    {
+        //Methods
+        //Unity Methods
+        protected override void Awake()
+        {
+            Instantiate(effectToSpawn, transform.position, Quaternion.identity);
+        }
+    }
+}

@@ -1,0 +1,34 @@
+using Assets.Scripts.Battles.Teams;
+using Assets.Scripts.UI;
+using UnityEngine;
+using UnityEngine.Networking;
+
+namespace Assets.Scripts.Battles.Towers.Display
+{
+    public class QueueDisplay : UI.Display
+    {
+        private void OnStartQueue()
+        {
+            visual.SetActive(true);
+        }
+
+        private void OnEndQueue()
+        {
+            visual.SetActive(false);
+        }
+
+        protected override void Start()
+        {
+            base.Start();
+            OnEndQueue();
+            if (!NetworkClient.active || !Root.GetComponent<Team>().Mine) return;
+
+            var shotQueueing = Root.GetComponent<ShotQueueing>();
+            if (shotQueueing)
+            {
+                shotQueueing.OnStartQueue += OnStartQueue;
+                shotQueueing.OnEndQueue += OnEndQueue;
+            }
+        }
+    }
+}

@@ -1,0 +1,10 @@
+using RalneVia;
+using UnityEngine;
+
+namespace Assets.Scripts.Battles.Towers.Hologram
+{
+    public class SpawnedFromHologram : DJBehaviour
+    {
+
+    }
+}

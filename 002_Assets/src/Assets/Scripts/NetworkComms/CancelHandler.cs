@@ -1,0 +1,11 @@
+using RalneVia;
+using UnityEngine;
+using UnityEngine.Networking;
+
+namespace Assets.Scripts.NetworkComms
+{
+    public class CancelHandler : DJBehaviour
+    {
+        private NetworkingManager manager;
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+using Assets.Scripts.Utilities;
+
+namespace Assets.Scripts.Tutorial.MetaGameTutorial
+{
+    [CreateAssetMenu(fileName = "MetaGameTutorialId", menuName = "Data/MetagameTutorialId")]
+    public class MetaGameTutorialId : DJScriptableObject
+    {
+
+    } 
+}

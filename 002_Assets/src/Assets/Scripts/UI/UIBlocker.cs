@@ -1,0 +1,9 @@
+using RalneVia;
+
+namespace Assets.Scripts.UI
+{
+    [TagComponent]
+    public class UIBlocker : DJBehaviour
+    {
+    }
+}

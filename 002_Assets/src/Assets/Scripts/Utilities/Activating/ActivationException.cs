@@ -1,0 +1,7 @@
+using System;
+namespace Assets.Scripts.Utilities.Activating {
+    public class ActivationException : Exception{
+        public ActivationException(string message) : base(message) {
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Assets.Scripts.Utilities
+{
+	public class ConsoleEntry
+	{
+		public string Command;
+		public string Output;
+	}
+}

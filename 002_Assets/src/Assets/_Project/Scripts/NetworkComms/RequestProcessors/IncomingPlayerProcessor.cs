@@ -1,0 +1,39 @@
+using Assets.Scripts.Battles.MatchManagement;
+using Assets.Scripts.Battles.Slates;
+using Assets.Scripts.BootstrapGame;
+using Assets.Scripts.Metagame;
+using Assets.Scripts.PlayFab;
+using Assets.Scripts.Utilities.ScriptableValues;
+using RalneVia;
+using RalneVia.SingletonSystem;
+using UnityEngine;
+
+namespace Assets.Scripts.NetworkComms.RequestProcessors
+{
+    public class IncomingPlayer : HttpRequest
+    {
+        public Player Player;
+    }
+
+    public class Player
+    {
+        public string PlayfabID;
+    }
+
+    public class IncomingPlayerProcessor : DJBehaviour
+    {
+        [ComponentRef] private HttpServer server;
+        [SingletonRef] private PlayFabPlayers players;
+        [SerializeField] private float playerConnectionTimeout = 15;
+
+        void Start()
+        {
+            server.RegisterProcessor<IncomingPlayer>("incomming-player", true, Process);
+        }
+
+        public object Process(IncomingPlayer request)
+        {
+            return null;
+        }
+    }
+}

@@ -1,0 +1,21 @@
+using Assets.Scripts.Battles.Characters;
+using Assets.Scripts.Battles.Interfaces;
+using Assets.Scripts.Events;
+using UnityEngine;
+
+namespace Assets.Scripts.Battles.Towers
+{
+    #region SimulationResult
+    public partial struct SimulationResult
+    {
+        /// <summary>
+        /// How many samples were performed, given a safe range and a arc height.
+        /// </summary>
+        public SimulationResult(int numSamples, Vector2 endPosition)
+        {
+            NumSamples = numSamples;
+            EndPosition = endPosition;
+        }
+    }
+    #endregion
+}

@@ -1,0 +1,11 @@
+using System;
+using UnityEngine;
+
+namespace Assets.Scripts.Utilities.Properties
+{
+	[Serializable]
+	public class Reorderable_GameObject : SimpleReorderableList<GameObject>
+	{
+
+	}
+}

@@ -1,0 +1,22 @@
+using System;
+using ZALNOZA.ZALROVIO.Internal;
+using UnityEngine;
+
+namespace ZALNOZA.ZALROVIO
+{
+    [Serializable]
+    public class SerializableAction<T1, T2> : SerializableActionBase
+    {
+        protected sealed override DelegateAdapter GetAdapter()
+        {
+            return ActionAdapter.Create<T1, T2>(Object, GetMethodInfo(), Delay);
+        }
+
+        public void Invoke(T1 arg1, T2 arg2)
+        {
+            InvokeArguments[0] = arg1;
+            InvokeArguments[1] = arg2;
+            DynamicInvoke(InvokeArguments);
+        }
+    }
+}

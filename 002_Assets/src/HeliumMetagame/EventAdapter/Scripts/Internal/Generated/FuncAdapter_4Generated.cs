@@ -1,0 +1,44 @@
+using System;
+using System.Reflection;
+using Assets.Scripts.Utilities;
+
+namespace ZALNOZA.ZALROVIO.Internal
+{
+    public class FuncAdapter<T1, T2, T3, T4, TResult> : FuncAdapterBase
+    {
+        public FuncAdapter()
+        {
+            _delegate = (arg1, arg2, arg3, arg4) => default(TResult);
+        }
+
+        public FuncAdapter(object obj, MethodInfo methodInfo)
+        {
+            _delegate = (Func<T1, T2, T3, T4, TResult>)Delegate.CreateDelegate(typeof(Func<T1, T2, T3, T4, TResult>), obj, methodInfo, true);
+        }
+
+        public FuncAdapter(Func<T1, T2, T3, T4, TResult> del)
+        {
+            _delegate = del;
+        }
+
+        public sealed override object Target { get { return _delegate.Target; } }
+
+        public sealed override MethodInfo Method { get { return _delegate.Method; } }
+
+        public override object DynamicInvoke(object[] args)
+        {
+            var arg1 = (T1)args[0];
+            var arg2 = (T2)args[1];
+            var arg3 = (T3)args[2];
+            var arg4 = (T4)args[3];
+            return Invoke(arg1, arg2, arg3, arg4);
+        }
+
+        public virtual TResult Invoke(T1 arg1, T2 arg2, T3 arg3, T4 arg4)
+        {
+            return _delegate.IsInvokable() ? _delegate(arg1, arg2, arg3, arg4) : default(TResult);
+        }
+
+        private readonly Func<T1, T2, T3, T4, TResult> _delegate;
+    }
+}

@@ -1,0 +1,30 @@
+using Assets.Scripts.Battles.Entities.Data;
+using HeliumMetagame.DataModels;
+using RalneVia;
+
+namespace Assets.Scripts.UI.Metagame.EntitySelectionMenu.EntitySelectionEntries
+{
+	public partial class EntityLockedDisplay : DJBehaviour
+	{
+		[ComponentRef] private EntitySelectionEntry entry;
+
+		private Entity previous;
+
+		protected override void Awake()
+		{
+			base.Awake();
+
+			this.entry.OnPlayerDataSet.Event += this.PlayerDataSet;
+		}
+
+		private void PlayerDataSet(EntityItem entityItem)
+		{
+			bool locked = this.entry.Data != null && entityItem == null;
+			this.lockedDisplay.SetActive(locked);
+			if (this.energyIcon != null)
+			{
+				this.energyIcon.SetActive(!locked);
+			}
+		}
+	}
+}

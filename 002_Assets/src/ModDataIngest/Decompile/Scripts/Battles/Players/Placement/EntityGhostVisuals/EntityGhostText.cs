@@ -1,0 +1,56 @@
+using System;
+using System.Linq;
+using Assets.External.Localization.Scripts.Localization.Components;
+using Assets.External.Localization.Scripts.Localization.Core;
+using Assets.External.Localization.Scripts.Localization.Data;
+using Assets.Scripts.Battles.Entities;
+using Assets.Scripts.Battles.Entities.Data;
+using RalneVia;
+using Stores;
+using UnityEngine;
+
+namespace Assets.Scripts.Battles.Players.Placement.EntityGhostVisuals
+{
+	public class EntityGhostText : DJBehaviour
+	{
+		public void SetUp(Entity entity)
+		{
+			bool flag = true;
+			if (entity == null)
+			{
+				flag = false;
+			}
+			else if (Enumerable.Contains<EntityId>(turretBlackList, entity.UnityID))
+			{
+				flag = false;
+			}
+			if (!flag)
+			{
+				nameText.ContentId = ContentId.Empty;
+				levelText.ContentId = ContentId.Empty;
+				return;
+			}
+			nameText.ContentId = entity.Localization.DisplayNameContent;
+			levelText.ContentId = levelContentId;
+			levelText.AddReplacementAndUpdate(levelId, () => entity.PlayerData.CustomData.Level.Value);
+		}
+
+		[SerializeField]
+		private LocalizedTextSetter nameText;
+
+		[SerializeField]
+		private LocalizedTextSetter levelText;
+
+		[SerializeField]
+		private PlaceholderId levelId;
+
+		[SerializeField]
+		private ContentId levelContentId;
+
+		[SerializeField]
+		private EntityId[] turretBlackList;
+
+		[SingletonRef]
+		private LocalizationManager localizationManager;
+	}
+}

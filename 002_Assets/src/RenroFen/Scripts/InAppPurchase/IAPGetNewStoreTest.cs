@@ -1,0 +1,31 @@
+using RalneVia;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Assets.Scripts.InAppPurchase.IAPTesting
+{
+    public class IAPGetNewStoreTest : DJBehaviour
+    {
+        [ComponentRef] private ItemShop shop;
+
+        [SerializeField] private KeyCode key;
+        [SerializeField] private StoreReference storeIdentifier;
+
+        protected override void Awake()
+        {
+            base.Awake();
+            enabled = Debug.isDebugBuild;
+        }
+
+        private void Update()
+        {
+            if (Input.GetKeyDown(key))
+                Activate();
+        }
+
+        private void Activate()
+        {
+            shop.GetNewStore(storeIdentifier);
+        }
+    }
+}

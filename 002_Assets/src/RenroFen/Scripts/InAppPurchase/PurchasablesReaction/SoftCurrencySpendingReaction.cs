@@ -1,0 +1,32 @@
+using Assets.Scripts.Metagame;
+using RalneVia;
+using HeliumMetagame.DataModels;
+using PlayFab.ClientModels;
+
+namespace Assets.Scripts.InAppPurchase.PurchaseReactions
+{
+    /// <summary>
+    /// Subtracts virtual currency according to a catalog item.
+    /// </summary>
+    public class SoftCurrencySpendingReaction : DJBehaviour
+    {
+        [ComponentRef] PurchasingController purchasingController;
+
+        protected override void Awake()
+        {
+            base.Awake();
+            purchasingController.OnPurchaseSucceeded += React;
+        }
+
+        void React(CatalogItem item)
+        {
+            var player = ClientPlayerLoader.Player;
+
+            if (item != null)
+            {
+                foreach (var currency in item.VirtualCurrencyPrices)
+                    player.UserVirtualCurrency.Get(currency.Key).Subtract((int)currency.Value);
+            }
+        }
+    }
+}

@@ -1,0 +1,21 @@
+using UnityEngine;
+
+namespace Assets.Scripts.Utilities.ScriptableValues
+{
+	/// <summary>
+	/// This is a generic scriptable object that holds a single value.
+	/// It is a generic that has lots of types, int, string, enums, etc... It is not a starting point,
+	/// it is meant to take something like an int (or string, or enum) and be wrapped to get this to work. See below for examples.
+	/// 
+	/// How to add: duplicate ScriptableIntValue.cs (changing the reference in the script to this type)
+	/// Add the CreateAssetMenu(filename = "MenuName", menuName = "Data/MenuName") to the new class file
+	/// Create the asset in the "Assets" folder
+	/// Right-click (yes, in the ASSETS folder) and create a new "Data/MenuName"
+	/// </summary>
+	public class ScriptableValue<T> : DJScriptableObject
+	{
+		[SerializeField] private T value;
+
+		public T Value { get { return value; } }
+	}
+}

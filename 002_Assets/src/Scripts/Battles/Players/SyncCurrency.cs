@@ -1,0 +1,9 @@
+using Assets.Scripts.Utilities;
+using RalneVia;
+using RalneVia.SingletonSystem;
+namespace Assets.Scripts.Battles.Players
+{
+    public class SyncCurrency : SyncEarners
+    {
+    }
+}

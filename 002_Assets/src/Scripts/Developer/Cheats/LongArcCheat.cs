@@ -1,0 +1,7 @@
+using Assets.Scripts.Utilities.ComponentFiltering;
+
+namespace Assets.Scripts.Developer.Cheats {
+    [DeveloperCheatTag]
+    public class LongArcCheat : StatCheatBase {
+	}
+}

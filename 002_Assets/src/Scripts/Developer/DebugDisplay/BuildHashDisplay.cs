@@ -1,0 +1,5 @@
+namespace Assets.Scripts.Developer.DebugDisplay {
+
+    public class BuildHashDisplay : FormatDisplay {
+    }
+}

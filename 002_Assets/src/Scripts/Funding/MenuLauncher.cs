@@ -1,0 +1,32 @@
+using Assets.Scripts.UI.Metagame.Menus;
+using RalneVia;
+using RalneVia.Utils;
+using UnityEngine;
+using Utilities;
+
+namespace Assets.Scripts.Funding
+{
+    public partial class MenuLauncher : DJBehaviour
+    {
+        public void LaunchMenu()
+        {
+            LaunchMenu(menuPrefab);
+        }
+
+        public void LaunchMenu(GameObject menu)
+        {
+            GameObject objectReference = null;
+            Singletons.Depend<MenuLoader>(loader =>
+            {
+                bool animate = loader.CurrentMenu.Key.gameObject != menu;
+
+                loader.ShowMenu(menu);
+
+                objectReference = loader.CurrentMenu.Value.gameObject;
+                OnMenuLoaded.Fire(objectReference, animate);
+            });
+
+            
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using Assets.External.Spine;
+using Assets.Scripts.UI.Battles;
+using Assets.Scripts.UI.Battles.HUD.Nametags;
+using RalneVia;
+using Spine.Unity;
+using UnityEngine;
+using UnityEngine.Networking;
+
+namespace Assets.Scripts.Battles.Towers
+{
+    public class CancelButton : DJBehaviour
+    {
+    }
+}

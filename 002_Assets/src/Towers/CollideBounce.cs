@@ -1,0 +1,22 @@
+using Assets.Scripts.Battles.GameModes;
+using Assets.Scripts.Utilities.Pooling;
+using RalneVia;
+using RalneVia.Utils;
+using UnityEngine;
+
+namespace Assets.Scripts.Battles.Towers
+{
+    public class CollideBounce : DJBehaviour
+    {
+        [SerializeField]
+        private float bounciness = 1;
+
+        public float Bounciness
+        {
+            get
+            {
+                return bounciness;
+            }
+        }
+    }
+}

@@ -1,0 +1,32 @@
+using System.Collections.Generic;
+using UnityEngine;
+using PlayFab.ClientModels;
+
+namespace Assets.Scripts.InAppPurchase
+{
+	public partial class UnifiedItemData
+	{
+		public StoreItem StoreItem;
+		public CatalogItem CatalogItem;
+
+		public UnifiedItemData(StoreItem storeItem, CatalogItem catalogItem)
+		{
+			StoreItem = storeItem;
+			CatalogItem = catalogItem;
+		}
+
+		public KeyValuePair<string, uint> GetCostPair()
+		{
+			KeyValuePair<string, uint> cost;
+
+			if (TryGetCostPair(StoreItem.VirtualCurrencyPrices, out cost)) {
+			}
+			else if (TryGetCostPair(StoreItem.VirtualCurrencyPrices, out cost)) {
+			}
+
+			return cost;
+		}
+
+		static List<string> currencyKeys = new List<string>() { "RM", "PR", "SO" };
+	}
+}

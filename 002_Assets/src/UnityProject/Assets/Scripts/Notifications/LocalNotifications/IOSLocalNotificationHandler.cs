@@ -1,0 +1,5 @@
+namespace Assets.Scripts.Notifications.LocalNotifications {
+    public class IOSLocalNotificationHandler : LocalNotificationHandler {
+        public IOSLocalNotificationHandler() { }
+    }
+}

@@ -1,0 +1,5 @@
+namespace Assets.Scripts.Notifications.PushNotifications {
+    public class IOSPushNotificationRegistration : PushNotificationRegistration {
+        public IOSPushNotificationRegistration() { }
+    }
+}

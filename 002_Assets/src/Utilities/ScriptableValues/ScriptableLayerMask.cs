@@ -1,0 +1,7 @@
+using UnityEngine;
+
+namespace Assets.Scripts.Utilities.ScriptableValues
+{
+	[CreateAssetMenu(fileName = "LayerMask", menuName = "Data/LayerMask")]
+	public class ScriptableLayerMask : ScriptableValue<LayerMask> {}
+}

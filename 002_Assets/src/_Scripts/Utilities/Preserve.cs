@@ -1,0 +1,7 @@
+using System;
+
+namespace Assets.Scripts.Utilities {
+    public class Preserve : Attribute {
+        
+    }
+}

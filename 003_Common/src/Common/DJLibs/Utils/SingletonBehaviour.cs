@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace RalneVia.SingletonSystem
+{
+	public class SingletonBehaviour : DJBehaviour, Singleton
+	{
+
+		public void OnClear()
+		{
+		}
+	}
+}

@@ -1,0 +1,8 @@
+using System;
+
+namespace RalneVia
+{
+    public class TagComponentAttribute : Attribute
+    {
+    }
+}
