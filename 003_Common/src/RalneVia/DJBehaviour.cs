@@ -1,5 +1,4 @@
 using UnityEngine;
-using RalneVia.Testing;
 using RalneVia.SingletonSystem;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using RalneVia.Testing;
 using UnityEngine.Networking;
 using RalneVia.SingletonSystem;
 using System;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using RalneVia.Testing;
 using UnityEngine.EventSystems;
 using RalneVia.SingletonSystem;
 using System;

@@ -2,7 +2,7 @@ using HeliumMetagame.Util;
 
 namespace HeliumMetagame.DataModels
 {
-    public class Player : DirtyValue<Player>
+    public class Player : DirtyValue1<Player>
     {
         public DirtyArray<EntityItem> UserInventory;
         public DirtyDict<string, DInt> UserVirtualCurrency;
