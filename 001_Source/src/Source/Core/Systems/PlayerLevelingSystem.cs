@@ -39,11 +39,9 @@ namespace HeliumMetagame.Systems
         void OnXpChange(int xp)
         {
             var levels = player.TitleData.PlayerLevels;
-            var level_ = levels[level.Value];
-            while (level.Value + 1 < levels.Length && xp >= level_.MinimumXP)
+            while (level.Value < levels.Length && xp >= levels[level.Value].MinimumXP)
             {
                 level.Add(1);
-                level_ = levels[level.Value];
 
                 UpgradeShip(player);
             }
