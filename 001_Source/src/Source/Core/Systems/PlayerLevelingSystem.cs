@@ -59,7 +59,7 @@ namespace HeliumMetagame.Systems
             var shipInstance = player.UserInventory.list.First(i => i.ItemId == "ship-building");
             var shipLevel = shipInstance.CustomData.Level;
             // Levels start at 1, but arrays start at 0
-            if (shipLevel.Value - 1 < maxShipLevel)
+            if (shipLevel.Value < maxShipLevel)
             {
                 Logger.LogInfo("Upgrading ship with the player's level to " + (shipLevel.Value + 1));
                 shipLevel.Add(1);
