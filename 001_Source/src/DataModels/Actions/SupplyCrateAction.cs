@@ -27,7 +27,7 @@ namespace HeliumMetagame.Actions
             {
                 int secondsToAdd = player.TitleData.Config.SupplyCrateIntervalHours * HoursToSeconds;
                 int nextTimeAllowedOpeningCrateInSeconds = currentTimeInSeconds + secondsToAdd;
-                player.UserReadOnlyData.NextSupplyCrateTimeSeconds.Value.Set(MathI.Round((float)nextTimeAllowedOpeningCrateInSeconds));
+                player.UserReadOnlyData.NextSupplyCrateTimeSeconds.Value.Set(nextTimeAllowedOpeningCrateInSeconds);
 
                 EntityItem newItem = EntityItem.New("SilverCrate");
                 newItem.CustomData.Variant.Set("1");
