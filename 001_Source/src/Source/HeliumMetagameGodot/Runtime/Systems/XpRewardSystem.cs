@@ -92,7 +92,7 @@ namespace HeliumMetagame.Systems
             // These is for self hosted metagame, so the client can "choose" a time (pretty insecure though)
             var dev = player.UserReadOnlyData.DevOptions.Value;
 
-            if (dev != null)
+            if (dev != null && (dev.UseServerTime || dev.UseClientTime))
             {
                 // Server time uses the servers' timestamps
                 if (dev.UseServerTime)
