@@ -1,0 +1,11 @@
+using System;
+using ZALNOZA.ZALROVIO;
+
+namespace Assets.Scripts.Utilities
+{
+    [Serializable]
+    public class EmptyEvent : SerializableEvent
+    {
+
+    }
+}
