@@ -1,7 +1,6 @@
 using Assets.Scripts.Battles.Players;
 using Assets.Scripts.UI;
 using RalneVia;
-using JetBrains.Annotations;
 using UnityEngine;
 using UnityEngine.EventSystems;
 

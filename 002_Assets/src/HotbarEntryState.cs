@@ -1,4 +1,3 @@
-using Assets.Scripts.Enums;
 using RalneVia;
 using UnityEngine;
 using UnityEngine.UI;

@@ -24,6 +24,8 @@ namespace Assets.Scripts.UI
 		private float toastAge;
 		[SerializeField] 
 		private LocalizationManager localizationManager;
+		[SerializeField]
+		private GameObject toastPrefab;
 
 		protected override void Awake()
 		{

@@ -38,6 +38,7 @@ namespace Assets.Scripts.UI
         [SerializeField] private LocalizedTextSetter loadingDescription;
         [SerializeField] private LocalizedTextSetter loadingTips;
         [SerializeField] private Image loadingBar;
+        [SerializeField] private GameObject loadingBarRoot;
         [SerializeField] private float loadingBarSpeed;
         [SerializeField] private float fadeSpeed;
         [SerializeField] private ContentId doneContentId;
@@ -110,7 +111,7 @@ namespace Assets.Scripts.UI
             UpdateBar();
         }
 
-        public void StartLoadingScreen(LoadingProcessData processData, Action onOpen)
+        public void StartLoadingScreen(LoadingProcessData processData, Action onOpen = null)
         {
             Assert(processData != null, "Called StartLoadingScreen() with a null LoadingProcessData.");
             Assert(tasks.Count == 0, "Tried to start a loading screen before the current one was finished.");

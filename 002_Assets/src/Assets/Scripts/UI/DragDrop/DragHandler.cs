@@ -1,6 +1,5 @@
 using RalneVia;
 using ZALNOZA.ZALROVIO;
-using ZALNOZA.ZALROVIO.Utilities;
 using System;
 using Assets.Scripts.Utilities;
 using UnityEngine;
@@ -26,6 +25,7 @@ namespace Assets.Scripts.UI.DragDrop
         private ScrollRect parent;
 
         private bool proxying;
+        private Vector2 pointerDownPosition;
 
         [ComponentRef] private Button button;
 

@@ -34,6 +34,14 @@ namespace Assets.Scripts.UI.DragDrop
         public float HideAnimationTime => hideAnimationTime;
         public GameObject Origin { get; private set; }
 
+        public SerializableEvent<GameObject> OnBeginDrag = new SerializableEvent<GameObject>();
+        public SerializableEvent<GameObject> OnEndDrag = new SerializableEvent<GameObject>();
+        public SerializableEvent<GameObject> OnEndDragAnimation = new SerializableEvent<GameObject>();
+
+        private Vector2 offset;
+        private Vector2 positionTarget;
+        private Vector2 lerpedTarget;
+        private Vector2 currentMouse;
         private float controlFade;
 
         private SnapState snapState;

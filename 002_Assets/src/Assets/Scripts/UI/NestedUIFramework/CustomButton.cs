@@ -1,4 +1,3 @@
-using RalneVia.Assets.Tweening.Scripts.DataStructures;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

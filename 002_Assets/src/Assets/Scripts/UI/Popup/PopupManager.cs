@@ -12,6 +12,13 @@ using UnityEngine.UI;
 namespace Assets.Scripts.UI.Popup {
     public partial class PopupManager : DJBehaviour, RalneVia.SingletonSystem.Singleton {
         [SerializeField] private PopupID informationModalId;
+        [SerializeField] private GameObject[] popupList;
+        [SerializeField] private GameObject layerPrefab;
+        [SerializeField] private GameObject modal;
+
+        private Dictionary<PopupLayer, GameObject> layerParents = new Dictionary<PopupLayer, GameObject>();
+        private Dictionary<PopupLayer, GameObject> layerOccupancy = new Dictionary<PopupLayer, GameObject>();
+        private Dictionary<PopupLayer, Queue<PopupData>> popupQueue = new Dictionary<PopupLayer, Queue<PopupData>>();
 
         public PopupID InformationModalId { get { return informationModalId; } }
 
@@ -24,6 +31,9 @@ namespace Assets.Scripts.UI.Popup {
                 layer = registration.Layer;
             }
 
+            private GameObject go;
+            private GameObject manager;
+            public GameObject goInstance;
             public bool showing;
             public bool spawned;
             public PopupLayer layer;
@@ -87,7 +97,7 @@ namespace Assets.Scripts.UI.Popup {
             modal.SetActive(false);
         }
 
-        public void QueuePopup(PopupID id, System.Action<GameObject> showCallback)
+        public void QueuePopup(PopupID id, System.Action<GameObject> showCallback = null)
         {
             if (!popups.ContainsKey(id))
             {

@@ -12,6 +12,8 @@ namespace Assets.Scripts.UI.Tooltip
         private Transform positionTarget;
         [SerializeField]
         private TooltipAlignment tooltipAlignment;
+        [SerializeField]
+        private Vector2 positionOffset;
 
         public void ShowTooltip()
         {

@@ -9,6 +9,9 @@ namespace Assets.Scripts.UI.Popup
     {
         public partial struct PopupData
         {
+            public PopupID PopupID;
+            public Action<GameObject> Callback;
+
             public PopupData(PopupID popupId, Action<GameObject> callback)
             {
                 PopupID = popupId;

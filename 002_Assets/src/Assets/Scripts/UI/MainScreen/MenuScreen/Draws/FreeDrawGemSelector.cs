@@ -1,7 +1,3 @@
-using Assets.Scripts.Events;
-using Assets.Scripts.Events.EventArgTypes;
-using Assets.Scripts.Events.EventList;
-using Assets.Scripts.Events.Services;
 using Assets.Scripts.Utilities;
 using UnityEngine;
 using UnityEngine.UI;
