@@ -18,7 +18,8 @@ namespace Assets.Scripts.UI
     [System.Serializable]
     public class ContainerDisplay
     {
-        
+        public GameObject TopRow;
+        public GameObject BottomRow;
     }
     
     partial class EndScreenTurretCardDisplay : DJBehaviour
@@ -28,6 +29,7 @@ namespace Assets.Scripts.UI
         [SerializeField] private ContainerDisplay leftContainerDisplay;
         [SerializeField] private ContainerDisplay rightContainerDisplay;
         [SerializeField] private RarityFrameMapping frameMapping;
+        [SerializeField] private GameObject turretCardObject;
         [SerializeField] private int cardsPerRow = 4;
         [SerializeField] private PlaceholderId levelPlaceHolder;
 

@@ -122,7 +122,24 @@ namespace Assets.Scripts.UI.Hotbar
         [ComponentRef]
         private RectTransform rect;
 
+        /// <summary>
+        /// The cost display, hidden for cards that cost nothing.
+        /// </summary>
+        [SerializeField]
+        private GameObject costElementContainer;
+
+        /// <summary>
+        /// Where the entry slides to while it would be placed.
+        /// </summary>
+        [SerializeField]
+        private Vector2 wouldPlaceOffset;
+
         #endregion
+
+        /// <summary>
+        /// The hotbar slot holding this entry.
+        /// </summary>
+        public GameObject Container { get; set; }
 
         /// <summary>
         /// The speed that the next card tweens into view.
@@ -213,7 +230,7 @@ namespace Assets.Scripts.UI.Hotbar
         /// <summary>
         /// Called from the entry data provider upon proper setup.
         /// </summary>
-        public void Set(Entity data, bool interactable, bool doCycling)
+        public void Set(Entity data, bool interactable = true, bool doCycling = true)
         {
             Data = data;
             Interactable = interactable;

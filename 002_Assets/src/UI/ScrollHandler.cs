@@ -8,6 +8,10 @@ public abstract partial class ScrollHandler : DJUIBehaviour {
 	[ComponentRef]
 	protected ScrollRect scrollRect;
 
+	public System.Action<Vector2> OnScrollEvent;
+
+	protected abstract void OnScroll(Vector2 position);
+
 	protected override void Start() {
 		base.Start();
 		scrollRect.onValueChanged.AddListener(OnScroll);

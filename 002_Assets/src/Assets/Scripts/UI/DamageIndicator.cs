@@ -9,6 +9,7 @@ namespace Assets.Scripts.UI
 {
     public partial class DamageIndicator : DJBehaviour, Singleton
     {
+        [SerializeField] private GameObject indicatorPrefab;
         [SerializeField] private Gradient damageGradient;
         [SerializeField] private Color criticalColor;
         [SerializeField] private int maxDamage;

@@ -15,6 +15,8 @@ namespace Assets.Scripts.UI
 {
     public partial class EndScreenDisplay : DJBehaviour, Singleton
     {
+        [SerializeField] private GameObject endScreen;
+        [SerializeField] private GameObject[] objectsToDisableOnTraining;
         [SerializeField] private TeamDisplay team1Display;
         [SerializeField] private TeamDisplay team2Display;
 

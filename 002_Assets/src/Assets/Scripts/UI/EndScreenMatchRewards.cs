@@ -16,6 +16,10 @@ namespace Assets.Scripts.UI
 {
     public partial class EndScreenMatchRewards : DJBehaviour
     {
+        [SerializeField] private GameObject leftRatingRoot;
+        [SerializeField] private GameObject rightRatingRoot;
+        [SerializeField] private GameObject rewardHeader;
+        [SerializeField] private GameObject crateRewardRoot;
         [SerializeField] private LocalizedTextSetter leftTextSetter;
         [SerializeField] private LocalizedTextSetter rightTextSetter;
 

@@ -11,6 +11,7 @@ namespace Assets.Scripts.UI
 {
     public partial class LanguageSelectionUi : DJBehaviour
     {
+        [SerializeField] private GameObject languageSelectionEntryPrefab;
         [SerializeField] private Transform parent;
         [SerializeField] private Sprite selectedSprite;
         [SerializeField] private Sprite unselectedSprite;

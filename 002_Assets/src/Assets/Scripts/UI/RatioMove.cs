@@ -6,6 +6,7 @@ namespace Assets.Scripts.UI {
     [ExecuteInEditMode]
     public partial class RatioMove : DJUIBehaviour {
         [SerializeField] private RectTransform targetOverride;
+        [SerializeField] private Vector3 ratioOffset;
         
         [System.NonSerialized]
         private RectTransform rect;

@@ -1,4 +1,5 @@
 using Assets.External.Localization.Scripts.Localization.Components;
+using Assets.External.Localization.Scripts.Localization.Data;
 using Assets.Scripts.Battles.Stats;
 using UnityEngine;
 using UnityEngine.UI;

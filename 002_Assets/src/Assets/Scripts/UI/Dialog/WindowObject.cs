@@ -13,6 +13,9 @@ namespace Assets.Scripts.UI.Dialog
         [SerializeField]
         private Transform buttonGroup;
 
+        [SerializeField]
+        private GameObject modal;
+
         public LocalizedTextSetter Text
         {
             get

@@ -22,6 +22,11 @@ namespace Assets.Scripts.UI.Hotbar
 
         public event System.Action<List<HandEntry>> OnNewHandSetup; 
         
+        [SerializeField] private GameObject hotbarEntryContainerPrefab;
+        [SerializeField] private GameObject hotbarEntryPrefab;
+        [SerializeField] private GameObject nextEntityRoot;
+        [SerializeField] private GameObject nextEntityContainer;
+
         private HotbarEntry nextEntityEntry;
         private string debugNameCache;
         

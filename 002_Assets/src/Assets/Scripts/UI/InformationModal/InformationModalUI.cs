@@ -17,6 +17,8 @@ public partial class InformationModalUI : DJBehaviour
     public ThemedButton CloseButton;
 
     [SerializeField]
+    private GameObject _Footer;
+    [SerializeField]
     private LayoutElement bodyLayoutElement;
     [SerializeField]
     private float bodyHeightWithFooter = 618f;

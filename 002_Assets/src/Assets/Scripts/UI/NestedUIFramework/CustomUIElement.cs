@@ -5,6 +5,10 @@ namespace Assets.Scripts.UI.NestedUIFramework
 {
     public class CustomUIElement : DJBehaviour
     {
+        [SerializeField] protected GameObject buttonObjectReference;
+        [SerializeField] protected GameObject imageObjectReference;
+        [SerializeField] protected GameObject textObjectReference;
+
         protected override void Awake()
         {
         }

@@ -20,6 +20,8 @@ namespace Assets.Scripts.UI.ProgressIndicator {
         [SerializeField] private Image playerTwoTwoStarBar;
         [SerializeField] private LocalizedTextSetter teamTwoHealth;
 
+        [SerializeField] private GameObject playerOneDisconnection;
+        [SerializeField] private GameObject playerTwoDisconnection;
         [SerializeField] private float lerpSpeed;
 
         private int playerOneCurrentHealth;

@@ -14,6 +14,7 @@ namespace Assets.Scripts.UI
         [SerializeField] private LayerMask buttonMask;
 
         private Camera sceneCamera;
+        private GameObject pickedButton;
         public const int NON_ALLOC_SIZE = 10;
         private RaycastHit2D[] collisionResults = new RaycastHit2D[NON_ALLOC_SIZE];
 

@@ -18,6 +18,7 @@ namespace Assets.Scripts.UI
     {
         private int cost;
         [SerializeField] private Stat costStat;
+        [SerializeField] private GameObject costVisual;
 
         [ComponentRef] private Team team;
         [ComponentRef] private StatLoader statLoader;

@@ -11,6 +11,8 @@ public partial class ShipPlacementDisplay : DJBehaviour, RalneVia.SingletonSyste
 {
 	[SerializeField]
 	private BattleMessageStringUpdater battleMessageUpdater;
+	[SerializeField]
+	private GameObject display;
 
     /// <summary>
     /// 	Executed on Awake.
