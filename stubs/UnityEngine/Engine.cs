@@ -67,6 +67,22 @@ namespace UnityEngine
 			SceneManager.LoadPending();
 		}
 
+		/// <summary>Calls the [RuntimeInitializeOnLoadMethod] methods of the loaded assemblies for one load stage, as the player does at start.</summary>
+		public static void RunInitializers(RuntimeInitializeLoadType stage)
+		{
+			foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+			{
+				Type[] types;
+				try { types = assembly.GetTypes(); }
+				catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
+				foreach (MethodInfo m in types.SelectMany(t => t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)))
+				{
+					var attribute = m.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>();
+					if (attribute != null && attribute.loadType == stage) { Run(() => m.Invoke(null, null)); }
+				}
+			}
+		}
+
 		/// <summary>Runs frames until Application.Quit or the given count.</summary>
 		public static void Run(int frames)
 		{

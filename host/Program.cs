@@ -1,0 +1,31 @@
+// The Unity player's part, and nothing more: hands the command line to the game's bootstrap, then runs the engine's frame loop
+// until the game quits or for the number of frames given with --frames N. Logs go to the console.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Assets.Scripts.BootstrapGame;
+using UnityEngine;
+
+public static class Program
+{
+	public static int Main(string[] args)
+	{
+		int frames = -1;
+		var game = new List<string>();
+		for (int i = 0; i < args.Length; i++)
+		{
+			if (args[i] == "--frames" && i + 1 < args.Length) { frames = int.Parse(args[++i]); }
+			else { game.Add(args[i]); }
+		}
+		Application.commandLine = game.ToArray();
+		Application.persistentDataPath = Environment.GetEnvironmentVariable("HELIUM_DATA") ?? Path.Combine(Environment.CurrentDirectory, "PersistentData");
+		Resources.Folders.Add(Path.Combine(AppContext.BaseDirectory, "Resources"));
+		Engine.Attach();
+		Engine.RunInitializers(RuntimeInitializeLoadType.BeforeSceneLoad);
+		Bootstrap.Start(Application.commandLine);
+		Engine.RunInitializers(RuntimeInitializeLoadType.AfterSceneLoad);
+		Engine.Run(frames);
+		Application.Quit();
+		return 0;
+	}
+}
