@@ -193,6 +193,7 @@ namespace UnityEngine
 		public static implicit operator Vector4(Vector3 v) { return new Vector4(v.x, v.y, v.z, 0); }
 		public static implicit operator Vector3(Vector4 v) { return new Vector3(v.x, v.y, v.z); }
 		public static implicit operator Vector4(Vector2 v) { return new Vector4(v.x, v.y, 0, 0); }
+		public static implicit operator Vector2(Vector4 v) { return new Vector2(v.x, v.y); }
 		public bool Equals(Vector4 o) { return x == o.x && y == o.y && z == o.z && w == o.w; }
 		public override bool Equals(object other) { return other is Vector4 v && Equals(v); }
 		public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2) ^ (w.GetHashCode() >> 1); }
