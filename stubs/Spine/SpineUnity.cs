@@ -1,8 +1,9 @@
 // Stand-in for spine-unity (namespace Spine.Unity): skeleton components whose AnimationState is moved on by the engine's frames in Update, the data asset, the inspector attributes and the yield instruction.
 // Nothing is drawn; SkeletonGraphic keeps its colour and raycast flag itself.
 using System;
+using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.EventSystems;
+using UnityEngine.UI;
 
 namespace Spine.Unity
 {
@@ -13,10 +14,14 @@ namespace Spine.Unity
 		public SkeletonData GetSkeletonData(bool quiet) { return skeletonData ?? (skeletonData = new SkeletonData { Name = name }); }
 		public AnimationStateData GetAnimationStateData() { return stateData ?? (stateData = new AnimationStateData(GetSkeletonData(true))); }
 		public void Clear() { skeletonData = null; stateData = null; }
+		public AtlasAsset[] atlasAssets = new AtlasAsset[0];
 	}
+
+	public class AtlasAsset : ScriptableObject { public Material[] materials = new Material[0]; }
 
 	public class SkeletonRenderer : MonoBehaviour
 	{
+		public Dictionary<Material, Material> CustomMaterialOverride { get; } = new Dictionary<Material, Material>();
 		public SkeletonDataAsset skeletonDataAsset;
 		public string initialSkinName;
 		public bool initialFlipX, initialFlipY;
@@ -62,7 +67,7 @@ namespace Spine.Unity
 		}
 	}
 
-	public class SkeletonGraphic : UIBehaviour
+	public class SkeletonGraphic : MaskableGraphic
 	{
 		public SkeletonDataAsset skeletonDataAsset;
 		public string initialSkinName = "default";
@@ -72,15 +77,12 @@ namespace Spine.Unity
 		public float timeScale = 1f;
 		public bool freeze;
 		public bool unscaledTime;
-		[field: SerializeField] public Color color { get; set; } = Color.white;
-		[field: SerializeField] public bool raycastTarget { get; set; } = true;
 		[NonSerialized] Skeleton skeleton;
 		[NonSerialized] Spine.AnimationState state;
 		public SkeletonDataAsset SkeletonDataAsset { get { return skeletonDataAsset; } }
 		public Skeleton Skeleton { get { Initialize(false); return skeleton; } }
 		public Spine.AnimationState AnimationState { get { Initialize(false); return state; } }
 		public bool IsValid { get { return skeleton != null; } }
-		public void SetAllDirty() { }
 
 		public void Initialize(bool overwrite)
 		{

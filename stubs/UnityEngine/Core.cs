@@ -216,6 +216,9 @@ namespace UnityEngine.EventSystems
 		protected virtual void OnDisable() { }
 		protected virtual void OnDestroy() { }
 		protected virtual void OnValidate() { }
+		protected virtual void OnRectTransformDimensionsChange() { }
+		protected virtual void OnTransformParentChanged() { }
+		protected virtual void OnDidApplyAnimationProperties() { }
 		public virtual bool IsActive() { return isActiveAndEnabled; }
 	}
 }

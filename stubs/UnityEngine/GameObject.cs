@@ -31,7 +31,7 @@ namespace UnityEngine
 			components.Add(transform);
 		}
 
-		public Transform transform { get; private set; }
+		public Transform transform { get; internal set; }
 		public GameObject gameObject { get { return this; } }
 		public string tag { get; set; } = "Untagged";
 		public int layer { get; set; }
@@ -72,6 +72,11 @@ namespace UnityEngine
 
 		internal Component AddComponentSilently(Type type)
 		{
+			if (type == typeof(RectTransform) || typeof(EventSystems.UIBehaviour).IsAssignableFrom(type) || type.Name == "Canvas")
+			{
+				if (!(transform is RectTransform)) { transform = transform.ToRectTransform(); }
+				if (type == typeof(RectTransform)) { return transform; }
+			}
 			var c = (Component)Activator.CreateInstance(type, true);
 			c.gameObject = this;
 			c.name = name;

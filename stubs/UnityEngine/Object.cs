@@ -118,6 +118,11 @@ namespace UnityEngine
 		{
 			var copy = new GameObject(source.name, false) { tag = source.tag, layer = source.layer, activeSelfValue = source.activeSelf };
 			map[source] = copy;
+			if (source.transform is RectTransform rect)
+			{
+				var copyRect = (RectTransform)copy.AddComponentSilently(typeof(RectTransform));
+				copyRect.sizeDelta = rect.sizeDelta; copyRect.anchorMin = rect.anchorMin; copyRect.anchorMax = rect.anchorMax; copyRect.pivot = rect.pivot;
+			}
 			map[source.transform] = copy.transform;
 			copy.transform.localPosition = source.transform.localPosition;
 			copy.transform.localRotation = source.transform.localRotation;

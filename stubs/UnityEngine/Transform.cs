@@ -23,6 +23,18 @@ namespace UnityEngine
 		public Transform GetChild(int index) { return Children[index]; }
 		public IEnumerator GetEnumerator() { return Children.ToArray().GetEnumerator(); }
 
+		/// <summary>Unity turns an object's Transform into a RectTransform when a UI component is added to it.</summary>
+		internal RectTransform ToRectTransform()
+		{
+			var rt = new RectTransform { gameObject = gameObject, name = name, localPosition = localPosition, localRotation = localRotation, localScale = localScale, awoken = awoken };
+			rt.parentValue = parentValue;
+			if (parentValue != null) { parentValue.Children[parentValue.Children.IndexOf(this)] = rt; }
+			rt.Children.AddRange(Children);
+			foreach (Transform child in Children) { child.parentValue = rt; }
+			gameObject.components[gameObject.components.IndexOf(this)] = rt;
+			return rt;
+		}
+
 		public void SetParent(Transform p) { SetParent(p, true); }
 		public void SetParent(Transform p, bool worldPositionStays)
 		{
