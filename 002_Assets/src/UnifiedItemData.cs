@@ -28,5 +28,21 @@ namespace Assets.Scripts.InAppPurchase
 		}
 
 		static List<string> currencyKeys = new List<string>() { "RM", "PR", "SO" };
+
+		// The first of the known currencies the item is priced in.
+		static bool TryGetCostPair(Dictionary<string, uint> prices, out KeyValuePair<string, uint> cost)
+		{
+			foreach (var key in currencyKeys)
+			{
+				uint amount;
+				if (prices != null && prices.TryGetValue(key, out amount))
+				{
+					cost = new KeyValuePair<string, uint>(key, amount);
+					return true;
+				}
+			}
+			cost = default(KeyValuePair<string, uint>);
+			return false;
+		}
 	}
 }

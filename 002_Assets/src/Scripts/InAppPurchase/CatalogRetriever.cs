@@ -5,7 +5,6 @@ using RalneVia.SingletonSystem;
 using PlayFab;
 using PlayFab.ClientModels;
 using UnityEngine;
-using Utilities;
 
 namespace Assets.Scripts.InAppPurchase
 {

@@ -9,7 +9,6 @@ using RalneVia.Utils;
 using HeliumMetagame.DataModels;
 
 using System.Linq;
-using Assets.Scripts.Utilities.Services;
 
 
 namespace Assets.Scripts.Metagame

@@ -37,9 +37,38 @@ namespace Assets.Scripts.Metagame
                     return ListAddEntityItem(arrayObj, itemObj);
                 if (itemObj is DString)
                     return ListAddDString(arrayObj, itemObj);
+                if (arrayObj is Array)
+                    return ListAddItem((Array)arrayObj, itemObj);
                 
                 throw new NotImplementedException();
             };
+
+            Host.ListRemove = (arrayObj, itemObj) =>
+            {
+                var array = (Array)arrayObj;
+                int index = Array.IndexOf(array, itemObj);
+                if (index < 0)
+                    return array;
+                var shrunk = Array.CreateInstance(array.GetType().GetElementType(), array.Length - 1);
+                Array.Copy(array, 0, shrunk, 0, index);
+                Array.Copy(array, index + 1, shrunk, index, array.Length - index - 1);
+                return shrunk;
+            };
+
+            Host.IsDirtyValue = o => o is DirtyValue;
+            // Deleting variables and flattening dictionaries shape the JSON on CloudScript; a C# object stays as it is.
+            Host.DeleteVariable = (o, name) => { };
+            Host.DeleteVariables = (o, names) => { };
+            Host.FlattenDictStructure = o => o;
+        }
+
+        // Any other element type: a typed array one longer.
+        private static object ListAddItem(Array array, object item)
+        {
+            var grown = Array.CreateInstance(array.GetType().GetElementType(), array.Length + 1);
+            Array.Copy(array, grown, array.Length);
+            grown.SetValue(item, array.Length);
+            return grown;
         }
 
         private static object ListAddEntityItem(object arrayObj, object itemObj)
@@ -80,6 +109,8 @@ namespace Assets.Scripts.Metagame
                 oAction(arg);
             else if (arrayAction != null)
                 arrayAction((ArrayEvent<EntityItem>)arg);
+            else if (action is Delegate)
+                Invoke((Delegate)action, arg);
             else
                 throw new ArgumentOutOfRangeException(action.GetType().ToString());
         }
@@ -102,8 +133,23 @@ namespace Assets.Scripts.Metagame
                 sIAction((string) arg1, (int) arg2);
             else if (oAction != null)
                 oAction(arg1, arg2);
+            else if (action is Delegate)
+                Invoke((Delegate)action, arg1, arg2);
             else
                 throw new ArgumentOutOfRangeException(action.GetType().ToString());
+        }
+
+        // Listeners of other value types (long, bool, PlayerStatistic, other ArrayEvents...).
+        private static void Invoke(Delegate action, params object[] args)
+        {
+            try
+            {
+                action.DynamicInvoke(args);
+            }
+            catch (System.Reflection.TargetInvocationException e)
+            {
+                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+            }
         }
     }
 }
