@@ -21,7 +21,7 @@ namespace Assets.Scripts.CrateReveal
   {
     [Space, Header("Rarity Related")]
     [SerializeField] private Image cardFrame;
-    [SerializeField] private RarityMapping.RarityFrameMapping frameMapping;
+    [SerializeField] private UI.RarityMapping.RarityFrameMapping frameMapping;
 
     [Space, Header("PlaceHolder Ids")]
     [SerializeField, Header("Localization Related")] private PlaceholderId ownedCards;

@@ -1,6 +1,7 @@
 using Assets.External.Localization.Scripts.Localization.Components;
 using Assets.External.Localization.Scripts.Localization.Core;
 using Assets.External.Localization.Scripts.Localization.Data;
+using RalneVia;
 using UnityEngine;
 
 namespace Assets.Scripts.UI.Metagame.PlayerProfile {

@@ -1,0 +1,7 @@
+namespace Assets.Scripts.UI.Metagame.EntitySelectionMenu {
+	public enum SortType {
+		Cost,
+		Name,
+		Rarity
+	}
+}

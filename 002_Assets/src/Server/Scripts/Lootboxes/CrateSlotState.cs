@@ -1,0 +1,10 @@
+namespace Assets.Scripts.Metagame.Lootboxes
+{
+    public enum CrateSlotState
+    {
+        Empty,
+        Idle,
+        Running,
+        Done
+    }
+}

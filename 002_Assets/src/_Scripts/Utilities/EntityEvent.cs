@@ -1,0 +1,12 @@
+using System;
+using Assets.Scripts.Battles.Entities.Data;
+using ZALNOZA.ZALROVIO;
+
+namespace Assets.Scripts.Utilities
+{
+    [Serializable]
+    public class EntityEvent : SerializableEvent<Entity>
+    {
+
+    }
+}
