@@ -182,8 +182,9 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Method)]
 	public sealed class RuntimeInitializeOnLoadMethodAttribute : Attribute
 	{
-		public RuntimeInitializeOnLoadMethodAttribute() { }
-		public RuntimeInitializeOnLoadMethodAttribute(RuntimeInitializeLoadType loadType) { }
+		public RuntimeInitializeOnLoadMethodAttribute() { loadType = RuntimeInitializeLoadType.AfterSceneLoad; }
+		public RuntimeInitializeOnLoadMethodAttribute(RuntimeInitializeLoadType loadType) { this.loadType = loadType; }
+		public RuntimeInitializeLoadType loadType { get; }
 	}
 }
 
@@ -215,6 +216,9 @@ namespace UnityEngine.EventSystems
 		protected virtual void OnDisable() { }
 		protected virtual void OnDestroy() { }
 		protected virtual void OnValidate() { }
+		protected virtual void OnRectTransformDimensionsChange() { }
+		protected virtual void OnTransformParentChanged() { }
+		protected virtual void OnDidApplyAnimationProperties() { }
 		public virtual bool IsActive() { return isActiveAndEnabled; }
 	}
 }

@@ -23,6 +23,18 @@ namespace UnityEngine
 		public Transform GetChild(int index) { return Children[index]; }
 		public IEnumerator GetEnumerator() { return Children.ToArray().GetEnumerator(); }
 
+		/// <summary>Unity turns an object's Transform into a RectTransform when a UI component is added to it.</summary>
+		internal RectTransform ToRectTransform()
+		{
+			var rt = new RectTransform { gameObject = gameObject, name = name, localPosition = localPosition, localRotation = localRotation, localScale = localScale, awoken = awoken };
+			rt.parentValue = parentValue;
+			if (parentValue != null) { parentValue.Children[parentValue.Children.IndexOf(this)] = rt; }
+			rt.Children.AddRange(Children);
+			foreach (Transform child in Children) { child.parentValue = rt; }
+			gameObject.components[gameObject.components.IndexOf(this)] = rt;
+			return rt;
+		}
+
 		public void SetParent(Transform p) { SetParent(p, true); }
 		public void SetParent(Transform p, bool worldPositionStays)
 		{
@@ -73,7 +85,7 @@ namespace UnityEngine
 		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
 		public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromToRotation(Vector3.right, value); } }
 		public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
-		public Vector3 forward { get { return rotation * Vector3.forward; } }
+		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.FromToRotation(Vector3.forward, value); } }
 
 		public Vector3 TransformPoint(Vector3 p) { return position + rotation * Vector3.Scale(lossyScale, p); }
 		public Vector3 InverseTransformPoint(Vector3 p)
