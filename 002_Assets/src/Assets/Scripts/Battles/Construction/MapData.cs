@@ -2,7 +2,6 @@ namespace Assets.Scripts.Battles.Maps
 {
   using System;
 
-  using Assets.Scripts.Battles.Builders;
   using Assets.Scripts.Battles.Entities;
   using Assets.Scripts.Battles.Entities.Data;
   using Assets.Scripts.Battles.Players;

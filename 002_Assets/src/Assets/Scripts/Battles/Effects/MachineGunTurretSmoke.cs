@@ -8,6 +8,8 @@ namespace Assets.Scripts.Battles.Effects
 {
     public partial class MachineGunTurretSmoke : DJBehaviour, IBootstrappable
     {
+        [SerializeField]
+        private GameObject smokePrefab;
         [SerializeField] 
         private Vector3 offset;
         [SerializeField] 

@@ -6,6 +6,9 @@ namespace Assets.Scripts.Battles.Effects
 	public partial class RandomTwinkleEffectSpawner : DJBehaviour
 	{
 		[SerializeField]
+		private GameObject	twinklePrefab;
+
+		[SerializeField]
 		private float	spawnRadius;
 
 		[SerializeField]

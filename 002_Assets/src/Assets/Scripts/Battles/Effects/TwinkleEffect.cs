@@ -8,8 +8,12 @@ namespace Assets.Scripts.Battles.Effects
 {
 	public partial class TwinkleEffect : DJBehaviour 
 	{
+		[SerializeField]
+		private GameObject							twinkle;
+		[SerializeField]
+		private Vector2								spawnTimeExtremes;
 		private SkeletonAnimation					skelAnimation;
-		private Spine.AnimationState				spineAnimationState;
+		private global::Spine.AnimationState				spineAnimationState;
 		[SerializeField]
 		private string[]							animationStates;
 		[SerializeField]

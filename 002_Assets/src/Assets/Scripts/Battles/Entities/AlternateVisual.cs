@@ -1,6 +1,5 @@
 using Assets.Scripts.Battles.Entities.Bootstrapping;
 using Assets.Scripts.Battles.Entities.Bootstrapping.Data;
-using Assets.Scripts.Battles.OverviewStates;
 using Assets.Scripts.Battles.Teams;
 using Assets.Scripts.Utilities.Activating;
 using RalneVia;

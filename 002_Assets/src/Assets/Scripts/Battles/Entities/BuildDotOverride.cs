@@ -1,6 +1,5 @@
 using Assets.Scripts.SpriteAtlasses;
 using RalneVia;
-using RalneVia.Spine;
 using Spine.Unity;
 using UnityEngine;
 

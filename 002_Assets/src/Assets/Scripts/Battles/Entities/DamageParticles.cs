@@ -13,6 +13,12 @@ namespace Assets.Scripts.Battles.Entities
 	public partial class DamageParticles : DJBehaviour
 	{
 		[SerializeField]
+		private GameObject debrisParticlePrefab;
+		[SerializeField]
+		private GameObject spineEffect;
+		private GameObject cachedSpineEffect;
+
+		[SerializeField]
 		private BootstrapId rootId;
 
 		[SerializeField] 
@@ -30,7 +36,7 @@ namespace Assets.Scripts.Battles.Entities
 		private ParticleSystem particle;
 
 		private SkeletonAnimation skeletonAnimation;
-		private Spine.AnimationState spineAnimationState;
+		private global::Spine.AnimationState spineAnimationState;
 		[SerializeField]
 		string hitName = "Hit";
 

@@ -11,6 +11,10 @@ namespace Assets.Scripts.Battles.Entities
 	public partial class DamageWiggle : DJBehaviour
 	{
 		[SerializeField]
+		private Vector2 wiggleClamp;
+		private GameObject visual;
+
+		[SerializeField]
 		private float wiggleModifier;
 
 		[SerializeField]

@@ -11,6 +11,8 @@ namespace Assets.Scripts.Battles.Entities {
         public event Action<float> OnMovementStep;
         public event Action<Vector2> OnBeforeTranslate;
 
+        public Vector2 MoveDirection { get; set; }
+
         [ComponentRef]
         LocalPhysicsStep physics;
 

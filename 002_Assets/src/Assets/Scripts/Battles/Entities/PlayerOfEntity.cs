@@ -5,6 +5,10 @@ using UnityEngine.Networking;
 
 namespace Assets.Scripts.Battles.Entities {
     public partial class PlayerReference : DJNetworkBehaviour {
+        [SyncVar]
+        GameObject player;
+        public OneTimeEvent<GameObject> OnSetPlayer;
+
         public PlayerReference() {
             OnSetPlayer = new OneTimeEvent<GameObject>();
         }
@@ -14,7 +18,7 @@ namespace Assets.Scripts.Battles.Entities {
                 return player;
             }
             private set {
-                Networkplayer = value;
+                player = value;
             }
         }
 

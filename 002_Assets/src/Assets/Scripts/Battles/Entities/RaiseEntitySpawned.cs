@@ -5,6 +5,8 @@ using UnityEngine;
 
 namespace Assets.Scripts.Battles.Entities {
     public partial class RaiseEntitySpawned : DJBehaviour {
+        public GameObject Player { get; set; }
+
         [SingletonRef]
         GlobalEntitySpawner spawner;
 

@@ -8,7 +8,6 @@ using RalneVia;
 using RalneVia.Utils;
 using UnityEngine;
 using UnityEngine.Networking;
-using UnityEngine.Assertions.Must;
 
 namespace Assets.Scripts.Battles.Entities
 {

@@ -8,6 +8,8 @@ namespace Assets.Scripts.Battles.Entities
 {
     public partial class TriggerShipExplosion : DJBehaviour
     {
+        [SerializeField]
+        private GameObject explosionPrefab;
 
         [SerializeField]
         private float scale;

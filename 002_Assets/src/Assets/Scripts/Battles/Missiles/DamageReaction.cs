@@ -49,6 +49,8 @@ namespace Assets.Scripts.Battles.Missiles
         /// "Lazy" result cache.
         /// </summary>
         private bool lazyResult;
+        private GameObject lazyGo;
+        private List<GameObject> hitObjects = new List<GameObject>();
 
         /// <summary>
         /// Hs the damage been grabbed?

@@ -4,6 +4,7 @@ using Assets.Scripts.Battles.Entities.Healths;
 using Assets.Scripts.Battles.Stats;
 using Assets.Scripts.Battles.Teams;
 using Assets.Scripts.Battles.Towers.Missiles;
+using Assets.Scripts.Utilities;
 using RalneVia;
 using RalneVia.Utils;
 using UnityEngine;
@@ -31,6 +32,7 @@ namespace Assets.Scripts.Battles.Missiles
         [ComponentRef] private MissileCollision missileCollision;
 
         public event Action<float> OnHealEvt; 
+        public GameObjectFloatEvent OnHeal = new GameObjectFloatEvent();
 
         //Global values.
         private StatValue healAmount;

@@ -21,6 +21,14 @@ namespace Assets.Scripts.Battles.Missiles
 
         [SerializeField] private Color color = Color.white;
 
+        [SerializeField] private GameObject spritePrefab;
+        [SerializeField] private Vector3 scale = Vector3.one;
+
+        /// <summary>
+        /// The hit marker, made on start and shown on hit.
+        /// </summary>
+        private GameObject spriteObject;
+
         /// <summary>
         /// Our movement for velocity.
         /// </summary>

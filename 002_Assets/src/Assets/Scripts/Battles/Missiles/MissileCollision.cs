@@ -67,6 +67,12 @@ namespace Assets.Scripts.Battles.Missiles
         //The trail.
         private TrailRenderer trail;
 
+        //Where we were last step; the circle cast runs from here.
+        private Vector2 previousPosition;
+
+        //The tower that fired us; never collide with it.
+        public GameObject ParentTower { get; set; }
+
         /// <summary>
         /// All hit raycasts during this sample regiestered by the circle circle cast. Only valid after
         /// a physics step, and cleared when a new simulation is prepared for. Changing this will not

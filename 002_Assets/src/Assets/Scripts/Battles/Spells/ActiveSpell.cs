@@ -18,6 +18,8 @@ namespace Assets.Scripts.Battles.Spells
         public event Action OnSpellEndEvt;
         public EmptyEvent OnSpellEnd;
 
+        public GameObjectEvent OnEntityAffected = new GameObjectEvent();
+
         public bool Ready { get; protected set; }
 
         public bool Done { get; protected set; }

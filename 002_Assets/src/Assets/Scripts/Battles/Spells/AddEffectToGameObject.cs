@@ -11,6 +11,8 @@ namespace Assets.Scripts.Battles.Spells
     public partial class AddEffectToGameObject : DJNetworkBehaviour
     {
         [SerializeField]
+        private GameObject effectPrefab;
+        [SerializeField]
         private BootstrapId parentId;
         [SerializeField, Header("If spine")]
         private bool isSpine;

@@ -5,9 +5,8 @@ using Assets.Scripts.Battles.Entities.Tagging;
 using Assets.Scripts.Battles.Missiles;
 using Assets.Scripts.Battles.Stats;
 using Assets.Scripts.Battles.Teams;
-using Assets.Scripts.Utilities.SyncEarners;
+using static Assets.Scripts.Utilities.SyncEarners;
 using RalneVia;
-using Stores;
 using UnityEngine;
 using UnityEngine.Networking;
 

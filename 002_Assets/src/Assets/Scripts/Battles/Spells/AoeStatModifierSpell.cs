@@ -5,7 +5,6 @@ using Assets.Scripts.Battles.Missiles;
 using Assets.Scripts.Battles.Stats;
 using Assets.Scripts.Battles.Teams;
 using RalneVia;
-using Stores;
 using UnityEngine;
 using UnityEngine.Networking;
 

@@ -12,6 +12,7 @@ namespace Assets.Scripts.Battles.Spells
 {
     public partial class LocalSpellManager : DJBehaviour
     {
+        private List<GameObject> targets;
         //Variables
         [ComponentRef] private EntityReference entity;
         private ActiveSpell[] spells;

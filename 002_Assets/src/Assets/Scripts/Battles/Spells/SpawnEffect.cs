@@ -5,6 +5,9 @@ namespace Assets.Scripts.Battles.Spells
 {
     public partial class SpawnEffect : DJBehaviour
     {
+        [SerializeField]
+        private GameObject effectToSpawn;
+
         //Methods
         //Unity Methods
         protected override void Awake()

@@ -26,6 +26,7 @@ namespace Assets.Scripts.Battles.Towers
     public float Velocity { get { return this.velocity == null ? 0 : this.velocity.Value; } }
     [NonSerialized]
     public float Power;
+    public Vector2 Direction { get; private set; }
     public float Power01 { get { return this.velocity == null ? 1 : this.Power / this.velocity.Value; } }
     public Vector2 Position { get { return (Vector2)this.transform.position + this.Direction * this.startOffset; } }
     public const float EnemyAimLerpSpeed = 20f;
@@ -45,6 +46,9 @@ namespace Assets.Scripts.Battles.Towers
 
     [SerializeField]
     private BootstrapId aimerId;
+
+    [SerializeField]
+    private GameObject aimerPrefab;
 
     [SerializeField]
     private Gradient selectedColor;
@@ -78,6 +82,8 @@ namespace Assets.Scripts.Battles.Towers
     private Skeleton skeleton;
     private bool doLerp;
     private bool showingArc;
+    private GameObject visual;
+    private GameObject aimer;
 
     public Vector2 GetStartingPosition(Vector2 direction)
     {

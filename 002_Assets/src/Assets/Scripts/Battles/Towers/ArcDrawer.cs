@@ -14,7 +14,6 @@ using Assets.Scripts.Utilities;
 using RalneVia;
 using RalneVia.Utils;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.Networking;
 
 namespace Assets.Scripts.Battles.Towers
@@ -22,10 +21,13 @@ namespace Assets.Scripts.Battles.Towers
   public partial class ShootEntry
   {
     public ShootAbility Shoot;
+    public GameObject Missile;
     public MissileDrawer Drawer;
     public int NumDots;
     public Queue<SpriteRenderer> DotQueue;
     public List<SpriteRenderer> AllDots;
+    public List<Vector2> LastActivatedPositions;
+    public List<Vector2> PrevPositions;
 
     public ShootEntry(ShootAbility shoot, GameObject missile, MissileDrawer drawer, int numDots)
     {
@@ -108,6 +110,8 @@ namespace Assets.Scripts.Battles.Towers
     private bool ready = false;
     private bool isShowingArc = false;
     private int lastNumSamples = 0;
+    private Vector2 lastPosition;
+    private SampleCallback sampleCallback;
 
     private void OnAbility()
     {
@@ -152,6 +156,9 @@ namespace Assets.Scripts.Battles.Towers
 
     [SerializeField]
     private PoolId dotPoolId;
+
+    [SerializeField]
+    private GameObject missilePrefab;
 
     [SerializeField]
     private Assets.Scripts.Battles.Stats.Stat arcLengthStat;
@@ -210,6 +217,18 @@ namespace Assets.Scripts.Battles.Towers
         this.SimulateShot(this.ArcLength.IntValue, this.sampleCallback, this.aimer.Direction, this.aimer.Power, out result);
         this.lastNumSamples = result.NumSamples;
       }
+    }
+
+    /// <summary>
+    /// Runs the hidden copy of the missile from the aimer along the given shot, reporting each sample to the callback.
+    /// </summary>
+    private void SimulateShot(int steps, SampleCallback callback, Vector2 direction, float power, out SimulationResult result)
+    {
+      GameObject missile = this.ShootEntry.Missile;
+      missile.transform.position = this.aimer.Position;
+      this.ShootEntry.Shoot.InitObject(missile, direction, power, true);
+      int numSamples = this.ShootEntry.Drawer.Simulate(steps, FramerateManager.CurrentFixedDt, callback);
+      result = new SimulationResult(numSamples, missile.transform.position);
     }
 
     private void Start()

@@ -11,6 +11,8 @@ namespace Assets.Scripts.Battles.Towers
     {
         [NonSerialized]
         private GroundChecker groundChecker;
+        [SerializeField]
+        private Vector2 defaultNonGroundCheckerColliderRadius;
 
         public BuildingOffset()
         {

@@ -8,6 +8,7 @@ namespace Assets.Scripts.Battles.Towers
     public partial class ActiveEntry
     {
         public bool Active;
+        public GameObject GameObject;
     }
 
     public class Enabler : DJBehaviour

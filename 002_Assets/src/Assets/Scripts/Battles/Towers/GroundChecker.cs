@@ -1,16 +1,12 @@
 using System;
 using System.Linq;
-using Assets.Scripts.Assets;
 using Assets.Scripts.Battles.Entities;
 using Assets.Scripts.Battles.Entities.Bootstrapping;
 using Assets.Scripts.Battles.Entities.Bootstrapping.Data;
 using Assets.Scripts.Battles.Maps;
-using Assets.Scripts.Logging;
-using Assets.Scripts.SubGames;
 using Assets.Scripts.Utilities.ComponentFiltering;
 using Assets.Scripts.Utilities.ScriptableValues;
 using RalneVia;
-using RalneVia.Logging;
 using RalneVia.Utils;
 using UnityEngine;
 

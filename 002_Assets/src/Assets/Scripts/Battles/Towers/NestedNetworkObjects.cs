@@ -10,6 +10,9 @@ namespace Assets.Scripts.Battles.Towers
     /// </summary>
     public partial class NestedNetworkObjects : DJBehaviour
     {
+        [SerializeField]
+        private GameObject[] objects;
+
         public GameObject[] Objects
         {
             get { return objects; }

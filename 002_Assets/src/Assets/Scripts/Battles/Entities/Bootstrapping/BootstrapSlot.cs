@@ -6,6 +6,9 @@ namespace Assets.Scripts.Battles.Entities.Bootstrapping
 {
 	public partial class BootstrapSlot : DJBehaviour
 	{
+		[SerializeField]
+		private GameObject prefab;
+
 		public GameObject Prefab
 		{
 			get { return this.prefab; }

@@ -35,6 +35,12 @@ namespace Assets.Scripts.Battles.Entities.Healths {
         Stat maxHealthStat;
         [SerializeField]
         Object[] disableOnDeath;
+        [SerializeField]
+        List<GameObject> destroyOnDeath;
+        [SerializeField]
+        GameObject healthBarPrefab;
+        [SerializeField]
+        Vector2 healthBarLocalPosition;
 
         [ComponentRef]
         SyncHealFloat healFloat;

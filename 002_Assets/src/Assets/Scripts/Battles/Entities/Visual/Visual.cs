@@ -13,6 +13,7 @@ namespace Assets.Scripts.Battles.Entities.Visual
     [DisplayTag]
     public partial class Visual : DJBehaviour, IBootstrappable
     {
+        [SerializeField] private GameObject visualPrefab;
 
         [SerializeField] protected BootstrapId visualId = null;
 

@@ -17,6 +17,7 @@ namespace Assets.Scripts.Battles.Entities.Visual
      */
     public partial class VisualSpine : DJBehaviour, IBootstrappable, IVisualSpine
 	{
+        [SerializeField] private GameObject spinePrefab;
         [SerializeField] protected BootstrapId parentID;
         [SerializeField] protected BootstrapId selfID;
 

@@ -13,6 +13,7 @@ namespace Assets.Scripts.Battles.Entities.Visual
 {
     public class VisualSpineUI : DJBehaviour, IBootstrappable, IVisualSpine
     {
+        [SerializeField] private GameObject spinePrefab;
 
         [SerializeField] protected BootstrapId parentID;
         [SerializeField] protected BootstrapId selfID;
@@ -112,7 +113,7 @@ namespace Assets.Scripts.Battles.Entities.Visual
             state.SetAnimation(0, anim, loop);
         }
 
-        IEnumerator DelayStartAnimation(Spine.AnimationState state)
+        IEnumerator DelayStartAnimation(global::Spine.AnimationState state)
         {
             var sec = UnityEngine.Random.Range(0, 2f);
             yield return new WaitForSeconds(sec);

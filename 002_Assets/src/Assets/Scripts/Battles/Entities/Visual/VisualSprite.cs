@@ -9,6 +9,7 @@ namespace Assets.Scripts.Battles.Entities.Visual
 {
     public class VisualSprite : DJBehaviour, IBootstrappable
     {
+        [SerializeField] private GameObject spritePrefab;
         [SerializeField] private BootstrapId parentID;
         [SerializeField] private BootstrapId selfID;
         [SerializeField] private Sprite sprite;

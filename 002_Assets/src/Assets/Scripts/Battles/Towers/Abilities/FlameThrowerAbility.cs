@@ -42,6 +42,17 @@ namespace Assets.Scripts.Battles.Towers.Abilities
 
         [SerializeField] private bool showDebugDraw = true;
 
+        [SerializeField] private GameObject flameObjectClone;
+        [SerializeField] private GameObject previewRangeClone;
+        private GameObject flameObject;
+        private GameObject flameVisual;
+        private GameObject previewRange;
+
+        private List<GameObject> targetables;
+        private List<GameObject> refinedCollisions;
+
+        private Vector3 topLeft, topRight, middleLeft, middleRight, bottomLeft, bottomRight;
+
         public FlameThrowerAbility()
         {
             refinedCollisions = new List<GameObject>();

@@ -60,6 +60,12 @@ namespace Assets.Scripts.Battles.Towers.Abilities
 
         private bool needsReload;
 
+        [SerializeField] private GameObject spriteObjectPrefab;
+        private GameObject cone;
+        private GameObject previewCone;
+        private GameObject[] targetted;
+        private Vector2 runningDirection;
+
         public PointDefense()
         {
             targetted = new GameObject[NonAllocSize];
@@ -209,7 +215,7 @@ namespace Assets.Scripts.Battles.Towers.Abilities
                     curRounds++;
                     GameObject missile = spawn.Spawn();
                     RpcTriggerFire(curRounds);
-                    missile.GetComponent<HomingMissile>().NetworkTarget = closest.gameObject;
+                    missile.GetComponent<HomingMissile>().Target = closest.gameObject;
                     for (int i = 0; i < targetted.Length; i++)
                     {
                         if (targetted[i] == null)

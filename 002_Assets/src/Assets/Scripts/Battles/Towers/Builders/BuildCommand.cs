@@ -7,6 +7,9 @@ namespace Assets.Scripts.Battles.Towers.Builders
     public partial class BuildCommand
     {
         public EntityDropper Dropper;
+        public GameObject Entity;
+        public Vector2 Start;
+        public Vector2 End;
 
         /// <summary>
         /// create new build command data holder

@@ -47,7 +47,7 @@ namespace Assets.Scripts.Battles.Towers.Builders
         [SerializeField]
         private int orderInLayer = 10;
 
-        private Spine.AnimationState spineAnimationState;
+        private global::Spine.AnimationState spineAnimationState;
 
         public void SetUp(bool mine)
         {

@@ -20,12 +20,16 @@ namespace Assets.Scripts.Battles.Towers.Builders
         private float timeToWait;
 
         [SerializeField]
+        private Vector2 offset;
+
+        [SerializeField]
         private BuilderRobotAnimation anim;
 
         [SerializeField]
         private Stat builderSpeedStat;
 
         public EmptyEvent OnArrive;
+        public GameObjectEvent OnStartBuilder = new GameObjectEvent();
         public StatLoader Stats
         {
             private get;

@@ -5,7 +5,7 @@ using Assets.Scripts.Battles.BattleData;
 using Assets.Scripts.Battles.Entities.Tagging;
 using Assets.Scripts.Battles.Players;
 using Assets.Scripts.Battles.Teams;
-using Assets.Scripts.Utilities.Extensions.DictionaryExtensions;
+using Assets.Scripts.Utilities.Extensions;
 using RalneVia;
 using RalneVia.SingletonSystem;
 using UnityEngine;
@@ -20,6 +20,9 @@ namespace Assets.Scripts.Battles.Towers.Builders
 
         [SerializeField]
         private int numBuilders;
+
+        [SerializeField]
+        private GameObject builderPrefab;
 
         [ComponentRef]
         private StatLoader stat;

@@ -11,6 +11,7 @@ namespace Assets.Scripts.Battles.Towers.Display
     public partial class GoldDisplay : UI.Display
     {
         [SerializeField] private PlaceholderId dynamicValue;
+        [SerializeField] private GameObject goldDisplayPopUp;
 
         [SingletonRef] private LocalizationManager localization;
 

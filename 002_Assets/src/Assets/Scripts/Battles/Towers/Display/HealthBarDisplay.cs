@@ -2,7 +2,6 @@ using Assets.Scripts.Battles.Entities.Healths;
 using Assets.Scripts.Battles.Teams;
 using Assets.Scripts.UI;
 using DG.Tweening;
-using GameDataEditor;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Networking;
@@ -12,6 +11,9 @@ namespace Assets.Scripts.Battles.Towers.Display
     public partial class HealthBarDisplay : UI.Display
     {
         [SerializeField] private TextMeshPro levelText;
+        [SerializeField] private GameObject levelRoot;
+        [SerializeField] private GameObject barRoot;
+        [SerializeField] private Vector3 levelPositionWhenBarIsActive;
         public GameObject LevelRoot => levelRoot;
         public TextMeshPro LevelText => levelText;
 

@@ -18,6 +18,8 @@ namespace Assets.Scripts.Battles.Towers.Display
 
         [SerializeField] private float waitTime = 1;
 
+        [SerializeField] private GameObject healthPopupPrefab;
+
         private float totalChange;
 
         private float counter;

@@ -8,7 +8,6 @@ using Assets.Scripts.Battles.Entities.Bootstrapping.Data;
 using Assets.Scripts.Battles.Entities.Data;
 using Assets.Scripts.Battles.Players;
 using Assets.Scripts.PlayFab.PlayFabPlayers;
-using Assets.Scripts.Utilities.NetworkSync;
 using RalneVia;
 using TMPro;
 using UnityEngine;

@@ -7,6 +7,8 @@ namespace Assets.Scripts.Battles.Towers.Display
 {
     public class QueueDisplay : UI.Display
     {
+        [SerializeField] private GameObject visual;
+
         private void OnStartQueue()
         {
             visual.SetActive(true);

@@ -3,7 +3,6 @@ using Assets.External.Localization.Scripts.Localization.Components;
 using Assets.External.Localization.Scripts.Localization.Data;
 using Assets.Scripts.Utilities;
 using Assets.Scripts.Utilities.ComponentFiltering;
-using Assets.Scripts.Utilities.EditorExtensions;
 using Assets.Scripts.Utilities.Extensions;
 using UnityEngine;
 using UnityEngine.Networking;
@@ -18,6 +17,8 @@ namespace Assets.Scripts.Battles.Towers.Display
         [SerializeField] private Color fastSpeedColor;
         [SerializeField] private Color slowSpeedColor;
         [SerializeField] private SpriteRenderer radialFillVisual;
+        [SerializeField] private GameObject visual;
+        [SerializeField] private GameObject timerHand;
 
         [Space, Header("Localization")]
         [SerializeField] private PlaceholderId dynamicValueId;

@@ -67,12 +67,12 @@ namespace Assets.Scripts.Battles.Towers.HologramBuild
 			}
 		}
 
-		private void SpineEvent(Spine.TrackEntry trackEntry, Spine.Event evt)
+		private void SpineEvent(global::Spine.TrackEntry trackEntry, global::Spine.Event evt)
 		{
 			if (evt.Data.Name == (startEvent))
 			{
 				var time = target.GetComponent<BattleData.StatLoader>().GetValue(buildTimeStat);
-				var trackTime = trackEntry.trackTime;
+				var trackTime = trackEntry.TrackTime;
 				var buildLossTime = time - trackTime;
 				var spineLossTime = 2f - trackTime;
 				var spineTimeScale = spineLossTime/buildLossTime;
@@ -80,12 +80,12 @@ namespace Assets.Scripts.Battles.Towers.HologramBuild
 				scanner.StartScanner(scannerBar);
 				return;
 			}
-			else if(evt.data.Name == peakEvent)
+			else if(evt.Data.Name == peakEvent)
 			{
 				scanner.FlipScan();
 				return;
 			}
-			else if(evt.data.Name == endEvent)
+			else if(evt.Data.Name == endEvent)
 			{
 				anim.timeScale = 1;
 				scanner.EndScan();
@@ -93,7 +93,7 @@ namespace Assets.Scripts.Battles.Towers.HologramBuild
 				disableTime = Time.time + 2;
 				return;
 			}
-			throw new System.NotImplementedException(evt.data.Name);
+			throw new System.NotImplementedException(evt.Data.Name);
 		}
 		
 		

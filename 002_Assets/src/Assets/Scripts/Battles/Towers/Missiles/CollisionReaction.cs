@@ -1,7 +1,6 @@
 using Assets.Scripts.Battles.Entities.Healths;
 using Assets.Scripts.Battles.Entities.Tagging;
 using Assets.Scripts.Battles.Missiles;
-using ContextLogging;
 using RalneVia;
 using System.Linq;
 using UnityEngine;
@@ -21,6 +20,7 @@ namespace Assets.Scripts.Battles.Towers.Missiles
 		protected Teams.TeamProxy team;
 		
 		bool _lazyResult = false;
+		GameObject _lazyGo;
 
 		protected override bool IsValid(RaycastHit2D hit)
 		{

@@ -1,7 +1,7 @@
 using Assets.Scripts.Battles.BattleData;
 using Assets.Scripts.Battles.Entities.Healths;
 using Assets.Scripts.Battles.Stats;
-using Assets.Scripts.Utilities.SyncEarners;
+using static Assets.Scripts.Utilities.SyncEarners;
 using RalneVia;
 using UnityEngine;
 

@@ -10,6 +10,7 @@ namespace Assets.Scripts.Battles.Towers.Missiles
 {
 	public partial class HomingMissile : DJNetworkBehaviour
 	{
+		[SyncVar] public GameObject Target;
 		[SerializeField] private Stat homingRadiusStat;
 		[SerializeField] private Stat homingStrengthStat;
 

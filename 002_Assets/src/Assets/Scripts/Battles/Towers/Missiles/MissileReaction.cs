@@ -1,4 +1,3 @@
-using Assets.Scripts.Battles.Towers.Munitions.ScriptableObjects;
 using Assets.Scripts.Utilities.ComponentFiltering;
 using RalneVia;
 using UnityEngine;

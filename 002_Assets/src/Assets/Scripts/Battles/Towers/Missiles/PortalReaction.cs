@@ -1,8 +1,6 @@
 using Assets.Scripts.Battles.Missiles;
 using Assets.Scripts.Battles.Towers.Portal;
-using Assets.Scripts.Utilities.Extensions;
 using RalneVia;
-using RalneVia.Callbacks;
 using UnityEngine;
 using UnityEngine.Networking;
 
@@ -15,6 +13,7 @@ namespace Assets.Scripts.Battles.Towers.Missiles
         [ComponentRef]
         private MissileCollision missile;
         private bool lazyResult;
+        private GameObject lazyGo;
 
         protected override bool IsValid(RaycastHit2D hit)
         {

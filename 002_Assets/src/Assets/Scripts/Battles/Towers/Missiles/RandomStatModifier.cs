@@ -1,7 +1,6 @@
 using System;
 using Assets.Scripts.Battles.BattleData;
 using Assets.Scripts.Battles.Stats;
-using Assets.Scripts.Utilities.Extensions;
 using RalneVia;
 using RalneVia.Utils;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using Assets.Scripts.Battles.Effects;
 using Assets.Scripts.Battles.Missiles;
-using RalneVia.DJDebug;
 using UnityEngine.Networking;
 
 namespace Assets.Scripts.Battles.Towers.Missiles

@@ -4,10 +4,8 @@ using Assets.Scripts.Battles.Maps;
 using Assets.Scripts.Battles.Missiles;
 using Assets.Scripts.Battles.Stats;
 using RalneVia;
-using RalneVia.DJDebug;
 using UnityEngine;
 using UnityEngine.Networking;
-using UnityEngine.Tilemaps;
 
 namespace Assets.Scripts.Battles.Towers.Missiles
 {

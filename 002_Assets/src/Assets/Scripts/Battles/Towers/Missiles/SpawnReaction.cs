@@ -7,7 +7,6 @@ using Assets.Scripts.Battles.Teams;
 using Assets.Scripts.Utilities;
 using Assets.Scripts.Utilities.Extensions;
 using RalneVia;
-using RalneVia.DJDebug;
 using RalneVia.Utils;
 using Spine.Unity;
 using UnityEngine;

@@ -4,7 +4,7 @@ using Assets.Scripts.Battles.Players;
 using Assets.Scripts.Battles.Stats;
 using Assets.Scripts.Battles.Towers.Salvaging;
 using Assets.Scripts.Utilities;
-using Assets.Scripts.Utilities.SyncEarners;
+using static Assets.Scripts.Utilities.SyncEarners;
 using RalneVia;
 using UnityEngine;
 using UnityEngine.Networking;

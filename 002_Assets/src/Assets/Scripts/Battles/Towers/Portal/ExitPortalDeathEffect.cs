@@ -1,5 +1,4 @@
 using RalneVia;
-using RalneVia.DJDebug;
 using UnityEngine;
 
 namespace Assets.Scripts.Battles.Towers.Portal

@@ -2,8 +2,6 @@ using Assets.Scripts.Battles.Entities.Healths;
 using Assets.Scripts.Battles.Towers.Abilities;
 using Assets.Scripts.Battles.Towers.Missiles;
 using RalneVia;
-using RalneVia.DJDebug;
-using RalneVia.DJUnityEvents;
 using UnityEngine;
 using UnityEngine.Networking;
 

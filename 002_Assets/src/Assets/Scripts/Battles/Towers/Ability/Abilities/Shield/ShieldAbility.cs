@@ -4,12 +4,10 @@ using UnityEngine.Networking;
 using RalneVia;
 using Assets.Scripts.Battles.Stats;
 using Assets.Scripts.Battles.BattleData;
-using Assets.Scripts.Battles.Abilities;
 using Assets.Scripts.Battles.Entities;
 using Assets.Scripts.Battles.Missiles;
 using Assets.Scripts.Battles.Entities.Healths;
 using Assets.Scripts.Utilities.Extensions;
-using Assets.Scripts.Utilities.DotTweenExtensions;
 using Assets.Scripts.Battles.Entities.Bootstrapping;
 using Assets.Scripts.Battles.Entities.Bootstrapping.Data;
 
@@ -32,6 +30,9 @@ namespace Assets.Scripts.Battles.Towers.Abilities
         [ComponentRef] Bootstrapper boot;
         Entities.Healths.Health healthProxy;
         StatValue shieldSize;
+        [SerializeField] GameObject shieldGhostPrefab;
+        GameObject shieldGhost;
+        GameObject lastSpawnedShield;
 
         public float ShieldDamageTaken { get; private set; }
 
@@ -45,7 +46,7 @@ namespace Assets.Scripts.Battles.Towers.Abilities
                 }
 
                 shield.GetComponentInChildren<Entities.Healths.HealthProxy>().Origin.SetMaxHealth(loader.Get(shieldHealthStat));
-                CallRpcOnSpawn(shield);
+                RpcOnSpawn(shield);
             }
 
             healthProxy = shield.GetComponent<Entities.Healths.HealthProxy>().Origin;

@@ -8,7 +8,6 @@ using Assets.Scripts.Battles.BattleData;
 using Assets.Scripts.Battles.Entities;
 using Assets.Scripts.Battles.Missiles;
 using Assets.Scripts.Utilities.ComponentFiltering;
-using Assets.Scripts.Battles.Towers.Projectile;
 
 namespace Assets.Scripts.Battles.Towers.Abilities
 {

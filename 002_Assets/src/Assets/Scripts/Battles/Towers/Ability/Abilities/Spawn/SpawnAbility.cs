@@ -2,13 +2,12 @@ using UnityEngine;
 using System.Collections;
 using UnityEngine.Networking;
 using System.Collections.Generic;
-using Assets.Scripts.Quality;
 using RalneVia;
 using RalneVia.Utils;
-using RalneVia.Components;
 using Assets.Scripts.Battles.BattleData;
 using Assets.Scripts.Battles.Effects;
 using Assets.Scripts.Battles.Entities;
+using Assets.Scripts.Utilities;
 using Assets.Scripts.Utilities.ComponentFiltering;
 
 namespace Assets.Scripts.Battles.Towers.Abilities
@@ -22,6 +21,8 @@ namespace Assets.Scripts.Battles.Towers.Abilities
         [SerializeField] float[] roundDelayArray = new float[1];
         [SerializeField] float screenShakeIntensity;
         ScreenShake screenShake;
+        [SerializeField] GameObject prefabToSpawn;
+        public GameObjectEvent OnSpawn = new GameObjectEvent();
 
         public List<GameObject> SpawnedObjects { get; private set; }
 
@@ -52,7 +53,7 @@ namespace Assets.Scripts.Battles.Towers.Abilities
             GameObject obj = GameObject.Instantiate(prefabToSpawn, aimer.Position, Quaternion.identity);
             InitObject(obj);
             NetworkServer.Spawn(obj);
-            CallRpcOnSpawn(obj);
+            RpcOnSpawn(obj);
             SpawnedObjects.Add(obj);
             OnSpawn.Invoke(obj);
             return obj;

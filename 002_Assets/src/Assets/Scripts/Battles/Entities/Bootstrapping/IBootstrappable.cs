@@ -1,0 +1,7 @@
+namespace Assets.Scripts.Battles.Entities.Bootstrapping
+{
+	public interface IBootstrappable
+	{
+		void Bootstrap(Bootstrapper boot);
+	}
+}

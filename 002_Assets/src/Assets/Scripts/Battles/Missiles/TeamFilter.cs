@@ -1,0 +1,9 @@
+namespace Assets.Scripts.Battles.Missiles
+{
+    public enum TeamFilter
+    {
+        All,
+        Friendly,
+        Enemy
+    }
+}

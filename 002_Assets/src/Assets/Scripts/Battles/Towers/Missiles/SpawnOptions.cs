@@ -1,0 +1,10 @@
+namespace Assets.Scripts.Battles.Towers.Missiles
+{
+    public enum SpawnOptions
+    {
+        OnlyServer,
+        OnlyClient,
+        ServerSpawn,
+        Both
+    }
+}

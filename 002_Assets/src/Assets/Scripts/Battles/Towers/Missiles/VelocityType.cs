@@ -1,0 +1,8 @@
+namespace Assets.Scripts.Battles.Towers.Missiles
+{
+    public enum VelocityType
+    {
+        Default,
+        CopyParent
+    }
+}
