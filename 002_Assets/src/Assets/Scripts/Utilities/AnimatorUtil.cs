@@ -6,7 +6,7 @@ namespace Assets.Scripts.Utilities
 {
     public static class AnimatorUtil
     {
-        public static float GetAnimationLength(Animator anim, string animClip)
+        public static float GetAnimationLength(this Animator anim, string animClip)
         {
             float length = 1f;
             RuntimeAnimatorController ac = anim.runtimeAnimatorController; //Get Animator controller

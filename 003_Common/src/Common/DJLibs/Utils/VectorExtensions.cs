@@ -5,14 +5,14 @@ namespace RalneVia.Utils
 {
 	public static class VectorExtensions
 	{
-		public static bool FastCompare(this Vector2 x, Vector2 y, float buffer)
+		public static bool FastCompare(this Vector2 x, Vector2 y, float buffer = 0.01f)
 		{
 			bool result = Math.Abs(x.x - y.x) < buffer;
 			result &= Math.Abs(x.y - y.y) < buffer;
 			return result;
 		}
 
-		public static bool FastCompare(this Vector3 x, Vector3 y, float buffer)
+		public static bool FastCompare(this Vector3 x, Vector3 y, float buffer = 0.01f)
 		{
 			bool result =  Math.Abs(x.x - y.x) < buffer;
 			result &= Math.Abs(x.y - y.y) < buffer;

@@ -35,6 +35,11 @@ namespace Assets.Scripts.Battles.Towers
         [SerializeField]
         private BootstrapId groundColliderId;
 
+        [SerializeField]
+        private GameObject groundColliderPrefab;
+        private GameObject colliderGameObject;
+        private Vector2 rotationCache;
+
         private RaycastHit2D[] collisions = new RaycastHit2D[NonAllocSize];
 
         [ComponentRef]

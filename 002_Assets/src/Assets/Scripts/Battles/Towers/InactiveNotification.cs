@@ -14,6 +14,8 @@ namespace Assets.Scripts.Battles.Towers
 	{
 		[SerializeField]
 		private float delayTime;
+		[SerializeField]
+		private GameObject inactiveNotificationPrefab;
 
 		[SerializeField]
 		private BootstrapId visualId;

@@ -17,6 +17,9 @@ namespace Assets.Scripts.Battles.Towers
 		private Stat angleStat;
 
 		private StatValue angle;
+		[SerializeField]
+		private GameObject aimerPrefab;
+		private GameObject cone;
 
 		private void Start()
 		{

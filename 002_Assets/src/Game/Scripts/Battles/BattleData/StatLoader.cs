@@ -279,7 +279,7 @@ namespace Assets.Scripts.Battles.BattleData
         /// need to be stored.
         /// Should only really be used with optional stats. But isn't limited to those.
         /// </summary>
-        public virtual StatValue DependDefaulted(Stat stat, float defaultValue)
+        public virtual StatValue DependDefaulted(Stat stat, float defaultValue = 0)
         {
             var value = Get(stat, silenceErrors: true);
             if (NetworkServer.active) return value;

@@ -35,6 +35,9 @@ namespace Assets.Scripts.Battles.Towers.Hologram
         [SerializeField]
         private Stat hologramCostModifier;
 
+        [SerializeField]
+        private GameObject indicator;
+
         [ClientRpc]
         private void RpcTurretNotify(GameObject clonedGameObject)
         {

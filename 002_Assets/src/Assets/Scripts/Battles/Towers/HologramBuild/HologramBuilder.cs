@@ -13,6 +13,11 @@ namespace Assets.Scripts.Battles.Towers.HologramBuild
         [SerializeField]
         private EntityId[] blacklist;
 
+        [SerializeField]
+        private GameObject platformPrefab;
+        private GameObject target;
+        private GameObject hologram;
+
         [ComponentRef]
         private EntityBuilder builder;
 

@@ -32,6 +32,9 @@ namespace Assets.Scripts.Battles.Towers.HologramBuild
 		
 		//Hologram stuff
 		private HologramScannerSync scanner;
+		private GameObject target;
+		[SerializeField]
+		private Vector2 offset;
 	
 		public HologramPlatform()
 		{

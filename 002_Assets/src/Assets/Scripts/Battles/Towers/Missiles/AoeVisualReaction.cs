@@ -19,6 +19,8 @@ namespace Assets.Scripts.Battles.Towers.Missiles
 
 		[SerializeField]
 		private float duration = 10f;
+		[SerializeField]
+		private GameObject visualPrefab;
 		
 
 		protected override void React(RaycastHit2D hit, bool simulating)

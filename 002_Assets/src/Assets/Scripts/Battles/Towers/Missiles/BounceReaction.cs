@@ -29,6 +29,7 @@ namespace Assets.Scripts.Battles.Towers.Missiles
 		private int averageCount;
 		private bool hitThisFrame;
 		private int currentBounceCount;
+		private Vector2 normal;
 
 		protected override bool IsValid(RaycastHit2D hit)
 		{
@@ -65,7 +66,7 @@ namespace Assets.Scripts.Battles.Towers.Missiles
 			currentBounceCount += 1;
 			if (currentBounceCount == maxBounces)
 			{
-				destructionHandler.MissileDestroy(new RaycastHit2D { point = transform.position }, isLocal: true);
+				destructionHandler.MissileDestroy(new RaycastHit2D { point = transform.position }, doReactions: true);
 			}
 			movement.MoveDirection = bounceVec;
 			collision.Reset();

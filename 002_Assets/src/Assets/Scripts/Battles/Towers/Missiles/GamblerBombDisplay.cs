@@ -12,6 +12,7 @@ namespace Assets.Scripts.Battles.Towers.Missiles
 	public partial class GamblerBombDisplay : DJNetworkBehaviour
 	{
 		[SerializeField] private SpineAnimationState hologramStartState;
+		[SerializeField] private GameObject uiRoot;
 		[SerializeField] private SpineAnimationState hologramStopState;
 		[SerializeField] private SpineAnimationState slotStartState;
 		[SerializeField] private SpineAnimationState slotStopState;
@@ -73,7 +74,7 @@ namespace Assets.Scripts.Battles.Towers.Missiles
 		{
 			if (NetworkServer.active)
 			{
-				CallRpcOnDone();
+				RpcOnDone();
 			}
 
 			StartCoroutine(StartSlotCoroutines());

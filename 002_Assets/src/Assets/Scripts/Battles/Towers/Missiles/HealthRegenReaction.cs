@@ -11,6 +11,7 @@ namespace Assets.Scripts.Battles.Towers.Missiles
 	{
 		[SerializeField] private Stat amountStat;
 		[SerializeField] private Stat durationStat;
+		[SerializeField] private GameObject effect;
 
 		[ComponentRef] private StatLoader loader;
 

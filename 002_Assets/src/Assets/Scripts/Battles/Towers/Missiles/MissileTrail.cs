@@ -10,6 +10,7 @@ namespace Assets.Scripts.Battles.Towers.Missiles
 		[SerializeField] private BootstrapId visualId;
 		[SerializeField] private BootstrapId trailId;
 		[SerializeField] private Color trailColor;
+		[SerializeField] private GameObject trailPrefab;
 
 		public void Bootstrap(Bootstrapper boot)
 		{

@@ -17,6 +17,8 @@ namespace Assets.Scripts.Battles.Towers.Missiles
         [SerializeField]
         private float velocityOffset;
         [SerializeField]
+        private Vector2 defaultDirection;
+        [SerializeField]
         private Stat velocityStat;
         [ComponentRef]
         private StatLoader stats;

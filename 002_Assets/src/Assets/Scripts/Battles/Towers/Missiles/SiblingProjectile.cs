@@ -7,6 +7,7 @@ namespace Assets.Scripts.Battles.Towers.Missiles
     public partial class SiblingProjectile : DJBehaviour
     {
         [SerializeField] private float modifier;
+        public System.Collections.Generic.List<GameObject> Hits { get; set; }
         [ComponentRef]
         private DamageReaction damage;
         

@@ -8,6 +8,7 @@ namespace Assets.Scripts.Battles.Towers.Missiles
     {
         [SerializeField]
         private SpawnReaction[] spawnReactions;
+        private List<GameObject> hits;
 
         protected override void Awake()
         {

@@ -22,6 +22,8 @@ namespace Assets.Scripts.Battles.Towers.Missiles
         [SerializeField]
         private SpawnOptions options;
         [SerializeField]
+        private GameObject toSpawn;
+        [SerializeField]
         private float normalOffset;
         [SerializeField]
         private float scale = 1;

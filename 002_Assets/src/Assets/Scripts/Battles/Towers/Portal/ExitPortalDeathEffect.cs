@@ -5,6 +5,9 @@ namespace Assets.Scripts.Battles.Towers.Portal
 {
     public partial class ExitPortalDeathEffect : DJBehaviour
     {
+        [SerializeField]
+        private GameObject portalDeathEffect;
+
         public void TriggerDeathEffect()
         {
             var deathEffect = Instantiate(portalDeathEffect);

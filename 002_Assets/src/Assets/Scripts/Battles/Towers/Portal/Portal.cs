@@ -1,6 +1,7 @@
 using Assets.Scripts.Battles.Entities.Healths;
 using Assets.Scripts.Battles.Towers.Abilities;
 using Assets.Scripts.Battles.Towers.Missiles;
+using Assets.Scripts.Utilities;
 using RalneVia;
 using UnityEngine;
 using UnityEngine.Networking;
@@ -14,6 +15,8 @@ namespace Assets.Scripts.Battles.Towers.Portal
     {
         [ComponentRef]
         private ShootAbility shoot;
+
+        public GameObjectEvent OnTeleport = new GameObjectEvent();
 
         [SyncVar]
         private GameObject exitPortal;

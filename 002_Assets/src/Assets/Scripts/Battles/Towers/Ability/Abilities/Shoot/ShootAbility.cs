@@ -47,7 +47,7 @@ namespace Assets.Scripts.Battles.Towers.Abilities
 
 				if (NetworkServer.active && movement.Spawned)
 				{
-					movement.CallRpcSetMoveDirection(direction);
+					movement.RpcSetMoveDirection(direction);
 				}
 			}
 		}
