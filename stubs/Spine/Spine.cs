@@ -96,6 +96,7 @@ namespace Spine
 			SetSkin(skin);
 		}
 		public void SetSkin(Skin newSkin) { Skin = newSkin; }
+		public float R = 1, G = 1, B = 1, A = 1;
 	}
 
 	public class AnimationStateData

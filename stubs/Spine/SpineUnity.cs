@@ -17,6 +17,11 @@ namespace Spine.Unity
 		public AtlasAsset[] atlasAssets = new AtlasAsset[0];
 	}
 
+	public static class SkeletonExtensions
+	{
+		public static void SetColor(this Skeleton skeleton, Color color) { skeleton.R = color.r; skeleton.G = color.g; skeleton.B = color.b; skeleton.A = color.a; }
+	}
+
 	public class AtlasAsset : ScriptableObject { public Material[] materials = new Material[0]; }
 
 	public class SkeletonRenderer : MonoBehaviour
