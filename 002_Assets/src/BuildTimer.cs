@@ -1,5 +1,4 @@
 using System.Collections;
-using Assets.External.Spine;
 using Assets.Scripts.Battles.BattleData;
 using Assets.Scripts.Battles.Entities.Bootstrapping;
 using Assets.Scripts.Battles.Entities.Bootstrapping.Data;
@@ -7,12 +6,9 @@ using Assets.Scripts.Battles.Maps;
 using Assets.Scripts.Battles.Players;
 using Assets.Scripts.Battles.Stats;
 using Assets.Scripts.Battles.Towers.Builders;
-using Assets.Scripts.UI.Battles.HUD.Nametags;
-using Assets.Scripts.UI.Map;
 using Assets.Scripts.Utilities;
 using Assets.Scripts.Utilities.Activating;
 using Assets.Scripts.Utilities.ComponentFiltering;
-using Assets.Scripts.Utilities.Pooling;
 using RalneVia;
 using RalneVia.Utils;
 using UnityEngine;
@@ -49,6 +45,9 @@ namespace Assets.Scripts.Battles.Towers
         [SerializeField]
         private Object[] enableAfterBuilding = null;
 
+        [SerializeField]
+        private GameObject timerObjectPrefab = null;
+
         [ComponentRef]
         private PlayerID      player = null;
         [ComponentRef]
@@ -74,10 +73,10 @@ namespace Assets.Scripts.Battles.Towers
         {
             if(NetworkServer.active)
             {
-                CallRpcPlace(position);
+                RpcPlace(position);
             }
             transform.position = position;
-            Networkplaced = true;
+            placed = true;
         }
 
         [ClientRpc]
@@ -118,7 +117,7 @@ namespace Assets.Scripts.Battles.Towers
                 yield return null;
             }
 
-            NetworkFinishedPlacing = true;
+            FinishedPlacing = true;
             Activator.SetActive(gameObject, enableAfterPlacing, true);
             gameObject.layer = LayerMask.NameToLayer(buildingLayer);
 
@@ -154,7 +153,7 @@ namespace Assets.Scripts.Battles.Towers
         {
             if(NetworkServer.active)
             {
-                CallRpcBuildCoroutine(time);
+                RpcBuildCoroutine(time);
             }
 
             OnBuildStart.Fire(time);
@@ -168,7 +167,7 @@ namespace Assets.Scripts.Battles.Towers
                 yield return null;
             }
 
-            NetworkFinishedBuilding = true;
+            FinishedBuilding = true;
             Activator.SetActive(gameObject, enableAfterBuilding, true);
 
             this.terrain.RaiseOnTerrainChanged(transform.position, offset.ColliderRadius);

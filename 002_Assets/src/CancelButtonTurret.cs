@@ -19,6 +19,14 @@ namespace Assets.Scripts.Battles.Towers
         [ComponentRef]
         private TeamProxy team = null;
 
+        [SerializeField]
+        private GameObject cancelButtonPrefab = null;
+
+        [SerializeField]
+        private Vector3 offset = Vector3.zero;
+
+        private GameObject cancelButton;
+
         private bool hidden;
 
         private void Start()

@@ -8,7 +8,6 @@ using Assets.Scripts.Battles.Players.PlayerInput;
 using Assets.Scripts.Battles.Players.Placement;
 using Assets.Scripts.Battles.Stats;
 using Assets.Scripts.Battles.Towers;
-using ClipperLib;
 using RalneVia;
 using HeliumMetagame.DataModels.Entities;
 using UnityEngine;
@@ -114,6 +113,12 @@ namespace Assets.Scripts.Battles.Players.Placement.EntityGhostVisuals
 		}
 
 		[SerializeField]
+		private GameObject towerVisual;
+
+		[SerializeField]
+		private GameObject cantAffordGameObject;
+
+		[SerializeField]
 		private FloodFill aoiLight;
 
 		[SerializeField]
@@ -142,5 +147,7 @@ namespace Assets.Scripts.Battles.Players.Placement.EntityGhostVisuals
 		private StatValue entityCost;
 
 		private StatValue entityAoiRadius;
+
+		private Vector2 previousPlot;
 	}
 }

@@ -19,6 +19,11 @@ namespace Assets.Scripts.UI
         [SerializeField] private RectOffset extraPadding = new RectOffset();
 
         /// <summary>
+        /// The padding of the grid, as a ratio of its spacing (x: left and right, y: top and bottom).
+        /// </summary>
+        [SerializeField] private Vector2 paddingRatio;
+
+        /// <summary>
         /// The aspect ratio of the cell dimensions.
         /// </summary>
         [SerializeField] private float aspect;

@@ -24,6 +24,11 @@ namespace Assets.Scripts.Spine
 		private bool showDebugCanvas;
 
 		[SerializeField]
+		private GameObject debugCanvasPrefab;
+
+		private GameObject debugCanvas;
+
+		[SerializeField]
 		private SkeletonDataAsset skeletonDataAsset;
 
 		private TextMeshProUGUI sequenceNamesText;

@@ -10,5 +10,6 @@ namespace Assets.Scripts.Battles.Towers
 {
     public class CancelButton : DJBehaviour
     {
+        public GameObject Entity { get; set; }
     }
 }

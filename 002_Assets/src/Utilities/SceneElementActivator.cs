@@ -9,6 +9,8 @@ namespace Assets.Scripts.Utilities
 	{
 		[SerializeField] private SceneElementReference[] references;
 
+		private GameObject[] refsAsGos;
+
 		public void Request(bool active)
 		{
 			if (refsAsGos == null)

@@ -28,6 +28,8 @@ namespace Assets.Scripts.Utilities
 		/// </summary>
 		[Tooltip("Depth-parallax factor max. Should be set to the largest expected camera ortho size"), SerializeField] private float linearSizeTo;
 		[SerializeField] private ParallaxLayer[] layers;
+		[SerializeField] private Vector2 offset;
+		[SerializeField] private Vector2 axis = Vector2.one;
 
 		private Material mat;
 

@@ -9,6 +9,8 @@ namespace Assets.Scripts.Utilities
 	/// </summary>
 	public partial class SpawnPrefab : DJBehaviour
 	{
+		[SerializeField] private GameObject prefab;
+
 		public GameObject Instance { get; private set; }
 
 		protected override void Awake()

@@ -8,6 +8,7 @@ namespace Assets.Scripts.Battles.Entities
     {
 #pragma warning disable 0649
         [SerializeField] private float size;
+        [SerializeField] private GameObject explosion;
         [RalneVia.ComponentRef] private Health health;
 #pragma warning restore 0649
 

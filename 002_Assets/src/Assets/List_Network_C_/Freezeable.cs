@@ -16,6 +16,8 @@ namespace Assets.Scripts.Battles.Entities
 #pragma warning disable 0649
 		[SerializeField] private BootstrapId visualId;
 		[SerializeField] private BootstrapId freezeVisualId;
+		[SerializeField] private GameObject freezeVisualPrefab;
+		private GameObject freezeVisual;
 
 		[RalneVia.ComponentRef] private AbilityManager ability;
 		[RalneVia.ComponentRef] private Enabler enabler;

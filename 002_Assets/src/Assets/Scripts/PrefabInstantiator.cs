@@ -5,6 +5,7 @@ using UnityEngine;
 public partial class PrefabInstantiator : MonoBehaviour
 {
     [SerializeField] private Transform container;
+    [SerializeField] private GameObject prefab;
 
     public T Instantiate<T>()
     {

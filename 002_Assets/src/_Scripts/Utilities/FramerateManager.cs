@@ -4,7 +4,6 @@ using Assets.Scripts.Battles;
 using RalneVia;
 using RalneVia.SingletonSystem;
 using RalneVia.Utils;
-using RalneVia.Utils.Extensions;
 using UnityEngine;
 using Object = UnityEngine.Object;
 

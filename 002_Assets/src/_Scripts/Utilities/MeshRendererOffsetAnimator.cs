@@ -6,6 +6,9 @@ namespace Assets.Scripts.Utilities {
         [ComponentRef]
         private new MeshRenderer renderer;
 
+        [SerializeField]
+        private Vector2 offsetToAdd;
+
         private float Clamp(float value) {
             if (value < -1f) {
                 value++;

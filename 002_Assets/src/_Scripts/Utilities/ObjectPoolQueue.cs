@@ -10,6 +10,8 @@ namespace Assets.Scripts.Utilities {
         [SerializeField]
         private PoolId poolId;
         [SerializeField]
+        private GameObject prefab;
+        [SerializeField]
         private int queueSize;
         [SerializeField]
         private bool timeout;
@@ -20,6 +22,8 @@ namespace Assets.Scripts.Utilities {
 		
         private bool init = false;
         private bool registered = false;
+        private Queue<GameObject> availablePool;
+        private List<GameObject> allPool;
 
 		public ObjectPoolQueue() {
 			availablePool = new Queue<GameObject>();

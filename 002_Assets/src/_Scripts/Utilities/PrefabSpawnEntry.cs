@@ -9,6 +9,9 @@ namespace Assets.Scripts.Utilities {
         [SerializeField]
         private PrefabSpawnMode mode;
 
+        [SerializeField]
+        private GameObject prefab;
+
         public GameObject Spawn() {
             switch (mode) {
                 case PrefabSpawnMode.NetworkSpawn:

@@ -8,6 +8,7 @@ namespace Assets.Scripts.SceneElements
 	{
         [SerializeField] private SceneElementReference reference = null;
         [SerializeField] private bool clientOnly = false;
+        [SerializeField] private GameObject targetOverride = null;
 
         private bool registered = false;
 

@@ -4,7 +4,6 @@ using UnityEngine;
 using System.Linq;
 using System.Collections.Generic;
 using Assets.Scripts.Utilities;
-using Assets.Scripts.Utilities.Audio;
 
 namespace Assets.Scripts.Settings
 {

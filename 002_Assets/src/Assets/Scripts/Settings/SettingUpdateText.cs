@@ -1,7 +1,6 @@
 using System;
 
 using Assets.External.Localization.Scripts.Localization.Components;
-using Assets.Scripts.UI.Menus;
 
 using RalneVia;
 

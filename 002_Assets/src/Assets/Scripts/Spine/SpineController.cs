@@ -17,6 +17,8 @@ namespace Assets.Scripts.Spine
 {
     public partial class SpineController : DJBehaviour, IBootstrappable
     {
+        private GameObject visualHead = null;
+        private GameObject visualBase = null;
         private SkeletonObject skeletonObjectHead = null;
         private SkeletonAnimation skelAnimationHead = null;
         private global::Spine.AnimationState spineAnimationStateHead = null;

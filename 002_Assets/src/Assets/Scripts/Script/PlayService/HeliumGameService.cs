@@ -14,6 +14,8 @@ namespace Assets.Scripts.PlayService
     {
 
         [SerializeField] private bool inTestMode = true;
+        [SerializeField] private GameObject loggedInObject = null;
+        [SerializeField] private GameObject notLoggedInObject = null;
 
 
 

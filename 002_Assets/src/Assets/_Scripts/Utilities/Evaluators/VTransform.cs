@@ -9,6 +9,10 @@ namespace Assets.Scripts.Utilities.Evaluators
     /// </summary>
     public partial struct VTransform
     {
+        public Vector2 Position;
+        public float Rotation;
+        public Vector2 Scale;
+
         public VTransform(Transform t)
         {
             Position = t.position;

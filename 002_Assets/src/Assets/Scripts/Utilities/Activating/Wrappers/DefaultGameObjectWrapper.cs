@@ -2,6 +2,7 @@ using System;
 using UnityEngine;
 namespace Assets.Scripts.Utilities.Activating.Wrappers {
     public partial class DefaultGameObjectWrapper : IActivatable {
+        readonly GameObject subject;
         string nameBackup;
 
         public DefaultGameObjectWrapper(GameObject subject) {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Assets.External.Localization.Scripts.Localization.Core;
 using Assets.External.Localization.Scripts.Localization.Data;
-using Assets.Scripts.Infra.ThreadLocals;
 using Assets.Scripts.UI.Tags;
 using Assets.Scripts.Utilities;
 using RalneVia;

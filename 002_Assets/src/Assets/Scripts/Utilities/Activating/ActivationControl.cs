@@ -1,0 +1,7 @@
+namespace Assets.Scripts.Utilities.Activating {
+    public enum ActivationControl {
+        Default,
+        PreferDisabled,
+        PreferEnabled
+    }
+}

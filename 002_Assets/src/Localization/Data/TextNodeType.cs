@@ -1,0 +1,9 @@
+namespace Assets.External.Localization.Scripts.Localization.Data
+{
+    public enum TextNodeType
+    {
+        StaticText,
+        Placeholder,
+        ContentPlaceholder
+    }
+}

@@ -1,0 +1,10 @@
+namespace Assets.Scripts.Utilities
+{
+    public enum BattleNetworkStatus
+    {
+        Disconnected,
+        LostConnection,
+        ReconnectSuccess,
+        ReconnectFailure
+    }
+}

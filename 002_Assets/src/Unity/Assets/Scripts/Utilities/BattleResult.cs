@@ -1,0 +1,9 @@
+namespace Assets.Scripts.Utilities
+{
+    public enum BattleResult
+    {
+        Draw,
+        Win,
+        Loss
+    }
+}

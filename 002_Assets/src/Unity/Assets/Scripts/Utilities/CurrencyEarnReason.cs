@@ -1,0 +1,10 @@
+namespace Assets.Scripts.Utilities
+{
+    public enum CurrencyEarnReason
+    {
+        Undefined,
+        Crate,
+        Purchase,
+        Debug
+    }
+}

@@ -1,0 +1,10 @@
+namespace Assets.Scripts.Utilities
+{
+    public enum LoginEventType
+    {
+        Attempt,
+        Success,
+        Timeout,
+        Error
+    }
+}

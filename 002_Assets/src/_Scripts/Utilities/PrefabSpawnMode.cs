@@ -1,0 +1,9 @@
+namespace Assets.Scripts.Utilities {
+    public enum PrefabSpawnMode {
+        NetworkSpawn,
+        ClientOnly,
+        ServerOnly,
+        Both,
+        Disable
+    }
+}
