@@ -255,7 +255,7 @@ namespace Assets.Scripts.AssetBundles
                 return debugAssetBundleServerPath + platform + "/" + assetName;
             }
 
-            return realAssetBundleServerPath + PlayFab.PlayFabSettings.TitleId.ToLower() + "/" + platform + "/" + assetName;
+            return realAssetBundleServerPath + global::PlayFab.PlayFabSettings.TitleId.ToLower() + "/" + platform + "/" + assetName;
         }
 
         private IEnumerator DownloadAssetBundle(string bundleName, string shortName, Hash128 hash, Action<AssetBundle> callback)

@@ -1,7 +1,7 @@
 namespace Assets.Scripts.Battles.Entities.Healths
 {
     using RalneVia;
-    using Assets.Scripts.Utilities.SyncEarners;
+    using Earner = Assets.Scripts.Utilities.SyncEarners.Earner;
 
     public class Healable : DJBehaviour
     {

@@ -59,7 +59,7 @@ namespace Assets.Scripts.Utilities.Telemetry
         [ClientRpc]
         private void RpcPingClient(int id)
         {
-            CallCmdPingServer(id);
+            CmdPingServer(id);
         }
 
         [Command]
@@ -108,7 +108,7 @@ namespace Assets.Scripts.Utilities.Telemetry
 
                 pingTracker[newId] = Time.unscaledTime; //Cache time to calc
 
-                CallRpcPingClient(newId);
+                RpcPingClient(newId);
 
                 yield return seconds;
             }

@@ -77,7 +77,7 @@ namespace Assets.Scripts.Utilities
             }
             if (this.Spawned)
             {
-                this.CallRpcUpdate(Value, Increment);
+                this.RpcUpdate(Value, Increment);
             }
             this.ForceUpdate(Value, Increment);
         }
@@ -95,7 +95,7 @@ namespace Assets.Scripts.Utilities
             }
             if (this.Spawned)
             {
-                this.CallRpcUpdate(Value, Increment);
+                this.RpcUpdate(Value, Increment);
             }
             ForceUpdate(Value, Increment);
         }
@@ -125,7 +125,7 @@ namespace Assets.Scripts.Utilities
             UpdateEarners();
             if (this.Spawned)
             {
-                this.CallRpcUpdate(Value, Increment);
+                this.RpcUpdate(Value, Increment);
             }
             return earner;
         }
@@ -155,7 +155,7 @@ namespace Assets.Scripts.Utilities
             base.Singletons.Depend<Battles.PlayerSpawner>(delegate (Battles.PlayerSpawner p)
             {
                 p.OnPlayerReconnected += this.PlayerReconnected;
-            }, null);
+            });
         }
         private void OnDestroy()
         {
@@ -164,12 +164,12 @@ namespace Assets.Scripts.Utilities
                 base.Singletons.Depend<Battles.PlayerSpawner>(delegate (Battles.PlayerSpawner p)
                 {
                     p.OnPlayerReconnected -= this.PlayerReconnected;
-                }, null);
+                });
             }
         }
         private void PlayerReconnected(GameObject player)
         {
-            CallRpcUpdate(Value, Increment);
+            RpcUpdate(Value, Increment);
         }
         private void ForceUpdate(float value, float inc)
         {
@@ -188,7 +188,7 @@ namespace Assets.Scripts.Utilities
         }
         public void SetEarning(bool earning)
         {
-            this.Networkearning = earning;
+            this.earning = earning;
         }
         protected void Update()
         {
@@ -217,7 +217,7 @@ namespace Assets.Scripts.Utilities
                 this.IntValueUpdate.Invoke(this.intValue);
                 if (NetworkServer.active && this.updateMethod == SyncEarners.UpdateMethod.PerIntUpdate && this.Spawned)
                 {
-                    this.CallRpcUpdate(Value, Increment);
+                    this.RpcUpdate(Value, Increment);
                 }
             }
             if (NetworkServer.active && this.updateMethod == SyncEarners.UpdateMethod.OverTime && Math.Abs(changedValue) > 0.0001f)
@@ -228,7 +228,7 @@ namespace Assets.Scripts.Utilities
                     this.timer -= this.updateTime;
                     if (this.Spawned)
                     {
-                        this.CallRpcUpdate(Value, Increment);
+                        this.RpcUpdate(Value, Increment);
                     }
                 }
             }

@@ -1,7 +1,6 @@
 using System;
 using Assets.Scripts.Battles;
 using RalneVia.DJLogging;
-using Stores;
 using UnityEngine;
 using UnityEngine.Networking;
 using Random = UnityEngine.Random;

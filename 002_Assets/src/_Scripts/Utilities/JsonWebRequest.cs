@@ -2,7 +2,7 @@ using System.Collections;
 using RalneVia.DJLogging;
 
 namespace Assets.Scripts.Utilities {
-    using PlayFab.Json;
+    using global::PlayFab.Json;
     using System;
     using UnityEngine;
     using UnityEngine.Networking;

@@ -1,5 +1,4 @@
 using Assets.Scripts.Battles.Maps;
-using Assets.Scripts.Maps;
 using RalneVia;
 using UnityEngine;
 using UnityEngine.Networking;

@@ -4,8 +4,6 @@ namespace Assets.Scripts.Utilities
     using Battles.MatchManagement.GameModes;
     using System;
     using UnityEngine.Events;
-    using Battles.SuperPowers.ActionEnvironments;
-    using Xft;
 
     [Serializable]
     public class UnityEvent_Int : UnityEvent<int>

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Assets.Scripts.Battles.Entities;
-using Assets.Scripts.Battles.Skills;
 using Assets.Scripts.Battles.Stats;
 using UnityEngine;
 using UnityEngine.Serialization;
