@@ -39,6 +39,38 @@ namespace Assets.Scripts.Utilities {
 			return new Vector2(Mathf.Cos(radians), Mathf.Sin(radians));
 		}
 
+		/**
+		 * Finds where the line through [point1] and [point2] crosses the circle; returns how many points it found (0, 1 or 2).
+		 */
+		private static int FindLineCircleIntersections(Vector2 circle, float radius, Vector2 point1, Vector2 point2, out Vector2 intersection1, out Vector2 intersection2) {
+			float dx = point2.x - point1.x;
+			float dy = point2.y - point1.y;
+			float A = dx * dx + dy * dy;
+			float B = 2 * (dx * (point1.x - circle.x) + dy * (point1.y - circle.y));
+			float C = (point1.x - circle.x) * (point1.x - circle.x) + (point1.y - circle.y) * (point1.y - circle.y) - radius * radius;
+			float det = B * B - 4 * A * C;
+
+			if (A <= 0.0000001f || det < 0) {
+				// No real solutions.
+				intersection1 = new Vector2(float.NaN, float.NaN);
+				intersection2 = new Vector2(float.NaN, float.NaN);
+				return 0;
+			}
+			if (det == 0) {
+				// One solution: the line touches the circle.
+				float t = -B / (2 * A);
+				intersection1 = new Vector2(point1.x + t * dx, point1.y + t * dy);
+				intersection2 = new Vector2(float.NaN, float.NaN);
+				return 1;
+			}
+			// Two solutions.
+			float t1 = (-B + Mathf.Sqrt(det)) / (2 * A);
+			float t2 = (-B - Mathf.Sqrt(det)) / (2 * A);
+			intersection1 = new Vector2(point1.x + t1 * dx, point1.y + t1 * dy);
+			intersection2 = new Vector2(point1.x + t2 * dx, point1.y + t2 * dy);
+			return 2;
+		}
+
 		private static double Distance(Vector2 p1, Vector2 p2) {
 			return Math.Sqrt(Math.Pow(p2.x - p1.x, 2) + Math.Pow(p2.y - p1.y, 2));
 		}

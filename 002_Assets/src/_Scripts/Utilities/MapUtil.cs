@@ -1,6 +1,5 @@
 using System;
 using RalneVia.DJLogging;
-using GameAnalyticsSDK.Setup;
 
 namespace Assets.Scripts.Utilities {
     public static class MapUtil {

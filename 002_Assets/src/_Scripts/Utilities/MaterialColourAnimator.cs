@@ -1,7 +1,6 @@
 using System;
 using Assets.Scripts.Utilities.Extensions;
 using RalneVia;
-using JetBrains.Annotations;
 using UnityEngine;
 
 namespace Assets.Scripts.Utilities {

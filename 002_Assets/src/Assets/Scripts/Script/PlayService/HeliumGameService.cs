@@ -4,7 +4,6 @@ using RalneVia;
 
 using GooglePlayGames;
 using GooglePlayGames.BasicApi;
-using GooglePlayGames.BasicApi.SavedGame;
 
 using UnityEngine;
 
