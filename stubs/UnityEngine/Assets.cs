@@ -46,15 +46,7 @@ namespace UnityEngine
 
 		public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
 		public static Object Load(string path) { return Load(path, typeof(Object)); }
-		public static Object Load(string path, Type type)
-		{
-			string key = type.FullName + ":" + path;
-			Object found;
-			if (cache.TryGetValue(key, out found) && found != null) { return found; }
-			found = LoadFile(FindFile(path), type);
-			if (found != null) { cache[key] = found; }
-			return found;
-		}
+		public static Object Load(string path, Type type) { return LoadFile(FindFile(path), type); }
 		public static T[] LoadAll<T>(string path) where T : Object { return LoadAll(path, typeof(T)).Cast<T>().ToArray(); }
 		public static Object[] LoadAll(string path, Type type)
 		{
@@ -94,10 +86,12 @@ namespace UnityEngine
 			return null;
 		}
 
+		/// <summary>One object per asset file, however it is loaded, as in Unity.</summary>
 		static Object LoadFile(string file, Type type)
 		{
 			if (file == null) { return null; }
 			Object loaded;
+			if (cache.TryGetValue(file, out loaded) && loaded != null) { return type.IsInstanceOfType(loaded) ? loaded : null; }
 			if (type.IsAssignableFrom(typeof(TextAsset))) { loaded = new TextAsset(File.ReadAllBytes(file)); }
 			else if (typeof(ScriptableObject).IsAssignableFrom(type) && file.EndsWith(".json"))
 			{
@@ -115,6 +109,7 @@ namespace UnityEngine
 			}
 			else { return null; }
 			loaded.name = Path.GetFileNameWithoutExtension(file);
+			cache[file] = loaded;
 			return loaded;
 		}
 	}
@@ -181,8 +176,21 @@ namespace UnityEngine
 			}
 		}
 
+		/// <summary>In a data file, a reference to another asset is its Resources path.</summary>
+		sealed class AssetReferenceConverter : JsonConverter
+		{
+			public override bool CanConvert(Type objectType) { return typeof(Object).IsAssignableFrom(objectType); }
+			public override bool CanWrite { get { return false; } }
+			public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
+			{
+				return reader.TokenType == JsonToken.String ? Resources.Load((string)reader.Value, objectType) : null;
+			}
+			public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer) { }
+		}
+
 		static readonly JsonSerializerSettings settings = new JsonSerializerSettings
 		{
+			Converters = { new AssetReferenceConverter() },
 			ContractResolver = new FieldsResolver(),
 			ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
 			ObjectCreationHandling = ObjectCreationHandling.Replace,
