@@ -183,7 +183,9 @@ namespace UnityEngine
 			public override bool CanWrite { get { return false; } }
 			public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
 			{
-				return reader.TokenType == JsonToken.String ? Resources.Load((string)reader.Value, objectType) : null;
+				if (reader.TokenType == JsonToken.String) { return Resources.Load((string)reader.Value, objectType); }
+				reader.Skip();
+				return null;
 			}
 			public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer) { }
 		}
