@@ -16,6 +16,7 @@ namespace UnityEngine
 		public static ScriptableObject CreateInstance(Type type)
 		{
 			var so = (ScriptableObject)Activator.CreateInstance(type, true);
+			Cloner.FillSerializedDefaults(so);
 			so.name = type.Name;
 			Loaded.Add(so);
 			Engine.Awaken(so);
@@ -102,6 +103,7 @@ namespace UnityEngine
 				if (typed != null && typed.TryGetValue("$type", out typeName)) { concrete = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType((string)typeName)).FirstOrDefault(t => t != null) ?? type; }
 				if (!type.IsAssignableFrom(concrete) || concrete.IsAbstract) { return null; }
 				var so = (ScriptableObject)Activator.CreateInstance(concrete, true);
+				Cloner.FillSerializedDefaults(so);
 				JsonUtility.FromJsonOverwrite(text, so);
 				ScriptableObject.Loaded.Add(so);
 				loaded = so;

@@ -78,6 +78,7 @@ namespace UnityEngine
 				if (type == typeof(RectTransform)) { return transform; }
 			}
 			var c = (Component)Activator.CreateInstance(type, true);
+			Cloner.FillSerializedDefaults(c);
 			c.gameObject = this;
 			c.name = name;
 			components.Add(c);

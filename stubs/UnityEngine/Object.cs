@@ -141,6 +141,31 @@ namespace UnityEngine
 			return copy;
 		}
 
+		/// <summary>As Unity's serializer leaves them: serialized strings, arrays, lists and [Serializable] class fields are never null.</summary>
+		internal static void FillSerializedDefaults(object target, int depth = 0)
+		{
+			for (Type t = target.GetType(); depth < 4 && t != null && t != typeof(Object) && t != typeof(object); t = t.BaseType)
+			{
+				if (t.Namespace != null && t.Namespace.StartsWith("UnityEngine")) { continue; }
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (!IsSerialized(f) || f.GetValue(target) != null) { continue; }
+					Type ft = f.FieldType;
+					object value = null;
+					if (ft == typeof(string)) { value = ""; }
+					else if (ft.IsArray && ft.GetArrayRank() == 1) { value = Array.CreateInstance(ft.GetElementType(), 0); }
+					else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) { value = Activator.CreateInstance(ft); }
+					else if (ft.IsClass && !ft.IsAbstract && !typeof(Object).IsAssignableFrom(ft) && !typeof(Delegate).IsAssignableFrom(ft)
+						&& ft.IsDefined(typeof(SerializableAttribute), false) && ft.GetConstructor(Type.EmptyTypes) != null)
+					{
+						value = Activator.CreateInstance(ft);
+						FillSerializedDefaults(value, depth + 1);
+					}
+					if (value != null) { f.SetValue(target, value); }
+				}
+			}
+		}
+
 		internal static void CopyFields(object from, object to, Dictionary<object, object> map)
 		{
 			for (Type t = from.GetType(); t != null && t != typeof(Object) && t != typeof(object); t = t.BaseType)
