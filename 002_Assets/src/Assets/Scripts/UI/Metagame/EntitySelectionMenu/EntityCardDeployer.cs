@@ -61,7 +61,7 @@ namespace Assets.Scripts.UI.Metagame.EntitySelectionMenu
             //Prevent long press when scrolling.
             if (scrollHandler != null)
             {
-                scrollHandler.OnScrollEvent.Add(x => instance.GetComponent<LongPressHandler>().EndLongPress());
+                scrollHandler.OnScrollEvent += x => instance.GetComponent<LongPressHandler>().EndLongPress();
             }
                 
 
