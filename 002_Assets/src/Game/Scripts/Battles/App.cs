@@ -1,8 +1,4 @@
-using Assets.Scripts.Battles.Entities;
-using Assets.Scripts.States;
-using RalneVia.Cameras;
 using RalneVia.Utils;
-using RalneVia.Utils.Extensions;
 using RalneVia;
 using UnityEngine;
 

@@ -1,16 +1,8 @@
 using System;
 using Assets.Scripts.Battles;
-using Assets.Scripts.Backendless.Users;
-using Assets.Scripts.Battles.Entities;
-using RalneVia.Cameras;
-using Assets.Scripts.UI.Market;
-using Assets.Scripts.UI.Popup;
-using Assets.Scripts.UI.TopBar;
-using Assets.Scripts.UI.TopBar.Profiles;
 using Assets.Scripts.Utilities;
 using RalneVia.SingletonSystem;
 using RalneVia.Utils;
-using RalneVia.Utils.Extensions;
 using RalneVia;
 using UnityEngine;
 using UnityEngine.SceneManagement;

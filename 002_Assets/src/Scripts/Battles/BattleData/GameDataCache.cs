@@ -1,6 +1,6 @@
 using Assets.Scripts.Utilities.ComponentFiltering;
 using Battles.BattleData;
-using Assets.Scripts.PlayFab.PlayFabPlayers;
+using static Assets.Scripts.PlayFab.PlayFabPlayers;
 using Assets.Scripts.Battles.Stats;
 using RalneVia.DJLogging;
 using HeliumMetagame.DataModels;

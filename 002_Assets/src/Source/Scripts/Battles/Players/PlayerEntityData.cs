@@ -1,5 +1,5 @@
 using Assets.Scripts.Battles.BattleData;
-using Assets.Scripts.PlayFab.PlayFabPlayers;
+using static Assets.Scripts.PlayFab.PlayFabPlayers;
 using Assets.Scripts.Utilities;
 using Assets.Scripts.Utilities.ComponentFiltering;
 using RalneVia;

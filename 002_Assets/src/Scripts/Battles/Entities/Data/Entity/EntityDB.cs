@@ -14,7 +14,7 @@ using Assets.Scripts.Battles.Stats;
 using Assets.Scripts.Battles.Teams;
 using Assets.Scripts.Battles.Towers;
 using Assets.Scripts.Metagame;
-using Assets.Scripts.PlayFab.PlayFabPlayers;
+using static Assets.Scripts.PlayFab.PlayFabPlayers;
 using Assets.Scripts.Presenters.Display;
 using Assets.Scripts.StoreLogic.Models.Starter_Deck.scripts;
 using Assets.Scripts.Utilities;

@@ -1,0 +1,9 @@
+namespace Assets.Scripts.Battles
+{
+    public enum ApplicationState
+    {
+        Metagame,
+        Matchmaking,
+        Battle
+    }
+}
