@@ -1,6 +1,4 @@
 using Assets.External.Spine;
-using Assets.Scripts.UI.Battles;
-using Assets.Scripts.UI.Battles.HUD.Nametags;
 using RalneVia;
 using Spine.Unity;
 using UnityEngine;

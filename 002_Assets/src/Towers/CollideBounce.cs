@@ -1,5 +1,3 @@
-using Assets.Scripts.Battles.GameModes;
-using Assets.Scripts.Utilities.Pooling;
 using RalneVia;
 using RalneVia.Utils;
 using UnityEngine;

@@ -24,6 +24,9 @@ namespace Assets.Scripts.Battles.Towers
         [Header("Time")]
         private float timeBeforeDestruction = 5;
 
+        [SerializeField]
+        private GameObject explosionPrefab;
+
         [ComponentRef]
         private Health health = null;
 
@@ -31,7 +34,7 @@ namespace Assets.Scripts.Battles.Towers
         {
             if(NetworkServer.active)
             {
-                CallRpcExplode(position);
+                RpcExplode(position);
             }
 
             var parent = new GameObject("DeathExplosion");

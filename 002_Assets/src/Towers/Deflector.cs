@@ -12,7 +12,7 @@ namespace Assets.Scripts.Battles.Towers
         {
             if(NetworkServer.active)
             {
-                CallRpcRaiseOnDeflect();
+                RpcRaiseOnDeflect();
             }
 
             OnDeflect.Fire();

@@ -10,7 +10,6 @@ using Assets.Scripts.Battles.Teams;
 using Assets.Scripts.Metagame.Campaign.Selection;
 using Assets.Scripts.PlayFab;
 using Assets.Scripts.Utilities;
-using Assets.Scripts.Utilities.Extensions;
 using RalneVia;
 using RalneVia.SingletonSystem;
 using RalneVia.Utils;
@@ -22,6 +21,12 @@ namespace Assets.Scripts.Battles
     {
         [SerializeField]
         private GameMode campaignMode;
+        [SerializeField]
+        private GameObject aiPrefab;
+        [SerializeField]
+        private GameObject userPrefab;
+        [SerializeField]
+        private GameObject playerPrefab;
 
         /// <summary>
         /// Fired when all players are spawned
@@ -62,7 +67,7 @@ namespace Assets.Scripts.Battles
             SpawnUser(entry, entry.PlayerObject, false);
             Assert(entry.Connection.isReady);
             OnPlayerReconnected.Fire(entry.PlayerObject);
-            CallRpcRaiseAllPlayersSpawned();
+            RpcRaiseAllPlayersSpawned();
         }
 
         //spawns the required player object for the entry.
@@ -189,7 +194,7 @@ namespace Assets.Scripts.Battles
             {
                 if (NetworkServer.active)
                 {
-                    CallRpcRaiseAllPlayersSpawned();
+                    RpcRaiseAllPlayersSpawned();
                 }
 
                 OnAllPlayersSpawned.Fire();

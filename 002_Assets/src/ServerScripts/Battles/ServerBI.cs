@@ -1,6 +1,5 @@
-using RalneVia;
-using HeliumMetagame.Assets.Scripts.Utilities;
 using Assets.Plugins;
+using RalneVia;
 using Assets.Scripts.Utilities;
 
 namespace AssemblyCSharp

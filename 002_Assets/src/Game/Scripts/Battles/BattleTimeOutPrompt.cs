@@ -1,7 +1,6 @@
 using Assets.Scripts.Battles.MatchManagement.GameModes;
 using Assets.Scripts.UI.Popup;
 using RalneVia.SingletonSystem;
-using RalneVia.Utils.Extensions;
 using RalneVia;
 using System.Collections;
 using UnityEngine;

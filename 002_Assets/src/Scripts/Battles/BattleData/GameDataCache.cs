@@ -1,5 +1,4 @@
 using Assets.Scripts.Utilities.ComponentFiltering;
-using Battles.BattleData;
 using static Assets.Scripts.PlayFab.PlayFabPlayers;
 using Assets.Scripts.Battles.Stats;
 using RalneVia.DJLogging;
@@ -13,13 +12,10 @@ using System;
 using Assets.Scripts.Battles.Players.Ai;
 using HeliumMetagame;
 using Assets.Scripts.Battles.Teams;
-using Assets.Scripts.Utilities.Extensions;
 using Assets.Scripts.Battles.AI.Turrets;
 using Assets.Scripts.Battles.MatchManagement;
 using Assets.Scripts.Battles.MatchManagement.GameModes;
 using Assets.Scripts.Battles.Entities;
-using Assets.Scripts.Battles.Cards;
-using RalneVia.Utils.Extensions;
 
 
 namespace Assets.Scripts.Battles.BattleData

@@ -1,15 +1,11 @@
 using System;
 using Assets.Scripts.Battles.AI.Turrets;
 using Assets.Scripts.Battles.BattleData;
-using Assets.Scripts.Battles.Buffs;
 using Assets.Scripts.Battles.Entities.Healths;
-using Assets.Scripts.Battles.SaveData.Data.Things.Bots;
 using Assets.Scripts.Battles.Stats;
 using Assets.Scripts.Battles.Towers;
-using Assets.Scripts.Extensions;
 using Assets.Scripts.Utilities;
 using Assets.Scripts.Utilities.ComponentFiltering;
-using Assets.Scripts.Utilities.Extensions;
 using RalneVia;
 using UnityEngine;
 using UnityEngine.Networking;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using RalneVia;
 using RalneVia.Utils;
-using RalneVia.Refs;
 using Assets.Scripts.Battles.Players;
 using Assets.External.Localization.Scripts.Localization.Data;
 using Assets.Scripts.Utilities;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using RalneVia;
 using RalneVia.Utils;
-using RalneVia.Refs;
 using Assets.Scripts.Battles.Players;
 using Assets.External.Localization.Scripts.Localization.Data;
 using Assets.Scripts.Utilities;
@@ -30,6 +29,10 @@ namespace Assets.Scripts.Battles.Towers
 
         [SerializeField]
         private float yOffset = 1.75f;
+        [SerializeField]
+        private GameObject refireButtonPrefab;
+        private GameObject refireButtonRoot;
+        private GameObject dummy;
         object cooldownRequest = new object();
         private object pressedRequest = new object();
         private object hasntFiredRequest = new object();
@@ -38,7 +41,7 @@ namespace Assets.Scripts.Battles.Towers
         public void OnClicked()
         {
             if (dummy.activeSelf)
-                user.GetComponent<UserAbilityInput>().CallCmdActivate(transform.root.gameObject);
+                user.GetComponent<UserAbilityInput>().CmdActivate(transform.root.gameObject);
         }
 
         private void LateUpdate()

@@ -1,11 +1,9 @@
 using System.Linq;
 using Assets.Scripts.Battles.Teams;
-using Assets.Scripts.Campaign;
 using Assets.Scripts.Metagame;
 using Assets.Scripts.PlayFab;
 using Assets.Scripts.Tutorial;
 using RalneVia;
-using RalneVia.Networking;
 using UnityEngine;
 using UnityEngine.Networking;
 

@@ -3,15 +3,9 @@ using System.Collections.Generic;
 using Assets.Scripts.Battles.Players;
 using Assets.Scripts.Battles.StarSystem;
 using Assets.Scripts.Battles.Teams;
-using Assets.Scripts.Events;
 using Assets.Scripts.Metagame;
 using RalneVia;
-using RalneVia.DJNetworking;
-using RalneVia.DJNetworking.Transactions;
-using RalneVia.Networking;
-using RalneVia.Networking.ServerExecuter.Transactions;
 using RalneVia.SingletonSystem;
-using RalneVia.Transactions;
 using UnityEngine;
 using UnityEngine.Networking;
 

@@ -68,7 +68,7 @@ namespace Assets.Scripts.Utilities.Activating {
             }
         }
 
-        public static void SetActive(GameObject requestor, UnityEngine.Object[] subjectList, bool enabled) {
+        public static void SetActive(this GameObject requestor, UnityEngine.Object[] subjectList, bool enabled) {
             foreach (var subject in subjectList) {
                 if ((subject as BootstrapId) && !((BootstrapId) subject).IsValidPlatform()) {
                     continue;

@@ -15,7 +15,6 @@ using Assets.Scripts.Utilities;
 using RalneVia;
 using RalneVia.SingletonSystem;
 using RalneVia.Utils;
-using Shared.Analytics;
 using UnityEngine;
 using UnityEngine.Networking;
 
@@ -77,7 +76,7 @@ namespace Assets.Scripts.Battles.MatchManagement
             if (player != null)
             {
                 var team = player.PlayerObject.GetComponent<Team>().TeamIdentifier;
-                CallRpcShowDisconnectionMessage(player.PlayerObject.GetComponent<DisplayNames>().Mine.Name);
+                RpcShowDisconnectionMessage(player.PlayerObject.GetComponent<DisplayNames>().Mine.Name);
                 if (team == TeamID.TeamOne)
                 {
                     isPlayerOneDisconnected = true;
@@ -132,7 +131,7 @@ namespace Assets.Scripts.Battles.MatchManagement
             if (!NetworkServer.active) return;
 
             // If we are reconnecting we do not need to worry what team we are on
-            CallRpcShowReconnectionMessage(player.GetComponent<DisplayNames>().Mine.Name);
+            RpcShowReconnectionMessage(player.GetComponent<DisplayNames>().Mine.Name);
             OnSpawn(player);
         }
 

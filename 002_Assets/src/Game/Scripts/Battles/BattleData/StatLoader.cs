@@ -1,14 +1,10 @@
 using System;
 using System.Collections.Generic;
 using Assets.Scripts.Utilities.ComponentFiltering;
-using Battles.BattleData;
-using RalneVia.DJNetworking;
 using Assets.Scripts.Battles.Stats;
 using RalneVia.Utils;
-using RalneVia.Utils.Extensions;
 using UnityEngine;
 using UnityEngine.Networking;
-using Assets.Scripts.Utilities.Extensions;
 using RalneVia;
 using System.Linq;
 

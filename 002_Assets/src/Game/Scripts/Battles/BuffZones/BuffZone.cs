@@ -1,7 +1,6 @@
 using RalneVia.Utils;
 using Assets.Scripts.Utilities;
 using Assets.Scripts.Utilities.ComponentFiltering;
-using RalneVia.Utils.Extensions;
 using RalneVia;
 using UnityEngine;
 

@@ -1,8 +1,5 @@
-using Assets.Scripts.Battles.Entities.EntityAttacking;
 using Assets.Scripts.Battles.Teams;
 using Assets.Scripts.Battles.Towers.Ship;
-using Assets.Scripts.Metagame.Cosmetics.Towers;
-using Assets.Scripts.Utilities.Extensions;
 using RalneVia;
 using UnityEngine;
 using UnityEngine.Networking;
@@ -72,6 +69,9 @@ namespace Assets.Scripts.Battles.Players.PlayerInput
 
         private float cancelableTime;
         private Camera sceneCamera;
+        private Vector2 worldSpacePosition;
+        private Vector3 screenSpacePosition;
+        private Vector2 previousCursorPosition;
 
         protected override void Awake()
         {

@@ -1,7 +1,5 @@
 using UnityEngine;
 using RalneVia;
-using RalneVia.JsonData;
-using RalneVia.Refs.ComponentRefs;
 using Assets.Scripts.Spine;
 using Assets.Scripts.Battles.Towers;
 

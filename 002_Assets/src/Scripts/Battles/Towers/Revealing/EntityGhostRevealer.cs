@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using RalneVia;
-using RalneVia.Refs;
 using RalneVia.Utils;
 
 namespace Assets.Scripts.Battles.Towers.Revealing

@@ -3,9 +3,7 @@ using RalneVia;
 using RalneVia.Utils;
 using UnityEngine.Networking;
 using Assets.Scripts.Battles.Teams;
-using RalneVia.Utils.ObjectPooling;
 using Assets.Scripts.Utilities.Activating;
-using RalneVia.Net;
 
 namespace Assets.Scripts.Battles.Towers.Revealing
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using RalneVia;
-using RalneVia.Refs;
 using Assets.Scripts.Battles.Entities.Healths;
 using Assets.Scripts.Utilities;
 using System.Collections.Generic;

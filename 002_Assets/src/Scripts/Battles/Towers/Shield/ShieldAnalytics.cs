@@ -2,7 +2,6 @@ using Assets.Scripts.Battles.Entities.Healths;
 using Assets.Scripts.Battles.Towers.Abilities;
 using Assets.Scripts.PlayFab;
 using Assets.Scripts.Utilities;
-using RalneVia.Refs;
 using System.Collections.Generic;
 using UnityEngine.Analytics;
 

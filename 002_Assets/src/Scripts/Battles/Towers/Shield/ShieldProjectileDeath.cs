@@ -3,12 +3,8 @@ using Assets.Scripts.Battles.Players;
 using Assets.Scripts.Battles.Teams;
 using System.Collections;
 using Assets.Scripts.Utilities.CustomYields;
-using Assets.Scripts.Battles.Players.LocalPlayer;
-using Assets.Scripts.Battles.Rounds;
 using UnityEngine.Networking;
 using RalneVia;
-using RalneVia.Refs;
-using RalneVia.Net;
 
 namespace Assets.Scripts.Battles.Towers.Shield
 {
@@ -16,6 +12,9 @@ namespace Assets.Scripts.Battles.Towers.Shield
     {
         [SerializeField]
         Animator anim;
+
+        [SerializeField]
+        GameObject spineObject;
 
         [System.NonSerialized]
         public bool FriendlyAnimation = true;

@@ -1,12 +1,7 @@
 using UnityEngine;
 using RalneVia;
-using Assets.Scripts.Utilities.Extensions;
 using Assets.Scripts.Battles.Entities.Healths;
-using RalneVia.Refs;
-using Assets.Scripts.Utilities.CustomYields;
 using Assets.Scripts.Spine;
-using Assets.Scripts.Battles.Area;
-using Assets.Scripts.Battles.Entities.Movement.Components;
 
 namespace Assets.Scripts.Battles.Towers.Shield
 {
@@ -22,6 +17,9 @@ namespace Assets.Scripts.Battles.Towers.Shield
         [SerializeField]
         SpineAnimationState firstDamageState, secondDamageState;
 
+
+        [SerializeField]
+        GameObject spineObject;
 
         SpinePlayer spinePlayer;
         int crackCount;

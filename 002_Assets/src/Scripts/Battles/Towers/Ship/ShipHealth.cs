@@ -1,7 +1,6 @@
 using Assets.Scripts.Battles.Entities.Healths;
 using Assets.Scripts.Battles.StarSystem;
 using Assets.Scripts.Battles.Teams;
-using Assets.Scripts.Extensions;
 using Assets.Scripts.UI.ProgressIndicator;
 using DG.Tweening;
 using RalneVia;

@@ -35,6 +35,7 @@ namespace Assets.Scripts.Battles.Players {
 		public event Action<int> OnCurrencyChangeInt;
 		public FloatEvent OnCurrencyChange;
 		public FloatEvent OnCurrencyDelta;
+		public IntVector2Event OnGoldAdded;
 		public OneTimeEvent<int> OnMaxGoldLoaded = new OneTimeEvent<int>();
 		
 		private GameLifeCycle gameLifeCycle;

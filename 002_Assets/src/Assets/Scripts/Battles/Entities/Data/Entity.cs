@@ -71,7 +71,7 @@ namespace Assets.Scripts.Battles.Entities.Data
 			this.Prefab = null;
 		}
 
-		public void LoadPrefabIntoMemory(Action<GameObject> callback)
+		public void LoadPrefabIntoMemory(Action<GameObject> callback = null)
 		{
 			if (this.Prefab != null)
 			{

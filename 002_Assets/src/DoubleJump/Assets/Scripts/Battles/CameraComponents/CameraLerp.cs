@@ -9,6 +9,10 @@ namespace Assets.Scripts.Battles.CameraComponents
         [SerializeField]
         private float lerpSpeed;
 
+        public Vector2 TargetPosition { get; set; }
+
+        public Vector2 ShakeOffset { get; set; }
+
         private void LateUpdate()
         {
             Vector3 newPosition = Vector3.Lerp(this.transform.localPosition, (Vector3)TargetPosition, this.lerpSpeed * Time.deltaTime) + (Vector3)ShakeOffset;

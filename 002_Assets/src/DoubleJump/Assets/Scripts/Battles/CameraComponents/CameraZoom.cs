@@ -45,6 +45,8 @@ namespace Assets.Scripts.Battles.CameraComponents
         /// </summary>
         private bool isEdgePanning;
 
+        private Vector2 edgePanOffset;
+
         private Transform targetTransform;
 
         /// <summary>

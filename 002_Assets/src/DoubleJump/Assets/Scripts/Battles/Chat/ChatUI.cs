@@ -30,6 +30,9 @@ namespace Assets.Scripts.Battles.Chat
         [SerializeField]
         private Transform chatContainer;
 
+        [SerializeField]
+        private GameObject chatBubble;
+
         private Sequence showChatSequence;
 
         private void Start()

@@ -2,8 +2,8 @@ namespace Assets.Scripts.Battles.Chat
 {
     using System;
     using RalneVia.DJLogging;
+    using global::Spine.Unity;
     using External.Localization.Scripts.Localization.Data;
-    using Spine.Unity;
     using UnityEngine;
 
     [Serializable]

@@ -3,18 +3,15 @@ using Assets.Scripts.Battles;
 using Assets.Scripts.Battles.BattleData;
 using Assets.Scripts.Battles.Entities;
 using Assets.Scripts.Battles.Entities.Healths;
-using Assets.Scripts.Battles.Entities.Shields;
 using Assets.Scripts.Battles.Entities.Tagging;
 using Assets.Scripts.Battles.Players.Ai;
 using Assets.Scripts.Battles.Spells;
 using Assets.Scripts.Battles.Stats;
 using Assets.Scripts.Battles.Teams;
 using Assets.Scripts.Battles.Towers;
-using Assets.Scripts.Battles.Towers.Bullets;
 using Assets.Scripts.Utilities;
 using RalneVia.SingletonSystem;
 using RalneVia.Utils;
-using RalneVia.Utils.Extensions;
 using RalneVia;
 using UnityEngine;
 
@@ -56,5 +53,8 @@ namespace Assets.Scripts.Battles.AI.Turrets {
         private float yieldedTime;
         private bool didShoot = false;
         private float farthestTargetDist;
+
+        private class TargetEntry {
+        }
 	}
 }

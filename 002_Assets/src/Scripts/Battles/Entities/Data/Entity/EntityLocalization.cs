@@ -1,7 +1,6 @@
 using Assets.External.Localization.Scripts.Localization.Core;
 using Assets.External.Localization.Scripts.Localization.Data;
 using RalneVia;
-using RalneVia.DJAssert;
 using RalneVia.DJLogging;
 using RalneVia.Utils;
 using Assets.Scripts.Utilities;

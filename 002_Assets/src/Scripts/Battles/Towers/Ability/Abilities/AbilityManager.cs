@@ -76,7 +76,7 @@ namespace Assets.Scripts.Battles.Towers
         {
             if (NetworkServer.active)
             {
-                CallRpcStartCooldown(amount);
+                RpcStartCooldown(amount);
             }
 
             CurCooldown = amount;
@@ -109,7 +109,7 @@ namespace Assets.Scripts.Battles.Towers
         {
             if (NetworkServer.active)
             {
-                CallRpcActivate();
+                RpcActivate();
             }
 
             StartCooldown();
@@ -134,7 +134,7 @@ namespace Assets.Scripts.Battles.Towers
 
                     if (NetworkServer.active)
                     {
-                        CallRpcRaiseCooldownFinished();
+                        RpcRaiseCooldownFinished();
                     }
 
                     OnCooldownEnd.Fire();

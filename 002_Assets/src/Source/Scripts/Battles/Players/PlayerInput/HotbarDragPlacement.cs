@@ -12,7 +12,7 @@ namespace Assets.Scripts.Battles.Players.PlayerInput {
                 return;
             }
 
-            if (Input.GetMouseButtonDown(0) && state.State == State.NothingHappening) {
+            if (Input.GetMouseButtonDown(0) && state.State == State.Idle) {
                 var hotbarItem = PlayerInput.UIRaycast<HotbarEntryHitbox>();
 
                 if (hotbarItem == null) {

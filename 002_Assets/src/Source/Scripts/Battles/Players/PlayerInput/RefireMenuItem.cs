@@ -25,7 +25,7 @@ namespace Assets.Scripts.Battles.Players.PlayerInput
         }
 
         public override void Activate(GameObject target) {
-            abilityInput.CallCmdActivate(target);
+            abilityInput.CmdActivate(target);
         }
     }
 }

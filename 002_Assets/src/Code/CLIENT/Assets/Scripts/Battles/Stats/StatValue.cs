@@ -72,7 +72,7 @@ namespace Assets.Scripts.Battles.Stats
 		public event Action<float> OnChange;
 		public event Action<StatModification, float> OnModify;
 
-		public void SetClientValue(float value, bool defaulted)
+		public void SetClientValue(float value, bool defaulted = false)
 		{
 			CheckDestroyed();
 			if (!fake)

@@ -30,6 +30,14 @@ namespace Assets.Scripts.Battles.Teams
 		[SerializeField]
 		private float lanternBlockerBuffer = 2f;
 
+		[SerializeField]
+		private GameObject visualPrefab;
+
+		[SerializeField]
+		private GameObject lanternBlockerPrefab;
+
+		private GameObject visual;
+
 		public void Bootstrap(Bootstrapper boot)
 		{
 			visual = Instantiate(visualPrefab, transform, false);

@@ -3,7 +3,6 @@ using Assets.Scripts.Battles.Players.Placement;
 using Assets.Scripts.Battles.Stats;
 using Assets.Scripts.UI;
 using Assets.Scripts.Utilities;
-using ClipperLib;
 using RalneVia;
 using Assets.Scripts.Battles.BattleData;
 using Assets.Scripts.Battles.Entities.Data;

@@ -32,7 +32,7 @@ namespace Assets.Scripts.Battles.Players.Placement
 
 		private void OnSelectedEntityChanged(UserInputState state)
 		{
-			if (state.State == State.Placing)
+			if (state.State == PlayerInput.State.Placing)
 			{
 				CurrentEntity = state.CurrentEntity;
 			}

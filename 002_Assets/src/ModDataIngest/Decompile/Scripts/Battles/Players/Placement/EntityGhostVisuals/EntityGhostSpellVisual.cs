@@ -61,5 +61,8 @@ namespace Assets.Scripts.Battles.Players.Placement.EntityGhostVisuals
 		private EntityGhost ghost;
 
 		private AoeSpellData aoe;
+
+		[SerializeField]
+		private GameObject aoeRangeVisual;
 	}
 }

@@ -6,7 +6,6 @@ using Assets.External.Localization.Scripts.Localization.Data;
 using Assets.Scripts.Battles.Entities;
 using Assets.Scripts.Battles.Entities.Data;
 using RalneVia;
-using Stores;
 using UnityEngine;
 
 namespace Assets.Scripts.Battles.Players.Placement.EntityGhostVisuals

@@ -1,0 +1,8 @@
+namespace Assets.Scripts.Battles.Teams
+{
+	public enum Ownership
+	{
+		Theirs,
+		Mine
+	}
+}

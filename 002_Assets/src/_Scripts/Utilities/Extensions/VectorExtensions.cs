@@ -1,0 +1,19 @@
+using UnityEngine;
+
+namespace Assets.Scripts.Utilities.Extensions
+{
+    public static class VectorExtensions
+    {
+        public static Vector2 SetY(this Vector2 vector, float y)
+        {
+            vector.y = y;
+            return vector;
+        }
+
+        public static Vector3 SetY(this Vector3 vector, float y)
+        {
+            vector.y = y;
+            return vector;
+        }
+    }
+}
