@@ -1,7 +1,7 @@
 using Assets.Scripts.Battles.BattleData;
 using Assets.Scripts.Battles.Entities.Healths;
 using Assets.Scripts.Battles.Stats;
-using Assets.Scripts.Utilities.SyncEarners;
+using static Assets.Scripts.Utilities.SyncEarners;
 using RalneVia;
 using UnityEngine;
 
@@ -11,6 +11,7 @@ namespace Assets.Scripts.Battles.Towers.Missiles
 	{
 		[SerializeField] private Stat amountStat;
 		[SerializeField] private Stat durationStat;
+		[SerializeField] private GameObject effect;
 
 		[ComponentRef] private StatLoader loader;
 
