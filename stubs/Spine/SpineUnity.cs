@@ -66,9 +66,10 @@ namespace Spine.Unity
 			if (state != null && !string.IsNullOrEmpty(_animationName)) { state.SetAnimation(0, _animationName, loop); }
 		}
 
-		void Update()
+		void Update() { Update(ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime); }
+		public void Update(float deltaTime)
 		{
-			if (valid && state != null) { state.Update((ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime) * timeScale); }
+			if (valid && state != null) { state.Update(deltaTime * timeScale); }
 		}
 	}
 
