@@ -12,7 +12,7 @@ using Assets.Scripts.PlayFab;
 
 namespace Assets.Scripts.Battles.MatchOpening
 {
-	public class MatchEntrance : DJNetworkBehaviour, SingletonSystem.Singleton
+	public class MatchEntrance : DJNetworkBehaviour, RalneVia.SingletonSystem.Singleton
 	{
 		[SerializeField]
 		private SceneElementReference bottomBar;

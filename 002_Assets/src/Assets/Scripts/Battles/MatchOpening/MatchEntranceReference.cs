@@ -2,7 +2,7 @@ using UnityEngine;
 using RalneVia;
 namespace Assets.Scripts.Battles.MatchOpening
 {
-	public class MatchEntranceReference : DJBehaviour, SingletonSystem.Singleton
+	public class MatchEntranceReference : DJBehaviour, RalneVia.SingletonSystem.Singleton
 	{
 		public Animator topBarAnimator;
 		public CanvasGroup waitingMessageGroup;

@@ -12,7 +12,7 @@ namespace Assets.Scripts.Battles.MessagePopUp
 	/// <summary>
 	/// Shows queued localized messages one after another in a pop-up.
 	/// </summary>
-	public class MessagePopUp : DJBehaviour, SingletonSystem.Singleton
+	public class MessagePopUp : DJBehaviour, RalneVia.SingletonSystem.Singleton
 	{
 		[SerializeField]
 		private LocalizedTextSetter message;

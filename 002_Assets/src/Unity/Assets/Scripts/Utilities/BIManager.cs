@@ -16,7 +16,7 @@ using UnityEngine.Purchasing;
 
 namespace Assets.Scripts.Utilities
 {
-    public class BIManager : DJBehaviour, SingletonSystem.Singleton
+    public class BIManager : DJBehaviour, RalneVia.SingletonSystem.Singleton
     {
         [SerializeField]
         private DeveloperOption analyticsEnabled;

@@ -11,7 +11,7 @@ namespace Assets.Scripts.Battles.MessagePopUp
 	/// <summary>
 	/// Manages pooling for world popup messages.
 	/// </summary>
-	public class WorldMessagePopUp : DJBehaviour, SingletonSystem.Singleton
+	public class WorldMessagePopUp : DJBehaviour, RalneVia.SingletonSystem.Singleton
 	{
 		[SerializeField]
 		private PoolId worldMessagePoolId;

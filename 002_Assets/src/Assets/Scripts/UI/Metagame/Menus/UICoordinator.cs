@@ -7,7 +7,7 @@ namespace Assets.Scripts.UI.Metagame.Menus {
     /// This class is used to coordinate between mutiple UI systems that need
     /// a higher level manager to talk to each other.
     /// </summary>
-    public class UICoordinator : DJBehaviour, SingletonSystem.Singleton {
+    public class UICoordinator : DJBehaviour, RalneVia.SingletonSystem.Singleton {
         public Action<bool, float> OnTopBarActiveChanged;
         protected override void Awake() {
             base.Awake();
