@@ -74,6 +74,31 @@ namespace Assets.Scripts.Battles.Grids
 
     private Entity currentEntity;
 
+    public List<GridNode> Nodes;
+
+    private Vector2 volumeToUse;
+
+    private Vector2 offsetToUse;
+
+    private static readonly Vector2 DefaultGroundCheckVolume;
+
+    private static readonly Vector2 DefaultAirCheckVolume;
+
+    private static readonly Vector2 GroundCheckOffset;
+
+    public class GridNode
+    {
+      public readonly bool Air;
+
+      public readonly Vector2 Position;
+
+      public GridNode(bool air, Vector2 position)
+      {
+        Air = air;
+        Position = position;
+      }
+    }
+
     static GameGrid()
     {
       DefaultGroundCheckVolume = new Vector2(0.1f, 1.5f);

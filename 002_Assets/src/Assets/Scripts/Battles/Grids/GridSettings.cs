@@ -13,7 +13,11 @@ namespace Assets.Scripts.Battles.Grids
 
     public bool OverrideVolume;
 
+    public Vector2 Volume;
+
     public bool OverrideOffset;
+
+    public Vector2 Offset;
 
     public bool OverrideGridNodeDistance;
 
