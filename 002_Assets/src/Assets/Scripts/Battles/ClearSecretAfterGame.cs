@@ -8,7 +8,6 @@ using RalneVia;
 using RalneVia.SingletonSystem;
 using UnityEngine;
 using UnityEngine.Networking;
-using Event = RalneVia.Event;
 
 namespace Assets.Scripts.Battles
 {

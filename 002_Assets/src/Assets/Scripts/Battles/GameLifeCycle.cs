@@ -2,8 +2,6 @@ using System;
 using System.Xml.Serialization;
 using Assets.Scripts.Battles.BattleData;
 using Assets.Scripts.Battles.MatchOpening;
-using Assets.Scripts.Battles.Misc.Wind;
-using Assets.Scripts.Battles.Player;
 using Assets.Scripts.Battles.Teams;
 using Assets.Scripts.Developer;
 using Assets.Scripts.Utilities;

@@ -1,4 +1,3 @@
-using Assets.Scripts.Battles.Player;
 using Assets.Scripts.Battles.Teams;
 using Assets.Scripts.Utilities;
 using RalneVia;

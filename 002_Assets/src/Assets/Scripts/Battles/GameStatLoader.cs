@@ -1,7 +1,6 @@
 using Assets.Scripts.Battles.BattleData;
 using Assets.Scripts.Utilities.ComponentFiltering;
 using RalneVia;
-using RalneVia.Proxies;
 using UnityEngine.Networking;
 
 namespace Assets.Scripts.Battles

@@ -1,5 +1,4 @@
 using System.Collections;
-using Assets.External.Core.Scripts;
 using Assets.External.Localization.Scripts.Localization.Components;
 using Assets.External.Localization.Scripts.Localization.Core;
 using Assets.External.Localization.Scripts.Localization.Data;

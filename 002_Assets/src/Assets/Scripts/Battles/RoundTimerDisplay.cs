@@ -1,4 +1,3 @@
-using Assets.External.Core.Scripts;
 using Assets.External.Localization.Scripts.Localization.Components;
 using RalneVia;
 using RalneVia.SingletonSystem;

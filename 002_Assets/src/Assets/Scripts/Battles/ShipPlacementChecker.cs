@@ -1,7 +1,6 @@
 using System.Collections;
 using Assets.Scripts.Battles.MatchManagement.GameModes;
 using Assets.Scripts.Developer;
-using Assets.Scripts.Developer.Console.Commands;
 using Assets.Scripts.UI;
 using RalneVia;
 using RalneVia.SingletonSystem;

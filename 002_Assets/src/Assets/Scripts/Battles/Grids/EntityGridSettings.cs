@@ -1,6 +1,5 @@
 using Assets.Scripts.Battles.Entities.Bootstrapping;
 using Assets.Scripts.Battles.Entities.Bootstrapping.Data;
-using Assets.Scripts.Battles.Teams.Components.TeamDamageWatchers;
 using RalneVia;
 using UnityEngine;
 

@@ -1,6 +1,5 @@
 using System.Linq;
 using Assets.Scripts.Maps;
-using Assets.Scripts.Utilities.Extensions;
 using RalneVia;
 using UnityEngine;
 using UnityEngine.UI;

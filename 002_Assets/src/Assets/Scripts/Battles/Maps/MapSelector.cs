@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.Networking;
 
 using Assets.Scripts.Maps;
-using Assets.Scripts.Utilities.Extensions;
 
 namespace Assets.Scripts.Battles.Maps
 {

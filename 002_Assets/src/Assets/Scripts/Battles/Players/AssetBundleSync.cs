@@ -1,6 +1,5 @@
 using Assets.Scripts.Battles.Entities;
 using Assets.Scripts.Battles.Entities.Data;
-using Assets.Scripts.Metagame.Connections;
 using RalneVia;
 using UnityEngine;
 using UnityEngine.Networking;

@@ -1,6 +1,5 @@
 using Assets.Scripts.Metagame.Authentication;
-using Assets.Scripts.Metagame.Clans;
-using Assets.Scripts.PlayFab.PlayFabPlayers;
+using static Assets.Scripts.PlayFab.PlayFabPlayers;
 using RalneVia;
 using RalneVia.Utils;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using RalneVia;
-using RalneVia.UIElements;
 using Assets.Scripts.Battles.Teams;
 using UnityEngine;
 using UnityEngine.Networking;

@@ -1,11 +1,9 @@
 using Assets.Scripts.Battles.AI;
 using Assets.Scripts.Battles.Entities;
 using Assets.Scripts.Battles.Entities.EntityHands;
-using Assets.Scripts.Battles.Entities.EntityHeroPowers;
 using Assets.Scripts.Battles.Maps;
 using Assets.Scripts.Battles.Stats;
 using Assets.Scripts.Battles.Teams;
-using Assets.Scripts.Battles.Turns;
 using Assets.Scripts.PlayFab;
 using RalneVia;
 using UnityEngine;

@@ -9,7 +9,7 @@ using Assets.Scripts.Battles.Maps;
 using Assets.Scripts.Battles.Stats;
 using Assets.Scripts.Battles.Teams;
 using Assets.Scripts.PlayFab;
-using Assets.Scripts.PlayFab.PlayFabPlayers;
+using static Assets.Scripts.PlayFab.PlayFabPlayers;
 using RalneVia;
 using UnityEngine;
 using UnityEngine.Assertions;

@@ -1,13 +1,11 @@
 using System;
 using RalneVia;
 using RalneVia.Utils;
-using RalneVia.Utils.Extensions;
 using Assets.Scripts.Battles.Entities;
 using Assets.Scripts.Battles.Entities.Data;
 using Assets.Scripts.Battles.Teams;
 using Assets.Scripts.Utilities.ComponentFiltering;
 using Assets.Scripts.Utilities.Extensions;
-using Assets.Scripts.Utilities.Pooling;
 using UnityEngine;
 using UnityEngine.Assertions;
 using UnityEngine.Networking;

@@ -1,5 +1,4 @@
 using RalneVia;
-using RalneVia.Pooling;
 using UnityEngine;
 using UnityEngine.Networking;
 using Assets.Scripts.Battles.Players.Placement;

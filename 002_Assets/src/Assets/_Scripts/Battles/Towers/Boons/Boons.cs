@@ -1,6 +1,3 @@
-using Assets.Scripts.Battles.Characters;
-using Assets.Scripts.Battles.Interfaces;
-using Assets.Scripts.Events;
 using UnityEngine;
 
 namespace Assets.Scripts.Battles.Towers
