@@ -22,6 +22,8 @@ namespace Assets.Scripts.Battles
 
         public const int NON_ALLOC_SIZE = 5;
         private readonly Collider2D[] collisionResults = new Collider2D[NON_ALLOC_SIZE];
+        private Vector2 cornerA;
+        private Vector2 cornerB;
 
         // Start is called before the first frame update
         void Start()

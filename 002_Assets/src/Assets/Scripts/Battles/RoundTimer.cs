@@ -113,14 +113,14 @@ public class RoundTimer : DJNetworkBehaviour, Singleton
 
     private void OnMatchStart()
     {
-        NetworkContinueCounting = true;
+        ContinueCounting = true;
         matchStartTime = Time.time;
     }
 
     private void OnMatchEnd(TeamID winner)
     {
         StopAllCoroutines();
-        NetworkContinueCounting = false;
+        ContinueCounting = false;
 
         if (display != null)
         {
@@ -220,7 +220,7 @@ public class RoundTimer : DJNetworkBehaviour, Singleton
             stamp -= overtimeLength.IntValue;
         }
         stamp = Mathf.Max(0, stamp);
-        NetworktimeToShow = stamp;
+        timeToShow = stamp;
         UpdateTimerText(timeToShow);
     }
 
@@ -252,28 +252,28 @@ public class RoundTimer : DJNetworkBehaviour, Singleton
             }
             if (isOvertime && winConditionLogic.CheckForWinner())
             {
-                NetworkContinueCounting = false;
+                ContinueCounting = false;
             }
 
             bool showSixtySecondWarning = timeLeftInMatch <= 60 + overtimeLength.IntValue;
             if (!shownSixtySecondWarning && showSixtySecondWarning)
             {
-                NetworkshownSixtySecondWarning = true;
-                CallRpcShowSixtySecondWarning();
+                shownSixtySecondWarning = true;
+                RpcShowSixtySecondWarning();
             }
 
             bool showThirtySecondWarning = (!isOvertime && timeLeftInMatch <= 30 + overtimeLength.IntValue) || (isOvertime && timeLeftInMatch <= 30);
             if (!shownThirtySecondWarning && showThirtySecondWarning)
             {
-                NetworkshownThirtySecondWarning = true;
-                CallRpcShowThirtySecondWarning();
+                shownThirtySecondWarning = true;
+                RpcShowThirtySecondWarning();
             }
 
             bool showTenSecondWarning = (!isOvertime && timeLeftInMatch <= 10 + overtimeLength.IntValue) || (isOvertime && timeLeftInMatch <= 10);
             if (!shownTenSecondWarning && showTenSecondWarning)
             {
-                NetworkshownTenSecondWarning = true;
-                CallRpcShowTenSecondWarning();
+                shownTenSecondWarning = true;
+                RpcShowTenSecondWarning();
             }
 
             bool enterOvertime = !isOvertime && timeLeftInMatch <= overtimeLength.IntValue;
@@ -281,8 +281,8 @@ public class RoundTimer : DJNetworkBehaviour, Singleton
             {
                 if (winConditionLogic.CheckForWinner())
                 {
-                    NetworktimeToShow = 0;
-                    NetworkContinueCounting = false;
+                    timeToShow = 0;
+                    ContinueCounting = false;
                 }
                 else
                 {
@@ -303,13 +303,13 @@ public class RoundTimer : DJNetworkBehaviour, Singleton
     {
         if (NetworkServer.active)
         {
-            NetworkisOvertime = true;
-            NetworkshownTenSecondWarning = false;
-            NetworkshownThirtySecondWarning = false;
+            isOvertime = true;
+            shownTenSecondWarning = false;
+            shownThirtySecondWarning = false;
             gameLifeCycle.RaiseOnMatchOvertime();
             timeLeftInMatch = (int)overtimeLength.Value;
             UpdateTimeLeft(timeLeftInMatch);
-            CallRpcStartOvertime();
+            RpcStartOvertime();
         }
 
         // Do this server and client side
@@ -369,12 +369,12 @@ public class RoundTimer : DJNetworkBehaviour, Singleton
     {
         if (NetworkServer.active)
         {
-            CallRpcDepleteTime();
+            RpcDepleteTime();
         }
 
-        NetworkshownTenSecondWarning = true;
-        NetworkshownThirtySecondWarning = true;
-        NetworkshownSixtySecondWarning = true;
+        shownTenSecondWarning = true;
+        shownThirtySecondWarning = true;
+        shownSixtySecondWarning = true;
         UpdateTimeLeft(1);
     }
 

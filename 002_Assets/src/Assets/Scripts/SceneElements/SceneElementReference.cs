@@ -1,3 +1,4 @@
+using System;
 using Assets.Scripts.Utilities;
 using Assets.Scripts.Utilities.Activating;
 
@@ -11,6 +12,14 @@ namespace Assets.Scripts.SceneElements
         public object Get(object requestor)
         {
             return SceneElements.Get(this);
+        }
+
+        /// <summary>
+        /// Calls back with the scene element once it is registered (at once if it already is)
+        /// </summary>
+        public void Depend(Action<GameObject> callback)
+        {
+            SceneElements.Depend(this, callback);
         }
     }
 

@@ -28,6 +28,17 @@ namespace Assets.Scripts.Battles.AI
 
         private RaycastHit2D[] nonAllocHits;
 
+        private Dictionary<Collider2D, HitTuple> hitCache;
+
+        private struct HitTuple
+        {
+            public Vector2 ClosestPoint;
+            public float DistanceToClosestPointSq;
+            public float DistanceFromShip;
+            public Collider2D Occupant;
+            public int LastPathIndex;
+        }
+
         void Start()
         {
             Singletons.Get<TerrainManager>().OnTerrainChanged += (position, radius) =>

@@ -15,6 +15,7 @@ namespace Assets.Scripts.Battles.Chat
     public partial class UserChatManager : DJNetworkBehaviour, RalneVia.SingletonSystem.Singleton
     {
         private TeamID teamId;
+        private GameObject localPlayerObject;
 
         [SerializeField]
         private float chatCooldown = 3;

@@ -28,6 +28,9 @@ namespace Assets.Scripts.Battles.Maps
     [SerializeField]
     private PoolId charredGroundId;
 
+    [SerializeField]
+    private GameObject landBuilderLandPrefab;
+
     private List<LandChangeCommand> allCommands = new List<LandChangeCommand>();
     private Queue<LandChangeCommand> commandsToExecute = new Queue<LandChangeCommand>();
     private Queue<LandChangeCommand> doingCommands = new Queue<LandChangeCommand>();
@@ -165,6 +168,8 @@ namespace Assets.Scripts.Battles.Maps
       }
 
       public bool Threaded = true;
+
+      public Vector2 Position;
     }
 
     private class StampCommand : LandChangeCommand

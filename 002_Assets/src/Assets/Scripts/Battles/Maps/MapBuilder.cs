@@ -22,6 +22,10 @@ namespace Assets.Scripts.Battles.Maps
 
     public int CellSize = 64;
 
+    private Vector3 team1LocalPosition;
+
+    private Vector3 team2LocalPosition;
+
     public void StartRebuild()
     {
       MapData data = GetComponent<MapData>();

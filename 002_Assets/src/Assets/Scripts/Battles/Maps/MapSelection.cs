@@ -13,6 +13,9 @@ namespace Assets.Scripts.Battles.Maps
         [SerializeField]
         private Transform parent;
 
+        [SerializeField]
+        private GameObject entryPrefab;
+
         private MapSelectionEntry selectedEntry;
 
         [SerializeField]

@@ -22,6 +22,7 @@ namespace Assets.Scripts.Battles.Maps
         private string resourcesPath = "Maps/";
         [SyncVar(hook = "ClientSetMap")]
         private int spawnedMap = -1;
+        private GameObject spawnedMapGameObject;
 
         public void ServerSetMap(string id)
         {

@@ -18,6 +18,7 @@ namespace Assets.Scripts.Battles.StarSystem
         [SyncVar(hook = "TeamTwoCountChange")] private int teamTwoCount;
 
         [SerializeField] private SceneElementReference starCanvasRef;
+        [SerializeField] private GameObject animatedStar;
 
         [SingletonRef] private GameLifeCycle lifeCycle;
 

@@ -43,6 +43,8 @@ namespace Assets.Scripts.Battles.Players {
     private WorldMessagePopUp worldMessagePopUp;
     private GameGrid grid;
 
+    public event Action<GameObject, Entity> OnEntityPlaced;
+
     private Collider2D[] collisionResults = new Collider2D[NonAllocSize];
 
     public Team Team {
@@ -58,7 +60,7 @@ namespace Assets.Scripts.Battles.Players {
         var entity = spawner.SpawnEntity(data, position);
         return entity;
       }
-      CallRpcUnsuccessfulPlacement(id);
+      RpcUnsuccessfulPlacement(id);
       return null;
     }
 
@@ -66,11 +68,11 @@ namespace Assets.Scripts.Battles.Players {
       var data = entity.GetComponent<EntityReference>().Entity;
       grid.Generate(data);
       Vector2 position;
-      if (!grid.GetClosestPlaceableNode(entity, entity.transform.position, out position, restrictor)) {
+      if (!grid.GetClosestPlaceableNode(entity, entity.transform.position, out position, restrictor, GameGrid.PlacingNodeDistance)) {
         LogWarning("Couldn't find placeable node for % at %. Closest was %. Destroying and refunding.", entity.name, entity.transform.position, position);
         currency.Unpurchase(data);
         NetworkServer.Destroy(entity);
-        CallRpcUnsuccessfulPlacement(data.ID);
+        RpcUnsuccessfulPlacement(data.ID);
         return;
       }
       entity.GetComponent<BuildTimer>().Place(position);
@@ -120,7 +122,7 @@ namespace Assets.Scripts.Battles.Players {
 
     private void ShowWarning(DropperError error, Vector2 position) {
       if (NetworkServer.active) {
-        CallRpcShowWarning(error, position);
+        RpcShowWarning(error, position);
         return;
       }
       ContentId errorContentId = null;

@@ -50,7 +50,7 @@ namespace Assets.Scripts.Battles.Players {
           EnemyTurretCollection = kvp.Value.Keys.ToArray();
       }
       // Give it to them.
-      CallRpcRecieveTurretList(MyTurretCollection, EnemyTurretCollection);
+      RpcRecieveTurretList(MyTurretCollection, EnemyTurretCollection);
     }
 
     [ClientRpc]

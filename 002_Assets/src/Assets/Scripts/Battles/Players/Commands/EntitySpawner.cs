@@ -43,7 +43,7 @@ namespace Assets.Scripts.Battles.Players {
       var entityGameObject = Instantiate(entity.Prefab, pos, Quaternion.identity);
       InitEntity(entityGameObject, entity);
       NetworkServer.Spawn(entityGameObject);
-      if (Spawned) CallRpcSpawnEntity(entity.ID, entityGameObject);
+      if (Spawned) RpcSpawnEntity(entity.ID, entityGameObject);
       OnEntityDropped.Fire(entityGameObject);
       return entityGameObject;
     }

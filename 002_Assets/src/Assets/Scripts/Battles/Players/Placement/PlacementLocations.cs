@@ -48,5 +48,11 @@ namespace Assets.Scripts.Battles.Players.Placement
 		private Renderer myRenderer;
 
 		private Renderer theirRenderer;
+
+		[SerializeField]
+		private GameObject mine;
+
+		[SerializeField]
+		private GameObject theirs;
 	}
 }

@@ -60,7 +60,7 @@ namespace Assets.Scripts.Battles.Players.PlayerInput
 
          if (allowed)
          {
-            CallCmdActivate(state.CurrentAimer.gameObject);
+            CmdActivate(state.CurrentAimer.gameObject);
          }
       }
 

@@ -18,6 +18,7 @@ namespace Assets.Scripts.Battles.Players.PlayerInput
       public const float SyncCooldown = .2f;
 
       [SerializeField] private float maxPowerDistance;
+      [SerializeField] private GameObject cancelIndicator;
 
       [ComponentRef] private UserInputState state;
       [ComponentRef] private UserTowerInput towerInput;
@@ -26,6 +27,7 @@ namespace Assets.Scripts.Battles.Players.PlayerInput
       private CameraZoom cameraZoom;
 
       private float originalPower;
+      private Vector2 originalDirection;
       private float curSyncCooldown;
       private Team team;
 
@@ -43,7 +45,7 @@ namespace Assets.Scripts.Battles.Players.PlayerInput
             {
                curSyncCooldown = SyncCooldown;
                
-               CallCmdUpdateAim(aimer.gameObject, newDirection, newPower, canceling);
+               CmdUpdateAim(aimer.gameObject, newDirection, newPower, canceling);
             }
          }
          aimer.UpdateAim(newDirection, newPower, true, canceling, true);
@@ -181,7 +183,7 @@ namespace Assets.Scripts.Battles.Players.PlayerInput
 
       private void Press(Aimer aimer, bool press)
       {
-         CallCmdPress(aimer.gameObject, press);
+         CmdPress(aimer.gameObject, press);
          aimer.Press(press);
       }
 

@@ -20,12 +20,15 @@ namespace Assets.Scripts.Battles.Players.PlayerInput
       [SerializeField] private float starburstScale;
       [SerializeField] private SpriteRenderer starburst;
       [SerializeField] private CanvasGroup menuGroup;
+      [SerializeField] private Vector2 popupOffset;
 
       [ComponentRef] private UserInputState state;
       [ComponentRef] private UserTowerInput towerInput;
       [ComponentRef] private UserTowerInputInfo towerInfo;
 
       private UserMenuItem[] menuItems;
+      private GameObject currentSelected;
+      private GameObject currentTower;
 
       protected override void Awake()
       {

@@ -165,5 +165,7 @@ namespace Assets.Scripts.Battles.Players.Placement
 		private float highlightRadius;
 
 		private ObjectPoolQueue pool;
+
+		private List<GameObject> activeIcons;
 	}
 }
