@@ -1,11 +1,13 @@
 using RalneVia;
-using RalneVia.DJDebug;
 using UnityEngine;
 
 namespace Assets.Scripts.Battles.Towers.Portal
 {
     public partial class ExitPortalDeathEffect : DJBehaviour
     {
+        [SerializeField]
+        private GameObject portalDeathEffect;
+
         public void TriggerDeathEffect()
         {
             var deathEffect = Instantiate(portalDeathEffect);
