@@ -1,4 +1,5 @@
 using Assets.Scripts.Battles.Maps;
+using Assets.Scripts.Maps;
 using RalneVia;
 using UnityEngine;
 using UnityEngine.Networking;

@@ -8,6 +8,7 @@ namespace Assets.Scripts.Battles.Players.PlayerInput
       Idle,
       Aiming,
       Canceling,
-      Placing
+      Placing,
+      NothingHappening = Idle
    }
 }
