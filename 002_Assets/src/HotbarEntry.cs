@@ -3,19 +3,13 @@ using Assets.External.Localization.Scripts.Localization.Components;
 using Assets.External.Localization.Scripts.Localization.Core;
 using Assets.External.Localization.Scripts.Localization.Data;
 using Assets.Scripts.Battles;
-using Assets.Scripts.Battles.Actions;
 using Assets.Scripts.Battles.Entities;
 using Assets.Scripts.Battles.Entities.Data;
-using Assets.Scripts.Battles.Progression;
-using Assets.Scripts.Battles.Progression.LevelBoxes;
-using Assets.Scripts.Battles.Progression.Menus;
 using Assets.Scripts.Battles.Stats;
 using Assets.Scripts.Battles.Players;
-using Assets.Scripts.Enums;
 using Assets.Scripts.UI.RarityMapping;
 using Assets.Scripts.Utilities;
 using DG.Tweening;
-using JetBrains.Annotations;
 using RalneVia;
 using TMPro;
 using UnityEngine;
@@ -128,7 +122,24 @@ namespace Assets.Scripts.UI.Hotbar
         [ComponentRef]
         private RectTransform rect;
 
+        /// <summary>
+        /// The cost display, hidden for cards that cost nothing.
+        /// </summary>
+        [SerializeField]
+        private GameObject costElementContainer;
+
+        /// <summary>
+        /// Where the entry slides to while it would be placed.
+        /// </summary>
+        [SerializeField]
+        private Vector2 wouldPlaceOffset;
+
         #endregion
+
+        /// <summary>
+        /// The hotbar slot holding this entry.
+        /// </summary>
+        public GameObject Container { get; set; }
 
         /// <summary>
         /// The speed that the next card tweens into view.
@@ -219,7 +230,7 @@ namespace Assets.Scripts.UI.Hotbar
         /// <summary>
         /// Called from the entry data provider upon proper setup.
         /// </summary>
-        public void Set(Entity data, bool interactable, bool doCycling)
+        public void Set(Entity data, bool interactable = true, bool doCycling = true)
         {
             Data = data;
             Interactable = interactable;
