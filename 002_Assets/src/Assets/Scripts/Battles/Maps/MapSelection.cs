@@ -1,6 +1,5 @@
 using System.Linq;
 using Assets.Scripts.Maps;
-using Assets.Scripts.Utilities.Extensions;
 using RalneVia;
 using UnityEngine;
 using UnityEngine.UI;
@@ -13,6 +12,9 @@ namespace Assets.Scripts.Battles.Maps
 
         [SerializeField]
         private Transform parent;
+
+        [SerializeField]
+        private GameObject entryPrefab;
 
         private MapSelectionEntry selectedEntry;
 

@@ -1,13 +1,11 @@
 using System;
 using RalneVia;
 using RalneVia.Utils;
-using RalneVia.Utils.Extensions;
 using Assets.Scripts.Battles.Entities;
 using Assets.Scripts.Battles.Entities.Data;
 using Assets.Scripts.Battles.Teams;
 using Assets.Scripts.Utilities.ComponentFiltering;
 using Assets.Scripts.Utilities.Extensions;
-using Assets.Scripts.Utilities.Pooling;
 using UnityEngine;
 using UnityEngine.Assertions;
 using UnityEngine.Networking;
@@ -45,7 +43,7 @@ namespace Assets.Scripts.Battles.Players {
       var entityGameObject = Instantiate(entity.Prefab, pos, Quaternion.identity);
       InitEntity(entityGameObject, entity);
       NetworkServer.Spawn(entityGameObject);
-      if (Spawned) CallRpcSpawnEntity(entity.ID, entityGameObject);
+      if (Spawned) RpcSpawnEntity(entity.ID, entityGameObject);
       OnEntityDropped.Fire(entityGameObject);
       return entityGameObject;
     }
