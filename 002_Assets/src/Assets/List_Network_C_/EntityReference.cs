@@ -11,7 +11,7 @@ namespace Assets.Scripts.Battles.Entities
     using Utilities;
     using RalneVia;
     using RalneVia.Utils;
-    using PlayFab.PlayFabPlayers;
+    using static Assets.Scripts.PlayFab.PlayFabPlayers;
 
     public class EntityReference : DJBehaviour
     {

@@ -10,7 +10,7 @@ namespace Assets.Scripts.Battles.Entities.EntityHands
     using Assets.Scripts.Battles.Entities.Data;
     using Assets.Scripts.Battles.MatchManagement.GameModes;
     using Assets.Scripts.Battles.Towers.Hologram;
-    using Assets.Scripts.PlayFab.PlayFabPlayers;
+    using static Assets.Scripts.PlayFab.PlayFabPlayers;
 
     [EntityTag]
     public class StandardEntityHand : RalneVia.DJBehaviour

@@ -7,7 +7,7 @@ using Assets.Scripts.Battles.Entities.Bootstrapping;
 using Assets.Scripts.Battles.Entities.Bootstrapping.Data;
 using Assets.Scripts.Battles.Entities.Data;
 using Assets.Scripts.Battles.Players;
-using Assets.Scripts.PlayFab.PlayFabPlayers;
+using static Assets.Scripts.PlayFab.PlayFabPlayers;
 using RalneVia;
 using TMPro;
 using UnityEngine;
