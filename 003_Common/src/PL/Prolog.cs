@@ -21,7 +21,7 @@ public static class Prolog {
 		}
 		var console = new ConsoleAppender{ Layout = new PatternLayout("%level %logger - %message%newline") };
 		console.ActivateOptions();
-		BasicConfigurator.Configure(LogManager.GetRepository(typeof(Prolog).Assembly), console);
+		BasicConfigurator.Configure(LogManager.GetRepository(typeof(Prolog).Assembly), console, new CudlrAppender());
 		DJLog.AttachLogger = owner => new Log4NetLogReceiver(owner);
 	}
 }

@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using RalneVia;
 using UnityEngine;
 using UnityEngine.Networking;
-using Utilities;
-using Utilities.Shorthand;
 using System.Linq;
 
 namespace Assets.Scripts.Developer.Info

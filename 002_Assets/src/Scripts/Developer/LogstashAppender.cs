@@ -9,7 +9,6 @@ using log4net.Appender;
 using log4net.Core;
 using log4net.Util;
 using UnityEngine;
-using Utilities;
 using Debug = UnityEngine.Debug;
 
 namespace PL

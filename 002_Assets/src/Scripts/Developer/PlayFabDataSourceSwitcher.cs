@@ -5,7 +5,6 @@ using Assets.Scripts.Utilities.Extensions;
 using RalneVia;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using Utilities;
 
 namespace Assets.Scripts.Developer
 {

@@ -1,7 +1,6 @@
 using RalneVia;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using Utilities;
 
 namespace Assets.Scripts.Developer
 {

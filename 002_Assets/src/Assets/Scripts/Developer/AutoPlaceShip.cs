@@ -3,7 +3,6 @@ using Assets.External.Localization.Scripts.Localization.Data;
 using Assets.Scripts.Battles;
 using Assets.Scripts.Battles.CameraComponents;
 using Assets.Scripts.Battles.Entities.EntityHands;
-using Assets.Scripts.Battles.GamePlayer;
 using Assets.Scripts.Battles.Maps;
 using Assets.Scripts.Battles.MessagePopUp;
 using Assets.Scripts.Battles.Players;

@@ -1,9 +1,6 @@
 using Assets.Scripts.Battles;
 using Assets.Scripts.Battles.Players;
-using Assets.Scripts.Battles.Wave;
 using Assets.Scripts.Loading;
-using Assets.Scripts.Loading.MasterProcess;
-using Assets.Scripts.Metagame.DataModels;
 using Assets.Scripts.SceneElements;
 using Assets.Scripts.UI;
 using Assets.Scripts.UI.Popup;

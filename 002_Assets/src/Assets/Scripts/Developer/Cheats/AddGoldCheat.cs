@@ -1,4 +1,3 @@
-using Assets.Scripts.Battles.GamePlayer;
 using Assets.Scripts.Battles.Players;
 using Assets.Scripts.Utilities.ComponentFiltering;
 using UnityEngine;

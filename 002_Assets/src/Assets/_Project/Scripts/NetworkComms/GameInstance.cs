@@ -1,4 +1,3 @@
-using Assets.Scripts.Battles.Banners;
 using RalneVia;
 using System;
 

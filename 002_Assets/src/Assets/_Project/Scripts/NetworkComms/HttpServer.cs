@@ -1,12 +1,10 @@
 using RalneVia;
 using RalneVia.SingletonSystem;
-using HeliumShared.Serialization;
 using System;
 using System.Collections.Generic;
 using System.Net;
 using UnityEngine;
 using Assets.Plugins;
-using PlayFab.Internal;
 using PlayFab.Json;
 using UnityEngine.Networking;
 using Assets.Scripts.PlayFab;

@@ -1,5 +1,4 @@
 using RalneVia;
-using RalneVia.LifeCycle;
 using UnityEngine;
 using Debug = UnityEngine.Debug;
 

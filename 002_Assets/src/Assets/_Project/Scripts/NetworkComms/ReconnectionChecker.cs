@@ -1,7 +1,6 @@
 using System;
 using Assets.Scripts.Battles;
 using Assets.Scripts.Battles.MatchManagement.GameModes;
-using Assets.Scripts.BootstrapGame;
 using Assets.Scripts.Loading;
 using Assets.Scripts.Metagame;
 using Assets.Scripts.NetworkComms.RequestProcessors;
@@ -10,7 +9,6 @@ using Assets.Scripts.UI;
 using Assets.Scripts.UI.Popup;
 using Assets.Scripts.Utilities;
 using Assets.Scripts.Utilities.ScriptableValues;
-using DataContracts;
 using RalneVia.DJLogging;
 using HeliumMetagame.DataModels;
 using UnityEngine;

@@ -7,9 +7,7 @@ using PlayFab.ClientModels;
 using Assets.Scripts.Utilities;
 using Assets.Scripts.Developer;
 using Assets.Scripts.Metagame;
-using master;
 using HeliumMetagame.DataModels;
-using Assets.Scripts.Store;
 
 namespace Assets.Scripts.Tutorial.MetaGameTutorial
 {

@@ -1,6 +1,4 @@
 using Assets.Scripts.Battles.MatchManagement;
-using Assets.Scripts.Battles.Slates;
-using Assets.Scripts.BootstrapGame;
 using Assets.Scripts.Metagame;
 using Assets.Scripts.PlayFab;
 using Assets.Scripts.Utilities.ScriptableValues;

@@ -1,8 +1,6 @@
 using Assets.Scripts.Battles.Entities.Data;
 using Assets.Scripts.Battles.MatchManagement;
-using Assets.Scripts.BootstrapGame;
 using Assets.Scripts.PlayFab;
-using DataContracts;
 using RalneVia;
 using RalneVia.SingletonSystem;
 using UnityEngine;
