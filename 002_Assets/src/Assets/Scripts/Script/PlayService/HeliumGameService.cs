@@ -4,7 +4,6 @@ using RalneVia;
 
 using GooglePlayGames;
 using GooglePlayGames.BasicApi;
-using GooglePlayGames.BasicApi.SavedGame;
 
 using UnityEngine;
 
@@ -14,6 +13,8 @@ namespace Assets.Scripts.PlayService
     {
 
         [SerializeField] private bool inTestMode = true;
+        [SerializeField] private GameObject loggedInObject = null;
+        [SerializeField] private GameObject notLoggedInObject = null;
 
 
 

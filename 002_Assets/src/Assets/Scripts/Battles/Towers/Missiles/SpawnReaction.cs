@@ -7,7 +7,6 @@ using Assets.Scripts.Battles.Teams;
 using Assets.Scripts.Utilities;
 using Assets.Scripts.Utilities.Extensions;
 using RalneVia;
-using RalneVia.DJDebug;
 using RalneVia.Utils;
 using Spine.Unity;
 using UnityEngine;
@@ -22,6 +21,8 @@ namespace Assets.Scripts.Battles.Towers.Missiles
     {
         [SerializeField]
         private SpawnOptions options;
+        [SerializeField]
+        private GameObject toSpawn;
         [SerializeField]
         private float normalOffset;
         [SerializeField]
