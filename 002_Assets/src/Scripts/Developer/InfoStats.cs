@@ -11,6 +11,9 @@ namespace Assets.Scripts.Developer.Info
         [SerializeField]
         private InfoStatDisplay displayPrefab;
 
+        [SerializeField]
+        private GameObject playerColumnPrefab;
+
         private Dictionary<string, InfoPlayer> stats;
 
         #region InfoStat Manipulation

@@ -14,6 +14,8 @@ namespace Assets.Scripts.Developer
         private PlayFabDataSourceSetter setter;
         [SerializeField]
         private PlayFabDataSource[] sources;
+        [SerializeField]
+        private GameObject radioPrefab;
 
         private List<DevButtonReference> buttons = new List<DevButtonReference>();
 

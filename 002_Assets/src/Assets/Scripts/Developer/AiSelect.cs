@@ -18,6 +18,9 @@ namespace Assets.Scripts.Developer
         [SerializeField]
         private RectTransform deckSelectParent;
 
+        [SerializeField]
+        private GameObject selectEntryPrefab;
+
         List<SelectableButton> aiButtons = new List<SelectableButton>();
         List<DeckButton> deckButtons = new List<DeckButton>();
 

@@ -89,7 +89,7 @@ namespace Assets.Scripts.Developer
             countDownStarted = true;
             StartCoroutine(timerRoutine);
             if (Spawned)
-                CallRpcStartCountDown();
+                RpcStartCountDown();
         }
 
         [ClientRpc]
@@ -104,7 +104,7 @@ namespace Assets.Scripts.Developer
             {
                 StopCoroutine(timerRoutine);
                 if (NetworkServer.active && Spawned)
-                    CallRpcStopCountDown(Singletons.Get<ShipPlacementChecker>().PlacedCount);
+                    RpcStopCountDown(Singletons.Get<ShipPlacementChecker>().PlacedCount);
             }
         }
 

@@ -13,6 +13,9 @@ namespace Assets.Scripts.Tutorial
 		[SerializeField]
 		private float angle;
 
+		[SerializeField]
+		private Transform targetPosition;
+
 		public void AddComponent()
 		{
 			GameObject go = GetComponent<IGameObject>().GameObject;

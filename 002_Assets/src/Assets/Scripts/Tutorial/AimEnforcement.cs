@@ -16,6 +16,9 @@ namespace Assets.Scripts.Tutorial
 		[HideInInspector]
 		public float Angle;
 
+		[HideInInspector]
+		public Vector2 TargetVector;
+
 		[ComponentRef]
 		private AbilityManager ability;
 

@@ -21,6 +21,8 @@ namespace Assets.Scripts.Tutorial
         [SerializeField]
         private EmptyEvent onCanPlace;
 
+        private GameObject prefab;
+
         private void TerrainChanged(Vector2 position, float radius)
         {
             if (Done)

@@ -6,6 +6,9 @@ namespace Asset.Scripts.Tutorial
 {
     public partial class TutorialReticuleEnabler : DJBehaviour
     {
+        [SerializeField]
+        private GameObject reticuleObject;
+
         public void ShowReticule()
         {
             reticuleObject.SetActive(true);

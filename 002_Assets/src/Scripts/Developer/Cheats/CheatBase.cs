@@ -41,7 +41,7 @@ namespace Assets.Scripts.Developer.Cheats {
 
 		//Called from this component on Server/Client
 		public void CallCheat() {
-			Sender.CallCmdSendCheat(GetType().Name);
+			Sender.CmdSendCheat(GetType().Name);
 		}
 
 
@@ -59,7 +59,7 @@ namespace Assets.Scripts.Developer.Cheats {
 		}
 
 		void ToggleHook(bool newToggle) {
-			NetworkToggle = newToggle;
+			Toggle = newToggle;
 			OnToggleChanged.Fire(Toggle);
 		}
 

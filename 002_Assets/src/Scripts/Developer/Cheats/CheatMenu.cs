@@ -9,6 +9,12 @@ namespace Assets.Scripts.Developer.Cheats {
 
 		[SerializeField]
 		Transform contentParent;
+		[SerializeField]
+		GameObject entryPrefab;
+		[SerializeField]
+		GameObject menuObject;
+
+		public Dictionary<CheatCategory, GameObject> CategoryMap;
 
 		public void AddCheat(KeyCode shortcut, CheatBase cheatClass) {
 			CheatMenuEntry cheatScript = Instantiate(entryPrefab, contentParent).GetComponent<CheatMenuEntry>();

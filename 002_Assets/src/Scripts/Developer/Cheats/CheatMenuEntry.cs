@@ -17,6 +17,12 @@ namespace Assets.Scripts.Developer.Cheats {
 		Sprite toggleOnSprite;
 		[SerializeField]
 		Sprite toggleOffSprite;
+		[SerializeField]
+		GameObject toggleObject;
+		[SerializeField]
+		GameObject activateObject;
+		[SerializeField]
+		GameObject categoryNamePrefab;
 
 		CheatBase cheatClass;
 

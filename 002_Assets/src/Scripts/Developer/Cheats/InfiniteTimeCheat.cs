@@ -22,7 +22,7 @@ namespace Assets.Scripts.Developer.Cheats {
 		}
 
 		protected override void Activate() {
-			roundTimer.NetworkContinueCounting = false;
+			roundTimer.ContinueCounting = false;
 		}
 
 	}

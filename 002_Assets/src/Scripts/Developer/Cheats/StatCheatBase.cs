@@ -34,11 +34,11 @@ namespace Assets.Scripts.Developer.Cheats {
                 if (stat.Modification == null) {
                     stat.Modification = new StatModification(stat.Modifier);
                     stat.StatValue.AddModification(stat.Modification);
-                    NetworkToggle = true;
+                    Toggle = true;
                 } else {
                     stat.StatValue.RemoveModification(stat.Modification);
                     stat.Modification = null;
-                    NetworkToggle = false;
+                    Toggle = false;
                 }
             }
         }

@@ -10,6 +10,10 @@ namespace Assets.Scripts.Developer.DebugDisplay {
         KeyCode key;
         [SerializeField]
         int touchCount = 0;
+        [SerializeField]
+        GameObject modalBacking;
+
+        Dictionary<KeyCode, GameObject> debugMapping = new Dictionary<KeyCode, GameObject>();
 
         bool toggle;
         bool allowTouchToggle = true;

@@ -10,6 +10,11 @@ namespace Assets.Scripts.Developer.DebugDisplay {
 		bool registerChild;
 
 		[SerializeField]
+		GameObject childObject;
+
+		GameObject registeredObject;
+
+		[SerializeField]
 		KeyCode toggleKey;
 
 		public KeyCode ToggleKey {

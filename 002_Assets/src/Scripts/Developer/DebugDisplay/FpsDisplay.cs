@@ -6,7 +6,7 @@ namespace Assets.Scripts.Developer.DebugDisplay {
 
     public class FpsDisplay : FormatDisplay {
 
-        RollingAverage average = new RollingAverage(windowSize : 60, initialValue: 0);
+        RollingAverage average = new RollingAverage(numSamples : 60, startValue: 0);
 
         void Update() {
             average.AddSample(1f / Time.deltaTime);

@@ -60,6 +60,10 @@ namespace Assets.Scripts.Tutorial.Pointer
 		private int currentTargetIndex;
 
 		private PointerType currentPointerType;
+
+		private Vector2 uiOffset;
+
+		private Vector2[] targetTransforms;
 		
 		[ComponentRef]
 		private SkeletonGraphicSpinePlayer handAnimationController;

@@ -32,6 +32,15 @@ namespace Assets.Scripts.Tutorial.Dude
 		private TextMeshProUGUI textSetter;
 
 		[SerializeField]
+		private GameObject topTail;
+
+		[SerializeField]
+		private GameObject sideTail;
+
+		[SerializeField]
+		private GameObject bottomTail;
+
+		[SerializeField]
 		private AnimationCurve dudeCurve;
 
 		[SerializeField]

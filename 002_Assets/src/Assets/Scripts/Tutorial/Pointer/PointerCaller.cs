@@ -19,6 +19,8 @@ namespace Assets.Scripts.Tutorial.Pointer
         [SingletonRef]
         private CameraManager cameraManager;
 
+        private Vector2[] tfs;
+
         public void ShowPointer()
         {
             if (!enabled)

@@ -22,6 +22,7 @@ namespace Assets.Scripts.Tutorial.MetaGameTutorial
         private bool placeHandAtClickPosition;
 
         private Camera mainCamera;
+        private Vector2 uiOffset;
 
         [ComponentRef]
         private MetaGameHandTweening handTweener;

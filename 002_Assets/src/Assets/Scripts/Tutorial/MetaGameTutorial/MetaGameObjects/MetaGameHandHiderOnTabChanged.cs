@@ -9,6 +9,9 @@ namespace Assets.Scripts.Tutorial.MetaGameTutorial
         [ComponentRef]
         private MetaGameTutorialStateListener tutorialStateListener;
 
+        [SerializeField]
+        private GameObject menuPrefab;
+
         private MenuLoader menuLoader;
         private MetaGameTutorialController metaGameTutorialController;
 

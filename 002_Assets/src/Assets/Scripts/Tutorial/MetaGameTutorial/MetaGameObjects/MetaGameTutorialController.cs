@@ -5,6 +5,7 @@ using RalneVia.SingletonSystem;
 using PlayFab;
 using PlayFab.ClientModels;
 using Assets.Scripts.Utilities;
+using RalneVia.Utils;
 using Assets.Scripts.Developer;
 using Assets.Scripts.Metagame;
 using HeliumMetagame.DataModels;

@@ -18,6 +18,8 @@ namespace Assets.Scripts.Tutorial.MetaGameTutorial
         private MetaGameTutorialId metaTutorialId;
         [SerializeField]
         private MetaGameTutorialId metaTutorialIdForUnlocking;
+        [SerializeField]
+        private GameObject turretUpgradeTutorialListenerObject;
 
         [ComponentRef]
         private EntityInDeckMarker inDeckMarker;
