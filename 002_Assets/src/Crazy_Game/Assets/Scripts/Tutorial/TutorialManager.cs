@@ -12,6 +12,9 @@ namespace Assets.Scripts.Tutorial
     /// </summary>
     public class TutorialManager : DJBehaviour, Singleton
     {
+        /// <summary>
+        /// Raised when a state (step) of a tutorial starts; step 0 is the start of the tutorial.
+        /// </summary>
         public event Action<TutorialId, int> OnStarted;
         public event Action<TutorialId, int> OnStateChanged;
         public event Action<TutorialId> OnFinished;
@@ -45,7 +48,11 @@ namespace Assets.Scripts.Tutorial
             states[tutorial] = ++state;
             OnStateChanged.Fire(tutorial.Tutorial, state);
 
-            if (state >= stateCounts[tutorial])
+            if (state < stateCounts[tutorial])
+            {
+                OnStarted.Fire(tutorial.Tutorial, state);
+            }
+            else
             {
                 states.Remove(tutorial);
                 OnFinished.Fire(tutorial.Tutorial);
