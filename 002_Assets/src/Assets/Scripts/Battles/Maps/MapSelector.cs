@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.Networking;
 
 using Assets.Scripts.Maps;
-using Assets.Scripts.Utilities.Extensions;
 
 namespace Assets.Scripts.Battles.Maps
 {
@@ -23,6 +22,7 @@ namespace Assets.Scripts.Battles.Maps
         private string resourcesPath = "Maps/";
         [SyncVar(hook = "ClientSetMap")]
         private int spawnedMap = -1;
+        private GameObject spawnedMapGameObject;
 
         public void ServerSetMap(string id)
         {
