@@ -5,7 +5,6 @@ using Assets.Scripts.Utilities.Extensions;
 using RalneVia;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using Utilities;
 
 namespace Assets.Scripts.Developer
 {
@@ -15,6 +14,8 @@ namespace Assets.Scripts.Developer
         private PlayFabDataSourceSetter setter;
         [SerializeField]
         private PlayFabDataSource[] sources;
+        [SerializeField]
+        private GameObject radioPrefab;
 
         private List<DevButtonReference> buttons = new List<DevButtonReference>();
 

@@ -3,7 +3,6 @@ using Assets.External.Localization.Scripts.Localization.Data;
 using Assets.Scripts.Battles;
 using Assets.Scripts.Battles.CameraComponents;
 using Assets.Scripts.Battles.Entities.EntityHands;
-using Assets.Scripts.Battles.GamePlayer;
 using Assets.Scripts.Battles.Maps;
 using Assets.Scripts.Battles.MessagePopUp;
 using Assets.Scripts.Battles.Players;
@@ -90,7 +89,7 @@ namespace Assets.Scripts.Developer
             countDownStarted = true;
             StartCoroutine(timerRoutine);
             if (Spawned)
-                CallRpcStartCountDown();
+                RpcStartCountDown();
         }
 
         [ClientRpc]
@@ -105,7 +104,7 @@ namespace Assets.Scripts.Developer
             {
                 StopCoroutine(timerRoutine);
                 if (NetworkServer.active && Spawned)
-                    CallRpcStopCountDown(Singletons.Get<ShipPlacementChecker>().PlacedCount);
+                    RpcStopCountDown(Singletons.Get<ShipPlacementChecker>().PlacedCount);
             }
         }
 

@@ -5,11 +5,10 @@ using RalneVia.SingletonSystem;
 using PlayFab;
 using PlayFab.ClientModels;
 using Assets.Scripts.Utilities;
+using RalneVia.Utils;
 using Assets.Scripts.Developer;
 using Assets.Scripts.Metagame;
-using master;
 using HeliumMetagame.DataModels;
-using Assets.Scripts.Store;
 
 namespace Assets.Scripts.Tutorial.MetaGameTutorial
 {
