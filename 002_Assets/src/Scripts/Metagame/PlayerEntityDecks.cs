@@ -5,7 +5,6 @@ using Assets.Scripts.Utilities;
 using RalneVia;
 using RalneVia.SingletonSystem;
 using RalneVia.Utils;
-using HeliumMetagame.Data;
 using HeliumMetagame.DataModels;
 
 namespace Assets.Scripts.Metagame
