@@ -70,6 +70,13 @@ namespace UnityEngine.SceneManagement
 			return op;
 		}
 
+		internal static void Reset()
+		{
+			loaded.Clear();
+			pending.Clear();
+			active = default(Scene);
+		}
+
 		/// <summary>Loads the first scene at once (the player's start).</summary>
 		public static void LoadFirstScene(string sceneName) { Load(sceneName, LoadSceneMode.Single); }
 

@@ -73,6 +73,7 @@ namespace UnityEngine
 			return request;
 		}
 		public static void UnloadAsset(Object asset) { }
+		internal static void Unload() { cache.Clear(); ScriptableObject.Loaded.Clear(); }
 		public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Complete(); return op; }
 
 		static string FindFile(string path)
@@ -94,20 +95,25 @@ namespace UnityEngine
 			Object loaded;
 			if (cache.TryGetValue(file, out loaded) && loaded != null) { return type.IsInstanceOfType(loaded) ? loaded : null; }
 			if (type.IsAssignableFrom(typeof(TextAsset))) { loaded = new TextAsset(File.ReadAllBytes(file)); }
-			else if (typeof(ScriptableObject).IsAssignableFrom(type) && file.EndsWith(".json"))
+			else if (file.EndsWith(".json") && !typeof(GameObject).IsAssignableFrom(type) && !typeof(Component).IsAssignableFrom(type))
 			{
+				// A data asset (a ScriptableObject, or another engine asset such as an AudioMixer): its serialized fields in JSON.
 				string text = File.ReadAllText(file);
 				Type concrete = type;
 				var typed = JsonConvert.DeserializeObject<Dictionary<string, object>>(text);
 				object typeName;
 				if (typed != null && typed.TryGetValue("$type", out typeName)) { concrete = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType((string)typeName)).FirstOrDefault(t => t != null) ?? type; }
-				if (!type.IsAssignableFrom(concrete) || concrete.IsAbstract) { return null; }
-				var so = (ScriptableObject)Activator.CreateInstance(concrete, true);
-				Cloner.FillSerializedDefaults(so);
-				JsonUtility.FromJsonOverwrite(text, so);
-				ScriptableObject.Loaded.Add(so);
-				loaded = so;
-				Engine.Awaken(so);
+				if (!type.IsAssignableFrom(concrete) || concrete.IsAbstract || concrete.GetConstructor(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null) { return null; }
+				loaded = (Object)Activator.CreateInstance(concrete, true);
+				loaded.name = Path.GetFileNameWithoutExtension(file);
+				cache[file] = loaded;
+				Cloner.FillSerializedDefaults(loaded);
+				JsonUtility.FromJsonOverwrite(text, loaded);
+				if (loaded is ScriptableObject so)
+				{
+					ScriptableObject.Loaded.Add(so);
+					Engine.Awaken(so);
+				}
 			}
 			else { return null; }
 			loaded.name = Path.GetFileNameWithoutExtension(file);
@@ -136,6 +142,7 @@ namespace UnityEngine
 			}
 		}
 
+		internal static void Unload() { values = null; }
 		public static bool HasKey(string key) { return Values.ContainsKey(key); }
 		public static void DeleteKey(string key) { Values.Remove(key); Save(); }
 		public static void DeleteAll() { Values.Clear(); Save(); }

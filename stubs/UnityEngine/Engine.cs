@@ -70,8 +70,20 @@ namespace UnityEngine
 		/// <summary>Calls the [RuntimeInitializeOnLoadMethod] methods of the loaded assemblies for one load stage, as the player does at start.</summary>
 		public static void RunInitializers(RuntimeInitializeLoadType stage)
 		{
+			var pending = new Stack<Assembly>(new[] { Assembly.GetEntryAssembly() ?? typeof(Engine).Assembly });
+			var seen = new HashSet<string>();
+			while (pending.Count > 0)
+			{
+				foreach (AssemblyName reference in pending.Pop().GetReferencedAssemblies())
+				{
+					if (seen.Add(reference.FullName)) { try { pending.Push(Assembly.Load(reference)); } catch (System.IO.IOException) { } }
+				}
+			}
+			string engine = typeof(Engine).Assembly.GetName().Name;
 			foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
 			{
+				// The game's script assemblies: those built against the engine.
+				if (!assembly.GetReferencedAssemblies().Any(r => r.Name == engine)) { continue; }
 				Type[] types;
 				try { types = assembly.GetTypes(); }
 				catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
@@ -87,6 +99,20 @@ namespace UnityEngine
 		public static void Run(int frames)
 		{
 			for (int i = 0; (frames < 0 || i < frames) && !QuitRequested; i++) { Frame(); }
+		}
+
+		/// <summary>The player's end: after OnApplicationQuit, every object is destroyed (OnDisable, OnDestroy) and loaded assets let go; the engine can then start anew.</summary>
+		public static void Shutdown()
+		{
+			Application.Quit();
+			foreach (GameObject go in GameObject.All.ToArray()) { if (go.transform.parent == null) { DestroyNow(go); } }
+			timers.Clear();
+			destroyQueue.Clear();
+			while (context.Posted.TryDequeue(out _)) { }
+			SceneManager.Reset();
+			Resources.Unload();
+			PlayerPrefs.Unload();
+			QuitRequested = false;
 		}
 
 		/// <summary>Sends OnApplicationPause / OnApplicationFocus / OnApplicationQuit to every live script.</summary>

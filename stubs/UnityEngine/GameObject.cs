@@ -170,6 +170,7 @@ namespace UnityEngine
 		internal bool awoken;
 		public GameObject gameObject { get; internal set; }
 		public Transform transform { get { return gameObject.transform; } }
+		public override string name { get { return gameObject == null ? base.name : gameObject.name; } set { if (gameObject == null) { base.name = value; } else { gameObject.name = value; } } }
 		public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
 		public bool CompareTag(string t) { return gameObject.tag == t; }
 

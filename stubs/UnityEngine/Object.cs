@@ -17,7 +17,7 @@ namespace UnityEngine
 		internal bool destroyed;
 		internal bool destroyQueued;
 
-		public string name { get; set; }
+		public virtual string name { get; set; }
 		public HideFlags hideFlags { get; set; }
 
 		public int GetInstanceID() { return instanceId; }
