@@ -1,7 +1,9 @@
 // The Unity player's part, and nothing more: hands the command line to the game's bootstrap, then runs the engine's frame loop
-// until the game quits or for the number of frames given with --frames N. Logs go to the console.
+// until the game quits or for the number of frames given with --frames N. A release player unless --development is given.
+// Logs go to the console.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using Assets.Scripts.BootstrapGame;
 using UnityEngine;
@@ -11,13 +13,17 @@ public static class Program
 	public static int Main(string[] args)
 	{
 		int frames = -1;
+		bool development = false;
 		var game = new List<string>();
 		for (int i = 0; i < args.Length; i++)
 		{
 			if (args[i] == "--frames" && i + 1 < args.Length) { frames = int.Parse(args[++i]); }
+			else if (args[i] == "--development") { development = true; }
 			else { game.Add(args[i]); }
 		}
 		Application.commandLine = game.ToArray();
+		if (CultureInfo.CurrentCulture.Name == "") { CultureInfo.CurrentCulture = CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("en-US"); }
+		Debug.isDebugBuild = development;
 		Application.persistentDataPath = Environment.GetEnvironmentVariable("HELIUM_DATA") ?? Path.Combine(Environment.CurrentDirectory, "PersistentData");
 		Resources.Folders.Add(Path.Combine(AppContext.BaseDirectory, "Resources"));
 		Engine.Attach();
@@ -25,7 +31,7 @@ public static class Program
 		Bootstrap.Start(Application.commandLine);
 		Engine.RunInitializers(RuntimeInitializeLoadType.AfterSceneLoad);
 		Engine.Run(frames);
-		Application.Quit();
+		Engine.Shutdown();
 		return 0;
 	}
 }

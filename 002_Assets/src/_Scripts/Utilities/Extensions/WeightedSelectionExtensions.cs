@@ -2,7 +2,7 @@ using System;
 
 namespace Assets.Scripts.Utilities.Extensions
 {
-    public static class ArrayExtensions
+    public static class WeightedSelectionExtensions
     {
         /// <summary>
         /// Picks one item at random, each with a chance of its weight out of the weight sum

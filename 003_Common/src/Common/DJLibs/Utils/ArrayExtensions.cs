@@ -17,6 +17,21 @@ namespace RalneVia.Utils
 			return array[UnityEngine.Random.Range(0, array.Length)];
 		}
 
+		/// <summary>
+		/// Whether any item's selected key equals the value
+		/// </summary>
+		public static bool DJAny<T, TKey>(this IEnumerable<T> items, Func<T, TKey> selector, TKey value)
+		{
+			foreach (T item in items)
+			{
+				if (EqualityComparer<TKey>.Default.Equals(selector(item), value))
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+
 		public static string StringSeparate<T>(this IEnumerable<T> array, Func<T, string> stringGetter, string separator = ", ")
 		{
 			var builder          = new StringBuilder();

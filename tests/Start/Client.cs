@@ -1,0 +1,56 @@
+using System;
+using System.IO;
+using Assets.Scripts.BootstrapGame;
+using PlayFab.Backend;
+using RalneVia.SingletonSystem;
+using UnityEngine;
+
+namespace Tests.Start
+{
+	// Starts the client as the host program does, on a device of its own (a persistent data folder) and the stand-in's accounts file.
+	public static class Client
+	{
+		public static string Device;
+
+		public static void NewDevice()
+		{
+			Device = Path.Combine(Path.GetTempPath(), "helium-test-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(Device);
+		}
+
+		public static void Start(params string[] args)
+		{
+			if (Device == null) { NewDevice(); }
+			Engine.Shutdown();
+			Singletons.ExternalMainInstance.Clear();
+			PlayFabBackend.Reset();
+			PlayFabBackend.AccountsPath = Path.Combine(Device, "accounts.json");
+			Application.persistentDataPath = Device;
+			Application.commandLine = args;
+			Debug.isDebugBuild = false;
+			string resources = Path.Combine(AppContext.BaseDirectory, "Resources");
+			if (!Resources.Folders.Contains(resources)) { Resources.Folders.Add(resources); }
+			Engine.Attach();
+			Engine.RunInitializers(RuntimeInitializeLoadType.BeforeSceneLoad);
+			Bootstrap.Start(args);
+			Engine.RunInitializers(RuntimeInitializeLoadType.AfterSceneLoad);
+		}
+
+		/// <summary>Runs frames until the condition holds; false if it never did.</summary>
+		public static bool RunUntil(Func<bool> condition, int frames = 3000)
+		{
+			for (int i = 0; i < frames; i++)
+			{
+				if (condition()) { return true; }
+				Engine.Frame();
+			}
+			return condition();
+		}
+
+		public static T Find<T>(string name) where T : Component
+		{
+			GameObject go = GameObject.Find(name);
+			return go == null ? null : go.GetComponent<T>();
+		}
+	}
+}

@@ -1,0 +1,146 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Assets.External.Localization.Scripts.Localization.Core;
+using Assets.Scripts.AssetBundles;
+using Assets.Scripts.Audio;
+using Assets.Scripts.Metagame;
+using Assets.Scripts.Metagame.Authentication;
+using Assets.Scripts.Settings;
+using HeliumMetagame.Actions;
+using HeliumMetagame.Util;
+using Newtonsoft.Json.Linq;
+using PlayFab;
+using PlayFab.Backend;
+using RalneVia.SingletonSystem;
+using TMPro;
+using UnityEngine;
+using UnityEngine.Audio;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Tests.Start
+{
+	public class StartTests
+	{
+		static Singletons Singletons { get { return Singletons.ExternalMainInstance; } }
+
+		static bool InMetagame() { return Singletons.IsRegistered<MetagameSystem>(); }
+
+		static void StartIntoMetagame(params string[] args)
+		{
+			Client.Start(args);
+			Assert.True(Client.RunUntil(InMetagame), "the client never reached the metagame");
+		}
+
+		static GameObject Modal() { return GameObject.FindObjectsOfType<InformationModalUI>().FirstOrDefault()?.gameObject; }
+
+		static JObject StoredAccount() { return (JObject)JObject.Parse(File.ReadAllText(PlayFabBackend.AccountsPath))["Accounts"][0]; }
+
+		[Fact]
+		public void S2_S3_S4_S8_M7_client_logs_in_loads_player_and_assets_and_moves_on_to_the_metagame()
+		{
+			Client.NewDevice();
+			StartIntoMetagame();
+
+			Assert.Equal("HELIUM", PlayFabSettings.TitleId);
+			var login = Singletons.Get<PlayerLogin>();
+			Assert.True(login.NewlyCreated);
+			Assert.Equal(login.PlayfabID, StoredAccount()["PlayFabId"].ToString());
+			Assert.NotNull(ClientPlayerLoader.Player);
+			Assert.Equal(ClientPlayerLoader.Player, Singletons.Get<MetagameSystem>().Player);
+			Assert.True(Singletons.Get<AssetManager>().SuccessfullyDoneLoading);
+			Assert.Equal("Metagame", SceneManager.GetActiveScene().name);
+			Assert.Equal("Done!", Client.Find<TextMeshProUGUI>("Canvas/LoadingScreen/Description").text);
+			Assert.InRange(TimeUtil.GetTime() - TimeUtil.GetLocalUTCNow(), -5, 5);
+
+			// The next start on the same device logs into the same account.
+			string id = login.PlayfabID;
+			StartIntoMetagame();
+			Assert.False(Singletons.Get<PlayerLogin>().NewlyCreated);
+			Assert.Equal(id, Singletons.Get<PlayerLogin>().PlayfabID);
+		}
+
+		[Fact]
+		public void M1_M2_an_action_changes_the_player_at_once_and_the_stored_player_once_sent()
+		{
+			Client.NewDevice();
+			StartIntoMetagame();
+			var metagame = Singletons.Get<MetagameSystem>();
+			int gold = metagame.Player.UserVirtualCurrency.dict["SO"].Value, gems = metagame.Player.UserVirtualCurrency.dict["PR"].Value;
+
+			metagame.ExecuteAction(new ConversionAction("SO", 10));
+
+			Assert.Equal(gold + 10, metagame.Player.UserVirtualCurrency.dict["SO"].Value);
+			Assert.True(metagame.Player.UserVirtualCurrency.dict["PR"].Value < gems);
+			Assert.True(Client.RunUntil(() => (int)StoredAccount()["VirtualCurrency"]["SO"] == gold + 10), "the action never reached the stored player");
+			Assert.Equal(metagame.Player.UserVirtualCurrency.dict["PR"].Value, (int)StoredAccount()["VirtualCurrency"]["PR"]);
+		}
+
+		[Fact]
+		public void S5_text_shows_in_the_players_language_and_an_unknown_content_id_is_refused()
+		{
+			Client.NewDevice();
+			StartIntoMetagame();
+			var title = Client.Find<TextMeshProUGUI>("Canvas/LoadingScreen/Title");
+			Assert.Equal("Loading", title.text);
+
+			Singletons.Get<LocalizationManager>().SetCurrentLanguage("fr-FR");
+			Client.RunUntil(() => false, 2);
+
+			Assert.Equal("Chargement", title.text);
+			Assert.Throws<KeyNotFoundException>(() => Singletons.Get<LocalizationManager>().GetContentId("NoSuchText"));
+		}
+
+		[Fact]
+		public void S6_S7_settings_and_volumes_are_kept_across_runs_and_the_menu_music_plays()
+		{
+			Client.NewDevice();
+			StartIntoMetagame();
+			var music = Resources.Load<Setting>("Data/Settings/Music");
+			Singletons.Get<GameConfiguration>().SetConfiguration(music, music.Options[1]);
+			Resources.Load<VolumeSetting>("Data/Audio/SfxVolume").SetVolumeLevel(-20);
+
+			StartIntoMetagame();
+
+			music = Resources.Load<Setting>("Data/Settings/Music");
+			Assert.Equal("Off", Singletons.Get<GameConfiguration>().GetConfiguration(music).name);
+			float level;
+			Resources.Load<AudioMixer>("Data/Audio/Mixer").GetFloat("SfxVolume", out level);
+			Assert.Equal(-20, level);
+			var source = GameObject.Find("Audio").GetComponent<AudioSource>();
+			Assert.True(source.isPlaying);
+			Assert.Equal("MenuMusic", source.clip.name);
+		}
+
+		[Fact]
+		public void S3_a_failed_login_shows_its_modal_and_retries_from_its_button()
+		{
+			Client.NewDevice();
+			Client.Start();
+			PlayFabBackend.ForcedLoginError = PlayFabErrorCode.ServiceUnavailable;
+
+			Assert.True(Client.RunUntil(() => Modal() != null));
+			Assert.Equal("InformationModalUI (LOGIN_ERROR_RETRY)", Modal().name);
+			Assert.Equal("Login failed", Modal().transform.Find("Title").GetComponent<TextMeshProUGUI>().text);
+			Assert.False(InMetagame());
+
+			PlayFabBackend.ForcedLoginError = null;
+			Modal().GetComponent<InformationModalUI>()._Buttons[0].onClick.Invoke();
+
+			Assert.True(Client.RunUntil(InMetagame));
+		}
+
+		[Fact]
+		public void S8_an_asset_bundle_server_that_does_not_answer_ends_in_the_download_error_modal()
+		{
+			Client.NewDevice();
+			Client.Start("-asset_bundle_server", "file://" + Path.Combine(Client.Device, "nothing-here") + "/");
+
+			Assert.True(Client.RunUntil(() => Modal() != null, 6000));
+			Assert.Equal("InformationModalUI (CANT_DOWNLOAD_ASSET_BUNDLE)", Modal().name);
+			Assert.False(Singletons.Get<AssetManager>().SuccessfullyDoneLoading);
+			Assert.False(InMetagame());
+		}
+	}
+}
