@@ -117,7 +117,7 @@ namespace Assets.Scripts.InAppPurchase
 			FirePurchaseFailed();
 		}
 
-		private void OnPlayFabError(PlayFab.PlayFabError error)
+		private void OnPlayFabError(global::PlayFab.PlayFabError error)
 		{
 			Debug.Log ("Error : " + JsonUtility.ToJson(error));
 		}
@@ -184,7 +184,7 @@ namespace Assets.Scripts.InAppPurchase
 				{
 					popupManager.QueuePopup(InformationModalId, popup =>
 					{
-						popup.GetComponent<InformationModalConfigurer>().Configure(InformationModalConfigurer.InformationModalType.PURCHASING_DISABLED_FOR_FOCUS_GROUP, () => { });
+						popup.GetComponent<InformationModalConfigurer>().Configure(InformationModalConfigurer.InformationModalType.PURCHASING_DISABLED_FOR_FOCUS_GROUP, new UnityAction[] { () => { } });
 					});
 
 					return;

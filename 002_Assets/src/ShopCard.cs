@@ -15,7 +15,7 @@ namespace Assets.Scripts.InAppPurchase
 		public TextMeshProUGUI itemAmount; // How much of fill item/virtual currency is awarded
 
 		[NonSerialized]
-		public Spine.Unity.SkeletonDataAsset skeleton;
+		public global::Spine.Unity.SkeletonDataAsset skeleton;
 
 	    [FormerlySerializedAs("spineAnimation")]
 	    public Assets.Scripts.Battles.Entities.Visual.VisualSpineUI iconAnimation;
@@ -43,7 +43,7 @@ namespace Assets.Scripts.InAppPurchase
 				itemImage.SetNativeSize ();
 		}
 
-		public void SetAnimation (Spine.Unity.SkeletonDataAsset skeletonDataAsset)
+		public void SetAnimation (global::Spine.Unity.SkeletonDataAsset skeletonDataAsset)
 		{
 			iconAnimation.gameObject.SetActive (true);
 			itemImage.gameObject.SetActive (false);

@@ -9,7 +9,6 @@ using TMPro;
 using PlayFab;
 using PlayFab.ClientModels;
 using UnityEngine.Purchasing;
-using Anima2D;
 using Spine.Unity;
 using Assets.External.Localization.Scripts.Localization.Components;
 using Assets.External.Localization.Scripts.Localization.Data;

@@ -10,7 +10,6 @@ using RalneVia.Utils;
 using HeliumMetagame.Actions;
 using UnityEngine;
 using UnityEngine.Events;
-using Utilities;
 
 namespace Assets.Scripts.Funding
 {

@@ -1,7 +1,6 @@
 using System;
 using Assets.Scripts.Metagame;
 using RalneVia;
-using FullInspector;
 
 namespace Assets.Scripts.Funding
 {

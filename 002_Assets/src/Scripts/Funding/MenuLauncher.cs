@@ -2,7 +2,6 @@ using Assets.Scripts.UI.Metagame.Menus;
 using RalneVia;
 using RalneVia.Utils;
 using UnityEngine;
-using Utilities;
 
 namespace Assets.Scripts.Funding
 {

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Battles.Entities.Data;
 using Assets.Scripts.Utilities;
+using Assets.Scripts.Utilities.Extensions;
 using RalneVia;
 using RalneVia.SingletonSystem;
 using RalneVia.Utils;

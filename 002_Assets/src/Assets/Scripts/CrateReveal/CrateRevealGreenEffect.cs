@@ -17,7 +17,7 @@ namespace Assets.Scripts.CrateReveal
         [SerializeField] private SkeletonDataAsset effectSpineAsset;
         [SerializeField] private SkeletonGraphic animationGraphic;
 
-        private Spine.AnimationState animationState;
+        private global::Spine.AnimationState animationState;
 
         [SerializeField, SpineAnimation(dataField = "effectSpineAsset")]
         private string startAnimation = "CardEffectStart";

@@ -13,7 +13,7 @@ namespace Assets.Scripts.CrateReveal
         [Header("Spine Related")]
         private SkeletonDataAsset crateSpineAsset;
         [SerializeField] private SkeletonGraphic crateAnimation;
-        private Spine.AnimationState crateAnimationState;
+        private global::Spine.AnimationState crateAnimationState;
 
         [Space]
         [Header("Crate Data")]

@@ -2,7 +2,6 @@ using Assets.External.Localization.Scripts.Localization.Components;
 using Assets.External.Localization.Scripts.Localization.Data;
 using Assets.Scripts.Battles.Entities.Data;
 using Assets.Scripts.Battles.Stats;
-using Assets.Scripts.Localization;
 using Assets.Scripts.UI;
 using Assets.Scripts.UI.RarityMapping;
 using DG.Tweening;

@@ -2,6 +2,7 @@ using Assets.External.Localization.Scripts.Localization.Core;
 using Assets.External.Localization.Scripts.Localization.Data;
 using Assets.Scripts.Battles;
 using Assets.Scripts.Utilities;
+using Assets.Scripts.Utilities.Extensions;
 using RalneVia;
 using HeliumMetagame.DataModels;
 using HeliumMetagame.Systems;

@@ -103,7 +103,7 @@ namespace Assets.Scripts.Metagame
         [HideInInspector] public List<CrateDefinition> Crates;
         [HideInInspector] public Dictionary<string, CrateDisplayMetadata> CrateMetas;
         [HideInInspector] public List<Entity> UnlockedEntities;
-        [HideInInspector] public EntityRarityDefinition HighestRarityLevel = EntityRarityDefinition.Empty;
+        [HideInInspector] public EntityRarityDefinition HighestRarityLevel = EntityRarityDefinition.Undefined;
 
         public int MinVictoryGold => (Index + 1) * 100;
         public int MaxVictoryGold => (Index + 1) * 200;

@@ -1,10 +1,6 @@
 using Assets.Scripts.Battles;
-using Assets.Scripts.Battles.MatchFlow;
-using Assets.Scripts.Battles.MatchFlow.Data;
 using Assets.Scripts.Battles.Players;
-using Assets.Scripts.Battles.Wave;
 using Assets.Scripts.Loading;
-using Assets.Scripts.Metagame.DataModels;
 using Assets.Scripts.UI;
 using RalneVia;
 using HeliumMetagame.DataModels;

@@ -45,5 +45,20 @@ namespace Assets.Scripts.Utilities.Extensions
             }
             throw new InvalidOperationException("No item with " + value);
         }
+
+        /// <summary>
+        /// Whether any item's selected key equals the value
+        /// </summary>
+        public static bool DJAny<T, TKey>(this IEnumerable<T> list, Func<T, TKey> selector, TKey value)
+        {
+            foreach (T item in list)
+            {
+                if (EqualityComparer<TKey>.Default.Equals(selector(item), value))
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
     }
 }

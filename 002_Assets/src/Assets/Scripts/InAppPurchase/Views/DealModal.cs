@@ -10,7 +10,6 @@ using Assets.Scripts.UI.Metagame.EntitySelectionMenu.EntitySelectionEntries;
 using Assets.Scripts.UI.Popup;
 using Assets.Scripts.UI.RarityMapping;
 using DG.Tweening;
-using RalneVia.ObjectLifecycle;
 using PlayFab.ClientModels;
 using UnityEngine;
 using UnityEngine.Events;

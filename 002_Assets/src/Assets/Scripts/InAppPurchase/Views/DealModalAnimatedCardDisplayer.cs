@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Asset.Scripts.InAppPurchase;
 using RalneVia;
 using DG.Tweening;
-using RalneVia.ObjectLifecycle;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,8 +1,6 @@
 using Assets.External.Localization.Scripts.Localization.Components;
 using Assets.External.Localization.Scripts.Localization.Data;
 using Assets.Scripts.Battles.Entities;
-using Assets.Scripts.Battles.Stats.Features;
-using Assets.Scripts.UI.Localization;
 using Assets.Scripts.Utilities.Extensions;
 using RalneVia;
 using HeliumMetagame.DataModels;

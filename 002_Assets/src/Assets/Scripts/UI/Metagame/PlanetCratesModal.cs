@@ -1,7 +1,6 @@
 using HeliumMetagame.DataModels;
 using Assets.External.Localization.Scripts.Localization.Components;
 using Assets.External.Localization.Scripts.Localization.Data;
-using Assets.External.Localization.Scripts.Localization.Utilities;
 using Assets.Scripts.Metagame;
 using Assets.Scripts.UI.Popup;
 using RalneVia;

@@ -81,7 +81,7 @@ namespace Assets.Scripts.CrateReveal
       barLerper.Stop();
       HideUI();
 
-      titleDescriptionText.color = frameMapping.GetMapping(EntityRarityDefinition.None).labelColor;
+      titleDescriptionText.color = frameMapping.GetMapping(EntityRarityDefinition.Undefined).labelColor;
 
       if (currencyCode == "PR")
       {

@@ -1,5 +1,4 @@
 using Assets.External.Localization.Scripts.Localization.Data;
-using Assets.Scripts.Save;
 using Assets.Scripts.Utilities;
 using Spine.Unity;
 using UnityEngine;

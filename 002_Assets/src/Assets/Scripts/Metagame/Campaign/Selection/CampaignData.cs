@@ -1,5 +1,4 @@
 using Assets.Scripts.Battles;
-using Assets.Scripts.Battles.Games;
 using Assets.Scripts.Battles.Maps;
 using Assets.Scripts.PlayFab;
 using Assets.Scripts.Tutorial;

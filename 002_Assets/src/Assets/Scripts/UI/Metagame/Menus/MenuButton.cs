@@ -1,7 +1,6 @@
 using Assets.External.Localization.Scripts.Localization.Components;
 using Assets.External.Localization.Scripts.Localization.Core;
 using Assets.External.Localization.Scripts.Localization.Data;
-using Assets.Scripts.Providers;
 using Assets.Scripts.Utilities.Extensions;
 using RalneVia;
 using RalneVia.SingletonSystem;

@@ -5,11 +5,10 @@ using RalneVia.Utils;
 using HeliumMetagame.DataModels;
 using PlayFab;
 using PlayFab.ClientModels;
-using PlayFab.DataModels;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using static Assets.Scripts.UI.Popup.InformationModalConfigurer;
+using static InformationModalConfigurer;
 
 namespace Assets.Scripts.UI.Metagame.PlayerProfile {
     public class PlayerObject : DJBehaviour {

@@ -10,8 +10,8 @@ using PlayFab.Json;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using static Assets.Scripts.UI.Popup.InformationModalConfigurer;
-using InformationModalType = Assets.Scripts.UI.Popup.InformationModalConfigurer.InformationModalType;
+using static InformationModalConfigurer;
+using InformationModalType = InformationModalConfigurer.InformationModalType;
 
 namespace Assets.Scripts.UI.Metagame.PlayerProfile {
     public class ShowPlayerProfilePopup : ShowPopupWrapper {

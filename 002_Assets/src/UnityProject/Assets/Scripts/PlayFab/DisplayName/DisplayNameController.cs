@@ -34,7 +34,7 @@ namespace Assets.Scripts.PlayFab.DisplayName {
         }
 
         public void ShowDisplayNamePromptIfNeeded() {
-            if (StringExtensions.IsNullOrEmpty(ClientPlayerLoader.Player.AccountInfo.TitleInfo.DisplayName)) {
+            if (RalneVia.Utils.StringExtensions.IsNullOrEmpty(ClientPlayerLoader.Player.AccountInfo.TitleInfo.DisplayName)) {
                 ShowNameModal();
             }
         }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Assets.Scripts.Battles.AreaEffects.Data;
 using Assets.Scripts.Battles.Entities.Data;
 using Assets.Scripts.Metagame;
 using Assets.Scripts.UI.DragDrop;

@@ -13,7 +13,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Assets.Scripts.Utilities;
-using Assets.Scripts.Certification;
 using HeliumMetagame.DataModels.Entities;
 
 namespace Assets.Scripts.UI.Metagame.EntitySelectionMenu.EntitySelectionEntries {

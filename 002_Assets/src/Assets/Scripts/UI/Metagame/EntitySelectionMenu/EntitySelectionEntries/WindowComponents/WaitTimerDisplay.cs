@@ -2,7 +2,6 @@ using System;
 using Assets.External.Localization.Scripts.Localization.Components;
 using Assets.External.Localization.Scripts.Localization.Data;
 using Assets.Scripts.Battles.Stats;
-using Assets.Scripts.Extensions;
 using Assets.Scripts.Reactive;
 using Assets.Scripts.Utilities.Extensions;
 using RalneVia;

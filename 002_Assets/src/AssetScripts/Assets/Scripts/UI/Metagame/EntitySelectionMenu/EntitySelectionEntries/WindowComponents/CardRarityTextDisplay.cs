@@ -11,7 +11,7 @@ namespace Assets.Scripts.UI.Metagame.EntitySelectionMenu.EntitySelectionEntries.
 
         protected override void Setup(EntitySelectionEntry entry) {
             base.Setup(entry);
-            EntityRarityDefinition rarity = entry.Data == null ? EntityRarityDefinition.COMMON : entry.Data.Definition.Rarity;
+            EntityRarityDefinition rarity = entry.Data == null ? EntityRarityDefinition.Common : entry.Data.Definition.Rarity;
             text.ContentId = mapping.GetMapping(rarity).label;
 
             var tmp = text.GetComponent<TextMeshProUGUI>();
