@@ -1,25 +1,23 @@
-using System;
 using System.Reflection;
 
 namespace Assets.Scripts.Utilities.Extensions
 {
     public static class FieldInfoExtensions
     {
+        /// <summary>
+        /// Whether the field holds a number (an int or a float)
+        /// </summary>
         public static bool IsNumericType(this FieldInfo field)
         {
-            switch (Type.GetTypeCode(field.FieldType))
-            {
-                case TypeCode.Byte: case TypeCode.SByte: case TypeCode.Int16: case TypeCode.UInt16: case TypeCode.Int32:
-                case TypeCode.UInt32: case TypeCode.Int64: case TypeCode.UInt64: case TypeCode.Single: case TypeCode.Double: case TypeCode.Decimal:
-                    return true;
-                default:
-                    return false;
-            }
+            return field.FieldType == typeof(int) || field.IsFloatingPointType();
         }
 
+        /// <summary>
+        /// Whether the field holds a float
+        /// </summary>
         public static bool IsFloatingPointType(this FieldInfo field)
         {
-            return field.FieldType == typeof(float) || field.FieldType == typeof(double) || field.FieldType == typeof(decimal);
+            return field.FieldType == typeof(float);
         }
     }
 }
