@@ -30,7 +30,14 @@ public static class Program
 		Engine.RunInitializers(RuntimeInitializeLoadType.BeforeSceneLoad);
 		Bootstrap.Start(Application.commandLine);
 		Engine.RunInitializers(RuntimeInitializeLoadType.AfterSceneLoad);
-		Engine.Run(frames);
+		// Frames at the player's pace: each one lasts its 1/60 s of real time, as on a device.
+		var clock = System.Diagnostics.Stopwatch.StartNew();
+		for (int frame = 0; (frames < 0 || frame < frames) && !Engine.QuitRequested; frame++)
+		{
+			Engine.Frame();
+			int ahead = (int)((frame + 1) * 1000L / 60 - clock.ElapsedMilliseconds);
+			if (ahead > 0) { System.Threading.Thread.Sleep(ahead); }
+		}
 		Engine.Shutdown();
 		return 0;
 	}
