@@ -7,6 +7,10 @@ namespace Assets.Scripts.Funding
 {
     public partial class MenuLauncher : DJBehaviour
     {
+        [SerializeField] private GameObject menuPrefab;
+
+        public event System.Action<GameObject, bool> OnMenuLoaded;
+
         public void LaunchMenu()
         {
             LaunchMenu(menuPrefab);

@@ -61,12 +61,18 @@ namespace Assets.Scripts.CrateReveal
         [Header("Misc")]
         [Space]
         [SerializeField] private int maxCards = 6;
+        [SerializeField] private GameObject cardObject;
+        [SerializeField] private Vector2[] locationArray;
+        [SerializeField] private GameObject[] hideables;
+        [SerializeField] private GameObject crateDisplayRoot;
+        [SerializeField] private GameObject crateRevealObjects;
 
         #endregion
 
         #region Internal References, Debugging, And Misc
 
         private List<string> currencyKeysToInclude = new List<string> { "PR", "SO" };
+        private List<GameObject> cardList = new List<GameObject>();
 
         private int numberOfCards; // Number to display in the little card counter
         [ComponentRef] private CrateRevealGreenEffect greenSpineEffectController;
@@ -319,7 +325,7 @@ namespace Assets.Scripts.CrateReveal
             yield return new WaitForSeconds(1f);
 
             SetActiveStateOfHideables(true);
-            StartCoroutine(screenFader.FadeOut());
+            StartCoroutine(screenFader.FadeOut(1f));
 
             HideAll();
         }

@@ -24,6 +24,10 @@ namespace Assets.Scripts.CrateReveal
         [Header("Sprites")]
         [SerializeField] private CurrencyIconMapping currencyIconMapping;
         [SerializeField] private RarityFrameMapping frameMapping;
+        [SerializeField] private GameObject cardPrefab;
+        [SerializeField] private GameObject container;
+        [SerializeField] private GameObject summaryRoot;
+        private List<GameObject> objectsCreated = new List<GameObject>();
 
 
         [Space]

@@ -36,6 +36,7 @@ namespace Assets.Scripts.Metagame
         
         [SerializeField, Space, Header("UI References")] private Image backgroundImage;
         [SerializeField] private Image fadeToBlackImage;
+        [SerializeField] private GameObject levelUpUiGameObject;
 
         /// <summary>
         /// Display Tweeners

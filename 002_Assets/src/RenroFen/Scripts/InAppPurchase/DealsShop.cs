@@ -18,6 +18,9 @@ public class DealsShopCard : ShopCard
     [SerializeField] private Assets.Scripts.UI.Metagame.EntitySelectionMenu.EntitySelectionEntries.EntitySelectionEntry entitySelectionEntry;
     [SerializeField] private LocalizedTextSetter levelLabel;
     [SerializeField] private TMPro.TextMeshProUGUI purchasedText;
+    [SerializeField] private GameObject cardContainer;
+    [SerializeField] private GameObject lockedContainer;
+    [SerializeField] private GameObject purchasedContainer;
 
     [SerializeField] private Color unavaliableColor;
     [SerializeField] private Color defaultColor;

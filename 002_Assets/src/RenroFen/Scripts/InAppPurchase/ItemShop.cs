@@ -20,6 +20,8 @@ namespace Assets.Scripts.InAppPurchase
     public abstract partial class ItemShop : DJBehaviour
     {
         [SerializeField] private StoreReference storeId;
+        [SerializeField] private GameObject shopCardPrefab;
+        [SerializeField] private GameObject cardContainer;
 
         [HideInInspector]
         public PurchasingController PurchasingController;
@@ -27,6 +29,7 @@ namespace Assets.Scripts.InAppPurchase
         [SerializeField] protected PlayfabItemList playfabItemList;
 
         private int cardCount;
+        protected List<GameObject> currentElementsInUI = new List<GameObject>();
 
         protected ItemShop()
         {

@@ -47,6 +47,18 @@ namespace Assets.Scripts.Metagame.Lootboxes
         [SerializeField] private LocalizedTextSetter crateNameText;
         [SerializeField] private LocalizedTextSetter centeredCrateNameText;
         [SerializeField] private LocalizedTextSetter lockedInText;
+        [SerializeField] private GameObject lockedInTextGameObject;
+        [SerializeField] private GameObject emptyRoot;
+        [SerializeField] private GameObject filledRoot;
+        [SerializeField] private GameObject timerRoot;
+        [SerializeField] private GameObject doneStateRoot;
+        [SerializeField] private GameObject unlockingStateRoot;
+        [SerializeField] private GameObject idleStateRoot;
+        [SerializeField] private GameObject openNowText;
+        [SerializeField] private GameObject timerCrateName;
+        [SerializeField] private GameObject centeredCrateName;
+        [SerializeField] private GameObject highlightBar;
+        [SerializeField] private GameObject highlightShadow;
 
         // Popups
         [SerializeField] private PopupID crateUnlockPopupId;

@@ -37,5 +37,23 @@ namespace Assets.Scripts.Utilities.Extensions
             list[a] = list[b];
             list[b] = temp;
         }
+
+        /// <summary>
+        /// The item whose selected key is the highest (the first of equals), or the default when there is none
+        /// </summary>
+        public static T FindHighest<T, TKey>(this IEnumerable<T> list, Func<T, TKey> selector) where TKey : IComparable<TKey>
+        {
+            T best = default(T);
+            bool found = false;
+            foreach (T item in list)
+            {
+                if (!found || selector(item).CompareTo(selector(best)) > 0)
+                {
+                    best = item;
+                    found = true;
+                }
+            }
+            return best;
+        }
     }
 }

@@ -20,5 +20,13 @@ namespace Assets.Scripts.Utilities.Extensions
         {
             return min1 + (value - min0) * (max1 - min1) / (max0 - min0);
         }
+
+        /// <summary>
+        /// The number as shown to the player, with thousands separators
+        /// </summary>
+        public static string Display(this int value)
+        {
+            return value.ToString("N0");
+        }
     }
 }

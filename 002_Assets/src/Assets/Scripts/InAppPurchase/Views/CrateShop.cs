@@ -34,28 +34,28 @@ namespace Assets.Scripts.InAppPurchase
             { "SmugglerCrate",  new CrateDefinition {
                 Contents = new LootEntryDefinition[]
                 {
-                    new LootEntryDefinition { Entry = "SO", Type = LootType.CURRENCY, Min = 250 },
-                    new LootEntryDefinition { Entry = "CommonItems", Type = LootType.ATTRIBUTE, Min = 60 },
-                    new LootEntryDefinition { Entry = "RareItems", Type = LootType.ATTRIBUTE, Min = 5 },
-                    new LootEntryDefinition { Entry = "EpicItems", Type = LootType.ATTRIBUTE, Min = 5 },
+                    new LootEntryDefinition { Entry = "SO", Type = LootType.Currency, Min = 250 },
+                    new LootEntryDefinition { Entry = "CommonItems", Type = LootType.LootTable, Min = 60 },
+                    new LootEntryDefinition { Entry = "RareItems", Type = LootType.LootTable, Min = 5 },
+                    new LootEntryDefinition { Entry = "EpicItems", Type = LootType.LootTable, Min = 5 },
                 }
              }},
             { "CaptainCrate",  new CrateDefinition() {
                 Contents = new LootEntryDefinition[]
                 {
-                    new LootEntryDefinition { Entry = "SO", Type = LootType.CURRENCY, Min = 450 },
-                    new LootEntryDefinition { Entry = "CommonItems", Type = LootType.ATTRIBUTE, Min = 120 },
-                    new LootEntryDefinition { Entry = "RareItems", Type = LootType.ATTRIBUTE, Min = 10 },
-                    new LootEntryDefinition { Entry = "EpicItems", Type = LootType.ATTRIBUTE, Min = 10 },
+                    new LootEntryDefinition { Entry = "SO", Type = LootType.Currency, Min = 450 },
+                    new LootEntryDefinition { Entry = "CommonItems", Type = LootType.LootTable, Min = 120 },
+                    new LootEntryDefinition { Entry = "RareItems", Type = LootType.LootTable, Min = 10 },
+                    new LootEntryDefinition { Entry = "EpicItems", Type = LootType.LootTable, Min = 10 },
                 }
              }},
             { "CommanderCrate",  new CrateDefinition() {
                 Contents = new LootEntryDefinition[]
                 {
-                    new LootEntryDefinition { Entry = "SO", Type = LootType.CURRENCY, Min = 750 },
-                    new LootEntryDefinition { Entry = "CommonItems", Type = LootType.ATTRIBUTE, Min = 180 },
-                    new LootEntryDefinition { Entry = "RareItems", Type = LootType.ATTRIBUTE, Min = 25 },
-                    new LootEntryDefinition { Entry = "EpicItems", Type = LootType.ATTRIBUTE, Min = 25 },
+                    new LootEntryDefinition { Entry = "SO", Type = LootType.Currency, Min = 750 },
+                    new LootEntryDefinition { Entry = "CommonItems", Type = LootType.LootTable, Min = 180 },
+                    new LootEntryDefinition { Entry = "RareItems", Type = LootType.LootTable, Min = 25 },
+                    new LootEntryDefinition { Entry = "EpicItems", Type = LootType.LootTable, Min = 25 },
                 }
              }},
         };

@@ -15,6 +15,9 @@ public partial class DealModalAnimatedCardDisplayer : DJBehaviour
         private float timeInBetweenCards = 0.05f;
         [SerializeField]
         private int numberOfCardsToClone = 15;
+        [SerializeField]
+        private GameObject cardObjectToClone;
+        private List<GameObject> cardClones;
 
         [UnityEngine.Header("Card Cloning"), SerializeField, Space]
         private Image cardIcon;

@@ -28,6 +28,12 @@ namespace Assets.Scripts.Metagame.Campaign
         [SerializeField]
         private DeveloperOption forceTutorials;
 
+        [SerializeField]
+        private GameObject objectToEnableDuringTutorial;
+
+        [SerializeField]
+        private GameObject[] objectsToDisableDuringTutorial;
+
         [SingletonRef]
         private LocalizationManager localizationManager;
 

@@ -22,6 +22,12 @@ namespace Assets.Scripts.Metagame.InfoScreen
         [SerializeField]
         private string urlOnStart;
 
+        [SerializeField]
+        private GameObject alternativeScreen;
+
+        [SerializeField]
+        private GameObject webViewObject;
+
         UniWebView webView;
 
         bool showUniWeb;

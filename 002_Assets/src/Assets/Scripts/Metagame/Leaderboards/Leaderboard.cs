@@ -109,6 +109,12 @@ namespace Assets.Scripts.Metagame.Leaderboards
         Transform tabParent;
 
         [SerializeField]
+        GameObject tabPrefab;
+
+        [SerializeField]
+        GameObject entryPrefab;
+
+        [SerializeField]
         LeaderboardView[] views;
 
         LeaderboardView currentView;

@@ -90,7 +90,7 @@ namespace Assets.Scripts.Metagame.Leaderboards
             var displayNameStr = entry.Profile.DisplayName ?? localizationManager.GetLocalizedTextString(defaultPlayerName);
 
             // Country Code String
-            DisplayName.SetupPlayerNameUI(countryCode, displayNameStr, displayName, countryText, flagsAtoL, flagsMtoZ, countryCodeId, playerNameId, true);
+            DisplayName.SetupPlayerNameUI(countryCode, displayNameStr, displayName, countryText, flagsAtoL, flagsMtoZ, countryCodeId, playerNameId, true, null);
 
             foreach (var stat in stats)
             {

@@ -18,11 +18,15 @@ namespace Assets.Scripts.Metagame.Lootboxes
         [SerializeField] private PlaceholderId planetCurrentWinsId;
         [SerializeField] private PlaceholderId planetRequiredWinsId;
         [SerializeField] private string crateId = "PlanetCrate";
+        [SerializeField] private GameObject claimButtonRoot;
+        [SerializeField] private GameObject winCounterRoot;
 
         [Space]
         [Header("UI References")]
         [SerializeField] private Image backing;
         [SerializeField] private Image crateImage;
+        [SerializeField] private GameObject highlightBar;
+        [SerializeField] private GameObject highlightShadow;
         
         [Header("Sprite References")]
         [SerializeField] private Sprite normalCrate;

@@ -22,6 +22,8 @@ namespace Assets.Scripts.Metagame.Lootboxes
     {
         [SerializeField] private ThemedButton themedButton;
         [SerializeField] private LocalizedTextSetter timerText;
+        [SerializeField] private GameObject timerRoot;
+        [SerializeField] private GameObject claimButtonRoot;
 
         private long currentSeconds;
         private long nextChestSeconds;
@@ -39,6 +41,8 @@ namespace Assets.Scripts.Metagame.Lootboxes
         [Header("UI References")]
         [SerializeField] private Image backing;
         [SerializeField] private Image crateImage;
+        [SerializeField] private GameObject highlightBar;
+        [SerializeField] private GameObject highlightShadow;
         
         [Header("Sprite References")]
         [SerializeField] private Sprite normalCrate;

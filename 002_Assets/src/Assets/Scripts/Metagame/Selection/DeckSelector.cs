@@ -20,6 +20,8 @@ namespace Assets.Scripts.Metagame.Selection
 
 		[SerializeField] private Sprite unSelectedSprite = null;
 
+		[SerializeField] private GameObject selectorPrefab = null;
+
 		private event Action onDestroy;
 		
 		private Player player;

@@ -28,6 +28,8 @@ namespace Assets.Scripts.Metagame.Selection
 		[SerializeField] private LocalizedTextSetter upgradeButton = null;
 		[SerializeField] private Image icon = null;
 		[SerializeField] private Transform statsParent = null;
+		[SerializeField] private GameObject statsPrefab = null;
+		[SerializeField] private GameObject root = null;
 		[SerializeField] private Stat upgradeCost = null;
 
 		[SingletonRef]

@@ -21,6 +21,11 @@ public partial class CrateUnlockModal : DJBehaviour
     [SerializeField] private CrateContentsTooltipContent tooltipContent;
     [SerializeField] private Image crateImage;
     [SerializeField] private Button confirmButton;
+    [SerializeField] private GameObject buttonExtraText;
+    [SerializeField] private GameObject contentsComplex;
+    [SerializeField] private GameObject contentsSimple;
+    [SerializeField] private GameObject anotherUnlockText;
+    [SerializeField] private GameObject progressBar;
     [Space, Header("Localization")]
     [SerializeField, Header("Localized Text Setters")]
     private LocalizedTextSetter coinAmount;

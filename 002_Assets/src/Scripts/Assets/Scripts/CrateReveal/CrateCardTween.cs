@@ -15,6 +15,10 @@ namespace Assets.Scripts.CrateReveal
 
     [Space, Header("Tween Rotation")]
     [SerializeField] private float backingTargetXScale;
+    [SerializeField] private Vector2 startingPosition;
+    [SerializeField] private Vector2 backingEndRotation;
+    [SerializeField] private GameObject cardBacking;
+    [SerializeField] private GameObject cardFront;
     public CrateCardTween()
     {
       startingPosition = new Vector2(-400, -100);

@@ -21,6 +21,7 @@ namespace Assets.Scripts.UI {
     [SerializeField] protected FitMode m_HorizontalFit = FitMode.Unconstrained;
     [SerializeField] protected FitMode m_VerticalFit = FitMode.Unconstrained;
     [SerializeField] private RectTransform target;
+    [SerializeField] private Vector2 padding;
 
     [System.NonSerialized]
     private RectTransform m_Rect;

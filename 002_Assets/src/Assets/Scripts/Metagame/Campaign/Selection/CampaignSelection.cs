@@ -9,6 +9,7 @@ namespace Assets.Scripts.Metagame.Campaign.Selection
     {
         [SerializeField] Transform parent;
         [SerializeField] CampaignData data;
+        [SerializeField] GameObject entryPrefab;
 
         CampaignSelectionEntry selectedEntry;
         [SerializeField] private TutorialCollection tutorialCollection;

@@ -15,6 +15,8 @@ namespace Assets.Scripts.UI.Metagame.EntitySelectionMenu
         [Tooltip("If the user starts dragging away from 'Target Direction', the dragging will be instead sent to the parent scroll rect. This allows the user to still scroll on draggable objects.")]
         [SerializeField]
         private float dragProxyDot;
+        [SerializeField]
+        private Vector2 dragProxyDirection;
         
         [Space(20), Tooltip("If true, this card will indicate when its entity is in the player's current deck, and prevent them from dragging it.")]
         [SerializeField]
@@ -32,6 +34,8 @@ namespace Assets.Scripts.UI.Metagame.EntitySelectionMenu
         [Space(20)]
         [SerializeField]
         private float localScale = 1;
+        [SerializeField]
+        private GameObject prefab;
 
         public EntitySelectionEntry Deploy(Entity entity, Transform parent)
         {

@@ -15,6 +15,8 @@ namespace Assets.Scripts.UI.Metagame.EntitySelectionMenu
         [SerializeField] private EntityDecks decks;
         [SerializeField] private EntitySelection selection;
         [SerializeField] private Transform swapPreviewParent;
+        [SerializeField] private GameObject swapPreviewPrefab;
+        [SerializeField] private GameObject display;
         private bool swapping;
         private System.Action<int> onFinish;
         private EntitySelectionEntry swapPreview;

@@ -34,6 +34,8 @@ namespace Assets.Scripts.UI.Metagame.Menus
     public Image Icon => icon;
     private Transform iconTf;
     private Vector3 iconInitialLocalScale;
+    private Vector3 targetPos;
+    private Vector3 targetScale;
 
     public event UnityAction OnPress
     {

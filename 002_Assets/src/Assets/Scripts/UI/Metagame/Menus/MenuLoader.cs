@@ -5,6 +5,7 @@ using Assets.Scripts.Battles;
 using Assets.Scripts.Tutorial.MetaGameTutorial;
 using Assets.Scripts.UI.Popup;
 using Assets.Scripts.Utilities.Extensions;
+using Assets.Scripts.Utilities.Properties;
 using DG.Tweening;
 using RalneVia;
 using RalneVia.SingletonSystem;
@@ -24,10 +25,19 @@ namespace Assets.Scripts.UI.Metagame.Menus
     [SerializeField] private float slideSpeed;
     [SerializeField] private MetaGameTutorialId rosterButtonId;
     [SerializeField] private MetaGameTutorialId battleButtonId;
+    [SerializeField] private Reorderable_GameObject menuPrefabs;
+    [SerializeField] private GameObject buttonPrefab;
+    [SerializeField] private GameObject initialMenu;
+    [SerializeField] private GameObject rosterCanvasObject;
+    [SerializeField] private GameObject battleCanvasObject;
+    [SerializeField] private GameObject rosterScreenTutorialListener;
+    [SerializeField] private GameObject battleScreenTutorialListener;
 
     public Action OnChangeTab;
 
     private Dictionary<Menu, int> orderMap = new Dictionary<Menu, int>();
+    private Dictionary<GameObject, Menu> menus;
+    private KeyValuePair<GameObject, Menu> currentMenu;
 
     public KeyValuePair<GameObject, Menu> CurrentMenu => currentMenu;
 

@@ -6,6 +6,7 @@ using UnityEngine;
 namespace Assets.Scripts.UI.Metagame.PlayerProfile {
     public partial class PlayerDeckDisplay : PlayerDependency {
         [SerializeField] private Transform deckGrid = null;
+        [SerializeField] private GameObject cardPrefab = null;
 
         protected override void Setup(PlayerProfileData player) {
             base.Setup(player);

@@ -2,6 +2,8 @@ using UnityEngine;
 
 namespace Assets.Scripts.UI.Metagame.PlayerProfile {
     public partial class PlayerHideOnAwakeMissingDisplay : PlayerDependency {
+        [SerializeField] private GameObject[] toHide = null;
+
         void OnEnable() {
             foreach(GameObject target in toHide) {
                 target.SetActive(false);

@@ -27,6 +27,9 @@ namespace Assets.Scripts.UI.Metagame.EntitySelectionMenu.Dragging
         private Transform shadow;
 
         [SerializeField]
+        private GameObject cardPrefab;
+
+        [SerializeField]
         private float shadowDistance = 50;
 
         private EntitySelectionEntry card;

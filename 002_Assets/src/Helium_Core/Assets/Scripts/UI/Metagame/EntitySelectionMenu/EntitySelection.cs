@@ -24,6 +24,8 @@ namespace Assets.Scripts.UI.Metagame.EntitySelectionMenu {
 		[SerializeField] private Transform foundContent;
 		[SerializeField] private Transform notFoundContent;
 		[SerializeField] private Transform lockedContent;
+		[SerializeField] private GameObject notFoundContentDivider;
+		[SerializeField] private Transform lockedContentDivider;
 		[SerializeField] private Stat minimumShipReqStat;
 		[SerializeField] private LocalizedTextSetter sortButtonText;
 		[SerializeField] private SortTypeEntry[] sortTypeEntries;

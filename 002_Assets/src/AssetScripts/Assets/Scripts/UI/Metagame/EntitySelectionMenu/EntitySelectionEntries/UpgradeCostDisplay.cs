@@ -42,9 +42,11 @@ namespace Assets.Scripts.UI.Metagame.EntitySelectionMenu.EntitySelectionEntries 
         [SerializeField] private ContentId notEnoughCardsSingularId;
         [SerializeField] private TextTooltipTemplate tooltipTemplate;
         [SerializeField] private EntityButtonState canAfford;
+        [SerializeField] private GameObject notEnoughCardsTooltipHitzone;
+        [SerializeField] private GameObject maxLevelIndicator;
         private DInt level = null;
-        private StatsWrapper costs = null;
-        private StatsWrapper cardCosts = null;
+        private StatsWrapper costs;
+        private StatsWrapper cardCosts;
         private int updateCallback;
         private int currentCost;
         private int currentCardCost;

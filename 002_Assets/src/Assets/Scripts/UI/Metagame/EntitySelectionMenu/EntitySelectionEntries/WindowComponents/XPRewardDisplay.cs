@@ -14,6 +14,7 @@ namespace Assets.Scripts.UI.Metagame.EntitySelectionMenu.EntitySelectionEntries.
     [SerializeField] private LocalizedTextSetter xpRewardText;
     [SerializeField] private PlaceholderId xpRewardId;
     [SerializeField] private RelativeLevel relativeLevel;
+    [SerializeField] private GameObject xpParent;
     
     protected override void Setup(EntitySelectionEntry entry)
     {

@@ -12,6 +12,7 @@ namespace Assets.Scripts.UI.Metagame.EntitySelectionMenu.EntitySelectionEntries
 		//Set in editor
 		[SerializeField] private LocalizedTextSetter cost;
 		[SerializeField] private Stat costStat;
+		[SerializeField] private GameObject costContainer;
 		[ComponentRef] private EntitySelectionEntry entry;
 
 		protected override void Awake()

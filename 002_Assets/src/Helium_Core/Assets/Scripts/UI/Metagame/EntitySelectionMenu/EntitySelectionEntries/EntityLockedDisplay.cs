@@ -1,12 +1,15 @@
 using Assets.Scripts.Battles.Entities.Data;
 using HeliumMetagame.DataModels;
 using RalneVia;
+using UnityEngine;
 
 namespace Assets.Scripts.UI.Metagame.EntitySelectionMenu.EntitySelectionEntries
 {
 	public partial class EntityLockedDisplay : DJBehaviour
 	{
 		[ComponentRef] private EntitySelectionEntry entry;
+		[SerializeField] private GameObject lockedDisplay;
+		[SerializeField] private GameObject energyIcon;
 
 		private Entity previous;
 

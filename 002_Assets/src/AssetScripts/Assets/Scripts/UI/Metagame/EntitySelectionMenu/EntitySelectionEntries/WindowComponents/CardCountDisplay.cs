@@ -15,6 +15,7 @@ namespace Assets.Scripts.UI.Metagame.EntitySelectionMenu.EntitySelectionEntries.
         [FormerlySerializedAs("cardCountBar")] [SerializeField] private Image _cardCountBar;
         [SerializeField] private Image _cardCountBarFillOverride;
         [SerializeField] private Image arrow;
+        [SerializeField] private GameObject display;
 
         [SerializeField] private Stat updateCardCost;
 
