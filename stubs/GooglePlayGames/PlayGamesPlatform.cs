@@ -17,6 +17,7 @@ namespace GooglePlayGames
 		public ILocalUser localUser { get { return user; } }
 		public string GetServerAuthCode() { return ""; }
 		public string GetUserId() { return ""; }
+		public string GetUserDisplayName() { return ""; }
 	}
 }
 

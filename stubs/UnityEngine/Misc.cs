@@ -149,3 +149,24 @@ namespace UnityEngine.Analytics
 		public static AnalyticsResult FlushEvents() { return AnalyticsResult.Ok; }
 	}
 }
+
+namespace UnityEngine
+{
+	/// <summary>Unity's legacy networking API, as far as the device's own address.</summary>
+	public static class Network
+	{
+		public static NetworkPlayer player { get { return new NetworkPlayer(); } }
+	}
+
+	public struct NetworkPlayer
+	{
+		public string ipAddress
+		{
+			get
+			{
+				System.Net.IPAddress address = System.Array.Find(System.Net.Dns.GetHostAddresses(System.Net.Dns.GetHostName()), a => a.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork);
+				return (address ?? System.Net.IPAddress.Loopback).ToString();
+			}
+		}
+	}
+}
