@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using Assets.Scripts.BootstrapGame;
 using PlayFab.Backend;
@@ -28,6 +29,7 @@ namespace Tests.Start
 			Application.persistentDataPath = Device;
 			Application.commandLine = args;
 			Debug.isDebugBuild = false;
+			CultureInfo.CurrentCulture = new CultureInfo("en-US");
 			string resources = Path.Combine(AppContext.BaseDirectory, "Resources");
 			if (!Resources.Folders.Contains(resources)) { Resources.Folders.Add(resources); }
 			Engine.Attach();

@@ -32,7 +32,7 @@ namespace Assets.Scripts.Utilities.Extensions
         }
 
         /// <summary>
-        /// The first item whose selected key equals the value; throws when there is none
+        /// The first item whose selected key equals the value, or the default when there is none
         /// </summary>
         public static T DJFirst<T, TKey>(this IEnumerable<T> list, Func<T, TKey> selector, TKey value)
         {
@@ -43,7 +43,7 @@ namespace Assets.Scripts.Utilities.Extensions
                     return item;
                 }
             }
-            throw new InvalidOperationException("No item with " + value);
+            return default(T);
         }
 
         /// <summary>
