@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using Assets.External.Localization.Scripts.Localization.Core;
 using Assets.Scripts.AssetBundles;
+using Assets.Scripts.Battles.Entities.Data;
 using Assets.Scripts.Audio;
 using Assets.Scripts.Metagame;
 using Assets.Scripts.Metagame.Authentication;
@@ -49,6 +50,7 @@ namespace Tests.Start
 			Assert.Equal(login.PlayfabID, StoredAccount()["PlayFabId"].ToString());
 			Assert.NotNull(ClientPlayerLoader.Player);
 			Assert.Equal(ClientPlayerLoader.Player, Singletons.Get<MetagameSystem>().Player);
+			Assert.NotEmpty(Singletons.Get<EntityDB>().PlayerEntities[login.PlayfabID]);
 			Assert.True(Singletons.Get<AssetManager>().SuccessfullyDoneLoading);
 			Assert.Equal("Metagame", SceneManager.GetActiveScene().name);
 			Assert.Equal("Done!", Client.Find<TextMeshProUGUI>("Canvas/LoadingScreen/Description").text);
