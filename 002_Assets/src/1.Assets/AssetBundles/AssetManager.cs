@@ -490,7 +490,7 @@ namespace Assets.Scripts.AssetBundles
             }
             else
             {
-                AssetBundleError(RalneVia.Utils.ArrayExtensions.StringSeparate(failedAssets, ", "));
+                AssetBundleError(ArrayExtensions.StringSeparate(failedAssets, ", "));
             }
             ABLog("Unloading AB Manifest and associated bundle");
             mainBundle.Unload(true);
@@ -500,7 +500,7 @@ namespace Assets.Scripts.AssetBundles
         {
             if (failedAssets.Count > 0)
             {
-                AssetBundleError(RalneVia.Utils.ArrayExtensions.StringSeparate(failedAssets, ", "));
+                AssetBundleError(ArrayExtensions.StringSeparate(failedAssets, ", "));
             }
         }
 
