@@ -22,6 +22,17 @@ namespace Tests.Common
 
 		static Target NewTarget() { return new GameObject("target").AddComponent<Target>(); }
 
+		public class Service : DJBehaviour, RalneVia.SingletonSystem.Singleton
+		{
+			protected override void Awake() { base.Awake(); Singletons.Register(this); }
+		}
+
+		public class Client : DJBehaviour
+		{
+			[RalneVia.SingletonRef] public Service service;
+			[RalneVia.ComponentRef] public Target target;
+		}
+
 		static void Wire(SerializableEventBase evt, SerializableDelegate del)
 		{
 			// What Unity's serializer does with the subscribers picked in the inspector.
@@ -43,6 +54,33 @@ namespace Tests.Common
 			finally { Console.SetOut(old); }
 			Assert.Contains("WARN DJLog - 3 gold left", output.ToString());
 			Assert.Contains("INFO Shop - opened % crate", output.ToString());
+		}
+
+		[Fact]
+		public void C2_references_are_filled_on_Awake_and_singleton_ones_once_the_singleton_registers()
+		{
+			RalneVia.SingletonSystem.Singletons.ExternalMainInstance.Clear();
+			var go = new GameObject("client");
+			Target target = go.AddComponent<Target>();
+			Client client = go.AddComponent<Client>();
+			Assert.Equal(target, client.target);
+			Assert.Null(client.service);
+
+			Service service = new GameObject("service").AddComponent<Service>();
+
+			Assert.Equal(service, client.service);
+			Assert.Equal(service, RalneVia.SingletonSystem.Singletons.ExternalMainInstance.Get<Service>());
+		}
+
+		[Fact]
+		public void C3_OneTimeEvent_calls_late_subscribers_at_once_and_each_subscriber_once()
+		{
+			var ready = new RalneVia.Utils.OneTimeEvent<int>();
+			var got = new System.Collections.Generic.List<int>();
+			ready.Event += got.Add;
+			ready.Fire(3);
+			ready.Event += got.Add;
+			Assert.Equal(new[] { 3, 3 }, got);
 		}
 
 		[Fact]
