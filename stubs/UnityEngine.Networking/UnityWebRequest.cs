@@ -129,11 +129,15 @@ namespace UnityEngine.Networking
 			if (timeout > 0) { cancel.CancelAfter(TimeSpan.FromSeconds(timeout)); }
 			SynchronizationContext context = SynchronizationContext.Current;
 			CancellationToken token = cancel.Token;
-			Task.Run(() => Fetch(token)).ContinueWith(t =>
+			Action<Result> deliver = r =>
 			{
-				if (context != null) { context.Post(_ => Finish(t.Result), null); }
-				else { Finish(t.Result); }
-			});
+				if (context != null) { context.Post(_ => Finish(r), null); }
+				else { Finish(r); }
+			};
+			// A local file is read at once and, like any answer, arrives in the next frame; the network is waited for in the background.
+			Task<Result> fetch = LocalPath(url) != null ? Fetch(token) : Task.Run(() => Fetch(token));
+			if (fetch.IsCompleted) { deliver(fetch.Result); }
+			else { fetch.ContinueWith(t => deliver(t.Result)); }
 			return operation;
 		}
 
@@ -186,7 +190,7 @@ namespace UnityEngine.Networking
 				if (local != null)
 				{
 					if (bundle != null && (File.Exists(local) || Directory.Exists(local))) { r.BundlePath = local; }
-					else { r.Data = await File.ReadAllBytesAsync(local, token); }
+					else { r.Data = File.ReadAllBytes(local); }
 					r.Code = 200;
 					return r;
 				}
