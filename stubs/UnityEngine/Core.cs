@@ -21,6 +21,8 @@ namespace UnityEngine
 		public static float smoothDeltaTime { get { return deltaTime; } }
 		internal static float levelLoadTime;
 
+		internal static void Skip(float seconds) { time += seconds; unscaledTime += seconds; }
+
 		/// <summary>Each frame lasts 1/targetFrameRate seconds of game time (1/60 when unset), whatever the wall clock does.</summary>
 		internal static void Advance()
 		{

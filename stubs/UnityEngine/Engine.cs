@@ -121,6 +121,14 @@ namespace UnityEngine
 			foreach (MonoBehaviour m in LiveBehaviours().OfType<MonoBehaviour>()) { Message(m, message, argument); }
 		}
 
+		/// <summary>The device sends the app to the background for the given seconds of its clock, then brings it back.</summary>
+		public static void Pause(float seconds)
+		{
+			SendApplicationMessage("OnApplicationPause", true);
+			Time.Skip(seconds);
+			SendApplicationMessage("OnApplicationPause", false);
+		}
+
 		static IEnumerable<Behaviour> LiveBehaviours()
 		{
 			foreach (GameObject go in GameObject.All.ToArray())

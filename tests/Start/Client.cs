@@ -5,6 +5,7 @@ using Assets.Scripts.BootstrapGame;
 using PlayFab.Backend;
 using RalneVia.SingletonSystem;
 using UnityEngine;
+using UnityEngine.EventSystems;
 
 namespace Tests.Start
 {
@@ -47,6 +48,16 @@ namespace Tests.Start
 				Engine.Frame();
 			}
 			return condition();
+		}
+
+		/// <summary>The player's tap on a control: pointer down, up and click on the object's own handlers, as the event system sends them.</summary>
+		public static void Tap(Component target)
+		{
+			var data = new PointerEventData(EventSystem.current) { position = target.transform.position };
+			foreach (var h in target.GetComponents<IPointerDownHandler>()) { h.OnPointerDown(data); }
+			foreach (var h in target.GetComponents<IPointerUpHandler>()) { h.OnPointerUp(data); }
+			foreach (var h in target.GetComponents<IPointerClickHandler>()) { h.OnPointerClick(data); }
+			Engine.Frame();
 		}
 
 		public static T Find<T>(string name) where T : Component

@@ -7,6 +7,7 @@ using Assets.Scripts.Battles.Entities.Data;
 using Assets.Scripts.Audio;
 using Assets.Scripts.Metagame;
 using Assets.Scripts.Metagame.Authentication;
+using Assets.Scripts.Loading;
 using Assets.Scripts.Settings;
 using HeliumMetagame.Actions;
 using HeliumMetagame.Util;
@@ -131,6 +132,26 @@ namespace Tests.Start
 			Modal().GetComponent<InformationModalUI>()._Buttons[0].onClick.Invoke();
 
 			Assert.True(Client.RunUntil(InMetagame));
+		}
+
+		[Fact]
+		public void S1_a_restart_goes_back_through_MainLoading_to_the_metagame()
+		{
+			Client.NewDevice();
+			Client.Start("-asset_bundle_server", "file://" + Path.Combine(Client.Device, "nothing-here") + "/");
+			Assert.True(Client.RunUntil(() => Modal() != null, 6000));
+
+			Client.Tap(Modal().GetComponent<InformationModalUI>()._Buttons[0]);
+
+			Assert.True(Client.RunUntil(InMetagame), "the restart never reached the metagame");
+			Assert.Equal(GameRestartManager.RestartCause.GameError, Singletons.Get<GameRestartManager>().LastRestartCause);
+
+			// Back from a pause past the limit, the game restarts again and the metagame comes back.
+			Scene metagame = SceneManager.GetActiveScene();
+			Engine.Pause(601);
+			Assert.True(Client.RunUntil(() => SceneManager.GetActiveScene() != metagame && SceneManager.GetActiveScene().name == "Metagame"));
+			Assert.Equal(GameRestartManager.RestartCause.SessionTimeout, Singletons.Get<GameRestartManager>().LastRestartCause);
+			Assert.True(InMetagame());
 		}
 
 		[Fact]
