@@ -39,6 +39,15 @@ namespace Tests.Start
 			Engine.RunInitializers(RuntimeInitializeLoadType.AfterSceneLoad);
 		}
 
+		/// <summary>Starts the client and runs it into the metagame.</summary>
+		public static void StartIntoMetagame(params string[] args)
+		{
+			Start(args);
+			Xunit.Assert.True(RunUntil(() => Singletons.ExternalMainInstance.IsRegistered<Assets.Scripts.Metagame.MetagameSystem>()
+				&& UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Metagame"), "the client never reached the metagame");
+			Engine.Frame();
+		}
+
 		/// <summary>Runs frames until the condition holds; false if it never did.</summary>
 		public static bool RunUntil(Func<bool> condition, int frames = 3000)
 		{
