@@ -46,6 +46,7 @@ namespace UnityEngine
 		{
 			Attach();
 			Time.Advance();
+			Input.BeginFrame();
 			Action posted;
 			int count = context.Posted.Count;
 			while (count-- > 0 && context.Posted.TryDequeue(out posted)) { Run(posted); }

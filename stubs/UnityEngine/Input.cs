@@ -1,5 +1,6 @@
-// Stand-in for the Unity engine's input (Input, Touch, TouchPhase, KeyCode): there is no input device, so nothing is ever pressed
-// or touched; the pointer stays where it was put (the screen's origin unless a host or test moves it).
+// Stand-in for the Unity engine's input (Input, Touch, TouchPhase, KeyCode): there is no input device; the pointer stays where it
+// was put (the screen's origin unless a host or test moves it) and a mouse button is held only while the host or a test holds it
+// with SetMouseButton, which the next frame sees; nothing is touched and no key is pressed.
 using System;
 
 namespace UnityEngine
@@ -30,9 +31,13 @@ namespace UnityEngine
 		public static bool anyKeyDown { get { return false; } }
 		public static string inputString { get { return ""; } }
 		public static Vector3 acceleration { get { return Vector3.zero; } }
-		public static bool GetMouseButton(int button) { return false; }
-		public static bool GetMouseButtonDown(int button) { return false; }
-		public static bool GetMouseButtonUp(int button) { return false; }
+		static readonly bool[] device = new bool[3], held = new bool[3], wasHeld = new bool[3];
+		/// <summary>The device's button: pressed or released from the next frame on. Not part of Unity's API.</summary>
+		public static void SetMouseButton(int button, bool down) { device[button] = down; }
+		internal static void BeginFrame() { for (int i = 0; i < held.Length; i++) { wasHeld[i] = held[i]; held[i] = device[i]; } }
+		public static bool GetMouseButton(int button) { return held[button]; }
+		public static bool GetMouseButtonDown(int button) { return held[button] && !wasHeld[button]; }
+		public static bool GetMouseButtonUp(int button) { return !held[button] && wasHeld[button]; }
 		public static bool GetKey(KeyCode key) { return false; }
 		public static bool GetKey(string name) { return false; }
 		public static bool GetKeyDown(KeyCode key) { return false; }

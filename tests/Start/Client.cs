@@ -69,6 +69,15 @@ namespace Tests.Start
 			Engine.Frame();
 		}
 
+		/// <summary>A press and release of the mouse button, a frame each, where the pointer is: what scripts reading Input see as a tap.</summary>
+		public static void Click()
+		{
+			Input.SetMouseButton(0, true);
+			Engine.Frame();
+			Input.SetMouseButton(0, false);
+			Engine.Frame();
+		}
+
 		public static T Find<T>(string name) where T : Component
 		{
 			GameObject go = GameObject.Find(name);

@@ -20,6 +20,12 @@ namespace Assets.Scripts.BootstrapGame
             yield break;
         }
 
+        /// <summary>The information modal's configurations that this menu's flows show.</summary>
+        private static IEnumerable<string> HomeModals()
+        {
+            yield break;
+        }
+
         private static void HomeScene(Transform canvas)
         {
         }

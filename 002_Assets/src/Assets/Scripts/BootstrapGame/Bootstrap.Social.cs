@@ -19,6 +19,12 @@ namespace Assets.Scripts.BootstrapGame
             yield break;
         }
 
+        /// <summary>The information modal's configurations that this menu's flows show.</summary>
+        private static IEnumerable<string> SocialModals()
+        {
+            yield break;
+        }
+
         private static void SocialScene(Transform canvas)
         {
         }
