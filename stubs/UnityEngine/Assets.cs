@@ -177,6 +177,16 @@ namespace UnityEngine
 				}
 				return members;
 			}
+			/// <summary>Unity writes only arrays and List&lt;T&gt; as lists: the game's own serializable classes go by their fields, collections or not.</summary>
+			protected override JsonContract CreateContract(Type objectType)
+			{
+				if (typeof(System.Collections.IEnumerable).IsAssignableFrom(objectType) && objectType.Assembly != typeof(object).Assembly
+					&& objectType.IsDefined(typeof(SerializableAttribute), false))
+				{
+					return CreateObjectContract(objectType);
+				}
+				return base.CreateContract(objectType);
+			}
 			protected override JsonProperty CreateProperty(System.Reflection.MemberInfo member, MemberSerialization memberSerialization)
 			{
 				JsonProperty p = base.CreateProperty(member, memberSerialization);
