@@ -182,7 +182,20 @@ namespace UnityEngine
 		static bool IsSerialized(FieldInfo f)
 		{
 			if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute))) { return false; }
-			return f.IsPublic || f.IsDefined(typeof(SerializeField)) || f.DeclaringType.Namespace?.StartsWith("UnityEngine") == true;
+			if (f.DeclaringType.Namespace?.StartsWith("UnityEngine") == true) { return true; }
+			return (f.IsPublic || f.IsDefined(typeof(SerializeField))) && IsSerializableType(f.FieldType);
+		}
+
+		/// <summary>
+		/// The types Unity serializes: its objects, strings, primitives, enums and structs, arrays and lists of them, and the [Serializable]
+		/// classes of the game. A field of another type (a plain class, a dictionary, a delegate) keeps the value its copy was made with.
+		/// </summary>
+		static bool IsSerializableType(Type t)
+		{
+			if (t.IsArray) { return IsSerializableType(t.GetElementType()); }
+			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) { return IsSerializableType(t.GetGenericArguments()[0]); }
+			if (t.IsValueType || t == typeof(string) || typeof(Object).IsAssignableFrom(t)) { return true; }
+			return t.IsDefined(typeof(SerializableAttribute), false) && t.Assembly != typeof(object).Assembly && !typeof(Delegate).IsAssignableFrom(t);
 		}
 
 		static object CopyValue(object value, Dictionary<object, object> map)
