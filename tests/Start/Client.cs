@@ -26,6 +26,8 @@ namespace Tests.Start
 			Engine.Shutdown();
 			Singletons.ExternalMainInstance.Clear();
 			PlayFabBackend.Reset();
+			// A start is a new player process: the entity ids that EntityDB keeps statically are loaded again with the other assets.
+			typeof(Assets.Scripts.Battles.Entities.Data.EntityDB).GetProperty("IDs").SetValue(null, null);
 			PlayFabBackend.AccountsPath = Path.Combine(Device, "accounts.json");
 			Application.persistentDataPath = Device;
 			Application.commandLine = args;

@@ -1,0 +1,90 @@
+using System.Linq;
+using Assets.Scripts.Metagame;
+using Assets.Scripts.UI.DragDrop;
+using Assets.Scripts.UI.Metagame.EntitySelectionMenu;
+using Assets.Scripts.UI.Metagame.EntitySelectionMenu.EntitySelectionEntries;
+using Assets.Scripts.UI.Metagame.Menus;
+using RalneVia.SingletonSystem;
+using Tests.Start;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests.Screens
+{
+	public class RosterTests
+	{
+		static Singletons Singletons { get { return Singletons.ExternalMainInstance; } }
+
+		static string Text(Component c, string path) { return c.transform.Find(path).GetComponent<TextMeshProUGUI>().text; }
+
+		static GameObject Roster() { return GameObject.Find("MetagameCanvas/MenuParent/RosterMenu(Clone)"); }
+
+		/// <summary>Taps the roster's button in the navigation bar and waits for the collection to be laid out.</summary>
+		static void OpenRoster()
+		{
+			Client.Tap(GameObject.Find("MetagameCanvas/NavigationBar").GetComponentsInChildren<MenuButton>()[1].GetComponentInChildren<Button>());
+			Assert.True(Client.RunUntil(() => Roster() != null && Roster().GetComponentsInChildren<EntitySelectionEntry>().Length > 4), "the roster never opened");
+		}
+
+		/// <summary>The collection's card of an entity, or the deck slot at a position.</summary>
+		static EntitySelectionEntry Card(string id) { return Roster().transform.Find("Collection").GetComponentsInChildren<EntitySelectionEntry>(true).Single(e => e.Data.ID == id); }
+		static EntitySelectionEntry Slot(int position) { return Roster().transform.Find("Deck/Slots").GetComponentsInChildren<EntitySelectionEntry>()[position]; }
+
+		static string[] Section(string name) { return Roster().transform.Find("Collection/Content/Selection/" + name).GetComponentsInChildren<EntitySelectionEntry>().Select(e => e.Data.ID).ToArray(); }
+
+		[Fact]
+		public void U3_the_roster_shows_the_found_and_not_found_cards_sorted_by_cost_name_or_rarity_with_their_views_and_quick_stats()
+		{
+			Client.NewDevice();
+			Client.StartIntoMetagame();
+			OpenRoster();
+			var roster = Roster();
+
+			// The deck's cards (basic turret, machine gun, miner) are left out of the collection; the ship is hidden from it.
+			Assert.Equal(new[] { "laser-turret-building" }, Section("Found"));
+			Assert.Equal(new[] { "shield-building", "healing-building", "portal-building" }, Section("NotFound"));
+			Assert.Empty(Section("Locked"));
+			Assert.False(roster.transform.Find("Collection/Content/Selection/LockedDivider").gameObject.activeSelf);
+			Assert.Equal("Units found: 4/7", Text(roster.transform, "UnitsFound"));
+
+			var laser = Card("laser-turret-building");
+			Assert.Equal("Level 1", Text(laser, "Level"));
+			Assert.Equal("4", Text(laser, "Energy/Cost"));
+			Assert.Equal("0/2", Text(laser, "Count/Text"));
+			Assert.False(laser.transform.Find("Locked").gameObject.activeSelf);
+			var portal = Card("portal-building");
+			Assert.True(portal.transform.Find("Locked").gameObject.activeSelf);
+			Assert.False(portal.transform.Find("Count").gameObject.activeSelf);
+
+			// The sort button cycles cost, name and rarity.
+			var sort = roster.transform.Find("SortButton").GetComponent<Button>();
+			Assert.Equal("Sort: Cost", Text(sort, "Label"));
+			Client.Tap(sort);
+			Assert.Equal("Sort: Name", Text(sort, "Label"));
+			Assert.Equal(new[] { "healing-building", "portal-building", "shield-building" }, Section("NotFound"));
+			Client.Tap(sort);
+			Assert.Equal("Sort: Rarity", Text(sort, "Label"));
+			Assert.Equal(new[] { "shield-building", "healing-building", "portal-building" }, Section("NotFound"));
+
+			// A long press shows the card's quick stats until it is released.
+			var tooltip = GameObject.Find("MetagameCanvas/Tooltip/Bubble/QuickStatsTooltip");
+			var data = new PointerEventData(EventSystem.current) { position = laser.transform.position };
+			foreach (var h in laser.GetComponents<IPointerDownHandler>()) { h.OnPointerDown(data); }
+			Assert.True(Client.RunUntil(() => tooltip.activeSelf, 60), "no quick stats on a long press");
+			Assert.Equal("26", Text(tooltip.transform, "Stat1"));
+			Assert.Equal("390", Text(tooltip.transform, "Stat2"));
+			Assert.False(laser.GetComponent<Button>().interactable);
+			Client.Tap(laser);
+			Assert.True(Client.RunUntil(() => !tooltip.activeSelf, 60), "the quick stats stayed after the release");
+			Assert.True(laser.GetComponent<Button>().interactable);
+
+			// Scrolled to its end, the collection's label names the cards still to be found.
+			roster.transform.Find("Collection").GetComponent<ScrollRect>().horizontalNormalizedPosition = 1f;
+			Engine.Frame();
+			Assert.Equal("To be found", Text(roster.transform, "CollectionLabel"));
+		}
+	}
+}
