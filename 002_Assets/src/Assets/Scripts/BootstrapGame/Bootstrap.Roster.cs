@@ -122,6 +122,7 @@ namespace Assets.Scripts.BootstrapGame
             }
 
             Add<EntityInDeckMarker>(card, "entry", entry, "inDeckColor", Color.grey, "normalColor", Color.white, "image", icon).enabled = false;
+            Add<CanvasGroup>(card);
             Button button = Add<Button>(card);
             Add<DragHandler>(card);
             var longPress = Add<LongPressHandler>(card);
