@@ -1,4 +1,7 @@
+using System.IO;
 using System.Linq;
+using Newtonsoft.Json.Linq;
+using PlayFab.Backend;
 using Assets.Scripts.Metagame;
 using Assets.Scripts.UI.DragDrop;
 using Assets.Scripts.UI.Metagame.EntitySelectionMenu;
@@ -34,6 +37,42 @@ namespace Tests.Screens
 		static EntitySelectionEntry Slot(int position) { return Roster().transform.Find("Deck/Slots").GetComponentsInChildren<EntitySelectionEntry>()[position]; }
 
 		static string[] Section(string name) { return Roster().transform.Find("Collection/Content/Selection/" + name).GetComponentsInChildren<EntitySelectionEntry>().Select(e => e.Data.ID).ToArray(); }
+
+		static string[] Slots() { return Roster().transform.Find("Deck/Slots").GetComponentsInChildren<EntitySelectionEntry>().Select(e => e.Data?.ID).ToArray(); }
+
+		/// <summary>Places the deck slots in a row above the collection's sections, as the menu's layout groups do.</summary>
+		static void LayOut()
+		{
+			var rows = new[] { "Deck/Slots", "Collection/Content/Selection/Found", "Collection/Content/Selection/NotFound" };
+			for (int row = 0; row < rows.Length; row++)
+			{
+				int i = 0;
+				foreach (Transform card in Roster().transform.Find(rows[row])) { card.position = new Vector3(200 * i++, 300 - 300 * row, 0); }
+			}
+		}
+
+		/// <summary>The player drags a card onto another: pointer down, a first move upwards, then the drag to the other card and the release there.</summary>
+		static void Drag(EntitySelectionEntry card, EntitySelectionEntry onto)
+		{
+			var handler = card.GetComponent<DragHandler>();
+			var data = new PointerEventData(EventSystem.current) { position = card.transform.position, pointerDrag = card.gameObject };
+			handler.OnPointerDown(data);
+			data.position += new Vector2(0, 10);
+			handler.OnBeginDrag(data);
+			data.position = (Vector2)onto.transform.position + new Vector2(0, 10);
+			handler.OnDrag(data);
+			handler.OnEndDrag(data);
+			var view = Roster().transform.Find("DragView").gameObject;
+			Assert.True(Client.RunUntil(() => !view.activeSelf, 120), "the drag view never let the card go");
+		}
+
+		static JObject StoredAccount() { return (JObject)JObject.Parse(File.ReadAllText(PlayFabBackend.AccountsPath))["Accounts"][0]; }
+
+		static string[] StoredDeck(int deck)
+		{
+			var data = JObject.Parse((string)StoredAccount()["ReadOnlyData"]["Decks"]["Value"]);
+			return data["list"][deck]["Entities"]["list"].Select(s => (string)s["value"]).ToArray();
+		}
 
 		[Fact]
 		public void U3_the_roster_shows_the_found_and_not_found_cards_sorted_by_cost_name_or_rarity_with_their_views_and_quick_stats()
@@ -85,6 +124,44 @@ namespace Tests.Screens
 			roster.transform.Find("Collection").GetComponent<ScrollRect>().horizontalNormalizedPosition = 1f;
 			Engine.Frame();
 			Assert.Equal("To be found", Text(roster.transform, "CollectionLabel"));
+		}
+	
+		[Fact]
+		public void U4_the_deck_toggles_choose_the_deck_and_drags_add_replace_move_and_swap_its_cards_until_the_stored_player_has_them()
+		{
+			Client.NewDevice();
+			Client.StartIntoMetagame();
+			OpenRoster();
+			var player = Singletons.Get<MetagameSystem>().Player;
+			var decks = Singletons.Get<PlayerEntityDecks>();
+
+			Client.Tap(Roster().transform.Find("DeckSelector/Deck 2 Toggle").GetComponent<Toggle>());
+			Assert.Equal(1, player.UserReadOnlyData.SelectedDeck.Value.Value);
+			Assert.Equal(new[] { "basic-turret-building", "laser-turret-building", null, null }, Slots());
+			Assert.Equal(new[] { "machine-gun-turret-building", "miner-building" }, Section("Found").OrderBy(id => id));
+			Client.Tap(Roster().transform.Find("DeckSelector/Deck 1 Toggle").GetComponent<Toggle>());
+			Assert.Equal(0, player.UserReadOnlyData.SelectedDeck.Value.Value);
+			Assert.Equal(new[] { "basic-turret-building", "machine-gun-turret-building", "miner-building", null }, Slots());
+
+			LayOut();
+			Drag(Card("laser-turret-building"), Slot(0));
+			Assert.Equal(new[] { "laser-turret-building", "machine-gun-turret-building", "miner-building", null }, Slots());
+			Assert.Equal(new[] { "basic-turret-building" }, Section("Found"));
+			Drag(Slot(0), Slot(3));
+			Assert.Equal(new[] { null, "machine-gun-turret-building", "miner-building", "laser-turret-building" }, Slots());
+			Drag(Slot(1), Slot(2));
+			Assert.Equal(new[] { null, "miner-building", "machine-gun-turret-building", "laser-turret-building" }, Slots());
+			Drag(Card("basic-turret-building"), Slot(0));
+			Assert.Equal(new[] { "basic-turret-building", "miner-building", "machine-gun-turret-building", "laser-turret-building" }, Slots());
+			Assert.Empty(Section("Found"));
+			Assert.Contains("laser-turret-building", decks.ClientDeck.Keys);
+
+			// A card not found yet is not taken by the deck: it goes back to the collection.
+			Drag(Card("shield-building"), Slot(0));
+			Assert.Equal("basic-turret-building", Slots()[0]);
+
+			Assert.True(Client.RunUntil(() => StoredDeck(0).SequenceEqual(Slots()), 600), "the deck never reached the stored player");
+			Assert.Equal(0, (int)JObject.Parse((string)StoredAccount()["ReadOnlyData"]["SelectedDeck"]["Value"])["value"]);
 		}
 	}
 }

@@ -44,7 +44,7 @@ namespace Assets.Scripts.UI.Metagame.EntitySelectionMenu.Dragging
             }
             
             //Entities without player data can't be added
-            if (entry.Data.PlayerData == null)
+            if ((entry.DeckEntry ? entity : entry.Data).PlayerData == null)
                 return false;
             
             return true;
