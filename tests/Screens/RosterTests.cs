@@ -160,6 +160,19 @@ namespace Tests.Screens
 			Drag(Card("shield-building"), Slot(0));
 			Assert.Equal("basic-turret-building", Slots()[0]);
 
+			// A sideways drag on a collection card scrolls the collection instead.
+			var shield = Card("shield-building");
+			var handler = shield.GetComponent<DragHandler>();
+			var data = new PointerEventData(EventSystem.current) { position = shield.transform.position, pointerDrag = shield.gameObject };
+			handler.OnPointerDown(data);
+			data.position += new Vector2(10, 0);
+			handler.OnBeginDrag(data);
+			data.delta = new Vector2(-100, 0);
+			handler.OnDrag(data);
+			handler.OnEndDrag(data);
+			Assert.Equal(-100, Roster().transform.Find("Collection/Content").GetComponent<RectTransform>().anchoredPosition.x);
+			Assert.False(Roster().transform.Find("DragView").gameObject.activeSelf);
+
 			Assert.True(Client.RunUntil(() => StoredDeck(0).SequenceEqual(Slots()), 600), "the deck never reached the stored player");
 			Assert.Equal(0, (int)JObject.Parse((string)StoredAccount()["ReadOnlyData"]["SelectedDeck"]["Value"])["value"]);
 		}

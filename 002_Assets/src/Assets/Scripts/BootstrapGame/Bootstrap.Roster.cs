@@ -69,9 +69,8 @@ namespace Assets.Scripts.BootstrapGame
             Add<DeckSelector>(selector, "selectorPrefab", toggle);
 
             GameObject collection = Make("Collection", root);
-            Add<ScrollRect>(collection);
             GameObject content = Make("Content", collection.transform), cards = Make("Selection", content.transform);
-            content.AddComponent<RectTransform>();
+            Add<ScrollRect>(collection, "content", content.AddComponent<RectTransform>());
             cards.AddComponent<RectTransform>();
             Transform found = Make("Found", cards.transform).transform, notFoundDivider = Make("NotFoundDivider", cards.transform).transform;
             Transform notFound = Make("NotFound", cards.transform).transform, lockedDivider = Make("LockedDivider", cards.transform).transform;
