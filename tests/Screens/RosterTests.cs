@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -65,6 +66,19 @@ namespace Tests.Screens
 			var view = Roster().transform.Find("DragView").gameObject;
 			Assert.True(Client.RunUntil(() => !view.activeSelf, 120), "the drag view never let the card go");
 		}
+
+		/// <summary>Changes the stored player in the PlayFab stand-in's accounts, as its backend's tools would, then starts the client again on it.</summary>
+		static void RestartWith(Action<JObject> change)
+		{
+			var accounts = JObject.Parse(File.ReadAllText(PlayFabBackend.AccountsPath));
+			change((JObject)accounts["Accounts"][0]);
+			File.WriteAllText(PlayFabBackend.AccountsPath, accounts.ToString());
+			Client.StartIntoMetagame();
+		}
+
+		static JObject Item(JObject account, string id) { return (JObject)account["Inventory"].Single(i => (string)i["ItemId"] == id); }
+
+		static GameObject Popup(string name) { return GameObject.Find("Canvas/Popups").GetComponentsInChildren<Assets.Scripts.UI.Popup.PopupRegistration>(true).FirstOrDefault(p => p.name == name + "(Clone)")?.gameObject; }
 
 		static JObject StoredAccount() { return (JObject)JObject.Parse(File.ReadAllText(PlayFabBackend.AccountsPath))["Accounts"][0]; }
 
@@ -175,6 +189,83 @@ namespace Tests.Screens
 
 			Assert.True(Client.RunUntil(() => StoredDeck(0).SequenceEqual(Slots()), 600), "the deck never reached the stored player");
 			Assert.Equal(0, (int)JObject.Parse((string)StoredAccount()["ReadOnlyData"]["SelectedDeck"]["Value"])["value"]);
+		}
+	
+		static Transform Window() { return Popup("UpgradeWindow").transform; }
+
+		static void OpenWindow(string id)
+		{
+			Client.Tap(Card(id).GetComponent<Button>());
+			Assert.True(Client.RunUntil(() => Popup("UpgradeWindow") != null && Popup("UpgradeWindow").activeSelf, 60), "the upgrade window never opened");
+			Engine.Frame();
+		}
+
+		[Fact]
+		public void U5_the_upgrade_window_shows_the_card_and_its_upgrade_button_spends_gold_and_copies_for_a_level_until_the_stored_player_has_it()
+		{
+			Client.NewDevice();
+			Client.StartIntoMetagame();
+			RestartWith(account => Item(account, "laser-turret-building")["RemainingUses"] = 3);
+			OpenRoster();
+			var player = Singletons.Get<MetagameSystem>().Player;
+			var laser = player.UserInventory.list.Single(i => i.ItemId == "laser-turret-building");
+			Assert.Equal("2/2", Text(Card("laser-turret-building"), "Count/Text"));
+
+			OpenWindow("laser-turret-building");
+			Assert.Equal("Laser Turret", Text(Window(), "Title"));
+			Assert.Equal("Level 1", Text(Window(), "Level"));
+			Assert.Equal("Rare", Text(Window(), "Rarity"));
+			Assert.Equal("A long beam that pierces through.", Text(Window(), "Description"));
+			Assert.Equal(new[] { "Damage 26 +3", "Health 390 +39", "Energy 4 " },
+				Window().Find("Stats").Cast<Transform>().Select(bar => Text(bar, "Name") + " " + Text(bar, "Value") + " " + Text(bar, "Upgrade")));
+			Assert.Equal("Upgrade time: 0h 1m 0s", Text(Window(), "WaitTime"));
+			Assert.Equal("+4 XP", Text(Window(), "Xp/Text"));
+			Assert.Equal("26 gold", Text(Window(), "Upgrade/Button/Cost"));
+
+			Client.Tap(Window().Find("Upgrade/Button").GetComponent<Button>());
+			Assert.True(Client.RunUntil(() => laser.CustomData.Level.Value == 2, 10), "the card was never upgraded");
+			Assert.Equal(474, player.SoftCurrency.Value);
+			Assert.Equal(1, laser.RemainingUses.Value);
+			Assert.Equal("Level 2", Text(Card("laser-turret-building"), "Level"));
+			Assert.Equal("65 gold", Text(Window(), "Upgrade/Button/Cost"));
+			Assert.True(Client.RunUntil(() => Popup("UpgradeInfo") != null && Popup("UpgradeInfo").activeSelf, 10), "no upgrade info");
+			Assert.Equal("Laser Turret upgraded!", Text(Popup("UpgradeInfo").transform, "Title"));
+
+			Assert.True(Client.RunUntil(() => (string)Item(StoredAccount(), "laser-turret-building")["CustomData"]["Level"] == "2", 600), "the upgrade never reached the stored player");
+			Assert.Equal(1, (int)Item(StoredAccount(), "laser-turret-building")["RemainingUses"]);
+			Assert.Equal(474, (int)StoredAccount()["VirtualCurrency"]["SO"]);
+		}
+
+		[Fact]
+		public void U5_without_enough_copies_the_window_tells_how_many_are_missing_and_without_enough_gold_it_does_not()
+		{
+			Client.NewDevice();
+			Client.StartIntoMetagame();
+			RestartWith(account => account["VirtualCurrency"]["SO"] = 20);
+			OpenRoster();
+			var player = Singletons.Get<MetagameSystem>().Player;
+
+			// The miner's upgrade costs 20 gold, which the player has, and 2 copies, which they lack.
+			Client.Tap(Slot(2).GetComponent<Button>());
+			Assert.True(Client.RunUntil(() => Popup("UpgradeWindow") != null && Popup("UpgradeWindow").activeSelf, 60), "the upgrade window never opened");
+			Engine.Frame();
+			var upgrade = Window().Find("Upgrade/Button").GetComponent<Button>();
+			Assert.False(upgrade.interactable);
+			Client.Tap(upgrade);
+			Client.Tap(Window().Find("Upgrade/NotEnoughCards").GetComponent<Button>());
+			var tooltip = GameObject.Find("MetagameCanvas/Tooltip/Bubble/TextTooltip");
+			Assert.True(Client.RunUntil(() => tooltip.activeSelf, 60), "no tooltip");
+			Engine.Frame();
+			Assert.Equal("You need 2 more cards", Text(tooltip.transform, "Text"));
+			Assert.Equal(1, player.UserInventory.list.Single(i => i.ItemId == "miner-building").CustomData.Level.Value);
+			Assert.Equal(20, player.SoftCurrency.Value);
+
+			// The laser's costs 26 gold: the funds checker refuses it, so the window does not point at the missing copies.
+			Client.Tap(Window().Find("Close").GetComponent<Button>());
+			Assert.True(Client.RunUntil(() => !Popup("UpgradeWindow").activeSelf, 60), "the upgrade window never closed");
+			OpenWindow("laser-turret-building");
+			Assert.False(Window().Find("Upgrade/NotEnoughCards").gameObject.activeSelf);
+			Assert.False(Window().Find("Upgrade/Button").GetComponent<Button>().interactable);
 		}
 	}
 }
