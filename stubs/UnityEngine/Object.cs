@@ -170,7 +170,7 @@ namespace UnityEngine
 		{
 			for (Type t = from.GetType(); t != null && t != typeof(Object) && t != typeof(object); t = t.BaseType)
 			{
-				if (t == typeof(Component) || t == typeof(Behaviour) || t == typeof(MonoBehaviour)) { continue; }
+				if (t == typeof(Component) || t == typeof(Behaviour) || t == typeof(MonoBehaviour) || t == typeof(Transform)) { continue; }
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
 					if (!IsSerialized(f)) { continue; }
