@@ -4,6 +4,7 @@ using System.Linq;
 using Newtonsoft.Json.Linq;
 using PlayFab.Backend;
 using Assets.Scripts.Metagame;
+using Assets.Scripts.Metagame.Experience;
 using Assets.Scripts.UI.DragDrop;
 using Assets.Scripts.UI.Metagame.EntitySelectionMenu;
 using Assets.Scripts.UI.Metagame.EntitySelectionMenu.EntitySelectionEntries;
@@ -266,6 +267,44 @@ namespace Tests.Screens
 			OpenWindow("laser-turret-building");
 			Assert.False(Window().Find("Upgrade/NotEnoughCards").gameObject.activeSelf);
 			Assert.False(Window().Find("Upgrade/Button").GetComponent<Button>().interactable);
+		}
+	
+		[Fact]
+		public void U6_an_upgrade_sends_its_xp_to_the_top_bar_and_a_full_bar_shows_the_level_up_until_a_tap()
+		{
+			Client.NewDevice();
+			Client.StartIntoMetagame();
+			RestartWith(account =>
+			{
+				Item(account, "laser-turret-building")["RemainingUses"] = 3;
+				account["Statistics"]["XP"]["Value"] = 18;
+			});
+			OpenRoster();
+			var bar = Client.Find<Image>("MetagameCanvas/TopBar/XpBar");
+			Assert.Equal(0.9f, bar.fillAmount, 3);
+
+			OpenWindow("laser-turret-building");
+			Client.Tap(Window().Find("Upgrade/Button").GetComponent<Button>());
+			Assert.True(Client.RunUntil(() => Popup("UpgradeInfo") != null && Popup("UpgradeInfo").activeSelf, 10), "no upgrade info");
+			Client.Tap(Popup("UpgradeInfo").transform.Find("Close").GetComponent<Button>());
+			Client.Tap(Window().Find("Close").GetComponent<Button>());
+
+			// Once the popups are gone, the XP (4 for the card, 10 for the ship that levels up with the player) flies to the bar.
+			var levelUp = GameObject.Find("MetagameCanvas/LevelUp").transform.Find("Ui").gameObject;
+			Assert.True(Client.RunUntil(() => GameObject.FindObjectsOfType<ExperienceNumericPopUp>().Any(n => n.GetComponent<TextMeshProUGUI>().text == "+4 XP"), 120), "no XP number");
+			Assert.True(Client.RunUntil(() => bar.fillAmount == 1f, 120), "the XP bar never filled");
+			Assert.True(Client.RunUntil(() => levelUp.activeSelf, 120), "no level-up");
+			Assert.Equal("Level 2", Text(GameObject.Find("MetagameCanvas/TopBar").transform, "Level"));
+			Assert.Equal("Ship health 2,000", Text(levelUp.transform, "Stats/Health"));
+			Assert.Equal("+300", Text(levelUp.transform, "Stats/Gain"));
+
+			// Past the level-up's animation a tap hides it; the bar shows the XP within the new level.
+			Client.RunUntil(() => false, 60);
+			Assert.Equal("12/30", Text(GameObject.Find("MetagameCanvas/TopBar").transform, "Xp"));
+			Client.Click();
+			Assert.True(Client.RunUntil(() => !levelUp.activeSelf, 120), "the level-up stayed");
+			Assert.True(Client.RunUntil(() => (int)StoredAccount()["Statistics"]["Level"]["Value"] == 2, 600), "the level never reached the stored player");
+			Assert.Equal(32, (int)StoredAccount()["Statistics"]["XP"]["Value"]);
 		}
 	}
 }
