@@ -1,14 +1,14 @@
 using System;
 using System.IO;
 using System.Linq;
-using Newtonsoft.Json.Linq;
-using PlayFab.Backend;
 using Assets.Scripts.Metagame;
 using Assets.Scripts.Metagame.Experience;
 using Assets.Scripts.UI.DragDrop;
 using Assets.Scripts.UI.Metagame.EntitySelectionMenu;
 using Assets.Scripts.UI.Metagame.EntitySelectionMenu.EntitySelectionEntries;
 using Assets.Scripts.UI.Metagame.Menus;
+using Newtonsoft.Json.Linq;
+using PlayFab.Backend;
 using RalneVia.SingletonSystem;
 using Tests.Start;
 using TMPro;
@@ -112,6 +112,8 @@ namespace Tests.Screens
 			var portal = Card("portal-building");
 			Assert.True(portal.transform.Find("Locked").gameObject.activeSelf);
 			Assert.False(portal.transform.Find("Count").gameObject.activeSelf);
+			Assert.Equal(Color.grey, portal.Card.color);
+			Assert.Equal(Color.white, laser.Card.color);
 
 			// The sort button cycles cost, name and rarity.
 			var sort = roster.transform.Find("SortButton").GetComponent<Button>();
