@@ -154,6 +154,52 @@ namespace Tests.Start
 			Assert.True(InMetagame());
 		}
 
+		/// <summary>Starts the client on title data that holds the given client versions.</summary>
+		static void StartWithClientVersions(string versions)
+		{
+			string data = Path.Combine(Client.Device, "title");
+			Directory.CreateDirectory(data);
+			foreach (string file in Directory.GetFiles(Path.Combine(System.AppContext.BaseDirectory, "PlayFab", "Data"))) { File.Copy(file, Path.Combine(data, Path.GetFileName(file)), true); }
+			var title = JObject.Parse(File.ReadAllText(Path.Combine(data, "TitleData.json")));
+			title["ClientVersions"] = JObject.Parse(versions);
+			File.WriteAllText(Path.Combine(data, "TitleData.json"), title.ToString());
+			PlayFabBackend.DataFolder = data;
+			Client.Start();
+		}
+
+		[Fact]
+		public void S4_M7_the_version_check_stops_an_old_client_offers_an_update_and_retries_a_failed_load()
+		{
+			Client.NewDevice();
+			try
+			{
+				StartWithClientVersions("{\"Minimum\":\"2.0\",\"Latest\":\"2.0\"}");
+				Assert.True(Client.RunUntil(() => Modal() != null));
+				Assert.Equal("InformationModalUI (FORCE_CLIENT_UPGRADE)", Modal().name);
+				Client.Tap(Modal().GetComponent<InformationModalUI>()._Buttons[0]);
+				Client.RunUntil(() => false, 120);
+				Assert.NotNull(Modal());
+				Assert.False(InMetagame());
+
+				StartWithClientVersions("{\"Minimum\":\"1.0\",\"Latest\":\"1.5\",\"CloudScriptRevisions\":{\"1.0\":7}}");
+				Assert.True(Client.RunUntil(() => Modal() != null));
+				Assert.Equal("InformationModalUI (CLIENT_UPGRADE_AVAILABLE)", Modal().name);
+				Assert.Equal("Continue", Modal().transform.Find("Button2/Label").GetComponent<TextMeshProUGUI>().text);
+				Client.Tap(Modal().GetComponent<InformationModalUI>()._Buttons[1]);
+				Assert.True(Client.RunUntil(InMetagame));
+				Assert.Equal(7, Singletons.Get<Assets.Scripts.Utilities.VersionManager>().CloudScriptRevision);
+			}
+			finally { PlayFabBackend.DataFolder = null; }
+
+			Client.Start();
+			Singletons.Get<PlayerLogin>().OnLogin.Event += result => PlayFabBackend.Offline = true;
+			Assert.True(Client.RunUntil(() => Modal() != null));
+			Assert.Equal("InformationModalUI (VERSION_DATA_LOAD_FAILURE)", Modal().name);
+			PlayFabBackend.Offline = false;
+			Client.Tap(Modal().GetComponent<InformationModalUI>()._Buttons[0]);
+			Assert.True(Client.RunUntil(InMetagame));
+		}
+
 		[Fact]
 		public void S8_an_asset_bundle_server_that_does_not_answer_ends_in_the_download_error_modal()
 		{
