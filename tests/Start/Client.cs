@@ -28,8 +28,10 @@ namespace Tests.Start
 			PlayFabBackend.Reset();
 			PlayFabBackend.AccountsPath = Path.Combine(Device, "accounts.json");
 			Application.persistentDataPath = Device;
+			// As the host: a development build with --development, the game's arguments after.
+			Debug.isDebugBuild = Array.IndexOf(args, "--development") >= 0;
+			args = Array.FindAll(args, a => a != "--development");
 			Application.commandLine = args;
-			Debug.isDebugBuild = false;
 			CultureInfo.CurrentCulture = new CultureInfo("en-US");
 			string resources = Path.Combine(AppContext.BaseDirectory, "Resources");
 			if (!Resources.Folders.Contains(resources)) { Resources.Folders.Add(resources); }

@@ -201,6 +201,17 @@ namespace Tests.Start
 		}
 
 		[Fact]
+		public void S1_a_development_build_starts_into_the_metagame_on_its_own_title()
+		{
+			Client.NewDevice();
+			StartIntoMetagame("--development");
+
+			Assert.Equal("HELIUMDEV", PlayFabSettings.TitleId);
+			Assert.True(Singletons.Get<AssetManager>().SuccessfullyDoneLoading);
+			Assert.Null(Modal());
+		}
+
+		[Fact]
 		public void S8_an_asset_bundle_server_that_does_not_answer_ends_in_the_download_error_modal()
 		{
 			Client.NewDevice();
