@@ -1,4 +1,5 @@
-// Stand-in for Unity's events (UnityEngine.Events): listeners added in code are kept and called on Invoke.
+// Stand-in for Unity's events (UnityEngine.Events): listeners added in code are kept and called on Invoke; a copied object's
+// listeners on its own components call the copy's components, as persistent calls set in the inspector do.
 using System;
 using System.Collections.Generic;
 

@@ -179,6 +179,16 @@ namespace UnityEngine
 			}
 		}
 
+		/// <summary>A listener on an object of the copy, as an inspector's persistent call, calls the copy's object.</summary>
+		static void CopyListeners(Events.UnityEventBase from, Events.UnityEventBase to, Dictionary<object, object> map)
+		{
+			foreach (Delegate call in from.listeners)
+			{
+				object target;
+				to.listeners.Add(call.Target is Object && map.TryGetValue(call.Target, out target) ? Delegate.CreateDelegate(call.GetType(), target, call.Method) : call);
+			}
+		}
+
 		static bool IsSerialized(FieldInfo f)
 		{
 			if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute))) { return false; }
@@ -208,6 +218,7 @@ namespace UnityEngine
 			{
 				object copy = Activator.CreateInstance(type);
 				CopyFields(value, copy, map);
+				if (value is Events.UnityEventBase e) { CopyListeners(e, (Events.UnityEventBase)copy, map); }
 				return copy;
 			}
 			return value;

@@ -35,8 +35,9 @@ namespace Assets.Scripts.BootstrapGame
             Add<Canvas>(canvas);
             Add<GraphicRaycaster>(canvas);
             Add<UICoordinator>(canvas);
-            BuildTopBar(canvas.transform);
+            Transform topBar = BuildTopBar(canvas.transform);
             BuildMenus(canvas.transform);
+            SettingsScene(canvas.transform, topBar);
 
             GameObject toast = Prefab("Toast");
             Add<TextMeshProUGUI>(toast);
@@ -56,21 +57,22 @@ namespace Assets.Scripts.BootstrapGame
         /// <summary>The popups of the metagame's menus, kept by the popup manager of Startup.</summary>
         private static IEnumerable<GameObject> MetagamePopups()
         {
-            return RosterPopups().Concat(HomePopups()).Concat(ShopPopups()).Concat(SocialPopups());
+            return SettingsPopups().Concat(RosterPopups()).Concat(HomePopups()).Concat(ShopPopups()).Concat(SocialPopups());
         }
 
-        private static void BuildTopBar(Transform canvas)
+        private static Transform BuildTopBar(Transform canvas)
         {
             GameObject bar = Make("TopBar", canvas);
             Add<CanvasGroup>(bar);
             Add<TopBar>(bar);
-            Text("Name", bar.transform).ContentId = Content("TopBarName");
-            Text("Level", bar.transform).ContentId = Content("PlayerLevelLabel");
-            Text("Gold", bar.transform).ContentId = Content("TopBarGold");
-            Text("Gems", bar.transform).ContentId = Content("TopBarGems");
-            Text("Xp", bar.transform).ContentId = Content("TopBarXp");
+            Text("Name", bar.transform, Content("TopBarName"));
+            Text("Level", bar.transform, Content("PlayerLevelLabel"));
+            Text("Gold", bar.transform, Content("TopBarGold"));
+            Text("Gems", bar.transform, Content("TopBarGems"));
+            Text("Xp", bar.transform, Content("TopBarXp"));
             Add<PlayerXpDisplay>(bar, "playerXpPlaceholderId", Placeholder("PlayerCurrentXp"), "xpForNextLevel", Placeholder("XpBarTarget"),
                 "xpBar", Add<Image>(Make("XpBar", bar.transform)), "levelIcon", Make("LevelIcon", bar.transform).transform);
+            return bar.transform;
         }
 
         /// <summary>

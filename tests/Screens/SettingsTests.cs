@@ -1,0 +1,61 @@
+using System.Linq;
+using Assets.External.Localization.Scripts.Localization.Components;
+using Assets.Scripts.Settings;
+using Assets.Scripts.UI;
+using Assets.Scripts.UI.Popup;
+using RalneVia.SingletonSystem;
+using Tests.Start;
+using TMPro;
+using UnityEngine;
+using UnityEngine.Audio;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests.Screens
+{
+	public class SettingsTests
+	{
+		static GameObject Popup(string name) { return GameObject.FindObjectsOfType<PopupRegistration>().FirstOrDefault(p => p.name.StartsWith(name))?.gameObject; }
+
+		static string Text(GameObject root, string path) { return root.transform.Find(path).GetComponent<TextMeshProUGUI>().text; }
+
+		static float Level(string parameter)
+		{
+			float level;
+			Resources.Load<AudioMixer>("Data/Audio/Mixer").GetFloat(parameter, out level);
+			return level;
+		}
+
+		[Fact]
+		public void S6_the_first_launch_asks_for_the_language_and_the_settings_popup_turns_the_music_off_for_good()
+		{
+			Client.NewDevice();
+			Client.StartIntoMetagame();
+			Assert.True(Client.RunUntil(() => Popup("LanguagePopup") != null), "the first launch never asked for the language");
+			var entries = Popup("LanguagePopup").transform.Find("Entries");
+
+			Client.Tap(entries.GetChild(1).GetComponentInChildren<Button>());
+
+			var battleButton = GameObject.Find("MetagameCanvas/NavigationBar").GetComponentsInChildren<Assets.Scripts.UI.Metagame.Menus.MenuButton>()[2];
+			Assert.Equal("Combat", battleButton.GetComponentInChildren<TextMeshProUGUI>().text);
+			Client.Tap(Popup("LanguagePopup").transform.Find("Close").GetComponent<Button>());
+			Assert.True(Client.RunUntil(() => Popup("LanguagePopup") == null || !Popup("LanguagePopup").activeInHierarchy));
+
+			Client.Tap(GameObject.Find("MetagameCanvas/TopBar/Settings").GetComponent<Button>());
+			Assert.True(Client.RunUntil(() => Popup("SettingsPopup") != null));
+			var music = Popup("SettingsPopup").transform.Find("Music");
+			Assert.Equal("Activé", Text(music.gameObject, "Choice/Label"));
+			Client.Tap(music.Find("Choice").GetComponent<Button>());
+			Assert.Equal("Désactivé", Text(music.gameObject, "Choice/Label"));
+			Assert.Equal(-80, Level("MusicVolume"));
+
+			// The next start keeps both, and asks no more.
+			Client.StartIntoMetagame();
+			Client.RunUntil(() => false, 30);
+			Assert.Null(Popup("LanguagePopup"));
+			Assert.Equal("Désactivé", Singletons.ExternalMainInstance.Get<Assets.External.Localization.Scripts.Localization.Core.LocalizationManager>()
+				.GetLocalizedTextString(Singletons.ExternalMainInstance.Get<GameConfiguration>().GetConfiguration(Resources.Load<Setting>("Data/Settings/Music")).DisplayName));
+			Assert.Equal(-80, Level("MusicVolume"));
+		}
+	}
+}
