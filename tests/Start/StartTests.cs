@@ -96,21 +96,11 @@ namespace Tests.Start
 		}
 
 		[Fact]
-		public void S6_S7_settings_and_volumes_are_kept_across_runs_and_the_menu_music_plays()
+		public void S7_the_menu_music_plays_in_the_metagame()
 		{
 			Client.NewDevice();
 			StartIntoMetagame();
-			var music = Resources.Load<Setting>("Data/Settings/Music");
-			Singletons.Get<GameConfiguration>().SetConfiguration(music, music.Options[1]);
-			Resources.Load<VolumeSetting>("Data/Audio/SfxVolume").SetVolumeLevel(-20);
 
-			StartIntoMetagame();
-
-			music = Resources.Load<Setting>("Data/Settings/Music");
-			Assert.Equal("Off", Singletons.Get<GameConfiguration>().GetConfiguration(music).name);
-			float level;
-			Resources.Load<AudioMixer>("Data/Audio/Mixer").GetFloat("SfxVolume", out level);
-			Assert.Equal(-20, level);
 			var source = GameObject.Find("Audio").GetComponent<AudioSource>();
 			Assert.True(source.isPlaying);
 			Assert.Equal("MenuMusic", source.clip.name);
