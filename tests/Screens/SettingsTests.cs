@@ -56,6 +56,13 @@ namespace Tests.Screens
 			Assert.Equal("Désactivé", Singletons.ExternalMainInstance.Get<Assets.External.Localization.Scripts.Localization.Core.LocalizationManager>()
 				.GetLocalizedTextString(Singletons.ExternalMainInstance.Get<GameConfiguration>().GetConfiguration(Resources.Load<Setting>("Data/Settings/Music")).DisplayName));
 			Assert.Equal(-80, Level("MusicVolume"));
+
+			// The language popup opened again from the settings keeps the player's language.
+			Client.Tap(GameObject.Find("MetagameCanvas/TopBar/Settings").GetComponent<Button>());
+			Assert.True(Client.RunUntil(() => Popup("SettingsPopup") != null && Popup("SettingsPopup").activeInHierarchy));
+			Client.Tap(Popup("SettingsPopup").transform.Find("Language").GetComponent<Button>());
+			Assert.True(Client.RunUntil(() => Popup("LanguagePopup") != null && Popup("LanguagePopup").activeInHierarchy));
+			Assert.Equal("fr-FR", Singletons.ExternalMainInstance.Get<Assets.External.Localization.Scripts.Localization.Core.LocalizationManager>().CurrentCulture.Name);
 		}
 	}
 }

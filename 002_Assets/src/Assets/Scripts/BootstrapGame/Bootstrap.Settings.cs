@@ -51,7 +51,7 @@ namespace Assets.Scripts.BootstrapGame
             ThemedButton entryButton = Button("Button", entry.transform);
             Add<TextWrapper>(entry, "text", entryButton.GetComponentInChildren<TextMeshProUGUI>(true));
             Add<ButtonWrapper>(entry, "button", entryButton);
-            GameObject language = Popup("LanguagePopup", "LanguageSelection", PopupLayer.Middle);
+            GameObject language = Popup("LanguagePopup", "LanguageSelection", PopupLayer.Top);
             Add<LanguageSelectionUi>(language, "languageSelectionEntryPrefab", entry, "parent", Make("Entries", language.transform).transform,
                 "languages", new[] { Asset<LanguageId>("Localization/LanguageIds/en-US"), Asset<LanguageId>("Localization/LanguageIds/fr-FR") });
             Button("Close", language.transform).onClick.AddListener(language.GetComponent<PopupRegistration>().HideMyself);

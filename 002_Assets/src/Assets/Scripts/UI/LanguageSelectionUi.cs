@@ -65,7 +65,7 @@ namespace Assets.Scripts.UI
                 
                 button.onClick.AddListener(() => Select(lEntry));
 
-                if (starterEntry == null)
+                if (starterEntry == null || id.name == manager.CurrentCulture.Name)
                 {
                     starterEntry = lEntry;
                 }
