@@ -192,6 +192,10 @@ namespace UnityEngine
 		static bool IsSerialized(FieldInfo f)
 		{
 			if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute))) { return false; }
+			// Unity's serializer leaves out delegates and collections other than arrays and lists: a copy keeps its own.
+			Type ft = f.FieldType;
+			if (typeof(Delegate).IsAssignableFrom(ft) || typeof(IDictionary).IsAssignableFrom(ft)
+				|| (ft.IsGenericType && typeof(IEnumerable).IsAssignableFrom(ft) && ft.GetGenericTypeDefinition() != typeof(List<>))) { return false; }
 			return f.IsPublic || f.IsDefined(typeof(SerializeField)) || f.DeclaringType.Namespace?.StartsWith("UnityEngine") == true;
 		}
 

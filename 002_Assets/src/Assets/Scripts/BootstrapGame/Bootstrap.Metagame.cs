@@ -72,6 +72,9 @@ namespace Assets.Scripts.BootstrapGame
             Text("Xp", bar.transform, Content("TopBarXp"));
             Add<PlayerXpDisplay>(bar, "playerXpPlaceholderId", Placeholder("PlayerCurrentXp"), "xpForNextLevel", Placeholder("XpBarTarget"),
                 "xpBar", Add<Image>(Make("XpBar", bar.transform)), "levelIcon", Make("LevelIcon", bar.transform).transform);
+            ThemedButton levelInfo = Button("LevelInfo", bar.transform);
+            levelInfo.onClick.AddListener(Add<TooltipHelper>(levelInfo.gameObject, "tooltipTemplate", Asset<HeaderAndBodyTooltipTemplate>("Data/Tooltips/Level"),
+                "tooltipAlignment", TooltipAlignment.BOTTOM).ShowTooltip);
             return bar.transform;
         }
 
