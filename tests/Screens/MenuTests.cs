@@ -34,5 +34,22 @@ namespace Tests.Screens
 			Assert.True(Client.RunUntil(() => !home.activeSelf), "the battle menu never slid out");
 			Assert.True(GameObject.Find("MetagameCanvas/MenuParent/ShopMenu(Clone)").activeSelf);
 		}
+
+		[Fact]
+		public void U17_a_themed_button_shrinks_while_pressed_and_takes_its_disabled_theme_when_off()
+		{
+			Client.NewDevice();
+			Client.StartIntoMetagame();
+			var button = GameObject.Find("MetagameCanvas/TopBar/Settings").GetComponent<ThemedButton>();
+			var data = new UnityEngine.EventSystems.PointerEventData(null);
+
+			button.OnPointerDown(data);
+			Assert.True(Client.RunUntil(() => Mathf.Approximately(button.transform.localScale.x, 0.9f)), "the pressed button never shrank");
+			button.OnPointerUp(data);
+			Assert.True(Client.RunUntil(() => Mathf.Approximately(button.transform.localScale.x, 1f)), "the released button never grew back");
+
+			button.interactable = false;
+			Assert.Equal(Resources.Load<Assets.Scripts.UI.NestedUIFramework.ButtonTheme>("Data/UI/ButtonThemes/Disabled").color, button.image.color);
+		}
 	}
 }
