@@ -174,9 +174,19 @@ namespace UnityEngine
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
 					if (!IsSerialized(f)) { continue; }
-					f.SetValue(to, CopyValue(f.GetValue(from), map));
+					object value = f.GetValue(from);
+					if (!IsSerializedValue(value)) { continue; }
+					f.SetValue(to, CopyValue(value, map));
 				}
 			}
+		}
+
+		/// <summary>An object of a class Unity does not serialize (neither [Serializable] nor an engine type) is not copied: the copy keeps its own.</summary>
+		static bool IsSerializedValue(object value)
+		{
+			if (value == null || value is string || value is Object || value is Delegate || value is Array || value is IList) { return true; }
+			Type type = value.GetType();
+			return type.IsValueType || type.IsDefined(typeof(SerializableAttribute), false) || type.Namespace != null && type.Namespace.StartsWith("UnityEngine");
 		}
 
 		static bool IsSerialized(FieldInfo f)
@@ -208,6 +218,7 @@ namespace UnityEngine
 			{
 				object copy = Activator.CreateInstance(type);
 				CopyFields(value, copy, map);
+				(value as Events.UnityEventBase)?.CopyPersistent((Events.UnityEventBase)copy, map);
 				return copy;
 			}
 			return value;
