@@ -174,19 +174,19 @@ namespace UnityEngine
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
 					if (!IsSerialized(f)) { continue; }
-					f.SetValue(to, CopyValue(f.GetValue(from), map));
+					object value = f.GetValue(from);
+					if (!IsSerializedValue(value)) { continue; }
+					f.SetValue(to, CopyValue(value, map));
 				}
 			}
 		}
 
-		/// <summary>A listener on an object of the copy, as an inspector's persistent call, calls the copy's object.</summary>
-		static void CopyListeners(Events.UnityEventBase from, Events.UnityEventBase to, Dictionary<object, object> map)
+		/// <summary>An object of a class Unity does not serialize (neither [Serializable] nor an engine type) is not copied: the copy keeps its own.</summary>
+		static bool IsSerializedValue(object value)
 		{
-			foreach (Delegate call in from.listeners)
-			{
-				object target;
-				to.listeners.Add(call.Target is Object && map.TryGetValue(call.Target, out target) ? Delegate.CreateDelegate(call.GetType(), target, call.Method) : call);
-			}
+			if (value == null || value is string || value is Object || value is Delegate || value is Array || value is IList) { return true; }
+			Type type = value.GetType();
+			return type.IsValueType || type.IsDefined(typeof(SerializableAttribute), false) || type.Namespace != null && type.Namespace.StartsWith("UnityEngine");
 		}
 
 		static bool IsSerialized(FieldInfo f)
@@ -222,7 +222,7 @@ namespace UnityEngine
 			{
 				object copy = Activator.CreateInstance(type);
 				CopyFields(value, copy, map);
-				if (value is Events.UnityEventBase e) { CopyListeners(e, (Events.UnityEventBase)copy, map); }
+				(value as Events.UnityEventBase)?.CopyPersistent((Events.UnityEventBase)copy, map);
 				return copy;
 			}
 			return value;

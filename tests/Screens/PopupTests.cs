@@ -39,28 +39,34 @@ namespace Tests.Screens
 		}
 
 		[Fact]
-		public void U2_popups_of_one_layer_queue_and_a_tap_on_the_dark_background_closes_the_top_one()
+		public void U2_popups_of_one_layer_queue_and_a_tap_on_the_dark_background_closes_the_top_one_unless_it_blocks()
 		{
 			Client.NewDevice();
 			Client.StartIntoMetagame();
 			var manager = Singletons.Get<PopupManager>();
-			var background = manager.transform.Find("ModalBackground").gameObject;
-			Assert.True(Client.RunUntil(() => Shown("LanguagePopup") != null && Shown("LanguagePopup").activeInHierarchy));
+			var background = manager.transform.Find("ModalBackground").GetComponent<Button>();
+			Assert.True(Client.RunUntil(() => Shown("LanguagePopup") != null));
+			foreach (var type in new[] { InformationModalConfigurer.InformationModalType.LOGIN_ERROR_RETRY, InformationModalConfigurer.InformationModalType.CANT_DOWNLOAD_ASSET_BUNDLE })
+			{
+				manager.QueuePopup(manager.InformationModalId, popup => popup.GetComponent<InformationModalConfigurer>().Configure(type, new UnityEngine.Events.UnityAction[] { () => { } }));
+			}
+			Assert.True(Client.RunUntil(() => Shown("InformationModal") != null));
 
-			manager.QueuePopup(manager.InformationModalId, popup => popup.GetComponent<InformationModalConfigurer>()
-				.Configure(InformationModalConfigurer.InformationModalType.LOGIN_ERROR_RETRY, new UnityEngine.Events.UnityAction[] { () => { } }));
-			Client.RunUntil(() => false, 30);
-			Assert.Null(GameObject.FindObjectsOfType<InformationModalUI>().FirstOrDefault());
-			Assert.True(background.activeSelf);
-
-			Client.Tap(background.GetComponent<Button>());
-			Assert.True(Client.RunUntil(() => GameObject.FindObjectsOfType<InformationModalUI>().Any()), "the queued modal never followed");
-			Assert.Null(Shown("LanguagePopup"));
-
-			// The information modal blocks: a tap on the background leaves it open.
-			Client.Tap(background.GetComponent<Button>());
+			// The information modal blocks: a tap on the background leaves it, its button closes it and the queued one follows.
+			Client.Tap(background);
 			Client.RunUntil(() => false, 60);
-			Assert.True(GameObject.FindObjectsOfType<InformationModalUI>().Any());
+			Assert.NotNull(Shown("InformationModal"));
+			Assert.Equal("InformationModalUI (LOGIN_ERROR_RETRY)", Shown("InformationModal").name);
+			Client.Tap(Shown("InformationModal").GetComponent<InformationModalUI>()._Buttons[0]);
+			Assert.True(Client.RunUntil(() => Shown("InformationModal")?.name == "InformationModalUI (CANT_DOWNLOAD_ASSET_BUNDLE)"), "the queued modal never followed");
+			Client.Tap(Shown("InformationModal").GetComponent<InformationModalUI>()._Buttons[0]);
+			Assert.True(Client.RunUntil(() => Shown("InformationModal") == null));
+
+			// The language popup below closes on a tap on the background.
+			Assert.True(background.gameObject.activeSelf);
+			Client.Tap(background);
+			Assert.True(Client.RunUntil(() => Shown("LanguagePopup") == null));
+			Assert.True(Client.RunUntil(() => !background.gameObject.activeSelf), "the dark background stayed");
 		}
 
 		[Fact]

@@ -9,6 +9,7 @@ using Assets.Scripts.UI.Tooltip;
 using Assets.Scripts.Utilities.Properties;
 using RalneVia.SingletonSystem;
 using TMPro;
+using UnityEditor.Events;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -73,7 +74,7 @@ namespace Assets.Scripts.BootstrapGame
             Add<PlayerXpDisplay>(bar, "playerXpPlaceholderId", Placeholder("PlayerCurrentXp"), "xpForNextLevel", Placeholder("XpBarTarget"),
                 "xpBar", Add<Image>(Make("XpBar", bar.transform)), "levelIcon", Make("LevelIcon", bar.transform).transform);
             ThemedButton levelInfo = Button("LevelInfo", bar.transform);
-            levelInfo.onClick.AddListener(Add<TooltipHelper>(levelInfo.gameObject, "tooltipTemplate", Asset<HeaderAndBodyTooltipTemplate>("Data/Tooltips/Level"),
+            UnityEventTools.AddPersistentListener(levelInfo.onClick, Add<TooltipHelper>(levelInfo.gameObject, "tooltipTemplate", Asset<HeaderAndBodyTooltipTemplate>("Data/Tooltips/Level"),
                 "tooltipAlignment", TooltipAlignment.BOTTOM).ShowTooltip);
             return bar.transform;
         }

@@ -7,6 +7,7 @@ using Assets.Scripts.UI;
 using Assets.Scripts.UI.NestedUIFramework;
 using Assets.Scripts.UI.Popup;
 using TMPro;
+using UnityEditor.Events;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -40,21 +41,23 @@ namespace Assets.Scripts.BootstrapGame
                 Text("Label", row.transform, setting.DisplayName);
                 ThemedButton choice = Button("Choice", row.transform);
                 Add<SettingUpdateText>(row, "setting", setting, "text", choice.GetComponentInChildren<LocalizedTextSetter>(true));
-                choice.onClick.AddListener(Add<RotateSettings>(row, "setting", setting).Next);
+                UnityEventTools.AddPersistentListener(choice.onClick, Add<RotateSettings>(row, "setting", setting).Next);
             }
             ThemedButton languages = Button("Language", settings.transform);
-            languages.onClick.AddListener(Add<ShowPopupWrapper>(languages.gameObject, "popupId", Asset<PopupID>("Data/Popups/LanguageSelection")).ShowPopup);
-            Button("Close", settings.transform).onClick.AddListener(settings.GetComponent<PopupRegistration>().HideMyself);
+            UnityEventTools.AddPersistentListener(languages.onClick, settings.GetComponent<PopupRegistration>().HideMyself);
+            UnityEventTools.AddPersistentListener(languages.onClick,
+                Add<ShowPopupWrapper>(languages.gameObject, "popupId", Asset<PopupID>("Data/Popups/LanguageSelection")).ShowPopup);
+            UnityEventTools.AddPersistentListener(Button("Close", settings.transform).onClick, settings.GetComponent<PopupRegistration>().HideMyself);
             yield return settings;
 
             GameObject entry = Prefab("LanguageEntry");
             ThemedButton entryButton = Button("Button", entry.transform);
             Add<TextWrapper>(entry, "text", entryButton.GetComponentInChildren<TextMeshProUGUI>(true));
             Add<ButtonWrapper>(entry, "button", entryButton);
-            GameObject language = Popup("LanguagePopup", "LanguageSelection", PopupLayer.Top);
+            GameObject language = Popup("LanguagePopup", "LanguageSelection", PopupLayer.Bottom);
             Add<LanguageSelectionUi>(language, "languageSelectionEntryPrefab", entry, "parent", Make("Entries", language.transform).transform,
                 "languages", new[] { Asset<LanguageId>("Localization/LanguageIds/en-US"), Asset<LanguageId>("Localization/LanguageIds/fr-FR") });
-            Button("Close", language.transform).onClick.AddListener(language.GetComponent<PopupRegistration>().HideMyself);
+            UnityEventTools.AddPersistentListener(Button("Close", language.transform).onClick, language.GetComponent<PopupRegistration>().HideMyself);
             yield return language;
         }
 
@@ -62,7 +65,7 @@ namespace Assets.Scripts.BootstrapGame
         private static void SettingsScene(Transform canvas, Transform topBar)
         {
             ThemedButton button = Button("Settings", topBar);
-            button.onClick.AddListener(Add<ShowPopupWrapper>(button.gameObject, "popupId", Asset<PopupID>("Data/Popups/Settings")).ShowPopup);
+            UnityEventTools.AddPersistentListener(button.onClick, Add<ShowPopupWrapper>(button.gameObject, "popupId", Asset<PopupID>("Data/Popups/Settings")).ShowPopup);
             Add<AskForLanguage>(Make("AskForLanguage", canvas), "languageSelectionId", Asset<PopupID>("Data/Popups/LanguageSelection"));
         }
 
