@@ -106,7 +106,8 @@ namespace UnityEngine
 			var map = new Dictionary<object, object>();
 			GameObject root = CopyTree(source, map);
 			root.name = source.name + "(Clone)";
-			foreach (var pair in map) { if (pair.Key is Component c) { CopyFields(c, pair.Value, map); } }
+			foreach (var pair in map) { if (pair.Key is Component c) { template = !c.awoken; CopyFields(c, pair.Value, map); } }
+			template = false;
 			if (parent != null) { root.transform.SetParent(parent, worldPositionStays); }
 			if (pose.HasValue) { root.transform.position = pose.Value.position; root.transform.rotation = pose.Value.rotation; }
 			else if (parent == null || worldPositionStays) { root.transform.position = source.transform.position; }
@@ -179,10 +180,35 @@ namespace UnityEngine
 			}
 		}
 
+		/// <summary>Whether the component being copied is a template that never woke up (a prefab), whose event listeners are the inspector's.</summary>
+		static bool template;
+
+		/// <summary>A UnityEvent: a prefab's listeners that call a method of an object are kept, as Unity keeps its persistent listeners,
+		/// with a target inside the copy remapped to its copy. Listeners added at run time are not copied.</summary>
+		static object CopyListeners(Events.UnityEventBase from, Dictionary<object, object> map)
+		{
+			var copy = (Events.UnityEventBase)Activator.CreateInstance(from.GetType(), true);
+			foreach (Delegate call in from.listeners)
+			{
+				object target;
+				if (!template || !(call.Target is Object)) { continue; }
+				copy.Add(map.TryGetValue(call.Target, out target) ? Delegate.CreateDelegate(call.GetType(), target, call.Method) : call);
+			}
+			return copy;
+		}
+
 		static bool IsSerialized(FieldInfo f)
 		{
 			if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute))) { return false; }
-			return f.IsPublic || f.IsDefined(typeof(SerializeField)) || f.DeclaringType.Namespace?.StartsWith("UnityEngine") == true;
+			if (f.DeclaringType.Namespace?.StartsWith("UnityEngine") == true) { return true; }
+			return (f.IsPublic || f.IsDefined(typeof(SerializeField))) && !Unserializable(f.FieldType);
+		}
+
+		/// <summary>A class Unity's serializer leaves out (a dictionary, a class not marked [Serializable]): a copy keeps its own.</summary>
+		static bool Unserializable(Type t)
+		{
+			return t.IsClass && t != typeof(string) && !t.IsArray && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t)
+				&& (typeof(IDictionary).IsAssignableFrom(t) || (!t.IsGenericType && !t.IsDefined(typeof(SerializableAttribute), false)));
 		}
 
 		static object CopyValue(object value, Dictionary<object, object> map)
@@ -190,6 +216,7 @@ namespace UnityEngine
 			if (value == null || value is string || value.GetType().IsPrimitive || value.GetType().IsEnum) { return value; }
 			object mapped;
 			if (map.TryGetValue(value, out mapped)) { return mapped; }
+			if (value is Events.UnityEventBase unityEvent) { return CopyListeners(unityEvent, map); }
 			if (value is Object || value is Delegate) { return value; }
 			if (value is Array array)
 			{
@@ -207,6 +234,13 @@ namespace UnityEngine
 			if (type.IsDefined(typeof(SerializableAttribute)) && !type.IsGenericType && type.GetConstructor(Type.EmptyTypes) != null)
 			{
 				object copy = Activator.CreateInstance(type);
+				CopyFields(value, copy, map);
+				return copy;
+			}
+			if (type.IsDefined(typeof(SerializableAttribute)) && type.IsValueType)
+			{
+				// A serialized struct (a row of an array, say): its references inside the copy are remapped as well.
+				object copy = System.Runtime.CompilerServices.RuntimeHelpers.GetObjectValue(value);
 				CopyFields(value, copy, map);
 				return copy;
 			}
