@@ -225,6 +225,13 @@ namespace UnityEngine
 				(value as Events.UnityEventBase)?.CopyPersistent((Events.UnityEventBase)copy, map);
 				return copy;
 			}
+			if (type.IsDefined(typeof(SerializableAttribute)) && type.IsValueType)
+			{
+				// A serialized struct (a row of an array, say): its references inside the copy are remapped as well.
+				object copy = System.Runtime.CompilerServices.RuntimeHelpers.GetObjectValue(value);
+				CopyFields(value, copy, map);
+				return copy;
+			}
 			return value;
 		}
 	}
