@@ -174,28 +174,29 @@ namespace UnityEngine
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
 					if (!IsSerialized(f)) { continue; }
-					f.SetValue(to, CopyValue(f.GetValue(from), map));
+					object value = f.GetValue(from);
+					if (!IsSerializedValue(value)) { continue; }
+					f.SetValue(to, CopyValue(value, map));
 				}
 			}
+		}
+
+		/// <summary>An object of a class Unity does not serialize (neither [Serializable] nor an engine type) is not copied: the copy keeps its own.</summary>
+		static bool IsSerializedValue(object value)
+		{
+			if (value == null || value is string || value is Object || value is Delegate || value is Array || value is IList) { return true; }
+			Type type = value.GetType();
+			return type.IsValueType || type.IsDefined(typeof(SerializableAttribute), false) || type.Namespace != null && type.Namespace.StartsWith("UnityEngine");
 		}
 
 		static bool IsSerialized(FieldInfo f)
 		{
 			if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute))) { return false; }
-			if (f.DeclaringType.Namespace?.StartsWith("UnityEngine") == true) { return true; }
-			return (f.IsPublic || f.IsDefined(typeof(SerializeField))) && IsSerializableType(f.FieldType);
-		}
-
-		/// <summary>
-		/// The types Unity serializes: its objects, strings, primitives, enums and structs, arrays and lists of them, and the [Serializable]
-		/// classes of the game. A field of another type (a plain class, a dictionary, a delegate) keeps the value its copy was made with.
-		/// </summary>
-		static bool IsSerializableType(Type t)
-		{
-			if (t.IsArray) { return IsSerializableType(t.GetElementType()); }
-			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) { return IsSerializableType(t.GetGenericArguments()[0]); }
-			if (t.IsValueType || t == typeof(string) || typeof(Object).IsAssignableFrom(t)) { return true; }
-			return t.IsDefined(typeof(SerializableAttribute), false) && t.Assembly != typeof(object).Assembly && !typeof(Delegate).IsAssignableFrom(t);
+			// Unity's serializer leaves out delegates and collections other than arrays and lists: a copy keeps its own.
+			Type ft = f.FieldType;
+			if (typeof(Delegate).IsAssignableFrom(ft) || typeof(IDictionary).IsAssignableFrom(ft)
+				|| (ft.IsGenericType && typeof(IEnumerable).IsAssignableFrom(ft) && ft.GetGenericTypeDefinition() != typeof(List<>))) { return false; }
+			return f.IsPublic || f.IsDefined(typeof(SerializeField)) || f.DeclaringType.Namespace?.StartsWith("UnityEngine") == true;
 		}
 
 		static object CopyValue(object value, Dictionary<object, object> map)
@@ -220,6 +221,14 @@ namespace UnityEngine
 			if (type.IsDefined(typeof(SerializableAttribute)) && !type.IsGenericType && type.GetConstructor(Type.EmptyTypes) != null)
 			{
 				object copy = Activator.CreateInstance(type);
+				CopyFields(value, copy, map);
+				(value as Events.UnityEventBase)?.CopyPersistent((Events.UnityEventBase)copy, map);
+				return copy;
+			}
+			if (type.IsDefined(typeof(SerializableAttribute)) && type.IsValueType)
+			{
+				// A serialized struct (a row of an array, say): its references inside the copy are remapped as well.
+				object copy = System.Runtime.CompilerServices.RuntimeHelpers.GetObjectValue(value);
 				CopyFields(value, copy, map);
 				return copy;
 			}
