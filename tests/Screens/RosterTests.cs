@@ -79,7 +79,7 @@ namespace Tests.Screens
 
 		static JObject Item(JObject account, string id) { return (JObject)account["Inventory"].Single(i => (string)i["ItemId"] == id); }
 
-		static GameObject Popup(string name) { return GameObject.Find("Canvas/Popups").GetComponentsInChildren<Assets.Scripts.UI.Popup.PopupRegistration>(true).FirstOrDefault(p => p.name == name + "(Clone)")?.gameObject; }
+		static GameObject Popup(string name) { return GameObject.Find("Canvas/Popups").GetComponentsInChildren<Assets.Scripts.UI.Popup.PopupRegistration>(true).FirstOrDefault(p => p.Identifier.name == name)?.gameObject; }
 
 		static JObject StoredAccount() { return (JObject)JObject.Parse(File.ReadAllText(PlayFabBackend.AccountsPath))["Accounts"][0]; }
 
@@ -240,13 +240,18 @@ namespace Tests.Screens
 		}
 
 		[Fact]
-		public void U5_without_enough_copies_the_window_tells_how_many_are_missing_and_without_enough_gold_it_does_not()
+		public void U5_short_of_copies_the_window_tells_how_many_are_missing_and_short_of_gold_it_offers_gems_for_it()
 		{
 			Client.NewDevice();
 			Client.StartIntoMetagame();
-			RestartWith(account => account["VirtualCurrency"]["SO"] = 20);
+			RestartWith(account =>
+			{
+				account["VirtualCurrency"]["SO"] = 20;
+				Item(account, "laser-turret-building")["RemainingUses"] = 3;
+			});
 			OpenRoster();
 			var player = Singletons.Get<MetagameSystem>().Player;
+			var laser = player.UserInventory.list.Single(i => i.ItemId == "laser-turret-building");
 
 			// The miner's upgrade costs 20 gold, which the player has, and 2 copies, which they lack.
 			Client.Tap(Slot(2).GetComponent<Button>());
@@ -261,16 +266,27 @@ namespace Tests.Screens
 			Engine.Frame();
 			Assert.Equal("You need 2 more cards", Text(tooltip.transform, "Text"));
 			Assert.Equal(1, player.UserInventory.list.Single(i => i.ItemId == "miner-building").CustomData.Level.Value);
-			Assert.Equal(20, player.SoftCurrency.Value);
-
-			// The laser's costs 26 gold: the funds checker refuses it, so the window does not point at the missing copies.
 			Client.Tap(Window().Find("Close").GetComponent<Button>());
 			Assert.True(Client.RunUntil(() => !Popup("UpgradeWindow").activeSelf, 60), "the upgrade window never closed");
+
+			// The laser's costs 26 gold: the funds checker offers the 6 missing for a gem, then the upgrade goes on.
 			OpenWindow("laser-turret-building");
+			Client.Tap(Window().Find("Upgrade/Button").GetComponent<Button>());
+			Assert.True(Client.RunUntil(() => Popup("InformationModal") != null && Popup("InformationModal").activeSelf, 60), "no gold modal");
+			Engine.Frame();
+			var modal = Popup("InformationModal");
+			Assert.Equal("Not enough gold", Text(modal.transform, "Title"));
+			Assert.Equal("1<sprite=0>", Text(modal.transform, "Button1/Label"));
+			Assert.Equal(1, laser.CustomData.Level.Value);
+			Client.Tap(modal.transform.Find("Button1").GetComponent<Button>());
+			Assert.True(Client.RunUntil(() => laser.CustomData.Level.Value == 2, 10), "the card was never upgraded");
+			Assert.Equal(new[] { 0, 49 }, new[] { player.SoftCurrency.Value, player.PremiumCurrency.Value });
+
+			// Now short of both copies and gold, the funds checker refuses without asking and the window does not point at the copies.
 			Assert.False(Window().Find("Upgrade/NotEnoughCards").gameObject.activeSelf);
 			Assert.False(Window().Find("Upgrade/Button").GetComponent<Button>().interactable);
 		}
-	
+
 		[Fact]
 		public void U6_an_upgrade_sends_its_xp_to_the_top_bar_and_a_full_bar_shows_the_level_up_until_a_tap()
 		{
