@@ -196,9 +196,9 @@ namespace Tests.Screens
 	
 		static Transform Window() { return Popup("UpgradeWindow").transform; }
 
-		static void OpenWindow(string id)
+		static void OpenWindow(EntitySelectionEntry card)
 		{
-			Client.Tap(Card(id).GetComponent<Button>());
+			Client.Tap(card.GetComponent<Button>());
 			Assert.True(Client.RunUntil(() => Popup("UpgradeWindow") != null && Popup("UpgradeWindow").activeSelf, 60), "the upgrade window never opened");
 			Engine.Frame();
 		}
@@ -214,7 +214,7 @@ namespace Tests.Screens
 			var laser = player.UserInventory.list.Single(i => i.ItemId == "laser-turret-building");
 			Assert.Equal("2/2", Text(Card("laser-turret-building"), "Count/Text"));
 
-			OpenWindow("laser-turret-building");
+			OpenWindow(Card("laser-turret-building"));
 			Assert.Equal("Laser Turret", Text(Window(), "Title"));
 			Assert.Equal("Level 1", Text(Window(), "Level"));
 			Assert.Equal("Rare", Text(Window(), "Rarity"));
@@ -254,9 +254,7 @@ namespace Tests.Screens
 			var laser = player.UserInventory.list.Single(i => i.ItemId == "laser-turret-building");
 
 			// The miner's upgrade costs 20 gold, which the player has, and 2 copies, which they lack.
-			Client.Tap(Slot(2).GetComponent<Button>());
-			Assert.True(Client.RunUntil(() => Popup("UpgradeWindow") != null && Popup("UpgradeWindow").activeSelf, 60), "the upgrade window never opened");
-			Engine.Frame();
+			OpenWindow(Slot(2));
 			var upgrade = Window().Find("Upgrade/Button").GetComponent<Button>();
 			Assert.False(upgrade.interactable);
 			Client.Tap(upgrade);
@@ -270,7 +268,7 @@ namespace Tests.Screens
 			Assert.True(Client.RunUntil(() => !Popup("UpgradeWindow").activeSelf, 60), "the upgrade window never closed");
 
 			// The laser's costs 26 gold: the funds checker offers the 6 missing for a gem, then the upgrade goes on.
-			OpenWindow("laser-turret-building");
+			OpenWindow(Card("laser-turret-building"));
 			Client.Tap(Window().Find("Upgrade/Button").GetComponent<Button>());
 			Assert.True(Client.RunUntil(() => Popup("InformationModal") != null && Popup("InformationModal").activeSelf, 60), "no gold modal");
 			Engine.Frame();
@@ -301,7 +299,7 @@ namespace Tests.Screens
 			var bar = Client.Find<Image>("MetagameCanvas/TopBar/XpBar");
 			Assert.Equal(0.9f, bar.fillAmount, 3);
 
-			OpenWindow("laser-turret-building");
+			OpenWindow(Card("laser-turret-building"));
 			Client.Tap(Window().Find("Upgrade/Button").GetComponent<Button>());
 			Assert.True(Client.RunUntil(() => Popup("UpgradeInfo") != null && Popup("UpgradeInfo").activeSelf, 10), "no upgrade info");
 			Client.Tap(Popup("UpgradeInfo").transform.Find("Close").GetComponent<Button>());
