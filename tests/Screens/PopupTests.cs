@@ -21,7 +21,7 @@ namespace Tests.Screens
 		{
 			Client.NewDevice();
 			Client.StartIntoMetagame();
-			var container = GameObject.Find("MetagameCanvas/Tooltip").transform;
+			var container = GameObject.Find("Canvas/Tooltip").transform;
 			var info = GameObject.Find("MetagameCanvas/TopBar/LevelInfo").GetComponent<Button>();
 
 			Client.Tap(info);

@@ -126,7 +126,7 @@ namespace Tests.Screens
 			Assert.Equal(new[] { "shield-building", "healing-building", "portal-building" }, Section("NotFound"));
 
 			// A long press shows the card's quick stats until it is released.
-			var tooltip = GameObject.Find("MetagameCanvas/Tooltip/Bubble/QuickStatsTooltip");
+			var tooltip = GameObject.Find("Canvas/Tooltip/Bubble/QuickStatsTooltip");
 			var data = new PointerEventData(EventSystem.current) { position = laser.transform.position };
 			foreach (var h in laser.GetComponents<IPointerDownHandler>()) { h.OnPointerDown(data); }
 			Assert.True(Client.RunUntil(() => tooltip.activeSelf, 60), "no quick stats on a long press");
@@ -259,7 +259,7 @@ namespace Tests.Screens
 			Assert.False(upgrade.interactable);
 			Client.Tap(upgrade);
 			Client.Tap(Window().Find("Upgrade/NotEnoughCards").GetComponent<Button>());
-			var tooltip = GameObject.Find("MetagameCanvas/Tooltip/Bubble/TextTooltip");
+			var tooltip = GameObject.Find("Canvas/Tooltip/Bubble/TextTooltip");
 			Assert.True(Client.RunUntil(() => tooltip.activeSelf, 60), "no tooltip");
 			Engine.Frame();
 			Assert.Equal("You need 2 more cards", Text(tooltip.transform, "Text"));

@@ -28,6 +28,8 @@ namespace Tests.Start
 			PlayFabBackend.Reset();
 			// A start is a new player process: the entity ids that EntityDB keeps statically are loaded again with the other assets.
 			typeof(Assets.Scripts.Battles.Entities.Data.EntityDB).GetProperty("IDs").SetValue(null, null);
+			// Nor is the new process closing, as the last one was when it quit.
+			typeof(Assets.Scripts.Battles.App).GetProperty("Closing").SetValue(null, false);
 			PlayFabBackend.AccountsPath = Path.Combine(Device, "accounts.json");
 			Application.persistentDataPath = Device;
 			// As the host: a development build with --development, the game's arguments after.

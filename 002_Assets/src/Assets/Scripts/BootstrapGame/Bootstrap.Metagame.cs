@@ -17,8 +17,8 @@ namespace Assets.Scripts.BootstrapGame
 {
     /// <summary>
     /// The Metagame scene: the metagame system, the top bar with the player's name, level, XP and currencies, the menus under
-    /// the navigation bar (MenuLoader), the toaster and the tooltips. Each menu, and the popups and scene objects that go with
-    /// it, comes from its own part of the bootstrap.
+    /// the navigation bar (MenuLoader) and the toaster. Each menu, and the popups and scene objects that go with it, comes from
+    /// its own part of the bootstrap. The tooltips, like the popups, are built once with Startup's canvas.
     /// </summary>
     public static partial class Bootstrap
     {
@@ -46,7 +46,6 @@ namespace Assets.Scripts.BootstrapGame
             Add<ToasterManager>(Make("Toaster", canvas.transform), "servingPlate", Make("Plate", canvas.transform).transform, "maxServingSize", 3,
                 "toastAge", 2f, "localizationManager", Singletons.ExternalMainInstance.Get<Assets.External.Localization.Scripts.Localization.Core.LocalizationManager>(),
                 "toastPrefab", toast);
-            BuildTooltips(canvas.transform);
 
             RosterScene(canvas.transform);
             HomeScene(canvas.transform);
