@@ -300,11 +300,11 @@ namespace Assets.Scripts.Metagame.Lootboxes
                         timerCrateName.SetActive(true);
                         centeredCrateName.SetActive(false);
                         var crateName = localizationManager.GetLocalizedTextString(crate.NameContent);
+                        currentUnlockTime = unlockTime;
                         
                         ScheduleNotification(crateName);
 
                         State = CrateSlotState.Running;
-                        currentUnlockTime = unlockTime;
                         unlockingStateRoot.SetActive(true);
                         doneStateRoot.SetActive(false);
                     }
