@@ -1,4 +1,5 @@
-// Stand-in for DOTween (DG.Tweening): tweens and sequences interpolate over engine time as frames pass, raise their callbacks and complete.
+// Stand-in for DOTween (DG.Tweening): tweens and sequences interpolate over engine time as frames pass, raise their callbacks and complete;
+// a tween whose target was destroyed is killed, and so is a sequence holding one.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -37,6 +38,7 @@ namespace DG.Tweening
 			float t = duration <= 0 ? 1 : local / duration;
 			if (loopType == LoopType.Yoyo && loop % 2 == 1) { t = 1 - t; }
 			Apply(t, loop);
+			if (killed) { return; }
 			if (end && !completed) { completed = true; playing = false; onComplete?.Invoke(); if (!sequenced) { Kill(); } }
 		}
 		internal virtual void Startup() { }
@@ -103,6 +105,8 @@ namespace DG.Tweening
 
 		internal override void Apply(float t, int loop)
 		{
+			// As DOTween's safe mode does, a sequence goes with a target of its tweens that was destroyed, callbacks and all.
+			if (items.Exists(i => i.tween.target is Object o && o == null)) { Kill(); return; }
 			float local = Tweener.Evaluate(ease, t, overshoot, period) * duration;
 			if (loop != lastLoop) { lastLoop = loop; foreach (var item in items) { item.tween.completed = false; } }
 			foreach (var (at, tween) in items.ToArray()) { if (local >= at || tween.started) { tween.Goto(Mathf.Clamp(local - at, 0, tween.FullDuration)); } }

@@ -1,11 +1,25 @@
-// Stand-in for Firebase Cloud Messaging (Firebase.Messaging): keeps its subscribers and never raises, as no push service is reached.
+// Stand-in for Firebase Cloud Messaging (Firebase.Messaging): the device's registration token (one per device, kept beside its id)
+// is handed to each TokenReceived subscriber as it subscribes, as the SDK hands a token it already holds; no push service is
+// reached, so MessageReceived keeps its subscribers and is never raised.
 using System;
+using UnityEngine;
 
 namespace Firebase.Messaging
 {
 	public static class FirebaseMessaging
 	{
-		public static event EventHandler<TokenReceivedEventArgs> TokenReceived;
+		static EventHandler<TokenReceivedEventArgs> tokenReceived;
+
+		public static event EventHandler<TokenReceivedEventArgs> TokenReceived
+		{
+			add
+			{
+				tokenReceived += value;
+				value?.Invoke(null, new TokenReceivedEventArgs("fcm-" + SystemInfo.deviceUniqueIdentifier));
+			}
+			remove { tokenReceived -= value; }
+		}
+
 		public static event EventHandler<MessageReceivedEventArgs> MessageReceived;
 	}
 

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's odds and ends (SystemInfo, the Android Java bridge, Matrix4x4, RectOffset, the rect-transform
 // driving tracker, the immediate-mode GUI, UnityEngine.U2D.SpriteAtlas, UnityEngine.Analytics): the device is this machine; nothing
-// is drawn by GUI calls; Java calls do nothing and answer defaults; atlases hand out their sprites
+// is drawn by GUI calls; Java calls answer defaults, except the player's activity, which runs what is handed to its UI thread, and
+// the plugins' classes, which their stand-ins answer (stubs/NativePopUp); atlases hand out their sprites
 // (a blank one, kept, for a name they lack); analytics events are accepted and dropped.
 using System;
 using System.Collections.Generic;
@@ -89,15 +90,35 @@ namespace UnityEngine
 
 	public class AndroidJavaObject : IDisposable
 	{
+		const string UnityPlayer = "com.unity3d.player.UnityPlayer", Activity = "android.app.Activity";
+
+		// The Java classes of the plugins the game ships, answered by their stand-ins.
+		static readonly Dictionary<string, Action<string, object[]>> plugins = new Dictionary<string, Action<string, object[]>>
+		{
+			{ NativePopUpPlugin.NativeAlerts.ClassName, NativePopUpPlugin.NativeAlerts.CallStatic },
+		};
+
 		public AndroidJavaObject(string className, params object[] args) { ClassName = className; }
 		internal string ClassName { get; }
-		public void Call(string methodName, params object[] args) { }
+		/// <summary>The player's activity runs at once what is handed to its UI thread.</summary>
+		public void Call(string methodName, params object[] args)
+		{
+			if (ClassName == Activity && methodName == "runOnUiThread" && args.Length == 1 && args[0] is AndroidJavaRunnable run) { run(); }
+		}
 		public T Call<T>(string methodName, params object[] args) { return default(T); }
-		public void CallStatic(string methodName, params object[] args) { }
+		public void CallStatic(string methodName, params object[] args)
+		{
+			Action<string, object[]> plugin;
+			if (plugins.TryGetValue(ClassName, out plugin)) { plugin(methodName, args); }
+		}
 		public T CallStatic<T>(string methodName, params object[] args) { return default(T); }
 		public T Get<T>(string fieldName) { return default(T); }
 		public void Set<T>(string fieldName, T val) { }
-		public T GetStatic<T>(string fieldName) { return default(T); }
+		public T GetStatic<T>(string fieldName)
+		{
+			if (ClassName == UnityPlayer && fieldName == "currentActivity" && typeof(T) == typeof(AndroidJavaObject)) { return (T)(object)new AndroidJavaObject(Activity); }
+			return default(T);
+		}
 		public void SetStatic<T>(string fieldName, T val) { }
 		public void Dispose() { }
 	}

@@ -174,7 +174,9 @@ namespace UnityEngine
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
 					if (!IsSerialized(f)) { continue; }
-					f.SetValue(to, CopyValue(f.GetValue(from), map));
+					object value = f.GetValue(from);
+					if (value is IDictionary) { continue; } // Unity does not serialize dictionaries: a copy keeps its own.
+					f.SetValue(to, CopyValue(value, map));
 				}
 			}
 		}

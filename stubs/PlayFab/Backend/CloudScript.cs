@@ -184,7 +184,8 @@ namespace PlayFab.Backend
             }
         }
 
-        /// <summary>A loot table named after a rarity ("CommonItems", "RareItems", ...) gives card copies of random obtainable entities of that rarity.</summary>
+        /// <summary>A loot table named after a rarity ("CommonItems", "RareItems", ...) gives its copies of one obtainable entity of that rarity,
+        /// picked at random: a crate's cards are one per entry, as many as the client's reveal shows (six at most).</summary>
         static void RollTable(Player player, string table, int count, LootGrants grants)
         {
             var rarityName = table != null && table.EndsWith("Items") ? table.Substring(0, table.Length - "Items".Length) : table;
@@ -201,7 +202,7 @@ namespace PlayFab.Backend
                 Logger.LogWarning("Loot table '" + table + "' has no entities");
                 return;
             }
-            for (int n = 0; n < count; n++) grants.AddItem(pool[Dice(0, pool.Count)], 1);
+            grants.AddItem(pool[Dice(0, pool.Count)], count);
         }
 
         static int Dice(int min, int maxExclusive)
