@@ -1,0 +1,353 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Assets.Scripts.CrateReveal;
+using Assets.Scripts.Metagame;
+using Assets.Scripts.Metagame.Campaign.Selection;
+using Assets.Scripts.Metagame.Lootboxes;
+using Assets.Scripts.UI;
+using HeliumMetagame.DataModels;
+using HeliumMetagame.Util;
+using NativePopUpPlugin;
+using Newtonsoft.Json.Linq;
+using PlayFab.Backend;
+using RalneVia.SingletonSystem;
+using Tests.Start;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using VoxelBusters.NativePlugins;
+using Xunit;
+
+namespace Tests.Screens
+{
+	public class HomeTests
+	{
+		static Singletons Singletons { get { return Singletons.ExternalMainInstance; } }
+
+		static Player Player { get { return Singletons.Get<MetagameSystem>().Player; } }
+
+		static Transform Menu { get { return GameObject.Find("MetagameCanvas/MenuParent/HomeMenu(Clone)").transform; } }
+
+		static T At<T>(string path) where T : Component { return Menu.Find(path).GetComponent<T>(); }
+
+		static bool Shown(string path) { return Menu.Find(path).gameObject.activeInHierarchy; }
+
+		static string Text(Transform t) { return t.GetComponent<TextMeshProUGUI>().text; }
+
+		static Transform Popup(string name) { return GameObject.Find("Canvas/Popups/Middle/" + name + "(Clone)")?.transform; }
+
+		static int Currency(string code) { return Player.UserVirtualCurrency.dict[code].Value; }
+
+		static JObject Stored() { return (JObject)JObject.Parse(File.ReadAllText(PlayFabBackend.AccountsPath))["Accounts"][0]; }
+
+		static JToken StoredData(string key) { return JToken.Parse((string)Stored()["ReadOnlyData"][key]["Value"]); }
+
+		/// <summary>Changes the stored player's read-only data, as the backend keeps it, then starts the client again on it.</summary>
+		static void RestartWith(string key, Action<JToken> change)
+		{
+			JObject accounts = JObject.Parse(File.ReadAllText(PlayFabBackend.AccountsPath));
+			JToken record = accounts["Accounts"][0]["ReadOnlyData"][key];
+			JToken value = JToken.Parse((string)record["Value"]);
+			change(value);
+			record["Value"] = value.ToString(Newtonsoft.Json.Formatting.None);
+			File.WriteAllText(PlayFabBackend.AccountsPath, accounts.ToString());
+			Client.StartIntoMetagame();
+		}
+
+		static void FillSlot(JToken slots, int index, string crate, long unlockTime)
+		{
+			JToken slot = slots["Slots"]["list"][index];
+			slot["CrateType"]["value"] = crate;
+			slot["CrateVariant"]["value"] = "1";
+			slot["UnlockTime"]["value"] = unlockTime;
+		}
+
+		static GameObject RevealDisplay { get { return Client.Find<CrateRevealer>("MetagameCanvas/CrateReveal").transform.Find("Display").gameObject; } }
+
+		/// <summary>The player taps the crate open and each card over, until the reveal fades out.</summary>
+		static void TapThroughReveal()
+		{
+			GameObject display = RevealDisplay;
+			Assert.True(Client.RunUntil(() =>
+			{
+				if (!display.activeSelf) { return true; }
+				Client.Click();
+				return false;
+			}, 1200), "the crate reveal never closed");
+		}
+
+		/// <summary>The crate opened: the opener's items were asked for, granted here and in the stored player, and no crate is left in either.</summary>
+		static void AssertCratesOpened(int goldBefore)
+		{
+			Assert.True(Client.RunUntil(() => Currency("SO") > goldBefore && (int)Stored()["VirtualCurrency"]["SO"] == Currency("SO")), "the crate's gold never came");
+			Assert.DoesNotContain(Player.UserInventory.list, i => i.ItemId.EndsWith("Crate"));
+			Assert.DoesNotContain(Stored()["Inventory"], i => ((string)i["ItemId"]).EndsWith("Crate"));
+		}
+
+		[Fact]
+		public void U7_the_claimed_crate_is_opened_and_its_cards_revealed_tap_by_tap()
+		{
+			Client.NewDevice();
+			Client.StartIntoMetagame();
+			int gold = Currency("SO"), gems = Currency("PR");
+			var copies = Player.UserInventory.list.ToDictionary(i => i.ItemId, i => i.RemainingUses.Value);
+
+			Client.Tap(At<Button>("SupplyCrate/Button"));
+
+			Assert.True(RevealDisplay.activeSelf);
+			Assert.False(GameObject.Find("MetagameCanvas").transform.Find("TopBar").gameObject.activeSelf);
+			AssertCratesOpened(gold);
+			var granted = Player.UserInventory.list.Where(i => i.RemainingUses.Value != copies.GetValueOrDefault(i.ItemId)).ToList();
+			Assert.NotEmpty(granted);
+			foreach (var item in granted)
+			{
+				int stored = (int)Stored()["Inventory"].First(i => (string)i["ItemId"] == item.ItemId)["RemainingUses"];
+				Assert.Equal(item.RemainingUses.Value, stored);
+			}
+
+			// A tap opens the crate: a card comes out for each currency and each card granted, the counter running down to none.
+			var reveal = Client.Find<CrateRevealer>("MetagameCanvas/CrateReveal").transform;
+			int cards = granted.Count + (Currency("PR") > gems ? 2 : 1);
+			Assert.True(Client.RunUntil(() => { Client.Click(); return reveal.GetComponentsInChildren<CrateCard>().Length == cards; }, 300), "the cards never came out");
+			Assert.Equal("0", Text(reveal.Find("Display/RevealObjects/CardCounter/Count")));
+
+			// Each further tap turns a card over.
+			Assert.True(Client.RunUntil(() => { Client.Click(); return reveal.GetComponentsInChildren<CrateCard>().All(c => c.transform.Find("Visual/Front").gameObject.activeSelf); }, 300),
+				"the cards were never turned over");
+			Client.RunUntil(() => false, 2);
+			var titles = reveal.GetComponentsInChildren<CrateCard>().Select(c => Text(c.transform.Find("Visual/Front/Title"))).ToList();
+			Assert.Contains("Gold", titles);
+			Assert.Contains("+" + (Currency("SO") - gold), reveal.GetComponentsInChildren<CrateCard>().Select(c => Text(c.transform.Find("Visual/Front/Amount"))));
+
+			TapThroughReveal();
+			Assert.True(GameObject.Find("MetagameCanvas").transform.Find("TopBar").gameObject.activeSelf);
+			Assert.Empty(reveal.GetComponentsInChildren<CrateCard>());
+		}
+
+		[Fact]
+		public void U9_U16_the_supply_crate_is_claimed_when_ready_then_counts_down_and_says_it_is_not_ready()
+		{
+			Client.NewDevice();
+			Client.StartIntoMetagame();
+			Assert.True(Shown("SupplyCrate/Claim"));
+			Assert.False(Shown("SupplyCrate/Timer"));
+
+			Client.Tap(At<Button>("SupplyCrate/Button"));
+
+			long next = Player.UserReadOnlyData.NextSupplyCrateTimeSeconds.Value.Value;
+			Assert.InRange(next - TimeUtil.GetTime(), 4 * 3600 - 5, 4 * 3600);
+			Assert.True(Client.RunUntil(() => (long)StoredData("NextSupplyCrateTimeSeconds")["value"] == next), "the claim never reached the stored player");
+			Assert.True(Shown("SupplyCrate/Timer"));
+			Assert.Matches(@"^(4h 0m 0s|3h 59m \d+s)$", Text(Menu.Find("SupplyCrate/Timer/Time")));
+			string id = PlayerPrefs.GetString("SupplyCrateReady");
+			Assert.Equal("Your free supply crate is ready!", NPBinding.NotificationService.Scheduled[id].AlertBody);
+
+			// Before its time, a tap only says so.
+			TapThroughReveal();
+			Client.Tap(At<Button>("SupplyCrate/Button"));
+			Assert.False(RevealDisplay.activeSelf);
+			Assert.Equal("The supply crate isn't ready yet.", Client.Find<TextMeshProUGUI>("MetagameCanvas/Plate/Toast(Clone)").text);
+			Assert.Equal(next, Player.UserReadOnlyData.NextSupplyCrateTimeSeconds.Value.Value);
+
+			// At the next start the notifications are cleared and cancelled, and the crate's is scheduled again.
+			Client.StartIntoMetagame();
+			Assert.False(NPBinding.NotificationService.Scheduled.ContainsKey(id));
+			Assert.True(NPBinding.NotificationService.Scheduled.ContainsKey(PlayerPrefs.GetString("SupplyCrateReady")));
+		}
+
+		[Fact]
+		public void U9_the_planet_crate_is_claimed_once_the_planet_has_its_wins()
+		{
+			Client.NewDevice();
+			Client.StartIntoMetagame();
+			Assert.Equal("0/10 wins", Text(Menu.Find("PlanetCrate/Wins/Count")));
+			Assert.False(Shown("PlanetCrate/Claim"));
+			Assert.False(At<Button>("PlanetCrate/Claim/Button").interactable);
+
+			RestartWith("PlanetCrateProgress", progress => progress["value"] = 12);
+			Assert.True(Shown("PlanetCrate/Claim"));
+			Assert.False(Shown("PlanetCrate/Wins"));
+			int gold = Currency("SO");
+
+			Client.Tap(At<Button>("PlanetCrate/Claim/Button"));
+
+			Assert.Equal(2, Player.UserReadOnlyData.PlanetCrateProgress.Value.Value);
+			Assert.True(RevealDisplay.activeSelf);
+			AssertCratesOpened(gold);
+			Assert.Equal(2, (int)StoredData("PlanetCrateProgress")["value"]);
+			Assert.Equal("2/10 wins", Text(Menu.Find("PlanetCrate/Wins/Count")));
+			Assert.True(Shown("PlanetCrate/Wins"));
+		}
+
+		[Fact]
+		public void U8_U16_a_crate_slot_unlocks_on_its_timer_and_opens_when_done()
+		{
+			Client.NewDevice();
+			Client.StartIntoMetagame();
+			Assert.Equal("Empty crate slot", Text(Menu.Find("CrateSlots/Slot1/Empty/Text")));
+			Assert.Equal("Unlocks at level 3", Text(Menu.Find("CrateSlots/Slot4/Empty/Text")));
+			RestartWith("CrateSlots", slots =>
+			{
+				FillSlot(slots, 0, "SilverCrate", -1);
+				FillSlot(slots, 1, "GoldCrate", TimeUtil.GetLocalUTCNow() - 10);
+			});
+			Assert.True(Shown("CrateSlots/Slot1/Filled/Idle"));
+			Assert.Equal("1h", Text(Menu.Find("CrateSlots/Slot1/Filled/LockedIn")));
+			Assert.True(Shown("CrateSlots/Slot2/Filled/Done"));
+
+			// Start: the slot's modal offers to start the unlock, which then counts down and schedules its notification.
+			Client.Tap(At<Button>("CrateSlots/Slot1/Filled/Idle/Start"));
+			Transform modal = Popup("CrateUnlockModal");
+			Assert.Equal("Silver Crate", Text(modal.Find("Title")));
+			Assert.Equal("1h", Text(modal.Find("Confirm/Label")));
+			Assert.Equal("Start unlocking", Text(modal.Find("Confirm/Extra/Text")));
+			Assert.Equal("40-80 gold", Text(modal.Find("ContentsComplex/Gold")));
+			Assert.Equal("<sprite=1> 4+ Common", Text(modal.Find("ContentsComplex/Common")));
+			Assert.False(modal.Find("ContentsComplex/Epic").gameObject.activeSelf);
+			Client.Tap(modal.Find("Confirm").GetComponent<Button>());
+
+			int unlock = Player.UserReadOnlyData.CrateSlots.Value.Slots.Get(0).UnlockTime.Value;
+			Assert.InRange(unlock - TimeUtil.GetTime(), 3595, 3600);
+			Assert.Equal(CrateSlotState.Running, At<CrateSlot>("CrateSlots/Slot1").State);
+			Assert.True(Shown("CrateSlots/Slot1/Filled/Unlocking"));
+			Assert.Matches(@"^(1h 0m 0s|0h 59m \d+s)$", Text(Menu.Find("CrateSlots/Slot1/Filled/Timer/Time")));
+			Assert.Equal("6", Text(Menu.Find("CrateSlots/Slot1/Filled/Unlocking/Gems/Cost")));
+			Assert.Equal("Your Silver Crate is ready to open!", NPBinding.NotificationService.Scheduled[PlayerPrefs.GetString("CrateSlot1Ready")].AlertBody);
+			Assert.True(Client.RunUntil(() => (int)StoredData("CrateSlots")["Slots"]["list"][0]["UnlockTime"]["value"] == unlock), "the unlock never reached the stored player");
+
+			// Open: the slot whose timer has ended gives its crate to the opener.
+			int gold = Currency("SO");
+			Client.Tap(At<Button>("CrateSlots/Slot2/Filled/Done/Open"));
+			Assert.True(Shown("CrateSlots/Slot2/Empty"));
+			Assert.True(RevealDisplay.activeSelf);
+			AssertCratesOpened(gold);
+			Assert.Null((string)StoredData("CrateSlots")["Slots"]["list"][1]["CrateType"]["value"]);
+			TapThroughReveal();
+		}
+
+		[Fact]
+		public void U8_gems_open_a_running_slot_and_a_second_start_first_finishes_the_running_one()
+		{
+			Client.NewDevice();
+			Client.StartIntoMetagame();
+			RestartWith("CrateSlots", slots =>
+			{
+				FillSlot(slots, 0, "SilverCrate", TimeUtil.GetLocalUTCNow() + 3600);
+				FillSlot(slots, 1, "GoldCrate", -1);
+			});
+			int gems = Currency("PR"), gold = Currency("SO");
+
+			// Another slot is unlocking: the modal says so and offers to finish it with gems first.
+			Client.Tap(At<Button>("CrateSlots/Slot2/Filled/Idle/Start"));
+			Transform modal = Popup("CrateUnlockModal");
+			Assert.True(modal.Find("AnotherUnlock").gameObject.activeSelf);
+			Assert.Equal("Open now for 6 gems", Text(modal.Find("Confirm/Label")));
+			Client.Tap(modal.Find("Confirm").GetComponent<Button>());
+
+			Assert.Equal(gems - 6, Currency("PR"));
+			Assert.True(Shown("CrateSlots/Slot1/Empty"));
+			Assert.Equal(CrateSlotState.Running, At<CrateSlot>("CrateSlots/Slot2").State);
+			AssertCratesOpened(gold);
+			Assert.Equal(Currency("PR"), (int)Stored()["VirtualCurrency"]["PR"]);
+			TapThroughReveal();
+
+			// Gems: the running slot opens at once for its price, and its notification is cancelled.
+			string notification = PlayerPrefs.GetString("CrateSlot2Ready");
+			Assert.True(NPBinding.NotificationService.Scheduled.ContainsKey(notification));
+			gold = Currency("SO");
+			gems = Currency("PR");
+			Client.Tap(At<Button>("CrateSlots/Slot2/Filled/Unlocking/Gems"));
+			Assert.Equal("Open now for 24 gems", Text(modal.Find("Confirm/Label")));
+			Client.Tap(modal.Find("Confirm").GetComponent<Button>());
+
+			Assert.Equal(gems - 24, Currency("PR"));
+			Assert.True(Shown("CrateSlots/Slot2/Empty"));
+			Assert.False(NPBinding.NotificationService.Scheduled.ContainsKey(notification));
+			AssertCratesOpened(gold);
+			Assert.Equal(Currency("PR"), (int)Stored()["VirtualCurrency"]["PR"]);
+		}
+
+		[Fact]
+		public void U14_a_tap_on_battle_starts_matchmaking_for_the_menus_mode()
+		{
+			Client.NewDevice();
+			Client.StartIntoMetagame();
+			RestartWith("CampaignLevel", level => level["value"] = 2);
+			var battle = At<Button>("Battle");
+
+			Client.Tap(battle);
+
+			Assert.False(battle.interactable);
+			Assert.Equal("Looking for an opponent", Client.Find<TextMeshProUGUI>("Canvas/LoadingScreen/Description").text);
+		}
+
+		[Fact]
+		public void U14_U15_until_the_tutorials_are_done_their_progress_shows_and_the_battle_is_the_next_tutorial()
+		{
+			Client.NewDevice();
+			Client.StartIntoMetagame();
+			Assert.True(Shown("CampaignProgress/Tutorial"));
+			Assert.Equal("0/2", Text(Menu.Find("CampaignProgress/Tutorial/Ratio")));
+			Assert.False(Shown("Training"));
+
+			Client.Tap(At<Button>("Battle"));
+
+			Assert.Equal("Preparing your training", Client.Find<TextMeshProUGUI>("Canvas/LoadingScreen/Description").text);
+			Assert.Equal("Tutorial1", Singletons.Get<CampaignData>().OnCampaignSelected.SavedValue.name);
+		}
+
+		[Fact]
+		public void U15_training_asks_first_then_plays_the_last_tutorial()
+		{
+			Client.NewDevice();
+			Client.StartIntoMetagame();
+			RestartWith("CampaignLevel", level => level["value"] = 3);
+			Assert.False(Shown("CampaignProgress/Tutorial"));
+			var training = At<Button>("Training");
+
+			Client.Tap(training);
+			var modal = GameObject.FindObjectsOfType<InformationModalUI>().Single().transform;
+			Assert.Equal("Training", Text(modal.Find("Title")));
+			Assert.Equal("Not now", Text(modal.Find("Button2/Label")));
+			Client.Tap(modal.Find("Button2").GetComponent<Button>());
+			Assert.True(training.interactable);
+			Assert.False(Singletons.Get<CampaignData>().OnCampaignSelected.Fired);
+
+			Assert.True(Client.RunUntil(() => !modal.gameObject.activeSelf), "the modal never closed");
+			Client.Tap(training);
+			Assert.Equal("Train", Text(modal.Find("Button1/Label")));
+			Client.Tap(modal.Find("Button1").GetComponent<Button>());
+
+			Assert.Equal("Training", Singletons.Get<CampaignData>().OnCampaignSelected.SavedValue.name);
+			Assert.False(training.interactable);
+			Assert.Equal("Preparing your training", Client.Find<TextMeshProUGUI>("Canvas/LoadingScreen/Description").text);
+		}
+
+		[Fact]
+		public void U16_the_first_launch_asks_for_push_and_an_accepted_answer_registers_at_the_next_login()
+		{
+			Client.NewDevice();
+			int shown = NativeAlerts.Shown.Count;
+			Client.StartIntoMetagame();
+			NativeAlert alert = NativeAlerts.Shown.Last();
+			Assert.Equal(shown + 1, NativeAlerts.Shown.Count);
+			Assert.Equal("Get a notification when your crates are ready?", alert.Message);
+			Assert.Equal(new[] { "Yes", "No thanks" }, alert.Buttons);
+
+			alert.Press(0);
+			Client.StartIntoMetagame();
+
+			Assert.Equal(shown + 1, NativeAlerts.Shown.Count);
+			Assert.Equal("fcm-" + SystemInfo.deviceUniqueIdentifier, (string)Stored()["PushToken"]);
+
+			// Declined, no token is registered.
+			Client.NewDevice();
+			Client.StartIntoMetagame();
+			NativeAlerts.Shown.Last().Press(1);
+			Client.StartIntoMetagame();
+			Assert.Equal(JTokenType.Null, Stored()["PushToken"].Type);
+		}
+	}
+}
