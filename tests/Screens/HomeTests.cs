@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Assets.External.Localization.Scripts.Localization.Core;
+using Assets.Scripts.Battles.Entities.Data;
 using Assets.Scripts.CrateReveal;
 using Assets.Scripts.Metagame;
 using Assets.Scripts.Metagame.Campaign.Selection;
@@ -107,23 +109,47 @@ namespace Tests.Screens
 				Assert.Equal(item.RemainingUses.Value, stored);
 			}
 
-			// A tap opens the crate: a card comes out for each currency and each card granted, the counter running down to none.
-			var reveal = Client.Find<CrateRevealer>("MetagameCanvas/CrateReveal").transform;
-			int cards = granted.Count + (Currency("PR") > gems ? 2 : 1);
-			Assert.True(Client.RunUntil(() => { Client.Click(); return reveal.GetComponentsInChildren<CrateCard>().Length == cards; }, 300), "the cards never came out");
-			Assert.Equal("0", Text(reveal.Find("Display/RevealObjects/CardCounter/Count")));
-
-			// Each further tap turns a card over.
-			Assert.True(Client.RunUntil(() => { Client.Click(); return reveal.GetComponentsInChildren<CrateCard>().All(c => c.transform.Find("Visual/Front").gameObject.activeSelf); }, 300),
-				"the cards were never turned over");
-			Client.RunUntil(() => false, 2);
-			var titles = reveal.GetComponentsInChildren<CrateCard>().Select(c => Text(c.transform.Find("Visual/Front/Title"))).ToList();
-			Assert.Contains("Gold", titles);
-			Assert.Contains("+" + (Currency("SO") - gold), reveal.GetComponentsInChildren<CrateCard>().Select(c => Text(c.transform.Find("Visual/Front/Amount"))));
+			// A tap opens the crate: a card comes out for each currency and each card granted, the counter running down to none;
+			// each further tap turns a card over.
+			var cards = TapCardsOver(granted.Count + (Currency("PR") > gems ? 2 : 1));
+			Assert.Equal("0", Text(RevealDisplay.transform.Find("RevealObjects/CardCounter/Count")));
+			Assert.Contains("Gold", cards.Select(c => Text(c.Find("Visual/Front/Title"))));
+			Assert.Contains("+" + (Currency("SO") - gold), cards.Select(c => Text(c.Find("Visual/Front/Amount"))));
 
 			TapThroughReveal();
 			Assert.True(GameObject.Find("MetagameCanvas").transform.Find("TopBar").gameObject.activeSelf);
-			Assert.Empty(reveal.GetComponentsInChildren<CrateCard>());
+			Assert.Empty(RevealDisplay.GetComponentsInChildren<CrateCard>());
+		}
+
+		[Fact]
+		public void U7_a_card_new_to_the_player_is_shown_as_new()
+		{
+			Client.NewDevice();
+			Client.StartIntoMetagame();
+			RestartWith("PlanetCrateProgress", progress => progress["value"] = 10);
+			var owned = Player.UserInventory.list.Select(i => i.ItemId).ToList();
+
+			Client.Tap(At<Button>("PlanetCrate/Claim/Button"));
+
+			// Gold, a common, a rare and an epic card, the healing station, which the player did not have; nor maybe the rare one.
+			var cards = TapCardsOver(4);
+			var localization = Singletons.Get<LocalizationManager>();
+			var names = Singletons.Get<EntityDB>().All.Values.Where(e => e.Localization != null)
+				.ToDictionary(e => localization.GetLocalizedTextString(e.Localization.DisplayNameContent), e => e.ID);
+			Assert.Contains("Healing Station", cards.Select(c => Text(c.Find("Visual/Front/Title"))));
+			Assert.All(cards.Skip(1), c => Assert.Equal(owned.Contains(names[Text(c.Find("Visual/Front/Title"))]) ? Vector3.zero : Vector3.one,
+				c.Find("Visual/Front/NewCard").localScale));
+		}
+
+		/// <summary>The player taps the crate open until its cards are out, then each card over.</summary>
+		static Transform[] TapCardsOver(int count)
+		{
+			GameObject display = RevealDisplay;
+			Assert.True(Client.RunUntil(() => { Client.Click(); return display.GetComponentsInChildren<CrateCard>().Length == count; }, 300), "the cards never came out");
+			Assert.True(Client.RunUntil(() => { Client.Click(); return display.GetComponentsInChildren<CrateCard>().All(c => c.transform.Find("Visual/Front").gameObject.activeSelf); }, 300),
+				"the cards were never turned over");
+			Client.RunUntil(() => false, 60);
+			return display.GetComponentsInChildren<CrateCard>().Select(c => c.transform).ToArray();
 		}
 
 		[Fact]

@@ -334,7 +334,7 @@ namespace Assets.Scripts.CrateReveal
         {
             CrateCardTween cardTween = card.GetComponent<CrateCardTween>();
 
-            cardTween.AnimateCardOut(pos);
+            cardTween.AnimateCardOut(pos, unlocked);
             cardCountTweenController.DoCardPunchUp();
         }
 
