@@ -141,6 +141,24 @@ namespace Tests.Screens
 				c.Find("Visual/Front/NewCard").localScale));
 		}
 
+		[Fact]
+		public void U7_a_crate_left_in_the_inventory_is_opened_at_the_next_visit()
+		{
+			Client.NewDevice();
+			Client.StartIntoMetagame();
+			int gold = Currency("SO");
+			JObject accounts = JObject.Parse(File.ReadAllText(PlayFabBackend.AccountsPath));
+			((JArray)accounts["Accounts"][0]["Inventory"]).Add(JObject.FromObject(new { ItemId = "GoldCrate", ItemInstanceId = "left-over", RemainingUses = 1,
+				CustomData = new { Variant = "1" } }));
+			File.WriteAllText(PlayFabBackend.AccountsPath, accounts.ToString());
+
+			Client.StartIntoMetagame();
+
+			Assert.True(RevealDisplay.activeSelf);
+			AssertCratesOpened(gold);
+			TapThroughReveal();
+		}
+
 		/// <summary>The player taps the crate open until its cards are out, then each card over.</summary>
 		static Transform[] TapCardsOver(int count)
 		{
