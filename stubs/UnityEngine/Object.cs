@@ -175,15 +175,27 @@ namespace UnityEngine
 				{
 					if (!IsSerialized(f)) { continue; }
 					object value = f.GetValue(from);
-					if (value is IDictionary) { continue; } // Unity does not serialize dictionaries: a copy keeps its own.
+					if (!IsSerializedValue(value)) { continue; }
 					f.SetValue(to, CopyValue(value, map));
 				}
 			}
 		}
 
+		/// <summary>An object of a class Unity does not serialize (neither [Serializable] nor an engine type) is not copied: the copy keeps its own.</summary>
+		static bool IsSerializedValue(object value)
+		{
+			if (value == null || value is string || value is Object || value is Delegate || value is Array || value is IList) { return true; }
+			Type type = value.GetType();
+			return type.IsValueType || type.IsDefined(typeof(SerializableAttribute), false) || type.Namespace != null && type.Namespace.StartsWith("UnityEngine");
+		}
+
 		static bool IsSerialized(FieldInfo f)
 		{
 			if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute))) { return false; }
+			// Unity's serializer leaves out delegates and collections other than arrays and lists: a copy keeps its own.
+			Type ft = f.FieldType;
+			if (typeof(Delegate).IsAssignableFrom(ft) || typeof(IDictionary).IsAssignableFrom(ft)
+				|| (ft.IsGenericType && typeof(IEnumerable).IsAssignableFrom(ft) && ft.GetGenericTypeDefinition() != typeof(List<>))) { return false; }
 			return f.IsPublic || f.IsDefined(typeof(SerializeField)) || f.DeclaringType.Namespace?.StartsWith("UnityEngine") == true;
 		}
 
@@ -209,6 +221,14 @@ namespace UnityEngine
 			if (type.IsDefined(typeof(SerializableAttribute)) && !type.IsGenericType && type.GetConstructor(Type.EmptyTypes) != null)
 			{
 				object copy = Activator.CreateInstance(type);
+				CopyFields(value, copy, map);
+				(value as Events.UnityEventBase)?.CopyPersistent((Events.UnityEventBase)copy, map);
+				return copy;
+			}
+			if (type.IsDefined(typeof(SerializableAttribute)) && type.IsValueType)
+			{
+				// A serialized struct (a row of an array, say): its references inside the copy are remapped as well.
+				object copy = System.Runtime.CompilerServices.RuntimeHelpers.GetObjectValue(value);
 				CopyFields(value, copy, map);
 				return copy;
 			}
