@@ -138,8 +138,8 @@ namespace Assets.Scripts.BootstrapGame
 
         /// <summary>
         /// The crate reveal overlay over the metagame canvas, on the crate opener: the crate and its backing (Spine), the card counter,
-        /// the cards (the first one and its copies), and the summary and green effect that the revealer holds; the top and navigation
-        /// bars hide while it shows.
+        /// the cards (the first one and its copies), and the summary and green effect that the revealer holds; the top bar hides
+        /// while it shows.
         /// </summary>
         private static void CrateReveal(Transform canvas)
         {
@@ -161,7 +161,7 @@ namespace Assets.Scripts.BootstrapGame
                 "crateBackingController", CrateSpine("Backing", objects.transform, Asset<SkeletonDataAsset>(Home + "Crates/CrateBackingSkeleton")),
                 "cardObject", CrateCard(objects.transform),
                 "locationArray", new[] { new Vector2(-300, 200), new Vector2(0, 200), new Vector2(300, 200), new Vector2(-300, -200), new Vector2(0, -200), new Vector2(300, -200) },
-                "hideables", new[] { canvas.Find("TopBar").gameObject, canvas.Find("NavigationBar").gameObject }, "crateDisplayRoot", root, "crateRevealObjects", objects);
+                "hideables", new[] { canvas.Find("TopBar").gameObject }, "crateDisplayRoot", root, "crateRevealObjects", objects);
 
             Add<CrateRevealGreenEffect>(reveal, "animationGraphic", Add<SkeletonGraphic>(Make("GreenEffect", objects.transform)));
             Add<SummaryTweener>(reveal);
