@@ -46,16 +46,23 @@ namespace Tests.Screens
 
 		static JToken StoredData(string key) { return JToken.Parse((string)Stored()["ReadOnlyData"][key]["Value"]); }
 
-		/// <summary>Changes the stored player's read-only data, as the backend keeps it, then starts the client again on it.</summary>
-		static void RestartWith(string key, Action<JToken> change)
+		/// <summary>Changes the stored player, as the backend keeps it, then starts the client again on it.</summary>
+		static void Restart(Action<JToken> change)
 		{
 			JObject accounts = JObject.Parse(File.ReadAllText(PlayFabBackend.AccountsPath));
-			JToken record = accounts["Accounts"][0]["ReadOnlyData"][key];
+			change(accounts["Accounts"][0]);
+			File.WriteAllText(PlayFabBackend.AccountsPath, accounts.ToString());
+			Client.StartIntoMetagame();
+		}
+
+		static void RestartWith(string key, Action<JToken> change) { Restart(account => ChangeData(account, key, change)); }
+
+		static void ChangeData(JToken account, string key, Action<JToken> change)
+		{
+			JToken record = account["ReadOnlyData"][key];
 			JToken value = JToken.Parse((string)record["Value"]);
 			change(value);
 			record["Value"] = value.ToString(Newtonsoft.Json.Formatting.None);
-			File.WriteAllText(PlayFabBackend.AccountsPath, accounts.ToString());
-			Client.StartIntoMetagame();
 		}
 
 		static void FillSlot(JToken slots, int index, string crate, long unlockTime)
@@ -272,7 +279,7 @@ namespace Tests.Screens
 		}
 
 		[Fact]
-		public void U8_gems_open_a_running_slot_and_a_second_start_first_finishes_the_running_one()
+		public void U8_gems_open_a_running_slot_if_there_are_enough_and_a_second_start_first_finishes_the_running_one()
 		{
 			Client.NewDevice();
 			Client.StartIntoMetagame();
@@ -311,6 +318,20 @@ namespace Tests.Screens
 			Assert.False(NPBinding.NotificationService.Scheduled.ContainsKey(notification));
 			AssertCratesOpened(gold);
 			Assert.Equal(Currency("PR"), (int)Stored()["VirtualCurrency"]["PR"]);
+			TapThroughReveal();
+
+			// Without the gems, the gem modal says so and the slot goes on unlocking.
+			Restart(account =>
+			{
+				account["VirtualCurrency"]["PR"] = 5;
+				ChangeData(account, "CrateSlots", slots => FillSlot(slots, 0, "SilverCrate", TimeUtil.GetLocalUTCNow() + 3600));
+			});
+			Client.Tap(At<Button>("CrateSlots/Slot1/Filled/Unlocking/Gems"));
+			Client.Tap(Popup("CrateUnlockModal").Find("Confirm").GetComponent<Button>());
+			Assert.Equal("Not enough gems", Text(GameObject.FindObjectsOfType<InformationModalUI>().Single().transform.Find("Title")));
+			Assert.Equal(5, Currency("PR"));
+			Assert.Equal(CrateSlotState.Running, At<CrateSlot>("CrateSlots/Slot1").State);
+			Assert.False(RevealDisplay.activeSelf);
 		}
 
 		[Fact]
