@@ -1,4 +1,4 @@
-// Stand-in for Firebase Cloud Messaging (Firebase.Messaging): the device's registration token (one per device, kept beside its id)
+// Stand-in for Firebase Cloud Messaging (Firebase.Messaging): the device's registration token (one per device, made from its id)
 // is handed to each TokenReceived subscriber as it subscribes, as the SDK hands a token it already holds; no push service is
 // reached, so MessageReceived keeps its subscribers and is never raised.
 using System;

@@ -166,6 +166,29 @@ namespace Tests.Screens
 			TapThroughReveal();
 		}
 
+		[Fact]
+		public void U7_a_crate_bought_in_the_shop_is_revealed()
+		{
+			Client.NewDevice();
+			Client.StartIntoMetagame();
+			Restart(account => account["VirtualCurrency"]["PR"] = 1000);
+			int gold = Currency("SO");
+			Client.Tap(GameObject.Find("MetagameCanvas/NavigationBar").GetComponentsInChildren<Button>()[0]);
+			Transform crates = GameObject.Find("MetagameCanvas/MenuParent/ShopMenu(Clone)/Scroll/Content/Crates/Cards").transform;
+			Assert.True(Client.RunUntil(() => crates.childCount == 3), "the shop's crates never showed");
+
+			Client.Tap(crates.GetChild(0).GetComponent<Button>());
+			Client.Tap(Popup("CratePurchaseModal").Find("Buy").GetComponent<Button>());
+
+			// The smuggler's crate: 250 gold, and copies of a common, a rare and an epic card.
+			Assert.True(RevealDisplay.activeSelf);
+			AssertCratesOpened(gold);
+			Assert.Equal(gold + 250, Currency("SO"));
+			Assert.Equal(750, (int)Stored()["VirtualCurrency"]["PR"]);
+			Assert.Equal(4, TapCardsOver(4).Length);
+			TapThroughReveal();
+		}
+
 		/// <summary>The player taps the crate open until its cards are out, then each card over.</summary>
 		static Transform[] TapCardsOver(int count)
 		{
