@@ -1,5 +1,6 @@
 // The Unity player's part, and nothing more: hands the command line to the game's bootstrap, then runs the engine's frame loop
 // until the game quits or for the number of frames given with --frames N. A release player unless --development is given.
+// -batchmode goes through with the game's arguments: it runs the player as Unity's dedicated-server player runs (Application.isBatchMode).
 // Logs go to the console.
 using System;
 using System.Collections.Generic;

@@ -1,8 +1,11 @@
-// Stand-in for Unity's UNet high-level API (UnityEngine.Networking): NetworkIdentity (an object's network id, roles and observers)
-// and PlayerController. Server and clients share one process, so one object serves both roles, as in UNet's host mode.
+// Stand-in for Unity's UNet high-level API (UnityEngine.Networking): NetworkIdentity (an object's network id, its roles on this
+// side, its owner and the connections that observe it) and PlayerController. The server and each client are separate programs:
+// the server's object and a client's copy of it share a netId; a copy comes from the prefab the client registered under the
+// object's asset id, or, for a scene object, from the client's own scene at the same place.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
 
 namespace UnityEngine.Networking
 {
@@ -10,8 +13,11 @@ namespace UnityEngine.Networking
 	{
 		public bool serverOnly;
 		public bool localPlayerAuthority;
+		// The prefab's id, which a spawned copy keeps (the editor sets it on a prefab); by default the prefab's name.
+		public string assetId;
+		[NonSerialized] internal string sceneId;
 		[NonSerialized] internal NetworkInstanceId id;
-		[NonSerialized] internal bool server, client, localPlayer, authority, visible = true;
+		[NonSerialized] internal bool server, client, localPlayer, authority;
 		[NonSerialized] internal short controllerId = -1;
 		[NonSerialized] internal NetworkConnection owner;
 		[NonSerialized] readonly List<NetworkConnection> observerList = new List<NetworkConnection>();
@@ -34,7 +40,32 @@ namespace UnityEngine.Networking
 			return identity != null || go.GetComponent<NetworkBehaviour>() == null ? identity : go.AddComponent<NetworkIdentity>();
 		}
 
-		// The behaviours may choose who sees the object; otherwise every ready connection does. The local client is told when its view changes.
+		internal string AssetId
+		{
+			get
+			{
+				if (!string.IsNullOrEmpty(assetId)) { return assetId; }
+				string name = gameObject.name;
+				while (name.EndsWith("(Clone)")) { name = name.Substring(0, name.Length - "(Clone)".Length); }
+				return name.Trim();
+			}
+		}
+
+		// A scene object's place: its scene and its path from the scene's root, the same in the server's and the client's copy of the scene.
+		internal static string ScenePath(GameObject go)
+		{
+			var names = new List<string>();
+			for (Transform t = go.transform; t != null; t = t.parent)
+			{
+				Transform parent = t.parent;
+				IEnumerable<GameObject> siblings = parent != null ? parent.Children.Select(c => c.gameObject) : go.scene.GetRootGameObjects();
+				names.Insert(0, t.name + "#" + siblings.Where(s => s.name == t.name).ToList().IndexOf(t.gameObject));
+			}
+			return go.scene.name + ":" + string.Join("/", names);
+		}
+
+		// The behaviours may choose who sees the object; otherwise every ready connection does. A connection shown the object gets
+		// its spawn message, one no longer shown it is told to hide it.
 		public void RebuildObservers(bool initialize)
 		{
 			var found = new HashSet<NetworkConnection>();
@@ -42,14 +73,12 @@ namespace UnityEngine.Networking
 			foreach (NetworkBehaviour b in GetComponents<NetworkBehaviour>()) { custom |= b.OnRebuildObservers(found, initialize); }
 			if (!custom)
 			{
-				if (!initialize) { return; }
-				foreach (NetworkConnection conn in NetworkServer.connections) { if (conn.isReady && OnCheckObserver(conn)) { found.Add(conn); } }
+				if (initialize) { foreach (NetworkConnection conn in NetworkServer.connections) { if (conn.isReady) { AddObserver(conn); } } }
+				return;
 			}
 			if (owner != null && owner.isReady) { found.Add(owner); }
-			observerList.Clear();
-			observerList.AddRange(found);
-			NetworkConnection local = NetworkServer.localConnection;
-			if (local != null && local.isReady && visible != found.Contains(local)) { SetLocalVisibility(!visible); }
+			foreach (NetworkConnection conn in observerList.ToArray()) { if (!found.Contains(conn)) { RemoveObserver(conn, true); } }
+			foreach (NetworkConnection conn in found) { if (conn.isReady && !observerList.Contains(conn)) { Show(conn); } }
 		}
 
 		internal bool OnCheckObserver(NetworkConnection conn)
@@ -61,21 +90,58 @@ namespace UnityEngine.Networking
 		internal void AddObserver(NetworkConnection conn)
 		{
 			if (observerList.Contains(conn) || !OnCheckObserver(conn)) { return; }
-			observerList.Add(conn);
-			if (conn == NetworkServer.localConnection && !visible) { SetLocalVisibility(true); }
+			Show(conn);
 		}
-		internal void RemoveObserver(NetworkConnection conn) { observerList.Remove(conn); }
 
-		void SetLocalVisibility(bool vis)
+		void Show(NetworkConnection conn)
 		{
-			visible = vis;
-			Each(b => b.OnSetLocalVisibility(vis));
+			observerList.Add(conn);
+			conn.visible.Add(this);
+			var writer = new NetworkWriter();
+			writer.StartMessage(sceneId != null ? MsgType.ObjectSpawnScene : MsgType.ObjectSpawn);
+			writer.Write(netId);
+			writer.Write(sceneId ?? AssetId);
+			writer.Write(transform.position);
+			writer.Write(transform.rotation);
+			var state = new NetworkWriter();
+			foreach (NetworkBehaviour b in GetComponents<NetworkBehaviour>()) { b.OnSerialize(state, true); }
+			writer.WriteBytesFull(state.ToArray());
+			writer.FinishMessage();
+			conn.SendWriter(writer, 0);
+		}
+
+		internal void RemoveObserver(NetworkConnection conn, bool hide)
+		{
+			observerList.Remove(conn);
+			conn.visible.Remove(this);
+			if (!hide) { return; }
+			var writer = new NetworkWriter();
+			writer.StartMessage(MsgType.ObjectHide);
+			writer.Write(netId);
+			writer.FinishMessage();
+			conn.SendWriter(writer, 0);
+		}
+
+		// Each frame on the server: the SyncVars changed since the last frame go to the observers.
+		void LateUpdate()
+		{
+			if (!isServer) { return; }
+			NetworkBehaviour[] behaviours = GetComponents<NetworkBehaviour>();
+			if (!behaviours.Any(b => b.IsDirty())) { return; }
+			var writer = new NetworkWriter();
+			writer.StartMessage(MsgType.UpdateVars);
+			writer.Write(netId);
+			foreach (NetworkBehaviour b in behaviours) { b.OnSerialize(writer, false); }
+			writer.FinishMessage();
+			foreach (NetworkBehaviour b in behaviours) { b.ClearAllDirtyBits(); }
+			NetworkServer.SendToObservers(this, writer);
 		}
 
 		internal void StartServer()
 		{
 			server = true;
 			authority = !localPlayerAuthority;
+			foreach (NetworkBehaviour b in GetComponents<NetworkBehaviour>()) { b.TakeSyncVarSnapshot(); }
 			Each(b => b.OnStartServer());
 		}
 
@@ -105,8 +171,8 @@ namespace UnityEngine.Networking
 		{
 			id = NetworkInstanceId.Zero;
 			server = client = localPlayer = authority = false;
-			visible = true;
 			owner = null;
+			foreach (NetworkConnection conn in observerList) { conn.visible.Remove(this); }
 			observerList.Clear();
 		}
 
@@ -120,7 +186,11 @@ namespace UnityEngine.Networking
 			}
 		}
 
-		void OnDestroy() { NetworkServer.Forget(this); }
+		void OnDestroy()
+		{
+			if (server) { NetworkServer.Forget(this); }
+			if (client) { ClientScene.Forget(this); }
+		}
 	}
 
 	public class PlayerController

@@ -1,5 +1,6 @@
-// Stand-in for Unity's UNet high-level API (UnityEngine.Networking): NetworkManager, starting the in-process server and client
-// and raising its virtual callbacks in UNet's order (server and client connect, client ready, add player).
+// Stand-in for Unity's UNet high-level API (UnityEngine.Networking): NetworkManager, starting the battle server (listening on
+// networkPort) or a client (connecting to networkAddress:networkPort) and raising its virtual callbacks in UNet's order (server and
+// client connect, client ready, add player with its extra message, disconnects).
 using System.Collections.Generic;
 using System.Linq;
 
@@ -57,16 +58,6 @@ namespace UnityEngine.Networking
 			return client;
 		}
 
-		public virtual NetworkClient StartHost()
-		{
-			OnStartHost();
-			if (!StartServer()) { return null; }
-			client = CreateClient();
-			client.Connect(networkAddress, networkPort, true);
-			OnStartClient(client);
-			return client;
-		}
-
 		NetworkClient CreateClient()
 		{
 			var c = new NetworkClient();
@@ -94,21 +85,16 @@ namespace UnityEngine.Networking
 			isNetworkActive = false;
 		}
 
-		public void StopHost()
-		{
-			OnStopHost();
-			StopServer();
-			StopClient();
-		}
-
 		public virtual void OnStartServer() { }
-		public virtual void OnStartHost() { }
 		public virtual void OnStartClient(NetworkClient client) { }
 		public virtual void OnStopServer() { }
 		public virtual void OnStopClient() { }
-		public virtual void OnStopHost() { }
 		public virtual void OnServerConnect(NetworkConnection conn) { }
-		public virtual void OnServerDisconnect(NetworkConnection conn) { NetworkServer.DestroyPlayersForConnection(conn); }
+		public virtual void OnServerDisconnect(NetworkConnection conn)
+		{
+			NetworkServer.DestroyPlayersForConnection(conn);
+			if (conn.lastError != NetworkError.Ok && LogFilter.logError) { Debug.LogError("ServerDisconnected due to error: " + conn.lastError); }
+		}
 		public virtual void OnServerReady(NetworkConnection conn) { NetworkServer.SetClientReady(conn); }
 		public virtual void OnServerAddPlayer(NetworkConnection conn, short playerControllerId, NetworkReader extraMessageReader) { OnServerAddPlayer(conn, playerControllerId); }
 		public virtual void OnServerAddPlayer(NetworkConnection conn, short playerControllerId)

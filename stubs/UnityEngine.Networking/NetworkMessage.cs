@@ -1,5 +1,6 @@
 // Stand-in for Unity's UNet high-level API (UnityEngine.Networking): messages and their binary serialization (NetworkWriter,
 // NetworkReader, little-endian, packed unsigned integers as 7-bit groups, objects by netId), message ids, errors and log levels.
+// Values of the types UNet sends as Rpc and Command arguments and as SyncVars are written and read by their type.
 using System;
 using System.IO;
 
@@ -11,8 +12,15 @@ namespace UnityEngine.Networking
 
 	public class MsgType
 	{
+		public const short ObjectDestroy = 1;
 		public const short Rpc = 2;
+		public const short ObjectSpawn = 3;
+		public const short Owner = 4;
 		public const short Command = 5;
+		public const short UpdateVars = 8;
+		public const short ObjectSpawnScene = 10;
+		public const short SpawnFinished = 12;
+		public const short ObjectHide = 13;
 		public const short Connect = 32;
 		public const short Disconnect = 33;
 		public const short Error = 34;
@@ -102,6 +110,44 @@ namespace UnityEngine.Networking
 		public void Write(GameObject value) { Write(value != null ? value.GetComponent<NetworkIdentity>() : null); }
 		public void Write(Transform value) { Write(value != null ? value.gameObject : null); }
 		public void Write(MessageBase msg) { msg.Serialize(this); }
+
+		// A value by its declared type, as the weaver writes Rpc and Command arguments and SyncVars; enums go as their int value.
+		internal void WriteValue(Type type, object value)
+		{
+			if (type.IsEnum) { Write(Convert.ToInt32(value)); }
+			else if (type == typeof(bool)) { Write((bool)value); }
+			else if (type == typeof(byte)) { Write((byte)value); }
+			else if (type == typeof(sbyte)) { Write((sbyte)value); }
+			else if (type == typeof(short)) { Write((short)value); }
+			else if (type == typeof(ushort)) { Write((ushort)value); }
+			else if (type == typeof(int)) { WritePackedUInt32((uint)(int)value); }
+			else if (type == typeof(uint)) { WritePackedUInt32((uint)value); }
+			else if (type == typeof(long)) { WritePackedUInt64((ulong)(long)value); }
+			else if (type == typeof(ulong)) { WritePackedUInt64((ulong)value); }
+			else if (type == typeof(float)) { Write((float)value); }
+			else if (type == typeof(double)) { Write((double)value); }
+			else if (type == typeof(char)) { Write((char)value); }
+			else if (type == typeof(string)) { Write((string)value); }
+			else if (type == typeof(Vector2)) { Write((Vector2)value); }
+			else if (type == typeof(Vector3)) { Write((Vector3)value); }
+			else if (type == typeof(Vector4)) { Write((Vector4)value); }
+			else if (type == typeof(Quaternion)) { Write((Quaternion)value); }
+			else if (type == typeof(Color)) { Write((Color)value); }
+			else if (type == typeof(Color32)) { Write((Color32)value); }
+			else if (type == typeof(Rect)) { Write((Rect)value); }
+			else if (type == typeof(NetworkInstanceId)) { Write((NetworkInstanceId)value); }
+			else if (type == typeof(GameObject)) { Write((GameObject)value); }
+			else if (type == typeof(NetworkIdentity)) { Write((NetworkIdentity)value); }
+			else if (type == typeof(Transform)) { Write((Transform)value); }
+			else if (typeof(MessageBase).IsAssignableFrom(type)) { ((MessageBase)value).Serialize(this); }
+			else if (type.IsArray)
+			{
+				var array = (Array)value;
+				WritePackedUInt32(array == null ? 0u : (uint)array.Length + 1);
+				if (array != null) { foreach (object item in array) { WriteValue(type.GetElementType(), item); } }
+			}
+			else { throw new ArgumentException("UNet cannot send a value of type " + type); }
+		}
 		public void WritePackedUInt32(uint value) { WritePackedUInt64(value); }
 		public void WritePackedUInt64(ulong value)
 		{
@@ -147,11 +193,55 @@ namespace UnityEngine.Networking
 		public Color32 ReadColor32() { return new Color32(ReadByte(), ReadByte(), ReadByte(), ReadByte()); }
 		public Rect ReadRect() { return new Rect(ReadSingle(), ReadSingle(), ReadSingle(), ReadSingle()); }
 		public NetworkInstanceId ReadNetworkId() { return new NetworkInstanceId(ReadPackedUInt32()); }
-		public GameObject ReadGameObject() { return NetworkServer.FindLocalObject(ReadNetworkId()); }
+		// The object of that netId on this side: the server's own, or the client's copy.
+		public GameObject ReadGameObject()
+		{
+			NetworkInstanceId id = ReadNetworkId();
+			return id.IsEmpty() ? null : NetworkServer.active ? NetworkServer.FindLocalObject(id) : ClientScene.FindLocalObject(id);
+		}
 		public NetworkIdentity ReadNetworkIdentity() { GameObject go = ReadGameObject(); return go != null ? go.GetComponent<NetworkIdentity>() : null; }
 		public Transform ReadTransform() { GameObject go = ReadGameObject(); return go != null ? go.transform : null; }
 		public TMsg ReadMessage<TMsg>() where TMsg : MessageBase, new() { var msg = new TMsg(); msg.Deserialize(this); return msg; }
 		public uint ReadPackedUInt32() { return checked((uint)ReadPackedUInt64()); }
+
+		internal object ReadValue(Type type)
+		{
+			if (type.IsEnum) { return Enum.ToObject(type, ReadInt32()); }
+			if (type == typeof(bool)) { return ReadBoolean(); }
+			if (type == typeof(byte)) { return ReadByte(); }
+			if (type == typeof(sbyte)) { return ReadSByte(); }
+			if (type == typeof(short)) { return ReadInt16(); }
+			if (type == typeof(ushort)) { return ReadUInt16(); }
+			if (type == typeof(int)) { return (int)ReadPackedUInt32(); }
+			if (type == typeof(uint)) { return ReadPackedUInt32(); }
+			if (type == typeof(long)) { return (long)ReadPackedUInt64(); }
+			if (type == typeof(ulong)) { return ReadPackedUInt64(); }
+			if (type == typeof(float)) { return ReadSingle(); }
+			if (type == typeof(double)) { return ReadDouble(); }
+			if (type == typeof(char)) { return ReadChar(); }
+			if (type == typeof(string)) { return ReadString(); }
+			if (type == typeof(Vector2)) { return ReadVector2(); }
+			if (type == typeof(Vector3)) { return ReadVector3(); }
+			if (type == typeof(Vector4)) { return ReadVector4(); }
+			if (type == typeof(Quaternion)) { return ReadQuaternion(); }
+			if (type == typeof(Color)) { return ReadColor(); }
+			if (type == typeof(Color32)) { return ReadColor32(); }
+			if (type == typeof(Rect)) { return ReadRect(); }
+			if (type == typeof(NetworkInstanceId)) { return ReadNetworkId(); }
+			if (type == typeof(GameObject)) { return ReadGameObject(); }
+			if (type == typeof(NetworkIdentity)) { return ReadNetworkIdentity(); }
+			if (type == typeof(Transform)) { return ReadTransform(); }
+			if (typeof(MessageBase).IsAssignableFrom(type)) { var msg = (MessageBase)Activator.CreateInstance(type); msg.Deserialize(this); return msg; }
+			if (type.IsArray)
+			{
+				uint count = ReadPackedUInt32();
+				if (count == 0) { return null; }
+				Array array = Array.CreateInstance(type.GetElementType(), (int)count - 1);
+				for (int i = 0; i < array.Length; i++) { array.SetValue(ReadValue(type.GetElementType()), i); }
+				return array;
+			}
+			throw new ArgumentException("UNet cannot read a value of type " + type);
+		}
 		public ulong ReadPackedUInt64()
 		{
 			ulong value = 0;

@@ -1,129 +1,91 @@
-// Stand-in for Unity's UNet high-level API (UnityEngine.Networking): NetworkServer and NetworkConnection in one process, no sockets.
-// A connection's messages are serialized and reach the other side's handlers in the next engine frame, in the order they were sent.
+// Stand-in for Unity's UNet high-level API (UnityEngine.Networking): NetworkServer, the dedicated battle server's side. It listens
+// on its port for clients (other programs on this machine), spawns objects on the connections that observe them (scene objects
+// by their place in the scene, the others by the prefab the client registered), sends them Rpcs and SyncVar changes, and runs
+// the Commands that an object's owner sends.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine.Networking
 {
-	internal static class NetworkQueue
-	{
-		static readonly Queue<Action> queue = new Queue<Action>();
-		static bool scheduled;
-
-		public static void Post(Action delivery)
-		{
-			queue.Enqueue(delivery);
-			if (!scheduled) { scheduled = true; Engine.Invoke(0f, Flush); }
-		}
-
-		static void Flush()
-		{
-			scheduled = false;
-			for (int count = queue.Count; count > 0; count--)
-			{
-				try { queue.Dequeue()(); }
-				catch (Exception e) { Debug.LogException(e); }
-			}
-			if (queue.Count > 0 && !scheduled) { scheduled = true; Engine.Invoke(0f, Flush); }
-		}
-	}
-
-	public class NetworkConnection
-	{
-		internal NetworkConnection peer;
-		internal Dictionary<short, NetworkMessageDelegate> handlers;
-		internal bool onServer;
-
-		public int hostId;
-		public int connectionId;
-		public string address;
-		public bool isReady;
-		public float lastMessageTime;
-		public bool isConnected { get; internal set; }
-		public NetworkError lastError { get; internal set; }
-		public List<PlayerController> playerControllers { get; } = new List<PlayerController>();
-
-		public virtual bool Send(short msgType, MessageBase msg) { return SendByChannel(msgType, msg, 0); }
-		public virtual bool SendUnreliable(short msgType, MessageBase msg) { return SendByChannel(msgType, msg, 1); }
-		public virtual bool SendByChannel(short msgType, MessageBase msg, int channelId)
-		{
-			var writer = new NetworkWriter();
-			writer.StartMessage(msgType);
-			msg.Serialize(writer);
-			writer.FinishMessage();
-			return SendWriter(writer, channelId);
-		}
-		public virtual bool SendWriter(NetworkWriter writer, int channelId)
-		{
-			if (!isConnected) { return false; }
-			byte[] data = writer.ToArray();
-			NetworkConnection to = peer;
-			NetworkQueue.Post(() => to.Receive(data, channelId));
-			return true;
-		}
-
-		// Both ends learn of it: the other side's Disconnect handler runs, and the server's own when the server drops the client.
-		public void Disconnect()
-		{
-			if (!isConnected) { return; }
-			isConnected = peer.isConnected = false;
-			NetworkServer.RemoveConnection(onServer ? this : peer);
-			ClientScene.Disconnected(onServer ? peer : this);
-			NetworkConnection other = peer;
-			NetworkQueue.Post(() => other.Handle(MsgType.Disconnect, new NetworkReader(), 0));
-			if (onServer) { NetworkQueue.Post(() => Handle(MsgType.Disconnect, new NetworkReader(), 0)); }
-		}
-
-		internal void Receive(byte[] data, int channelId)
-		{
-			var reader = new NetworkReader(data);
-			reader.ReadUInt16();
-			short msgType = reader.ReadInt16();
-			Handle(msgType, reader, channelId);
-		}
-
-		internal void Handle(short msgType, NetworkReader reader, int channelId)
-		{
-			if (!isConnected && msgType != MsgType.Disconnect) { return; }
-			lastMessageTime = Time.time;
-			NetworkMessageDelegate handler;
-			if (handlers.TryGetValue(msgType, out handler)) { handler(new NetworkMessage { msgType = msgType, conn = this, reader = reader, channelId = channelId }); }
-			else if (msgType > MsgType.Highest) { Debug.LogError("Unknown message ID " + msgType + " connId:" + connectionId); }
-		}
-
-		public override string ToString() { return "hostId: " + hostId + " connectionId: " + connectionId + " isReady: " + isReady; }
-	}
-
 	public static class NetworkServer
 	{
 		static readonly Dictionary<short, NetworkMessageDelegate> handlers = new Dictionary<short, NetworkMessageDelegate>();
 		static readonly List<NetworkConnection> connectionList = new List<NetworkConnection>();
+		static TcpListener listener;
+		static SynchronizationContext main;
 		static uint nextNetId = 1;
 		static int lastConnectionId;
 		static bool sceneHooked;
-		internal static NetworkConnection localConnection;
 
 		public static bool active { get; private set; }
 		public static int listenPort { get; private set; }
-		public static bool localClientActive { get { return localConnection != null; } }
+		// A dedicated server: no client runs in this program.
+		public static bool localClientActive { get { return false; } }
 		public static ReadOnlyCollection<NetworkConnection> connections { get { return connectionList.AsReadOnly(); } }
 		public static Dictionary<NetworkInstanceId, NetworkIdentity> objects { get; } = new Dictionary<NetworkInstanceId, NetworkIdentity>();
 
 		public static bool Listen(int serverPort)
 		{
+			TcpListener socket;
+			try
+			{
+				socket = TcpListener.Create(serverPort);
+				socket.Start();
+			}
+			catch (SocketException e)
+			{
+				Debug.LogError("UNet: the server could not listen on port " + serverPort + ": " + e.Message);
+				return false;
+			}
+			listener = socket;
+			main = SynchronizationContext.Current;
 			active = true;
-			listenPort = serverPort;
+			listenPort = ((IPEndPoint)socket.LocalEndpoint).Port;
+			NetworkClient.HookQuit();
 			RegisterHandler(MsgType.Ready, msg => SetClientReady(msg.conn));
 			RegisterHandler(MsgType.Command, NetworkBehaviour.OnCommandMessage);
-			if (!sceneHooked) { sceneHooked = true; SceneManager.sceneLoaded += (scene, mode) => SpawnSceneObjects(scene); }
+			if (!sceneHooked) { sceneHooked = true; SceneManager.sceneLoaded += (scene, mode) => { if (active) { SpawnObjects(); } }; }
+			new Thread(() => Accept(socket)) { IsBackground = true, Name = "UNet server" }.Start();
 			return true;
+		}
+
+		static void Accept(TcpListener socket)
+		{
+			try
+			{
+				while (true)
+				{
+					TcpClient client = socket.AcceptTcpClient();
+					main.Post(_ => Accepted(socket, client), null);
+				}
+			}
+			catch (Exception e) when (e is SocketException || e is ObjectDisposedException || e is InvalidOperationException) { }
+		}
+
+		static void Accepted(TcpListener socket, TcpClient client)
+		{
+			if (socket != listener) { client.Close(); return; }
+			var conn = new NetworkConnection
+			{
+				connectionId = ++lastConnectionId,
+				address = ((IPEndPoint)client.Client.RemoteEndPoint).Address.ToString(),
+				handlers = handlers,
+				closed = RemoveConnection,
+			};
+			connectionList.Add(conn);
+			conn.Open(client, main);
+			conn.Handle(MsgType.Connect, new NetworkReader(), 0);
 		}
 
 		public static void Shutdown()
 		{
+			if (listener != null) { listener.Stop(); listener = null; }
 			DisconnectAll();
 			active = false;
 			handlers.Clear();
@@ -142,6 +104,7 @@ namespace UnityEngine.Networking
 			if (conn == null) { Debug.LogError("Failed to send message to connection ID '" + connectionId + ", not found in connection list"); return false; }
 			return conn.Send(msgType, msg);
 		}
+
 		public static bool SendToAll(short msgType, MessageBase msg)
 		{
 			bool sent = true;
@@ -149,32 +112,36 @@ namespace UnityEngine.Networking
 			return sent;
 		}
 
-		// A client joins the in-process server when it is listening on the port the client names; the host's own client is connection 0.
-		internal static bool Accept(NetworkConnection client, int port, bool host)
+		internal static void SendToObservers(NetworkIdentity identity, NetworkWriter writer)
 		{
-			if (!active || (!host && port != listenPort)) { return false; }
-			var conn = new NetworkConnection { connectionId = host ? 0 : ++lastConnectionId, address = host ? "localClient" : "localhost", handlers = handlers, onServer = true, isConnected = true, peer = client };
-			client.peer = conn;
-			client.isConnected = true;
-			connectionList.Add(conn);
-			if (localConnection == null) { localConnection = conn; }
-			NetworkQueue.Post(() => conn.Handle(MsgType.Connect, new NetworkReader(), 0));
-			NetworkQueue.Post(() => client.Handle(MsgType.Connect, new NetworkReader(), 0));
-			return true;
+			foreach (NetworkConnection conn in identity.observers) { if (conn.isReady) { conn.SendWriter(writer, 0); } }
 		}
 
-		internal static void RemoveConnection(NetworkConnection conn)
+		static void RemoveConnection(NetworkConnection conn)
 		{
 			connectionList.Remove(conn);
-			if (localConnection == conn) { localConnection = null; }
-			foreach (NetworkIdentity identity in objects.Values) { identity.RemoveObserver(conn); }
+			foreach (NetworkIdentity identity in conn.visible.ToArray()) { identity.RemoveObserver(conn, false); }
 		}
 
+		// The client has loaded what it needs: it is sent every object it may see, between the two spawn-finished markers.
 		public static void SetClientReady(NetworkConnection conn)
 		{
 			conn.isReady = true;
-			foreach (NetworkIdentity identity in objects.Values.ToArray()) { identity.AddObserver(conn); }
-			if (conn == localConnection) { foreach (NetworkIdentity identity in objects.Values.ToArray()) { identity.StartClient(); } }
+			SendSpawnFinished(conn, 0);
+			foreach (NetworkIdentity identity in objects.Values.ToArray())
+			{
+				if (identity != null && identity.gameObject.activeSelf && identity.OnCheckObserver(conn)) { identity.AddObserver(conn); }
+			}
+			SendSpawnFinished(conn, 1);
+		}
+
+		static void SendSpawnFinished(NetworkConnection conn, uint state)
+		{
+			var writer = new NetworkWriter();
+			writer.StartMessage(MsgType.SpawnFinished);
+			writer.WritePackedUInt32(state);
+			writer.FinishMessage();
+			conn.SendWriter(writer, 0);
 		}
 
 		public static void Spawn(GameObject obj)
@@ -187,36 +154,39 @@ namespace UnityEngine.Networking
 			objects[identity.netId] = identity;
 			identity.StartServer();
 			identity.RebuildObservers(true);
-			if (localConnection != null && localConnection.isReady && !identity.serverOnly) { identity.StartClient(); }
 		}
 
+		// The network objects of the loaded scenes, each known by its place in its scene, as the client's copy of the scene has it.
 		public static bool SpawnObjects()
 		{
 			if (!active) { return false; }
-			SpawnUnspawned(Object.FindObjectsOfType<NetworkIdentity>().Concat<Component>(Object.FindObjectsOfType<NetworkBehaviour>()));
+			foreach (Scene scene in SceneManager.loaded.ToArray())
+			{
+				foreach (GameObject root in scene.GetRootGameObjects())
+				{
+					foreach (GameObject go in NetworkObjects(root))
+					{
+						NetworkIdentity identity = NetworkIdentity.Of(go);
+						if (!identity.netId.IsEmpty()) { continue; }
+						identity.sceneId = NetworkIdentity.ScenePath(go);
+						go.SetActive(true);
+						Spawn(go);
+					}
+				}
+			}
 			return true;
 		}
 
-		// A scene loaded while the server runs has its network objects spawned, as UNet does after a server scene change.
-		static void SpawnSceneObjects(Scene scene)
+		internal static IEnumerable<GameObject> NetworkObjects(GameObject root)
 		{
-			if (active) { SpawnUnspawned(scene.GetRootGameObjects().SelectMany(g => g.GetComponentsInChildren<NetworkIdentity>().Concat<Component>(g.GetComponentsInChildren<NetworkBehaviour>()))); }
-		}
-
-		static void SpawnUnspawned(IEnumerable<Component> found)
-		{
-			foreach (Component c in found.ToArray()) { if (NetworkIdentity.Of(c.gameObject).netId.IsEmpty()) { Spawn(c.gameObject); } }
+			return root.GetComponentsInChildren<NetworkIdentity>(true).Select(c => c.gameObject)
+				.Concat(root.GetComponentsInChildren<NetworkBehaviour>(true).Select(c => c.gameObject)).Distinct().ToArray();
 		}
 
 		public static void Destroy(GameObject obj)
 		{
 			if (obj == null) { Debug.Log("NetworkServer DestroyObject is null"); return; }
-			NetworkIdentity identity = obj.GetComponent<NetworkIdentity>();
-			if (identity != null && !identity.netId.IsEmpty())
-			{
-				objects.Remove(identity.netId);
-				identity.Each(b => b.OnNetworkDestroy());
-			}
+			UnSpawn(obj);
 			Object.Destroy(obj);
 		}
 
@@ -224,6 +194,11 @@ namespace UnityEngine.Networking
 		{
 			NetworkIdentity identity = obj != null ? obj.GetComponent<NetworkIdentity>() : null;
 			if (identity == null || identity.netId.IsEmpty()) { return; }
+			var writer = new NetworkWriter();
+			writer.StartMessage(MsgType.ObjectDestroy);
+			writer.Write(identity.netId);
+			writer.FinishMessage();
+			SendToObservers(identity, writer);
 			objects.Remove(identity.netId);
 			identity.Each(b => b.OnNetworkDestroy());
 			identity.Reset();
@@ -232,7 +207,7 @@ namespace UnityEngine.Networking
 		internal static void Forget(NetworkIdentity identity)
 		{
 			NetworkIdentity known;
-			if (objects.TryGetValue(identity.netId, out known) && ReferenceEquals(known, identity)) { objects.Remove(identity.netId); }
+			if (objects.TryGetValue(identity.netId, out known) && ReferenceEquals(known, identity)) { UnSpawn(identity.gameObject); }
 		}
 
 		public static GameObject FindLocalObject(NetworkInstanceId netId)
@@ -244,6 +219,7 @@ namespace UnityEngine.Networking
 		public static bool AddPlayerForConnection(NetworkConnection conn, GameObject player, short playerControllerId) { return SetPlayer(conn, player, playerControllerId, false); }
 		public static bool ReplacePlayerForConnection(NetworkConnection conn, GameObject player, short playerControllerId) { return SetPlayer(conn, player, playerControllerId, true); }
 
+		// The object becomes the connection's player: it is spawned (or shown to its owner), then the owner is told it is theirs.
 		static bool SetPlayer(NetworkConnection conn, GameObject player, short playerControllerId, bool replace)
 		{
 			NetworkIdentity identity = NetworkIdentity.Of(player);
@@ -258,13 +234,14 @@ namespace UnityEngine.Networking
 			players[playerControllerId] = new PlayerController(player, playerControllerId);
 			identity.owner = conn;
 			identity.controllerId = playerControllerId;
-			if (conn == localConnection)
-			{
-				ClientScene.SetLocalPlayer(new PlayerController(player, playerControllerId));
-				identity.SetLocalPlayer();
-			}
 			if (identity.netId.IsEmpty()) { Spawn(player); }
-			else { identity.RebuildObservers(true); }
+			else if (conn.isReady) { identity.AddObserver(conn); }
+			var writer = new NetworkWriter();
+			writer.StartMessage(MsgType.Owner);
+			writer.Write(identity.netId);
+			writer.WritePackedUInt32((uint)playerControllerId);
+			writer.FinishMessage();
+			conn.SendWriter(writer, 0);
 			return true;
 		}
 

@@ -82,7 +82,8 @@ namespace UnityEngine
 		public static bool isMobilePlatform { get; set; }
 		public static bool isFocused { get { return true; } }
 		public static bool runInBackground { get; set; }
-		public static bool isBatchMode { get; set; }
+		/// <summary>A player started with -batchmode on its command line, as Unity's dedicated server is.</summary>
+		public static bool isBatchMode { get { return Array.IndexOf(commandLine, "-batchmode") >= 0; } }
 		public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
 		public static string version { get; set; } = "1.0";
 		public static string unityVersion { get { return "2018.4"; } }

@@ -1,0 +1,138 @@
+// Stand-in for Unity's UNet high-level API (UnityEngine.Networking): NetworkConnection, the link between the battle server and
+// a client, two programs on this machine joined by a TCP socket. A message goes out framed as UNet frames it (payload size,
+// message id, payload); each message read from the socket is handed to its handler on the engine's main thread, in its frames,
+// in the order it was sent. The far end closing gives a Disconnect with no error; a broken link, one with Timeout.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net.Sockets;
+using System.Threading;
+
+namespace UnityEngine.Networking
+{
+	public class NetworkConnection
+	{
+		internal Dictionary<short, NetworkMessageDelegate> handlers;
+		internal readonly HashSet<NetworkIdentity> visible = new HashSet<NetworkIdentity>();
+		internal Action<NetworkConnection> closed;
+		TcpClient socket;
+		NetworkStream stream;
+		SynchronizationContext main;
+		readonly object sending = new object();
+
+		public int hostId;
+		public int connectionId;
+		public string address;
+		public bool isReady;
+		public float lastMessageTime;
+		public bool isConnected { get; internal set; }
+		public NetworkError lastError { get; internal set; }
+		public List<PlayerController> playerControllers { get; } = new List<PlayerController>();
+
+		public virtual bool Send(short msgType, MessageBase msg) { return SendByChannel(msgType, msg, 0); }
+		public virtual bool SendUnreliable(short msgType, MessageBase msg) { return SendByChannel(msgType, msg, 1); }
+		public virtual bool SendByChannel(short msgType, MessageBase msg, int channelId)
+		{
+			var writer = new NetworkWriter();
+			writer.StartMessage(msgType);
+			msg.Serialize(writer);
+			writer.FinishMessage();
+			return SendWriter(writer, channelId);
+		}
+
+		public virtual bool SendWriter(NetworkWriter writer, int channelId)
+		{
+			if (!isConnected) { return false; }
+			byte[] data = writer.ToArray();
+			try
+			{
+				lock (sending) { stream.Write(data, 0, data.Length); }
+				return true;
+			}
+			catch (Exception e) when (e is IOException || e is ObjectDisposedException || e is SocketException)
+			{
+				Post(() => Close(NetworkError.Timeout));
+				return false;
+			}
+		}
+
+		// The link is closed from this side: the far end learns of it, this side's handlers are not called.
+		public void Disconnect()
+		{
+			if (!isConnected) { return; }
+			isConnected = false;
+			isReady = false;
+			socket.Close();
+			closed?.Invoke(this);
+		}
+
+		// The link is up: a reader thread hands what arrives to the main thread.
+		internal void Open(TcpClient socket, SynchronizationContext main)
+		{
+			this.socket = socket;
+			this.main = main;
+			socket.NoDelay = true;
+			stream = socket.GetStream();
+			isConnected = true;
+			lastError = NetworkError.Ok;
+			new Thread(Read) { IsBackground = true, Name = "UNet connection " + connectionId }.Start();
+		}
+
+		void Read()
+		{
+			var header = new byte[4];
+			try
+			{
+				while (true)
+				{
+					if (!Fill(header)) { break; }
+					int size = BitConverter.ToUInt16(header, 0);
+					short msgType = BitConverter.ToInt16(header, 2);
+					var payload = new byte[size];
+					if (!Fill(payload)) { break; }
+					Post(() => { if (isConnected) { Handle(msgType, new NetworkReader(payload), 0); } });
+				}
+				Post(() => Close(NetworkError.Ok));
+			}
+			catch (Exception e) when (e is IOException || e is ObjectDisposedException || e is SocketException)
+			{
+				Post(() => Close(NetworkError.Timeout));
+			}
+		}
+
+		bool Fill(byte[] buffer)
+		{
+			for (int read = 0; read < buffer.Length;)
+			{
+				int n = stream.Read(buffer, read, buffer.Length - read);
+				if (n == 0) { return false; }
+				read += n;
+			}
+			return true;
+		}
+
+		void Post(Action action) { main.Post(_ => action(), null); }
+
+		// The far end closed the link or it broke: this side's Disconnect handler runs.
+		internal void Close(NetworkError error)
+		{
+			if (!isConnected) { return; }
+			isConnected = false;
+			isReady = false;
+			lastError = error;
+			socket.Close();
+			closed?.Invoke(this);
+			Handle(MsgType.Disconnect, new NetworkReader(), 0);
+		}
+
+		internal void Handle(short msgType, NetworkReader reader, int channelId)
+		{
+			lastMessageTime = Time.time;
+			NetworkMessageDelegate handler;
+			if (handlers.TryGetValue(msgType, out handler)) { handler(new NetworkMessage { msgType = msgType, conn = this, reader = reader, channelId = channelId }); }
+			else if (msgType > MsgType.Highest && LogFilter.logError) { Debug.LogError("Unknown message ID " + msgType + " connId:" + connectionId); }
+		}
+
+		public override string ToString() { return "hostId: " + hostId + " connectionId: " + connectionId + " isReady: " + isReady; }
+	}
+}
