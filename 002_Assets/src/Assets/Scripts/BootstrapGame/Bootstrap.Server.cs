@@ -1,0 +1,114 @@
+using AssemblyCSharp;
+using Assets.Scripts.Battles;
+using Assets.Scripts.Battles.MatchManagement.GameModes;
+using Assets.Scripts.Battles.MatchOpening;
+using Assets.Scripts.NetworkComms;
+using Assets.Scripts.PlayFab;
+using Assets.Scripts.UI.Popup;
+using Assets.Scripts.Utilities;
+using Assets.Scripts.Utilities.Telemetry;
+using PL;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace Assets.Scripts.BootstrapGame
+{
+    /// <summary>
+    /// The dedicated battle server: the same game started with -batchmode. Its first scene holds what lives as long as the
+    /// server (the network manager, which starts the UNet server on the port the PlayFab host gives, the operations HTTP
+    /// server, the log and statsd reporters, BI in server mode, the players' authentication and battle data); then the battle
+    /// scene loads, whose network objects the server spawns. The client loads the same battle scene once it connects.
+    /// </summary>
+    public static partial class Bootstrap
+    {
+        public const string ServerScene = "Server";
+        public const string BattleLoadingScene = "BattleLoading";
+
+        private static void StartServer()
+        {
+            SceneManager.BuildScenes.Clear();
+            SceneManager.BuildScenes.AddRange(new[] { ServerScene, BattleScene });
+            SceneManager.Contents[ServerScene] = BuildServer;
+            SceneManager.Contents[BattleScene] = BuildBattle;
+            SceneManager.LoadFirstScene(ServerScene);
+        }
+
+        /// <summary>The client's battle scenes.</summary>
+        private static void AddBattleScenes()
+        {
+            SceneManager.BuildScenes.AddRange(new[] { BattleLoadingScene, BattleScene });
+            SceneManager.Contents[BattleLoadingScene] = BuildBattleLoading;
+            SceneManager.Contents[BattleScene] = BuildBattle;
+        }
+
+        private static void BuildServer()
+        {
+            GameObject app = Make("App");
+            UnityEngine.Object.DontDestroyOnLoad(app);
+            Add<App>(app);
+            Add<ApplicationLifeCycle>(app);
+            Add<BIManager>(app, "analyticsEnabled", Option("AnalyticsEnabled"), "serverMode", true);
+            Add<ServerBI>(app);
+            Add<LogstashAppenderComponent>(app);
+            Add<StatsdClientManager>(app, "statsdHostname", "localhost", "statsdPort", 8125, "statsdPrefix", "helium.server", "statsdMaxUdpSize", 512);
+            Add<TickMonitor>(app, "updateInterval", 1f, "reporter", Json<StatsdReportFloatInterval>("{\"reportingInterval\":10,\"statsdSuffix\":\"tps\"}"));
+            Add<HttpServer>(app);
+
+            GameObject network = NetworkManagerObject();
+
+            GameObject playFab = Make("PlayFab");
+            UnityEngine.Object.DontDestroyOnLoad(playFab);
+            Add<PlayFabPlayers>(playFab);
+            var authentication = Add<PlayFabPlayerAuthentication>(playFab);
+            Add<BattleDataLoader>(playFab, "campaignGameMode", Asset<GameMode>("Data/Server/GameModes/Campaign"), "authenticator", authentication,
+                "localData", Option("LocalData"));
+            Activate();
+
+            var manager = network.GetComponent<NetworkingManager>();
+            manager.networkPort = PlayFabServerSettings.Instance.Port;
+            manager.StartHeliumServer();
+            SceneManager.LoadScene(BattleScene);
+        }
+
+        /// <summary>
+        /// The network manager of both programs (UNet keeps it across scenes) with its pinger.
+        /// </summary>
+        private static GameObject NetworkManagerObject()
+        {
+            GameObject network = Make("NetworkingManager");
+            Add<NetworkingManager>(network, "automaticBuild", Option("AutomaticBuild"), "InformationModalId", Asset<PopupID>("Data/Popups/InformationModal"),
+                "autoCreatePlayer", true);
+            Add<Pinger>(network, "interval", 1f, "averageSamples", 5, "startAverage", 0f);
+            return network;
+        }
+
+        /// <summary>
+        /// The client's way into a battle: the network manager, and the pre-connection that connects it before the battle loads.
+        /// </summary>
+        private static void BuildBattleLoading()
+        {
+            NetworkManagerObject();
+            Add<ClientPreConnectionManager>(Make("PreConnection"));
+            Activate();
+        }
+
+        /// <summary>
+        /// The battle scene, the same in both programs: its network objects, and its server and client roots (each active
+        /// in its own program).
+        /// </summary>
+        private static void BuildBattle()
+        {
+            GameObject match = Make("Match");
+            Add<GameModeSync>(match, "gameModes", new[] { Asset<GameMode>("Data/Server/GameModes/Multiplayer"), Asset<GameMode>("Data/Server/GameModes/Training"),
+                Asset<GameMode>("Data/Server/GameModes/Campaign") }, "tutorialMode", Asset<GameMode>("Data/Server/GameModes/Training"));
+            Add<GameModeSyncServer>(match);
+            Add<PlayerSpawner>(Make("PlayerSpawner"), "campaignMode", Asset<GameMode>("Data/Server/GameModes/Campaign"));
+
+            GameObject startup = Make("Startup");
+            GameObject serverRoot = Make("ServerRoot", startup.transform);
+            GameObject clientRoot = Make("ClientRoot", startup.transform);
+            Add<ClientServerStartup>(startup, "serverRoot", serverRoot, "clientRoot", clientRoot);
+            Activate();
+        }
+    }
+}

@@ -1,0 +1,101 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using Assets.Scripts.BootstrapGame;
+using Assets.Scripts.NetworkComms;
+using PlayFab.Backend;
+using Tests.Start;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace Tests.Network
+{
+	// The dedicated battle server started as the README says, as a child process of the test run on a free port of this machine,
+	// sharing the client's PlayFab accounts file; its console output is kept. Disposing it ends the process.
+	public sealed class Server : IDisposable
+	{
+		readonly Process process;
+		readonly StringBuilder output = new StringBuilder();
+
+		public int Port { get; }
+		public string Log { get { lock (output) { return output.ToString(); } } }
+
+		public Server(string gameMode = "Multiplayer", params string[] args)
+		{
+			Port = FreePort();
+			string bin = AppContext.BaseDirectory;
+			string configuration = new DirectoryInfo(bin).Parent.Name;
+			string host = Path.GetFullPath(Path.Combine(bin, "..", "..", "..", "..", "host", "bin", configuration, "net10.0", "Helium.dll"));
+			var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false, WorkingDirectory = Client.Device };
+			foreach (string a in new[] { host, "-batchmode", "-game_id", "test-lobby", "-game_mode", gameMode, "-server_host_port", Port.ToString(),
+				"-mms_auth", "test-token", "-logs_endpoint", "localhost" }) { start.ArgumentList.Add(a); }
+			foreach (string a in args) { start.ArgumentList.Add(a); }
+			start.Environment[PlayFabBackend.AccountsPathVariable] = Path.Combine(Client.Device, "accounts.json");
+			start.Environment["HELIUM_DATA"] = Path.Combine(Client.Device, "server");
+			process = Process.Start(start);
+			process.OutputDataReceived += (s, e) => { lock (output) { output.AppendLine(e.Data); } };
+			process.ErrorDataReceived += (s, e) => { lock (output) { output.AppendLine(e.Data); } };
+			process.BeginOutputReadLine();
+			process.BeginErrorReadLine();
+			var clock = Stopwatch.StartNew();
+			while (!Listening())
+			{
+				if (process.HasExited || clock.Elapsed > TimeSpan.FromSeconds(30)) { throw new Exception("the server never listened on port " + Port + ":\n" + Log); }
+				Thread.Sleep(50);
+			}
+		}
+
+		static int FreePort()
+		{
+			var probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			return port;
+		}
+
+		bool Listening()
+		{
+			using (var socket = new TcpClient())
+			{
+				try { socket.Connect("localhost", Port); return true; }
+				catch (SocketException) { return false; }
+			}
+		}
+
+		/// <summary>The client's way into the battle: the pre-connection connects to this server, then the battle scene loads.</summary>
+		public void Join()
+		{
+			SceneManager.LoadScene(Bootstrap.BattleLoadingScene);
+			Engine.Frame();
+			NetworkingManager.Instance.networkAddress = "localhost";
+			NetworkingManager.Instance.networkPort = Port;
+			Client.Find<ClientPreConnectionManager>("PreConnection").Connect();
+			SceneManager.LoadScene(Bootstrap.BattleScene);
+		}
+
+		/// <summary>Runs the client's frames at the player's pace, as the server runs its own, until the condition holds.</summary>
+		public static bool RunUntil(Func<bool> condition, float seconds = 10f)
+		{
+			var clock = Stopwatch.StartNew();
+			while (clock.Elapsed.TotalSeconds < seconds)
+			{
+				if (condition()) { return true; }
+				Engine.Frame();
+				Thread.Sleep(16);
+			}
+			return condition();
+		}
+
+		public void Dispose()
+		{
+			if (!process.HasExited) { process.Kill(true); }
+			process.WaitForExit();
+			process.Dispose();
+		}
+	}
+}
