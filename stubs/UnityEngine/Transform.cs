@@ -10,7 +10,8 @@ namespace UnityEngine
 	public class Transform : Component, IEnumerable
 	{
 		internal readonly List<Transform> Children = new List<Transform>();
-		Transform parentValue;
+		// The hierarchy is not a field Instantiate copies: a copy made without a parent is a root.
+		[System.NonSerialized] Transform parentValue;
 
 		public Vector3 localPosition { get; set; }
 		public Quaternion localRotation { get; set; } = Quaternion.identity;
