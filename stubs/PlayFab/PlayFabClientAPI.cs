@@ -359,7 +359,7 @@ namespace PlayFab
 
         /// <summary>Answers a call: the backend works at once; the answer is copied through JSON, then its callback is
         /// posted to the current SynchronizationContext (or run at once when there is none).</summary>
-        static void Call<TResult>(PlayFabRequestCommon request, Action<TResult> resultCallback, Action<PlayFabError> errorCallback,
+        internal static void Call<TResult>(PlayFabRequestCommon request, Action<TResult> resultCallback, Action<PlayFabError> errorCallback,
             object customData, bool needsLogin, Func<string, TResult> answer, Action<TResult> onArrival = null)
             where TResult : PlayFabResultCommon
         {

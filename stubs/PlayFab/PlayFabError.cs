@@ -25,6 +25,7 @@ namespace PlayFab
         InvalidReceipt,
         CloudScriptNotFound,
         JavascriptException,
+        InvalidSessionTicket,
     }
 
     public class PlayFabError

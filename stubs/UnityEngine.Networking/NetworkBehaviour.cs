@@ -211,6 +211,7 @@ namespace UnityEngine.Networking
 			writer.Write(netId);
 			ParameterInfo[] parameters = m.GetParameters();
 			for (int i = 0; i < args.Length; i++) { writer.WriteValue(parameters[i].ParameterType, args[i]); }
+			writer.FinishMessage();
 			return writer;
 		}
 

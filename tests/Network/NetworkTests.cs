@@ -1,6 +1,10 @@
+using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Assets.Scripts.Battles;
+using Assets.Scripts.Battles.Teams;
 using Assets.Scripts.NetworkComms;
+using Assets.Scripts.Utilities.Telemetry;
 using RalneVia.SingletonSystem;
 using Tests.Start;
 using UnityEngine.Networking;
@@ -28,6 +32,42 @@ namespace Tests.Network
 				Assert.False(NetworkServer.active);
 				Assert.True(ClientScene.ready);
 				Assert.DoesNotContain(ClientScene.localPlayers, p => p != null && p.IsValid);
+			}
+		}
+	
+		static float Gauge(Server.Datagrams statsd, string metric)
+		{
+			string line = statsd.Received.LastOrDefault(d => d.StartsWith(metric + ":"));
+			return line == null ? -1f : float.Parse(line.Substring(metric.Length + 1).Split('|')[0], CultureInfo.InvariantCulture);
+		}
+
+		[Fact]
+		public void N8_the_server_pings_its_player_with_a_Rpc_answered_by_a_Command_and_reports_its_health_to_statsd()
+		{
+			Client.NewDevice();
+			var logs = new List<string>();
+			UnityEngine.Application.LogCallback keep = (message, trace, type) => { lock (logs) { logs.Add(type + " " + message + (type == UnityEngine.LogType.Exception ? trace : "")); } };
+			UnityEngine.Application.logMessageReceived += keep;
+			using (var statsd = new Server.Datagrams(8125))
+			using (var server = new Server())
+			{
+				try
+				{
+					Client.StartIntoMetagame();
+					server.Join();
+					Assert.True(Server.RunUntil(() => ClientScene.localPlayers.Any(p => p != null && p.IsValid)), "the server never spawned the player's user:\n" + server.Log);
+					var user = ClientScene.localPlayers.First(p => p != null && p.IsValid).gameObject;
+					Assert.True(user.GetComponent<ReportClientPing>().isLocalPlayer);
+					Assert.Equal(TeamID.TeamTwo, user.GetComponent<Team>().TeamIdentifier);
+
+					// The server's Rpc ran on the client, whose Command ran on the server: a ping measured there, reported to statsd.
+					Assert.True(Server.RunUntil(() => Gauge(statsd, "helium.server.TeamTwo.ping") > 0f), "no ping reported:\n" + string.Join("\n", statsd.Received) + "\n" + string.Join("\n", logs) + server.Log);
+					Assert.InRange(Gauge(statsd, "helium.server.TeamTwo.ping"), 1f, 1000f);
+					Assert.True(Server.RunUntil(() => Gauge(statsd, "helium.server.tps") > 0f), "no ticks per second reported");
+				}
+				finally { UnityEngine.Application.logMessageReceived -= keep; }
+				Assert.DoesNotContain("called on server", server.Log);
+				Assert.DoesNotContain(logs, l => l.Contains("Unknown ping ID") || l.Contains("called on client"));
 			}
 		}
 	}

@@ -67,7 +67,7 @@ namespace Tests.Network
 			}
 		}
 
-		/// <summary>The client's way into the battle: the pre-connection connects to this server, then the battle scene loads.</summary>
+		/// <summary>The client's way into the battle: the pre-connection connects to this server, then the battle scene loads beside it.</summary>
 		public void Join()
 		{
 			SceneManager.LoadScene(Bootstrap.BattleLoadingScene);
@@ -75,7 +75,7 @@ namespace Tests.Network
 			NetworkingManager.Instance.networkAddress = "localhost";
 			NetworkingManager.Instance.networkPort = Port;
 			Client.Find<ClientPreConnectionManager>("PreConnection").Connect();
-			SceneManager.LoadScene(Bootstrap.BattleScene);
+			SceneManager.LoadScene(Bootstrap.BattleScene, LoadSceneMode.Additive);
 		}
 
 		/// <summary>Runs the client's frames at the player's pace, as the server runs its own, until the condition holds.</summary>
@@ -89,6 +89,31 @@ namespace Tests.Network
 				Thread.Sleep(16);
 			}
 			return condition();
+		}
+
+		/// <summary>A listener on a UDP port of this machine, keeping each datagram it receives as text.</summary>
+		public sealed class Datagrams : IDisposable
+		{
+			readonly UdpClient socket;
+			readonly System.Collections.Generic.List<string> received = new System.Collections.Generic.List<string>();
+
+			public Datagrams(int port)
+			{
+				socket = new UdpClient(new IPEndPoint(IPAddress.Loopback, port));
+				new Thread(() =>
+				{
+					try
+					{
+						var from = new IPEndPoint(IPAddress.Any, 0);
+						while (true) { string text = Encoding.UTF8.GetString(socket.Receive(ref from)); lock (received) { received.Add(text); } }
+					}
+					catch (Exception e) when (e is SocketException || e is ObjectDisposedException) { }
+				}) { IsBackground = true }.Start();
+			}
+
+			public string[] Received { get { lock (received) { return received.ToArray(); } } }
+
+			public void Dispose() { socket.Close(); }
 		}
 
 		public void Dispose()

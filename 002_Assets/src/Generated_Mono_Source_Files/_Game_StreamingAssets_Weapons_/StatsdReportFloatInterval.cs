@@ -32,6 +32,20 @@ namespace Assets.Scripts.Utilities.Telemetry
                 Debug.LogWarning("Client attempted to log to statsd");
                 yield break;
             }
+
+            Singletons.ExternalMainInstance.Depend<StatsdClientManager>(manager => statsdManager = manager);
+            while (true)
+            {
+                reportingTime = Time.time + reportingInterval;
+                while (Time.time < reportingTime)
+                {
+                    yield return null;
+                }
+                if (reporting && statsdManager != null)
+                {
+                    statsdManager.Gauge(prefix, statsdSuffix, suffix, ReportedValue);
+                }
+            }
         }
     }
 }

@@ -1,5 +1,9 @@
+using System.Collections.Generic;
 using AssemblyCSharp;
 using Assets.Scripts.Battles;
+using Assets.Scripts.Battles.Entities;
+using Assets.Scripts.Battles.Players;
+using Assets.Scripts.Battles.Teams;
 using Assets.Scripts.Battles.MatchManagement.GameModes;
 using Assets.Scripts.Battles.MatchOpening;
 using Assets.Scripts.NetworkComms;
@@ -9,6 +13,7 @@ using Assets.Scripts.Utilities;
 using Assets.Scripts.Utilities.Telemetry;
 using PL;
 using UnityEngine;
+using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
 
 namespace Assets.Scripts.BootstrapGame
@@ -23,6 +28,9 @@ namespace Assets.Scripts.BootstrapGame
     {
         public const string ServerScene = "Server";
         public const string BattleLoadingScene = "BattleLoading";
+
+        private static GameObject playerPrefab;
+        private static GameObject userPrefab;
 
         private static void StartServer()
         {
@@ -51,7 +59,7 @@ namespace Assets.Scripts.BootstrapGame
             Add<ServerBI>(app);
             Add<LogstashAppenderComponent>(app);
             Add<StatsdClientManager>(app, "statsdHostname", "localhost", "statsdPort", 8125, "statsdPrefix", "helium.server", "statsdMaxUdpSize", 512);
-            Add<TickMonitor>(app, "updateInterval", 1f, "reporter", Json<StatsdReportFloatInterval>("{\"reportingInterval\":10,\"statsdSuffix\":\"tps\"}"));
+            Add<TickMonitor>(app, "updateInterval", 1f, "reporter", Json<StatsdReportFloatInterval>("{\"reportingInterval\":1,\"statsdSuffix\":\"tps\"}"));
             Add<HttpServer>(app);
 
             GameObject network = NetworkManagerObject();
@@ -76,10 +84,34 @@ namespace Assets.Scripts.BootstrapGame
         private static GameObject NetworkManagerObject()
         {
             GameObject network = Make("NetworkingManager");
+            BattlePrefabs();
             Add<NetworkingManager>(network, "automaticBuild", Option("AutomaticBuild"), "InformationModalId", Asset<PopupID>("Data/Popups/InformationModal"),
-                "autoCreatePlayer", true);
+                "autoCreatePlayer", false, "spawnPrefabs", new List<GameObject> { playerPrefab, userPrefab });
             Add<Pinger>(network, "interval", 1f, "averageSamples", 5, "startAverage", 0f);
             return network;
+        }
+
+        /// <summary>
+        /// The network prefabs that the player spawner spawns for each player: the player (team and identity) and the user who
+        /// plays it from a client (its team, the player it plays, the ping reported from the server's side).
+        /// </summary>
+        private static void BattlePrefabs()
+        {
+            if (playerPrefab != null)
+            {
+                return;
+            }
+            playerPrefab = Prefab("Player");
+            Add<NetworkIdentity>(playerPrefab, "assetId", "Player");
+            Add<Team>(playerPrefab);
+            Add<PlayerID>(playerPrefab);
+
+            userPrefab = Prefab("User");
+            Add<NetworkIdentity>(userPrefab, "assetId", "User");
+            Add<Team>(userPrefab);
+            Add<PlayerReference>(userPrefab);
+            Add<ReportClientPing>(userPrefab, "reporter", Json<StatsdReportFloatInterval>("{\"reportingInterval\":1,\"statsdSuffix\":\"ping\"}"),
+                "pingTimeout", 10f, "pingFrequency", 1f);
         }
 
         /// <summary>
@@ -102,7 +134,9 @@ namespace Assets.Scripts.BootstrapGame
             Add<GameModeSync>(match, "gameModes", new[] { Asset<GameMode>("Data/Server/GameModes/Multiplayer"), Asset<GameMode>("Data/Server/GameModes/Training"),
                 Asset<GameMode>("Data/Server/GameModes/Campaign") }, "tutorialMode", Asset<GameMode>("Data/Server/GameModes/Training"));
             Add<GameModeSyncServer>(match);
-            Add<PlayerSpawner>(Make("PlayerSpawner"), "campaignMode", Asset<GameMode>("Data/Server/GameModes/Campaign"));
+            BattlePrefabs();
+            Add<PlayerSpawner>(Make("PlayerSpawner"), "campaignMode", Asset<GameMode>("Data/Server/GameModes/Campaign"),
+                "playerPrefab", playerPrefab, "userPrefab", userPrefab);
 
             GameObject startup = Make("Startup");
             GameObject serverRoot = Make("ServerRoot", startup.transform);

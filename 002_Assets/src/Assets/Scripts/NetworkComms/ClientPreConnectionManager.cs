@@ -1,6 +1,9 @@
 using System.Collections;
 using Assets.Scripts.Battles;
+using Assets.Scripts.Battles.Maps;
+using Assets.Scripts.Developer;
 using Assets.Scripts.Loading;
+using Assets.Scripts.PlayFab;
 using Assets.Scripts.UI.Popup;
 using RalneVia;
 using UnityEngine;
@@ -59,10 +62,19 @@ namespace Assets.Scripts.NetworkComms
 			StartCoroutine(TryReconnect());
 		}
 
+		// Once connected, the player joins the battle with the secure packet of the matchmaking log-in, the map and the deck picked for it
+		private void Join()
+		{
+			ClientRequest ticket = Singletons.Get<MatchmakingLogin>().Ticket;
+			string map = MapSelection.SelectedMapId != null ? MapSelection.SelectedMapId.name : "";
+			ClientScene.AddPlayer(NetworkingManager.Instance.client.connection, 0, new PlayFabDataMessage(ticket, map, AiSelect.SelectedAiDeck));
+		}
+
 		private void Start()
 		{
 			ReturnToMetagameProcessData = returnToMetagameProcessData;
 			NetworkingManager.Instance.OnClientErrorDisconnectEvent += OnClientErrorDisconnect;
+			NetworkingManager.Instance.OnClientConnectedEvent.Event += Join;
 		}
 
 		private void OnDestroy()
@@ -70,6 +82,7 @@ namespace Assets.Scripts.NetworkComms
 			if (!App.Closing)
 			{
 				NetworkingManager.Instance.OnClientErrorDisconnectEvent -= OnClientErrorDisconnect;
+				NetworkingManager.Instance.OnClientConnectedEvent.Event -= Join;
 			}
 		}
 	}

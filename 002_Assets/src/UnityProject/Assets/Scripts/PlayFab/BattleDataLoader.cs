@@ -35,9 +35,19 @@ namespace Assets.Scripts.PlayFab {
         [SerializeField] private DeveloperOption localData;
         private GameDataCache dataCache;
 
+        protected override void Awake() {
+            base.Awake();
+            authenticator.OnPlayerValidated += entry => {
+                LoadBattleDataForPlayer(entry);
+                CreatePlayer(entry, null);
+            };
+        }
+
         public void LoadBattleDataForPlayer(PlayFabPlayers.PlayerEntry entry) { }
 
-        private void CreatePlayer(PlayFabPlayers.PlayerEntry entry, Action onSpawned) { }
+        private void CreatePlayer(PlayFabPlayers.PlayerEntry entry, Action onSpawned) {
+            Singletons.Get<PlayerSpawner>().SpawnPlayer(entry, onSpawned);
+        }
     }
 
 

@@ -1,6 +1,13 @@
 using System;
+using System.Collections.Generic;
+using Assets.Scripts.NetworkComms;
+using global::PlayFab;
+using global::PlayFab.Json;
+using global::PlayFab.ServerModels;
 using RalneVia;
 using RalneVia.SingletonSystem;
+using RalneVia.Utils;
+using UnityEngine.Networking;
 
 namespace Assets.Scripts.PlayFab {
     /// <summary>
@@ -12,10 +19,32 @@ namespace Assets.Scripts.PlayFab {
         protected override void Awake() {
             base.Awake();
             Singletons.Register(this);
+            NetworkingManager.Instance.OnStartServerEvent.Event += () => NetworkServer.RegisterHandler(MsgType.AddPlayer, OnAddPlayer);
         }
 
         private void OnDestroy() {
             Singletons.Remove<PlayFabPlayerAuthentication>();
+        }
+
+        // A client asks to join with its secure packet: the session in it must be the player's own
+        private void OnAddPlayer(NetworkMessage message) {
+            NetworkConnection connection = message.conn;
+            message.reader.ReadInt16();
+            var join = new PlayFabDataMessage();
+            join.Deserialize(new NetworkReader(message.reader.ReadBytesAndSize()));
+            var packet = JsonWrapper.DeserializeObject<Dictionary<string, string>>(join.SecurePacket.SecurePacket);
+
+            string ticket;
+            packet.TryGetValue("SessionTicket", out ticket);
+            PlayFabServerAPI.AuthenticateSessionTicket(new AuthenticateSessionTicketRequest { SessionTicket = ticket }, result => {
+                var entry = new PlayFabPlayers.PlayerEntry(result.UserInfo.PlayFabId, null, connection);
+                Singletons.Get<PlayFabPlayers>().Players.Add(entry);
+                LogInfo("Player % validated", entry.PlayFabId);
+                OnPlayerValidated.Fire(entry);
+            }, error => {
+                LogWarning("Refused a player: %", error.ErrorMessage);
+                connection.Disconnect();
+            });
         }
     }
 }
