@@ -4,6 +4,7 @@ using System.Linq;
 using Assets.Scripts.Battles;
 using Assets.Scripts.Battles.Teams;
 using Assets.Scripts.NetworkComms;
+using Assets.Scripts.Utilities;
 using Assets.Scripts.Utilities.Telemetry;
 using RalneVia.SingletonSystem;
 using Tests.Start;
@@ -55,6 +56,8 @@ namespace Tests.Network
 				{
 					Client.StartIntoMetagame();
 					server.Join();
+					float averagePing = -1f;
+					NetworkingManager.Instance.GetComponent<Pinger>().OnAveragePing += ping => averagePing = ping;
 					Assert.True(Server.RunUntil(() => ClientScene.localPlayers.Any(p => p != null && p.IsValid)), "the server never spawned the player's user:\n" + server.Log);
 					var user = ClientScene.localPlayers.First(p => p != null && p.IsValid).gameObject;
 					Assert.True(user.GetComponent<ReportClientPing>().isLocalPlayer);
@@ -64,6 +67,11 @@ namespace Tests.Network
 					Assert.True(Server.RunUntil(() => Gauge(statsd, "helium.server.TeamTwo.ping") > 0f), "no ping reported:\n" + string.Join("\n", statsd.Received) + "\n" + string.Join("\n", logs) + server.Log);
 					Assert.InRange(Gauge(statsd, "helium.server.TeamTwo.ping"), 1f, 1000f);
 					Assert.True(Server.RunUntil(() => Gauge(statsd, "helium.server.tps") > 0f), "no ticks per second reported");
+
+					// The client's pings (message 49) answered by the server, averaged; the last answer's time kept.
+					Assert.True(Server.RunUntil(() => averagePing > 0f), "no ping averaged on the client");
+					Assert.InRange(averagePing, 0.001f, 1f);
+					Assert.InRange(Pinger.LastReceivedTime, 0.1f, UnityEngine.Time.time);
 				}
 				finally { UnityEngine.Application.logMessageReceived -= keep; }
 				Assert.DoesNotContain("called on server", server.Log);

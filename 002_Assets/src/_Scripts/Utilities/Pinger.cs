@@ -56,7 +56,7 @@ namespace Assets.Scripts.Utilities {
             base.Awake();
 
             GetComponent<NetworkingManager>().OnStartServerEvent.Event += HookupServer;
-            network.OnStartClientEvent += HookupClient;
+            GetComponent<NetworkingManager>().OnStartClientEvent += HookupClient;
         }
 
         private void OnDestroy() {
@@ -65,7 +65,7 @@ namespace Assets.Scripts.Utilities {
             }
 
             GetComponent<NetworkingManager>().OnStartServerEvent.Event -= HookupServer;
-            network.OnStartClientEvent -= HookupClient;
+            GetComponent<NetworkingManager>().OnStartClientEvent -= HookupClient;
         }
 
         private void HookupServer() {
