@@ -66,7 +66,9 @@ namespace Tests.Network
 					// The server's Rpc ran on the client, whose Command ran on the server: a ping measured there, reported to statsd.
 					Assert.True(Server.RunUntil(() => Gauge(statsd, "helium.server.TeamTwo.ping") > 0f), "no ping reported:\n" + string.Join("\n", statsd.Received) + "\n" + string.Join("\n", logs) + server.Log);
 					Assert.InRange(Gauge(statsd, "helium.server.TeamTwo.ping"), 1f, 1000f);
-					Assert.True(Server.RunUntil(() => Gauge(statsd, "helium.server.tps") > 0f), "no ticks per second reported");
+					// The server's frames: 60 a second, the rolling average of the last seconds reported.
+					Assert.True(Server.RunUntil(() => Gauge(statsd, "helium.server.tps") >= 55f, 15f), "ticks per second: " + Gauge(statsd, "helium.server.tps"));
+					Assert.InRange(Gauge(statsd, "helium.server.tps"), 55f, 62f);
 
 					// The client's pings (message 49) answered by the server, averaged; the last answer's time kept.
 					Assert.True(Server.RunUntil(() => averagePing > 0f), "no ping averaged on the client");

@@ -28,8 +28,8 @@ namespace Assets.Scripts.Utilities
 				{
 					return startValue;
 				}
-				var val =samples.Aggregate(startValue, (current, t) => current + t);
-				return val / (samples.Length + 1);
+				var val =samples.Aggregate(0f, (current, t) => current + t);
+				return val / samples.Length;
 			}
 		}
 
