@@ -3,12 +3,14 @@ using System.Globalization;
 using System.Linq;
 using Assets.Scripts.Battles;
 using Assets.Scripts.Battles.Teams;
+using Assets.Scripts.Metagame.Authentication;
 using Assets.Scripts.NetworkComms;
 using Assets.Scripts.Utilities;
 using Assets.Scripts.Utilities.Telemetry;
 using RalneVia.SingletonSystem;
 using Tests.Start;
 using UnityEngine.Networking;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Tests.Network
@@ -78,6 +80,33 @@ namespace Tests.Network
 				finally { UnityEngine.Application.logMessageReceived -= keep; }
 				Assert.DoesNotContain("called on server", server.Log);
 				Assert.DoesNotContain(logs, l => l.Contains("Unknown ping ID") || l.Contains("called on client"));
+			}
+		}
+	
+		[Fact]
+		public void N9_the_server_ships_each_log_event_to_logstash_as_a_json_datagram()
+		{
+			Client.NewDevice();
+			using (var logstash = new Server.Datagrams(22244))
+			using (var server = new Server())
+			{
+				Client.StartIntoMetagame();
+				server.Join();
+				string player = Singletons.Get<PlayerLogin>().PlayfabID;
+				System.Func<JObject[]> events = () => logstash.Received.Select(JObject.Parse).ToArray();
+				Assert.True(Server.RunUntil(() => events().Any(e => ((string)e["Message"]).Contains("spawn player"))), "no datagram:\n" + server.Log);
+
+				JObject started = events().First(e => ((string)e["Message"]).StartsWith("Started HTTP server"));
+				Assert.Equal("GameServer", (string)started["Application"]);
+				Assert.Equal("test-lobby", (string)started["LobbyID"]);
+				Assert.Equal("test-lobby", (string)started["ID"]);
+				Assert.Equal("Multiplayer", (string)started["GameMode"]);
+				Assert.Equal(server.Port.ToString(), (string)started["Port"]);
+				Assert.Equal("INFO", (string)started["Level"]);
+				Assert.Equal("App", (string)started["SourceContext"]);
+				Assert.Empty(started["Players"] ?? new JArray());
+				JObject spawning = events().First(e => ((string)e["Message"]).Contains("starting spawn player " + player));
+				Assert.Equal(new[] { player }, spawning["Players"].Select(p => (string)p));
 			}
 		}
 	}
