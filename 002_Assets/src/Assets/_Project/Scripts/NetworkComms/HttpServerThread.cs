@@ -62,7 +62,7 @@ namespace Assets.Scripts.NetworkComms
                 }
                 catch (Exception e)
                 {
-                    if (e is ThreadAbortException)
+                    if (e is ThreadAbortException || !Running)
                     {
                         break;
                     }
@@ -101,7 +101,6 @@ namespace Assets.Scripts.NetworkComms
             Debug.Log("Shutting down HTTP server");
 
             Running = false;
-            serverThread.Abort();
             listener.Stop();
             listener.Close();
         }
