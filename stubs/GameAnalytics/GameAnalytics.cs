@@ -1,4 +1,7 @@
-// Stand-in for the GameAnalytics SDK (namespace GameAnalyticsSDK): accepts the events and sends or keeps nothing (no logging either, so an error event raised from a log line cannot loop).
+// Stand-in for the GameAnalytics SDK (namespace GameAnalyticsSDK): keeps the custom id and each event it is given, in the order
+// given, and sends nothing. It logs nothing either, so an error event raised from a log line cannot loop.
+using System.Collections.Generic;
+
 namespace GameAnalyticsSDK
 {
 	public enum GAErrorSeverity { Undefined = 0, Debug = 1, Info = 2, Warning = 3, Error = 4, Critical = 5 }
@@ -6,11 +9,17 @@ namespace GameAnalyticsSDK
 
 	public static class GameAnalytics
 	{
-		public static void SetCustomId(string customId) { }
-		public static void NewDesignEvent(string eventName) { }
-		public static void NewDesignEvent(string eventName, float eventValue) { }
-		public static void NewResourceEvent(GAResourceFlowType flowType, string currency, float amount, string itemType, string itemId) { }
-		public static void NewErrorEvent(GAErrorSeverity severity, string message) { }
-		public static void NewBusinessEvent(string currency, int amount, string itemType, string itemId, string cartType) { }
+		/// <summary>The custom user id set last.</summary>
+		public static string CustomId { get; private set; }
+
+		/// <summary>The events given, each as its kind followed by its arguments ("design", name[, value]; "error", severity, message...).</summary>
+		public static readonly List<object[]> Events = new List<object[]>();
+
+		public static void SetCustomId(string customId) { CustomId = customId; }
+		public static void NewDesignEvent(string eventName) { Events.Add(new object[] { "design", eventName }); }
+		public static void NewDesignEvent(string eventName, float eventValue) { Events.Add(new object[] { "design", eventName, eventValue }); }
+		public static void NewResourceEvent(GAResourceFlowType flowType, string currency, float amount, string itemType, string itemId) { Events.Add(new object[] { "resource", flowType, currency, amount, itemType, itemId }); }
+		public static void NewErrorEvent(GAErrorSeverity severity, string message) { Events.Add(new object[] { "error", severity, message }); }
+		public static void NewBusinessEvent(string currency, int amount, string itemType, string itemId, string cartType) { Events.Add(new object[] { "business", currency, amount, itemType, itemId, cartType }); }
 	}
 }

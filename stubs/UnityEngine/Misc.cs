@@ -133,17 +133,23 @@ namespace UnityEngine.Analytics
 	public enum AnalyticsResult { Ok, NotInitialized, AnalyticsDisabled, TooManyItems, SizeLimitReached, TooManyRequests, InvalidData, UnsupportedPlatform }
 	public enum Gender { Male, Female, Unknown }
 
+	/// <summary>Unity Analytics: keeps the user id and each custom event it is given (sends nothing).</summary>
 	public static class Analytics
 	{
 		public static bool enabled { get; set; } = true;
 		public static bool limitUserTracking { get; set; }
 		public static bool deviceStatsEnabled { get; set; }
+		public static string userId { get; private set; }
+		/// <summary>The custom events given while enabled, in order: name and data.</summary>
+		public static readonly List<KeyValuePair<string, IDictionary<string, object>>> customEvents = new List<KeyValuePair<string, IDictionary<string, object>>>();
 		public static AnalyticsResult CustomEvent(string customEventName) { return CustomEvent(customEventName, null); }
 		public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData)
 		{
-			return enabled ? AnalyticsResult.Ok : AnalyticsResult.AnalyticsDisabled;
+			if (!enabled) { return AnalyticsResult.AnalyticsDisabled; }
+			customEvents.Add(new KeyValuePair<string, IDictionary<string, object>>(customEventName, eventData));
+			return AnalyticsResult.Ok;
 		}
-		public static AnalyticsResult SetUserId(string userId) { return AnalyticsResult.Ok; }
+		public static AnalyticsResult SetUserId(string userId) { Analytics.userId = userId; return AnalyticsResult.Ok; }
 		public static AnalyticsResult SetUserGender(Gender gender) { return AnalyticsResult.Ok; }
 		public static AnalyticsResult SetUserBirthYear(int birthYear) { return AnalyticsResult.Ok; }
 		public static AnalyticsResult FlushEvents() { return AnalyticsResult.Ok; }

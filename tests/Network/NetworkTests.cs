@@ -3,6 +3,8 @@ using System.Globalization;
 using System.Linq;
 using Assets.Scripts.Battles;
 using Assets.Scripts.Battles.Teams;
+using Assets.Scripts.Developer.Info;
+using Assets.Scripts.PlayFab;
 using Assets.Scripts.Metagame.Authentication;
 using Assets.Scripts.NetworkComms;
 using Assets.Scripts.Utilities;
@@ -10,6 +12,7 @@ using Assets.Scripts.Utilities.Telemetry;
 using RalneVia.SingletonSystem;
 using Tests.Start;
 using UnityEngine.Networking;
+using GameAnalyticsSDK;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -108,6 +111,24 @@ namespace Tests.Network
 				JObject spawning = events().First(e => ((string)e["Message"]).Contains("starting spawn player " + player));
 				Assert.Equal(new[] { player }, spawning["Players"].Select(p => (string)p));
 			}
+		}
+	
+		[Fact]
+		public void N10_the_server_reports_its_BI_as_the_battle_server_of_its_lobby()
+		{
+			Client.NewDevice();
+			// The server alone, in this process: its settings are read from this start's command line.
+			typeof(PlayFabServerSettings).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+			UnityEngine.Analytics.Analytics.customEvents.Clear();
+			try
+			{
+				Client.Start("-batchmode", "-game_id", "test-lobby", "-game_mode", "Multiplayer", "-server_host_port", Server.FreePort().ToString(), "-mms_auth", "test-token", "-logs_endpoint", "localhost");
+				Assert.True(Client.RunUntil(() => UnityEngine.Analytics.Analytics.userId == "Playfab-test-lobby", 60), "no BI id");
+				Assert.Equal("helium-server", GameAnalytics.CustomId);
+				Assert.True(NetworkServer.active);
+				Assert.True(Singletons.IsRegistered<InfoStats>());
+			}
+			finally { UnityEngine.Engine.Shutdown(); }
 		}
 	}
 }

@@ -49,13 +49,19 @@ namespace Tests.Network
 			}
 		}
 
-		static int FreePort()
+		/// <summary>A free port whose operations port (2000 above it) is free too.</summary>
+		public static int FreePort()
 		{
-			var probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-			probe.Stop();
-			return port;
+			while (true)
+			{
+				var probe = new TcpListener(IPAddress.Any, 0);
+				probe.Start();
+				int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+				var operations = new TcpListener(IPAddress.Any, port + 2000);
+				try { operations.Start(); operations.Stop(); return port; }
+				catch (SocketException) { }
+				finally { probe.Stop(); }
+			}
 		}
 
 		bool Listening()

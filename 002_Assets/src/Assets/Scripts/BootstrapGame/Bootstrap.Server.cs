@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using AssemblyCSharp;
+using Assets.Scripts.Developer.Info;
 using Assets.Scripts.Battles;
 using Assets.Scripts.Battles.Entities;
 using Assets.Scripts.Battles.Players;
@@ -11,7 +12,9 @@ using Assets.Scripts.PlayFab;
 using Assets.Scripts.UI.Popup;
 using Assets.Scripts.Utilities;
 using Assets.Scripts.Utilities.Telemetry;
+using GameAnalyticsSDK;
 using PL;
+using TMPro;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
@@ -55,8 +58,10 @@ namespace Assets.Scripts.BootstrapGame
             UnityEngine.Object.DontDestroyOnLoad(app);
             Add<App>(app);
             Add<ApplicationLifeCycle>(app);
-            Add<BIManager>(app, "analyticsEnabled", Option("AnalyticsEnabled"), "serverMode", true);
+            Add<BIManager>(app, "serverMode", true);
             Add<ServerBI>(app);
+            Add<PrologErrorAnalytics>(app, "minimumSeverity", GAErrorSeverity.Error);
+            InfoStats(app.transform);
             Add<LogstashAppenderComponent>(app);
             Add<StatsdClientManager>(app, "statsdHostname", "localhost", "statsdPort", 8125, "statsdPrefix", "helium.server", "statsdMaxUdpSize", 512);
             Add<TickMonitor>(app, "updateInterval", 1f, "reporter", Json<StatsdReportFloatInterval>("{\"reportingInterval\":1,\"statsdSuffix\":\"tps\"}"));
@@ -76,6 +81,19 @@ namespace Assets.Scripts.BootstrapGame
             manager.networkPort = PlayFabServerSettings.Instance.Port;
             manager.StartHeliumServer();
             SceneManager.LoadScene(BattleScene);
+        }
+
+        /// <summary>
+        /// The server's read-out of its players' statistics (one column per player, one row per statistic), which the analyzers count into.
+        /// </summary>
+        private static void InfoStats(Transform parent)
+        {
+            GameObject display = Prefab("InfoStat");
+            Add<TextMeshProUGUI>(Make("Name", display.transform));
+            Add<TextMeshProUGUI>(Make("Value", display.transform));
+            Add<InfoStatDisplay>(display, "nameDisplay", display.transform.Find("Name").GetComponent<TextMeshProUGUI>(),
+                "valueDisplay", display.transform.Find("Value").GetComponent<TextMeshProUGUI>());
+            Add<InfoStats>(Make("InfoStats", parent), "displayPrefab", display.GetComponent<InfoStatDisplay>(), "playerColumnPrefab", Prefab("InfoStatColumn"));
         }
 
         /// <summary>
