@@ -1,7 +1,8 @@
 // Stand-in for Unity's UNet high-level API (UnityEngine.Networking): NetworkConnection, the link between the battle server and
 // a client, two programs on this machine joined by a TCP socket. A message goes out framed as UNet frames it (payload size,
 // message id, payload); each message read from the socket is handed to its handler on the engine's main thread, in its frames,
-// in the order it was sent. The far end closing gives a Disconnect with no error; a broken link, one with Timeout.
+// in the order it was sent. A side that disconnects says so first, and the other side's Disconnect comes with no error; a link
+// that ends without it (the other program gone, the link broken) gives a Disconnect with Timeout, as UNet reports a lost peer.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -56,10 +57,14 @@ namespace UnityEngine.Networking
 			}
 		}
 
-		// The link is closed from this side: the far end learns of it, this side's handlers are not called.
+		// The link is closed from this side: the far end is told, this side's handlers are not called.
 		public void Disconnect()
 		{
 			if (!isConnected) { return; }
+			var bye = new NetworkWriter();
+			bye.StartMessage(MsgType.Disconnect);
+			bye.FinishMessage();
+			SendWriter(bye, 0);
 			isConnected = false;
 			isReady = false;
 			socket.Close();
@@ -90,9 +95,10 @@ namespace UnityEngine.Networking
 					short msgType = BitConverter.ToInt16(header, 2);
 					var payload = new byte[size];
 					if (!Fill(payload)) { break; }
+					if (msgType == MsgType.Disconnect) { Post(() => Close(NetworkError.Ok)); return; }
 					Post(() => { if (isConnected) { Handle(msgType, new NetworkReader(payload), 0); } });
 				}
-				Post(() => Close(NetworkError.Ok));
+				Post(() => Close(NetworkError.Timeout));
 			}
 			catch (Exception e) when (e is IOException || e is ObjectDisposedException || e is SocketException)
 			{

@@ -38,6 +38,13 @@ namespace Tests.Network
 				Assert.False(NetworkServer.active);
 				Assert.True(ClientScene.ready);
 				Assert.DoesNotContain(ClientScene.localPlayers, p => p != null && p.IsValid);
+
+				// The server program gone: the client learns it lost the server.
+				bool lost = false;
+				NetworkingManager.Instance.OnClientErrorDisconnectEvent += () => lost = true;
+				server.Dispose();
+				Assert.True(Server.RunUntil(() => lost));
+				Assert.False(NetworkingManager.Instance.IsClientConnected());
 			}
 		}
 	

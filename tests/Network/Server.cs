@@ -20,6 +20,7 @@ namespace Tests.Network
 	{
 		readonly Process process;
 		readonly StringBuilder output = new StringBuilder();
+		bool disposed;
 
 		public int Port { get; }
 		public string Log { get { lock (output) { return output.ToString(); } } }
@@ -124,6 +125,8 @@ namespace Tests.Network
 
 		public void Dispose()
 		{
+			if (disposed) { return; }
+			disposed = true;
 			if (!process.HasExited) { process.Kill(true); }
 			process.WaitForExit();
 			process.Dispose();
