@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using Assets.Scripts.Battles;
+using Assets.Scripts.Battles.Entities;
 using Assets.Scripts.Battles.Teams;
 using Assets.Scripts.Developer.Info;
 using Assets.Scripts.PlayFab;
@@ -74,6 +75,11 @@ namespace Tests.Network
 					var user = ClientScene.localPlayers.First(p => p != null && p.IsValid).gameObject;
 					Assert.True(user.GetComponent<ReportClientPing>().isLocalPlayer);
 					Assert.Equal(TeamID.TeamTwo, user.GetComponent<Team>().TeamIdentifier);
+					// The player object the user plays, a SyncVar set on the server after both were spawned: the client's own copy.
+					Assert.True(Server.RunUntil(() => user.GetComponent<PlayerReference>().Player != null));
+					var player = user.GetComponent<PlayerReference>().Player;
+					Assert.Equal(player, ClientScene.FindLocalObject(player.GetComponent<NetworkIdentity>().netId));
+					Assert.Equal(TeamID.TeamTwo, player.GetComponent<Team>().TeamIdentifier);
 
 					// The server's Rpc ran on the client, whose Command ran on the server: a ping measured there, reported to statsd.
 					Assert.True(Server.RunUntil(() => Gauge(statsd, "helium.server.TeamTwo.ping") > 0f), "no ping reported:\n" + string.Join("\n", statsd.Received) + "\n" + string.Join("\n", logs) + server.Log);
