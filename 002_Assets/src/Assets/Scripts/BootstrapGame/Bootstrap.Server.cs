@@ -61,7 +61,7 @@ namespace Assets.Scripts.BootstrapGame
             Add<BIManager>(app, "serverMode", true);
             Add<ServerBI>(app);
             Add<PrologErrorAnalytics>(app, "minimumSeverity", GAErrorSeverity.Error);
-            InfoStats(app.transform);
+            BuildInfoStats(app.transform);
             Add<LogstashAppenderComponent>(app);
             Add<StatsdClientManager>(app, "statsdHostname", "localhost", "statsdPort", 8125, "statsdPrefix", "helium.server", "statsdMaxUdpSize", 512);
             Add<TickMonitor>(app, "updateInterval", 1f, "reporter", Json<StatsdReportFloatInterval>("{\"reportingInterval\":1,\"statsdSuffix\":\"tps\"}"));
@@ -86,7 +86,7 @@ namespace Assets.Scripts.BootstrapGame
         /// <summary>
         /// The server's read-out of its players' statistics (one column per player, one row per statistic), which the analyzers count into.
         /// </summary>
-        private static void InfoStats(Transform parent)
+        private static void BuildInfoStats(Transform parent)
         {
             GameObject display = Prefab("InfoStat");
             Add<TextMeshProUGUI>(Make("Name", display.transform));
@@ -156,7 +156,7 @@ namespace Assets.Scripts.BootstrapGame
             Add<PlayerSpawner>(Make("PlayerSpawner"), "campaignMode", Asset<GameMode>("Data/Server/GameModes/Campaign"),
                 "playerPrefab", playerPrefab, "userPrefab", userPrefab);
 
-            GameObject startup = Make("Startup");
+            GameObject startup = Make("ClientServerStartup");
             GameObject serverRoot = Make("ServerRoot", startup.transform);
             GameObject clientRoot = Make("ClientRoot", startup.transform);
             Add<ClientServerStartup>(startup, "serverRoot", serverRoot, "clientRoot", clientRoot);
