@@ -33,7 +33,7 @@ namespace Tests.Network
 			string host = Path.GetFullPath(Path.Combine(bin, "..", "..", "..", "..", "host", "bin", configuration, "net10.0", "Helium.dll"));
 			var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false, WorkingDirectory = Client.Device };
 			foreach (string a in new[] { host, "-batchmode", "-game_id", "test-lobby", "-game_mode", gameMode, "-server_host_port", Port.ToString(),
-				"-mms_auth", "test-token", "-logs_endpoint", "localhost" }) { start.ArgumentList.Add(a); }
+				"-mms_auth", "test-token", "-logs_endpoint", "localhost", "-playfab_api_endpoint", "https://HELIUM.playfabapi.com" }) { start.ArgumentList.Add(a); }
 			foreach (string a in args) { start.ArgumentList.Add(a); }
 			start.Environment[PlayFabBackend.AccountsPathVariable] = Path.Combine(Client.Device, "accounts.json");
 			start.Environment["HELIUM_DATA"] = Path.Combine(Client.Device, "server");
@@ -42,8 +42,9 @@ namespace Tests.Network
 			process.ErrorDataReceived += (s, e) => { lock (output) { output.AppendLine(e.Data); } };
 			process.BeginOutputReadLine();
 			process.BeginErrorReadLine();
+			// The server logs its operations port, then listens on its game port in the same step.
 			var clock = Stopwatch.StartNew();
-			while (!Listening())
+			while (!Log.Contains("Started HTTP server on port " + (Port + 2000)))
 			{
 				if (process.HasExited || clock.Elapsed > TimeSpan.FromSeconds(30)) { throw new Exception("the server never listened on port " + Port + ":\n" + Log); }
 				Thread.Sleep(50);
@@ -62,15 +63,6 @@ namespace Tests.Network
 				try { operations.Start(); operations.Stop(); return port; }
 				catch (SocketException) { }
 				finally { probe.Stop(); }
-			}
-		}
-
-		bool Listening()
-		{
-			using (var socket = new TcpClient())
-			{
-				try { socket.Connect("localhost", Port); return true; }
-				catch (SocketException) { return false; }
 			}
 		}
 
