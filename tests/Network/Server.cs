@@ -1,0 +1,127 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using Assets.Scripts.BootstrapGame;
+using Assets.Scripts.NetworkComms;
+using PlayFab.Backend;
+using Tests.Start;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace Tests.Network
+{
+	// The dedicated battle server started as the README says, as a child process of the test run on a free port of this machine,
+	// sharing the client's PlayFab accounts file; its console output is kept. Disposing it ends the process.
+	public sealed class Server : IDisposable
+	{
+		readonly Process process;
+		readonly StringBuilder output = new StringBuilder();
+		bool disposed;
+
+		public int Port { get; }
+		public string Log { get { lock (output) { return output.ToString(); } } }
+
+		public Server(string gameMode = "Multiplayer", params string[] args)
+		{
+			Port = FreePort();
+			string bin = AppContext.BaseDirectory;
+			string configuration = new DirectoryInfo(bin).Parent.Name;
+			string host = Path.GetFullPath(Path.Combine(bin, "..", "..", "..", "..", "host", "bin", configuration, "net10.0", "Helium.dll"));
+			var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false, WorkingDirectory = Client.Device };
+			foreach (string a in new[] { host, "-batchmode", "-game_id", "test-lobby", "-game_mode", gameMode, "-server_host_port", Port.ToString(),
+				"-mms_auth", "test-token", "-logs_endpoint", "localhost", "-playfab_api_endpoint", "https://HELIUM.playfabapi.com" }) { start.ArgumentList.Add(a); }
+			foreach (string a in args) { start.ArgumentList.Add(a); }
+			start.Environment[PlayFabBackend.AccountsPathVariable] = Path.Combine(Client.Device, "accounts.json");
+			start.Environment["HELIUM_DATA"] = Path.Combine(Client.Device, "server");
+			process = Process.Start(start);
+			process.OutputDataReceived += (s, e) => { lock (output) { output.AppendLine(e.Data); } };
+			process.ErrorDataReceived += (s, e) => { lock (output) { output.AppendLine(e.Data); } };
+			process.BeginOutputReadLine();
+			process.BeginErrorReadLine();
+			// The server logs its operations port, then listens on its game port in the same step.
+			var clock = Stopwatch.StartNew();
+			while (!Log.Contains("Started HTTP server on port " + (Port + 2000)))
+			{
+				if (process.HasExited || clock.Elapsed > TimeSpan.FromSeconds(30)) { throw new Exception("the server never listened on port " + Port + ":\n" + Log); }
+				Thread.Sleep(50);
+			}
+		}
+
+		/// <summary>A free port whose operations port (2000 above it) is free too.</summary>
+		public static int FreePort()
+		{
+			while (true)
+			{
+				var probe = new TcpListener(IPAddress.Any, 0);
+				probe.Start();
+				int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+				var operations = new TcpListener(IPAddress.Any, port + 2000);
+				try { operations.Start(); operations.Stop(); return port; }
+				catch (SocketException) { }
+				finally { probe.Stop(); }
+			}
+		}
+
+		/// <summary>The client's way into the battle: the pre-connection connects to this server, then the battle scene loads beside it.</summary>
+		public void Join()
+		{
+			SceneManager.LoadScene(Bootstrap.BattleLoadingScene);
+			Engine.Frame();
+			NetworkingManager.Instance.networkAddress = "localhost";
+			NetworkingManager.Instance.networkPort = Port;
+			Client.Find<ClientPreConnectionManager>("PreConnection").Connect();
+			SceneManager.LoadScene(Bootstrap.BattleScene, LoadSceneMode.Additive);
+		}
+
+		/// <summary>Runs the client's frames at the player's pace, as the server runs its own, until the condition holds.</summary>
+		public static bool RunUntil(Func<bool> condition, float seconds = 10f)
+		{
+			var clock = Stopwatch.StartNew();
+			while (clock.Elapsed.TotalSeconds < seconds)
+			{
+				if (condition()) { return true; }
+				Engine.Frame();
+				Thread.Sleep(16);
+			}
+			return condition();
+		}
+
+		/// <summary>A listener on a UDP port of this machine, keeping each datagram it receives as text.</summary>
+		public sealed class Datagrams : IDisposable
+		{
+			readonly UdpClient socket;
+			readonly System.Collections.Generic.List<string> received = new System.Collections.Generic.List<string>();
+
+			public Datagrams(int port)
+			{
+				socket = new UdpClient(new IPEndPoint(IPAddress.Loopback, port));
+				new Thread(() =>
+				{
+					try
+					{
+						var from = new IPEndPoint(IPAddress.Any, 0);
+						while (true) { string text = Encoding.UTF8.GetString(socket.Receive(ref from)); lock (received) { received.Add(text); } }
+					}
+					catch (Exception e) when (e is SocketException || e is ObjectDisposedException) { }
+				}) { IsBackground = true }.Start();
+			}
+
+			public string[] Received { get { lock (received) { return received.ToArray(); } } }
+
+			public void Dispose() { socket.Close(); }
+		}
+
+		public void Dispose()
+		{
+			if (disposed) { return; }
+			disposed = true;
+			if (!process.HasExited) { process.Kill(true); }
+			process.WaitForExit();
+			process.Dispose();
+		}
+	}
+}
