@@ -68,10 +68,10 @@ namespace Assets.Scripts.BootstrapGame
         {
             GameObject menu = MenuPrefab("HomeMenu", "MenuBattle");
             DeveloperOption forceTutorials = Option("ForceTutorials");
-            GameMode training = Asset<GameMode>(Home + "GameModes/Training");
+            GameMode training = Asset<GameMode>("Data/GameModes/Training");
 
             ThemedButton battle = Button("Battle", menu.transform);
-            JoinBattle join = Add<JoinBattle>(battle.gameObject, "mode", Asset<GameMode>(Home + "GameModes/Multiplayer"), "trainingMode", training,
+            JoinBattle join = Add<JoinBattle>(battle.gameObject, "mode", Asset<GameMode>("Data/GameModes/Multiplayer"), "trainingMode", training,
                 "showCancelButton", true, "forceTutorials", forceTutorials);
             OnClick(battle, join.Join);
 

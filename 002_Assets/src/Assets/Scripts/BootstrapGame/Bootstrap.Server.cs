@@ -73,7 +73,7 @@ namespace Assets.Scripts.BootstrapGame
             UnityEngine.Object.DontDestroyOnLoad(playFab);
             Add<PlayFabPlayers>(playFab);
             var authentication = Add<PlayFabPlayerAuthentication>(playFab);
-            Add<BattleDataLoader>(playFab, "campaignGameMode", Asset<GameMode>("Data/Server/GameModes/Campaign"), "authenticator", authentication,
+            Add<BattleDataLoader>(playFab, "campaignGameMode", Asset<GameMode>("Data/GameModes/Campaign"), "authenticator", authentication,
                 "localData", Option("LocalData"));
             Activate();
 
@@ -149,11 +149,11 @@ namespace Assets.Scripts.BootstrapGame
         private static void BuildBattle()
         {
             GameObject match = Make("Match");
-            Add<GameModeSync>(match, "gameModes", new[] { Asset<GameMode>("Data/Server/GameModes/Multiplayer"), Asset<GameMode>("Data/Server/GameModes/Training"),
-                Asset<GameMode>("Data/Server/GameModes/Campaign") }, "tutorialMode", Asset<GameMode>("Data/Server/GameModes/Training"));
+            Add<GameModeSync>(match, "gameModes", new[] { Asset<GameMode>("Data/GameModes/Multiplayer"), Asset<GameMode>("Data/GameModes/Training"),
+                Asset<GameMode>("Data/GameModes/Campaign") }, "tutorialMode", Asset<GameMode>("Data/GameModes/Training"));
             Add<GameModeSyncServer>(match);
             BattlePrefabs();
-            Add<PlayerSpawner>(Make("PlayerSpawner"), "campaignMode", Asset<GameMode>("Data/Server/GameModes/Campaign"),
+            Add<PlayerSpawner>(Make("PlayerSpawner"), "campaignMode", Asset<GameMode>("Data/GameModes/Campaign"),
                 "playerPrefab", playerPrefab, "userPrefab", userPrefab);
 
             GameObject startup = Make("ClientServerStartup");
