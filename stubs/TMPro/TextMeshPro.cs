@@ -1,4 +1,5 @@
 // Stand-in for TextMeshPro (TMPro): text components and the input field keep their text and settings; nothing is drawn.
+// The input field's edit ends (onEndEdit) when it is deactivated, as it does when its player leaves it.
 using System;
 using UnityEngine;
 using UnityEngine.Events;
@@ -26,8 +27,11 @@ namespace TMPro
 	public class TMP_InputField : Selectable
 	{
 		[Serializable] public class OnChangeEvent : UnityEvent<string> { }
+		[Serializable] public class SubmitEvent : UnityEvent<string> { }
 		[SerializeField] string m_Text = "";
 		[field: SerializeField] public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
+		[field: SerializeField] public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
+		public void DeactivateInputField() { onEndEdit.Invoke(m_Text); }
 		public string text
 		{
 			get { return m_Text; }

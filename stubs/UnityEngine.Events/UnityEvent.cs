@@ -49,5 +49,6 @@ namespace UnityEditor.Events
 	public static class UnityEventTools
 	{
 		public static void AddPersistentListener(UnityEvent unityEvent, UnityAction call) { unityEvent.persistent.Add(call); }
+		public static void AddPersistentListener<T0>(UnityEvent<T0> unityEvent, UnityAction<T0> call) { unityEvent.persistent.Add(call); }
 	}
 }

@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine's input (Input, Touch, TouchPhase, KeyCode): there is no input device; the pointer stays where it
 // was put (the screen's origin unless a host or test moves it) and a mouse button is held only while the host or a test holds it
-// with SetMouseButton, which the next frame sees; nothing is touched and no key is pressed.
+// with SetMouseButton, and a key only while the host or a test holds it with SetKey, which the next frame sees; nothing is touched.
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -34,15 +35,25 @@ namespace UnityEngine
 		static readonly bool[] device = new bool[3], held = new bool[3], wasHeld = new bool[3];
 		/// <summary>The device's button: pressed or released from the next frame on. Not part of Unity's API.</summary>
 		public static void SetMouseButton(int button, bool down) { device[button] = down; }
-		internal static void BeginFrame() { for (int i = 0; i < held.Length; i++) { wasHeld[i] = held[i]; held[i] = device[i]; } }
+		internal static void BeginFrame()
+		{
+			for (int i = 0; i < held.Length; i++) { wasHeld[i] = held[i]; held[i] = device[i]; }
+			keysWereHeld.Clear();
+			keysWereHeld.UnionWith(keysHeld);
+			keysHeld.Clear();
+			keysHeld.UnionWith(keysDown);
+		}
 		public static bool GetMouseButton(int button) { return held[button]; }
 		public static bool GetMouseButtonDown(int button) { return held[button] && !wasHeld[button]; }
 		public static bool GetMouseButtonUp(int button) { return !held[button] && wasHeld[button]; }
-		public static bool GetKey(KeyCode key) { return false; }
+		static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>(), keysHeld = new HashSet<KeyCode>(), keysWereHeld = new HashSet<KeyCode>();
+		/// <summary>The device's key: pressed or released from the next frame on. Not part of Unity's API.</summary>
+		public static void SetKey(KeyCode key, bool down) { if (down) { keysDown.Add(key); } else { keysDown.Remove(key); } }
+		public static bool GetKey(KeyCode key) { return keysHeld.Contains(key); }
 		public static bool GetKey(string name) { return false; }
-		public static bool GetKeyDown(KeyCode key) { return false; }
+		public static bool GetKeyDown(KeyCode key) { return keysHeld.Contains(key) && !keysWereHeld.Contains(key); }
 		public static bool GetKeyDown(string name) { return false; }
-		public static bool GetKeyUp(KeyCode key) { return false; }
+		public static bool GetKeyUp(KeyCode key) { return !keysHeld.Contains(key) && keysWereHeld.Contains(key); }
 		public static bool GetKeyUp(string name) { return false; }
 		public static bool GetButton(string buttonName) { return false; }
 		public static bool GetButtonDown(string buttonName) { return false; }

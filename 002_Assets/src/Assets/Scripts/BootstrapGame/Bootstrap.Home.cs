@@ -62,6 +62,7 @@ namespace Assets.Scripts.BootstrapGame
             Add<AndroidPushNotificationRegistration>(notifications);
             Add<NotificationController>(notifications, "acceptButtonMessage", Content("PushPromptAccept"), "declineButtonMessage", Content("PushPromptDecline"),
                 "promptTitle", Content("PushPromptTitle"), "promptBody", Content("PushPromptBody"), "localizationManager", localization);
+            DevNotifications(notifications);
         }
 
         private static GameObject HomeMenu()
@@ -74,6 +75,7 @@ namespace Assets.Scripts.BootstrapGame
             JoinBattle join = Add<JoinBattle>(battle.gameObject, "mode", Asset<GameMode>(Home + "GameModes/Multiplayer"), "trainingMode", training,
                 "showCancelButton", true, "forceTutorials", forceTutorials);
             OnClick(battle, join.Join);
+            DevBattleButton(battle);
 
             ThemedButton train = Button("Training", menu.transform);
             Add<JoinBattle>(train.gameObject, "mode", training);

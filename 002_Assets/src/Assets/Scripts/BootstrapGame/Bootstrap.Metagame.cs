@@ -51,6 +51,7 @@ namespace Assets.Scripts.BootstrapGame
             HomeScene(canvas.transform);
             ShopScene(canvas.transform);
             SocialScene(canvas.transform);
+            DevScene(canvas.transform);
             Activate();
         }
 
@@ -113,7 +114,8 @@ namespace Assets.Scripts.BootstrapGame
         private static GameObject TabListener(string name, string tutorialId)
         {
             GameObject listener = Prefab(name);
-            Add<MetaGameTutorialStateListener>(listener, "tutorialId", Asset<MetaGameTutorialId>("Data/Tutorial/MetaGame/" + tutorialId));
+            Add<MetaGameTutorialStateListener>(listener, "tutorialId", Asset<MetaGameTutorialId>("Data/Tutorial/MetaGame/" + tutorialId),
+                "setAtRectPosition", true);
             return listener;
         }
 

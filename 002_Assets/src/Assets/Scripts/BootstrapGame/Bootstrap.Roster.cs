@@ -133,6 +133,7 @@ namespace Assets.Scripts.BootstrapGame
             {
                 PersistOn(longPress.OnLongPress, entry.ShowQuickStatsTooltip);
                 PersistOn(SerializedField<PointerEvent>(Add<PointerDelegate>(card), "onPointerUp"), entry.HideQuickStatsTooltip);
+                TutorialTurretCard(card);
             }
             return card;
         }
@@ -174,6 +175,7 @@ namespace Assets.Scripts.BootstrapGame
             EmptyEvent canAfford = SerializedField<EntityButtonState>(cost, "canAfford").OnPress;
             PersistOn(canAfford, upgradeAction.UpgradeNextFrame);
             PersistOn(canAfford, upgradeInfo.ShowPopup);
+            TutorialUpgradeWindow(window, upgradeButton, canAfford);
             PersistOnClick(upgradeButton, cost.Press);
             PersistOnClick(hitZone, cost.ShowNotEnoughCardsTooltip);
             Add<CostDisplayUpdater>(window, "cost", cost, "upgradeInfo", upgradeInfo);
@@ -193,6 +195,7 @@ namespace Assets.Scripts.BootstrapGame
             Add<TargetedScaleTween>(info, "targetScaleUpScale", 1.3f, "timeToReachScaleUpScale", 0.15f, "timeToReachNormalScale", 0.15f, "timeToHide", 0.2f,
                 "targetTransform", RosterXpReward(info).transform);
             PersistOn(info.GetComponent<PopupRegistration>().OnShow, Add<UpgradeInfoAnimatorController>(info).StartAnimationOfUpgrade);
+            TutorialPopup(info);
             yield return info;
         }
 

@@ -90,6 +90,7 @@ namespace Assets.Scripts.BootstrapGame
             Add<VirtualCurrencyShop>(gems, "storeId", Asset<StoreReference>("Data/Stores/GemShop"), "shopCardPrefab", ShopCardPrefab("GemCard", "Dynamic", "ShopAmountGems").gameObject,
                 "cardContainer", Make("Cards", gems.transform), "playfabItemList", items, "bundleCode", LootEntryId.PREMIUM_CURRENCY, "dynamicValueId", Placeholder("Dynamic"));
             Add<CurrencyPurchaseReaction>(gems);
+            ShopTestKeys(gems);
 
             Add<ScrollRect>(scroll, "content", contentRect);
             Add<ShopScrollHandler>(scroll, "dividers", dividers.ToArray(), "titleLabel", title, "defaultContentId", Content("ShopTitle"));

@@ -1,0 +1,162 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Assets.Scripts.Battles.Maps;
+using Assets.Scripts.Developer;
+using Assets.Scripts.Metagame;
+using Assets.Scripts.Metagame.DeveloperCheats;
+using Assets.Scripts.PlayFab;
+using Assets.Scripts.UI;
+using Assets.Scripts.UI.Metagame.Menus;
+using Assets.Scripts.Utilities;
+using HeliumMetagame.DataModels;
+using Newtonsoft.Json.Linq;
+using PlayFab;
+using PlayFab.Backend;
+using RalneVia.SingletonSystem;
+using Tests.Start;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using VoxelBusters.NativePlugins;
+using Xunit;
+
+namespace Tests.Screens
+{
+	public class DevTests
+	{
+		static Player Player { get { return Singletons.ExternalMainInstance.Get<MetagameSystem>().Player; } }
+
+		static Transform Canvas { get { return GameObject.Find("MetagameCanvas").transform; } }
+
+		static Transform Menu { get { return Canvas.Find("DeveloperMenu"); } }
+
+		static Transform Menus { get { return Canvas.Find("MenuParent"); } }
+
+		static Button Tab(int index) { return Canvas.Find("NavigationBar").GetComponentsInChildren<MenuButton>()[index].GetComponentInChildren<Button>(); }
+
+		static string LoadingText { get { return Client.Find<TextMeshProUGUI>("Canvas/LoadingScreen/Description").text; } }
+
+		static JObject Stored(int account = 0) { return (JObject)JObject.Parse(File.ReadAllText(PlayFabBackend.AccountsPath))["Accounts"][account]; }
+
+		/// <summary>Changes the stored player's read-only data, as the backend keeps it, then starts the client again on it.</summary>
+		static void RestartWith(Action<Func<string, JToken>> change, params string[] args)
+		{
+			JObject accounts = JObject.Parse(File.ReadAllText(PlayFabBackend.AccountsPath));
+			JToken data = accounts["Accounts"][0]["ReadOnlyData"];
+			var values = new Dictionary<string, JToken>();
+			change(key => values.TryGetValue(key, out var v) ? v : values[key] = JToken.Parse((string)data[key]["Value"]));
+			foreach (var pair in values) { data[pair.Key]["Value"] = pair.Value.ToString(Newtonsoft.Json.Formatting.None); }
+			File.WriteAllText(PlayFabBackend.AccountsPath, accounts.ToString());
+			Client.StartIntoMetagame(args);
+		}
+
+		static JToken StoredData(string key) { return JToken.Parse((string)Stored()["ReadOnlyData"][key]["Value"]); }
+
+		/// <summary>A key held for a frame, then let go.</summary>
+		static void Press(KeyCode key)
+		{
+			Input.SetKey(key, true);
+			Engine.Frame();
+			Input.SetKey(key, false);
+			Engine.Frame();
+		}
+
+		/// <summary>The player types in a field and leaves it.</summary>
+		static void Type(Transform field, string text)
+		{
+			var input = field.GetComponent<TMP_InputField>();
+			input.text = text;
+			input.DeactivateInputField();
+		}
+
+		/// <summary>Runs with a developer's own option values (Data/DeveloperOptions/Values), as a developer's project holds them.</summary>
+		static void WithOptionValues(Action run, params (string name, bool value)[] values)
+		{
+			string folder = Path.Combine(Client.Device, "Resources");
+			string dir = Path.Combine(folder, "Data", "DeveloperOptions", "Values");
+			Directory.CreateDirectory(dir);
+			foreach (var (name, value) in values)
+			{
+				File.WriteAllText(Path.Combine(dir, name + ".json"), "{\"Value\": " + (value ? "true" : "false") + "}");
+			}
+			Resources.Folders.Add(folder);
+			try { run(); }
+			finally { Resources.Folders.Remove(folder); }
+		}
+
+		/// <summary>Logs while the call and the frames after it run, until the condition holds on them.</summary>
+		static List<string> Logs(Action call, Func<List<string>, bool> until)
+		{
+			var logs = new List<string>();
+			Application.LogCallback log = (message, stack, type) => logs.Add(message);
+			Application.logMessageReceived += log;
+			try
+			{
+				call();
+				Assert.True(Client.RunUntil(() => until(logs), 900), "the logs never showed the call's end");
+			}
+			finally { Application.logMessageReceived -= log; }
+			return logs;
+		}
+
+		[Fact]
+		public void D2_a_dev_account_sets_its_gold_a_statistic_and_its_campaign_from_the_developer_menu()
+		{
+			Client.NewDevice();
+			Client.StartIntoMetagame();
+			RestartWith(data => { data("DevOptions")["IsDev"] = true; data("CampaignLevel")["value"] = 2; });
+			Button opener = Canvas.Find("TopBar/Developer").GetComponent<Button>();
+			Assert.True(opener.gameObject.activeInHierarchy);
+
+			Client.Tap(opener);
+			Assert.True(Menu.gameObject.activeSelf);
+			Assert.True(Menu.Find("Cheats").gameObject.activeSelf);
+			Assert.Null(Menu.Find("Options"));
+			Assert.Equal("500", Menu.Find("Cheats/Gold/Field").GetComponent<TMP_InputField>().text);
+			Type(Menu.Find("Cheats/Gold/Field"), "1500");
+			Type(Menu.Find("Cheats/SkillRating/Field"), "250");
+			Client.Tap(Menu.Find("Cheats/ResetCampaign").GetComponent<Button>());
+
+			Assert.Equal(1500, Player.SoftCurrency.Value);
+			Assert.Equal("1,500", Client.Find<TextMeshProUGUI>("MetagameCanvas/TopBar/Gold").text);
+			Assert.Equal(250, Player.PlayerStatistics.list.Single(s => s.StatisticName == "Skill Rating").Value.Value);
+			Assert.Equal(0, Player.UserReadOnlyData.CampaignLevel.Value.Value);
+			Assert.True(Client.RunUntil(() => (int)Stored()["VirtualCurrency"]["SO"] == 1500, 600), "the gold never reached the stored player");
+			Assert.Equal(250, (int)Stored()["Statistics"]["Skill Rating"]["Value"]);
+			Assert.Equal(0, (int)StoredData("CampaignLevel")["value"]);
+
+			Client.Tap(Menu.Find("Close").GetComponent<Button>());
+			Assert.False(Menu.gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void D2_a_normal_account_is_shown_no_dev_changes_and_a_dev_change_asked_for_is_refused_by_the_rules()
+		{
+			Client.NewDevice();
+			Client.StartIntoMetagame();
+			Assert.False(Canvas.Find("TopBar/Developer").gameObject.activeSelf);
+
+			// A development build opens the menu for every player; a normal account's is without the dev changes.
+			RestartWith(data => data("CampaignLevel")["value"] = 2, "--development");
+			Client.Tap(Canvas.Find("TopBar/Developer").GetComponent<Button>());
+			Assert.False(Menu.Find("Cheats").gameObject.activeSelf);
+			Assert.True(Menu.Find("Options").gameObject.activeSelf);
+
+			// Asked for all the same, each change is refused here and by the server's rules.
+			var gold = Menu.Find("Cheats/Gold/Field");
+			gold.GetComponent<ModifyPlayerCurrency>().SetCurrency("9999");
+			gold.parent.parent.Find("Wins/Field").GetComponent<ModifyPlayerStatistics>().SetStatistics("40");
+			gold.parent.parent.Find("ResetCampaign").GetComponent<ResetCampaign>().DoReset();
+			bool sent = false;
+			Singletons.ExternalMainInstance.Get<MetagameSystem>().SendQueueASAP(() => sent = true);
+			Assert.True(Client.RunUntil(() => sent, 600), "the changes were never sent");
+			Assert.Equal(500, Player.SoftCurrency.Value);
+			Assert.Equal(500, (int)Stored()["VirtualCurrency"]["SO"]);
+			Assert.Equal(0, (int)Stored()["Statistics"]["Wins"]["Value"]);
+			Assert.Equal(2, Player.UserReadOnlyData.CampaignLevel.Value.Value);
+			Assert.Equal(2, (int)StoredData("CampaignLevel")["value"]);
+		}
+	}
+}
