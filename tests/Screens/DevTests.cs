@@ -158,5 +158,40 @@ namespace Tests.Screens
 			Assert.Equal(2, Player.UserReadOnlyData.CampaignLevel.Value.Value);
 			Assert.Equal(2, (int)StoredData("CampaignLevel")["value"]);
 		}
+
+		[Fact]
+		public void D5_in_a_development_build_the_shop_keys_clear_reload_and_print_the_gem_shop_and_a_test_notification_is_scheduled()
+		{
+			Client.NewDevice();
+			Client.StartIntoMetagame("--development");
+			Assert.Contains(NPBinding.NotificationService.Scheduled.Values, n => n.AlertBody == "Test Local Notification");
+			Client.Tap(Tab(0));
+			Transform cards = Menus.Find("ShopMenu(Clone)/Scroll/Content/Gems/Cards");
+			Assert.True(Client.RunUntil(() => cards.childCount > 0), "the gem shop never showed its packs");
+			int packs = cards.childCount;
+
+			Press(KeyCode.F6);
+			Assert.Equal(0, cards.childCount);
+			Press(KeyCode.F7);
+			Assert.True(Client.RunUntil(() => cards.childCount == packs), "the gem shop's store was never shown again");
+			List<string> logs = Logs(() => Press(KeyCode.F8), l => l.Contains("In PrintMetaData"));
+			Assert.Contains("$0.00", logs.SkipWhile(m => m != "In PrintMetaData"));
+		}
+
+		[Fact]
+		public void D5_in_a_release_build_the_test_keys_do_nothing_and_no_test_notification_is_scheduled()
+		{
+			Client.NewDevice();
+			Client.StartIntoMetagame();
+			Assert.DoesNotContain(NPBinding.NotificationService.Scheduled.Values, n => n.AlertBody == "Test Local Notification");
+			Client.Tap(Tab(0));
+			Transform cards = Menus.Find("ShopMenu(Clone)/Scroll/Content/Gems/Cards");
+			Assert.True(Client.RunUntil(() => cards.childCount > 0), "the gem shop never showed its packs");
+
+			Press(KeyCode.F6);
+			Press(KeyCode.F2);
+			Assert.NotEqual(0, cards.childCount);
+			Assert.False(Menu.gameObject.activeSelf);
+		}
 	}
 }
