@@ -193,5 +193,101 @@ namespace Tests.Screens
 			Assert.NotEqual(0, cards.childCount);
 			Assert.False(Menu.gameObject.activeSelf);
 		}
+
+		[Fact]
+		public void D3_a_development_build_reads_a_developers_option_values_and_a_release_build_keeps_the_defaults()
+		{
+			Client.NewDevice();
+			WithOptionValues(() =>
+			{
+				Client.StartIntoMetagame("--development");
+				Assert.Equal("HELIUM", PlayFabSettings.TitleId);
+				Assert.True(Canvas.Find("TopBar/ProductionTitle").gameObject.activeSelf);
+				Client.Tap(Menus.Find("HomeMenu(Clone)/Battle").GetComponent<Button>());
+				Assert.Equal("Looking for an opponent", LoadingText);
+
+				Client.StartIntoMetagame();
+				Assert.Null(Canvas.Find("TopBar/ProductionTitle"));
+				Assert.Null(Canvas.Find("Developer"));
+				Client.Tap(Menus.Find("HomeMenu(Clone)/Battle").GetComponent<Button>());
+				Assert.Equal("Preparing your training", LoadingText);
+			}, ("ForceTutorials", false), ("UseProdInDebug", true));
+		}
+
+		[Fact]
+		public void D3_D5_the_developer_menu_opened_with_its_key_switches_the_tutorials_off_the_title_and_the_game_servers_address()
+		{
+			Client.NewDevice();
+			Client.StartIntoMetagame("--development");
+			Press(KeyCode.F2);
+			Assert.True(Menu.gameObject.activeSelf);
+			Transform options = Menu.Find("Options");
+
+			Toggle forceTutorials = options.Find("ForceTutorials").GetComponent<Toggle>();
+			Assert.True(forceTutorials.isOn);
+			Client.Tap(forceTutorials);
+
+			var radios = options.Find("Title").GetComponentsInChildren<DevButtonReference>();
+			Assert.Equal(new[] { "Debug", "Prod" }, radios.Select(r => r.Text.text));
+			Assert.Equal(Color.black, radios[0].Text.color);
+			Client.Tap(radios[1].GetComponent<Button>());
+			Assert.Equal("HELIUM", PlayFabSettings.TitleId);
+			Assert.Equal(Color.black, radios[1].Text.color);
+			Assert.NotEqual(Color.black, radios[0].Text.color);
+
+			Type(options.Find("Ip/Field"), "127.0.0.1:7999");
+			Client.Tap(options.Find("Ip/Use").GetComponent<Toggle>());
+			Assert.Equal("127.0.0.1:7999", PlayerPrefs.GetString(IpField.IpKey));
+			Press(KeyCode.F2);
+			Assert.False(Menu.gameObject.activeSelf);
+
+			Client.Tap(Menus.Find("HomeMenu(Clone)/Battle").GetComponent<Button>());
+			Assert.Equal("Looking for an opponent", LoadingText);
+			Assert.True(Client.RunUntil(() => PlayFabMatchmaking.GetPreviousServer() != null, 600), "no game server was asked for");
+			Assert.Equal("127.0.0.1", PlayFabMatchmaking.GetPreviousServer().IpAddress);
+			Assert.Equal(7999, PlayFabMatchmaking.GetPreviousServer().Port);
+		}
+
+		[Fact]
+		public void D3_the_ai_deck_and_the_map_picked_in_the_developer_menu_are_kept_for_the_next_battle()
+		{
+			Client.NewDevice();
+			Client.StartIntoMetagame("--development");
+			Client.Tap(Canvas.Find("TopBar/Developer").GetComponent<Button>());
+			Transform options = Menu.Find("Options");
+
+			Assert.True(Client.RunUntil(() => options.Find("AiDecks/List").childCount == 3), "the AI decks never came");
+			var decks = options.Find("AiDecks/List").GetComponentsInChildren<SelectableButton>();
+			Assert.Equal(new[] { "None", "basic-turret-b, machine-gun-turret-b, miner-b", "laser-turret-b, shield-b, basic-turret-b, miner-b" },
+				decks.Select(d => d.Text.text));
+			Client.Tap(decks[2].Button);
+			Assert.Equal(1, AiSelect.SelectedAiDeck);
+			Assert.Equal(Color.green, decks[2].GetComponent<Image>().color);
+			Assert.Equal(Color.white, decks[0].GetComponent<Image>().color);
+
+			var map = options.Find("Maps/List").GetComponentInChildren<MapSelectionEntry>();
+			Assert.Equal("Map1", map.GetComponentInChildren<Text>().text);
+			Assert.Null(MapSelection.SelectedMapId);
+			Client.Tap(map.GetComponent<Button>());
+			Assert.Equal("Map1", MapSelection.SelectedMapId.name);
+			Assert.Equal(Color.green, map.GetComponent<Image>().color);
+		}
+
+		[Fact]
+		public void D3_a_new_player_from_the_developer_menu_quits_and_the_next_start_logs_in_to_a_new_account()
+		{
+			Client.NewDevice();
+			Client.StartIntoMetagame("--development");
+			string first = (string)Stored()["PlayFabId"];
+			Client.Tap(Canvas.Find("TopBar/Developer").GetComponent<Button>());
+
+			Client.Tap(Menu.Find("Options/ResetPlayer").GetComponent<Button>());
+			Assert.True(Engine.QuitRequested);
+
+			Client.StartIntoMetagame("--development");
+			Assert.Equal(2, JObject.Parse(File.ReadAllText(PlayFabBackend.AccountsPath))["Accounts"].Count());
+			Assert.NotEqual(first, Player.AccountInfo.PlayFabId);
+			Assert.Equal((string)Stored(1)["PlayFabId"], Player.AccountInfo.PlayFabId);
+		}
 	}
 }
