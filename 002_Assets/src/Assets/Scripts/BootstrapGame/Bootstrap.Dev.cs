@@ -212,16 +212,20 @@ namespace Assets.Scripts.BootstrapGame
 
         private static MetaGameTutorialId TutorialStep(string name) { return Asset<MetaGameTutorialId>(MetaGameTutorialData + name); }
 
-        /// <summary>
-        /// The tutorial's controller with its hand, which scales in and out where each step's listener points it, and the tutorial
-        /// character it turns off with it. The hand is placed through the main camera, which sees the canvas pixel for pixel.
-        /// </summary>
-        private static void MetaGameTutorialScene(Transform canvas)
+        /// <summary>The scene's main camera, which sees the canvas pixel for pixel: the tutorial's hand is placed through it.</summary>
+        private static void MainCamera()
         {
             GameObject view = Make("MainCamera");
             view.tag = "MainCamera";
             Add<Camera>(view).orthographicSize = Screen.height / 2f;
+        }
 
+        /// <summary>
+        /// The tutorial's controller with its hand, which scales in and out where each step's listener points it, and the tutorial
+        /// character it turns off with it.
+        /// </summary>
+        private static void MetaGameTutorialScene(Transform canvas)
+        {
             GameObject character = Make("TutorialCharacter", canvas);
             RectTransform drone = Make("Drone", character.transform).AddComponent<RectTransform>();
             drone.gameObject.SetActive(false);
@@ -262,13 +266,14 @@ namespace Assets.Scripts.BootstrapGame
         }
 
         /// <summary>
-        /// The upgrade window: the hand goes from the card to the upgrade button, whose upgrade moves the tutorial on; closed before
-        /// the upgrade, the tutorial goes back to the card.
+        /// The upgrade window: the hand goes from the card to the upgrade button once the window has slid in, and the upgrade moves the
+        /// tutorial on; closed before the upgrade, the tutorial goes back to the card.
         /// </summary>
         private static void TutorialUpgradeWindow(GameObject window, Button upgrade, EmptyEvent upgraded)
         {
             Add<MetaGameConditionalHideUpgradeWindow>(window);
-            PersistOn(upgraded, Add<MetaGameTutorialStateListener>(upgrade.gameObject, "tutorialId", TutorialStep("UpgradeButton"), "setAtRectPosition", true).AdvanceTutorial);
+            PersistOn(upgraded, Add<MetaGameTutorialStateListener>(upgrade.gameObject, "tutorialId", TutorialStep("UpgradeButton"), "setAtRectPosition", true,
+                "induceDelayBeforeShowing", true, "delayBeforeShowing", 0.4f).AdvanceTutorial);
             PersistOn(window.GetComponent<PopupRegistration>().OnHide, Add<MetaGameRewinder>(window, "tutorialId", TutorialStep("UpgradeButton")).Rewind);
         }
 

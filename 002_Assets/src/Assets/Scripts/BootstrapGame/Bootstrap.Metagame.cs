@@ -24,6 +24,7 @@ namespace Assets.Scripts.BootstrapGame
     {
         private static void BuildMetagame()
         {
+            MainCamera();
             GameObject metagame = Make("Metagame");
             Add<MetagameBinder>(metagame);
             Add<MetagameSystem>(metagame);
