@@ -28,12 +28,14 @@ namespace Assets.Scripts.Tutorial.MetaGameTutorial
         #region Tween methods
         public void ShowHand()
         {
+            NewSequence();
             handSequence.Append(handVisualContainer.DOScale(targetScaleUp, scaleUpOvershootTime))
                 .Append(handVisualContainer.DOScale(1, timeToCorrectOvershoot));
         }
 
         public void HideHand()
         {
+            NewSequence();
             handSequence.Append(handVisualContainer.DOScale(0, scaleDownTime));
         }
 
@@ -50,6 +52,14 @@ namespace Assets.Scripts.Tutorial.MetaGameTutorial
         public void KillTween()
         {
             handSequence.Kill();
+        }
+
+        //A sequence plays its tweens one after the other once it starts: each show or hide is a new one, in place of the last
+        private void NewSequence()
+        {
+            if (handSequence != null)
+                handSequence.Kill();
+            handSequence = DOTween.Sequence();
         }
         #endregion
     }

@@ -1,0 +1,115 @@
+using System;
+using System.IO;
+using System.Linq;
+using Assets.Scripts.Metagame;
+using Assets.Scripts.Tutorial.MetaGameTutorial;
+using Assets.Scripts.UI.Metagame.EntitySelectionMenu.EntitySelectionEntries;
+using Assets.Scripts.UI.Metagame.Menus;
+using Assets.Scripts.UI.Popup;
+using Newtonsoft.Json.Linq;
+using PlayFab.Backend;
+using RalneVia.SingletonSystem;
+using Tests.Start;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests.Screens
+{
+	public class TutorialTests
+	{
+		static MetaGameTutorialController Controller { get { return Singletons.ExternalMainInstance.Get<MetaGameTutorialController>(); } }
+
+		static string Step { get { return Controller.currentTutorialId == null ? null : Controller.currentTutorialId.name; } }
+
+		static Transform Canvas { get { return GameObject.Find("MetagameCanvas").transform; } }
+
+		static Transform Hand { get { return Canvas.Find("MetaGameTutorial/Hand"); } }
+
+		static bool HandShown { get { return Canvas.Find("MetaGameTutorial").gameObject.activeInHierarchy && Hand.Find("Visual").localScale.x == 1f; } }
+
+		static bool Near(Vector3 a, Vector3 b) { return Vector3.Distance(a, b) < 0.01f; }
+
+		static Button Tab(int index) { return Canvas.Find("NavigationBar").GetComponentsInChildren<MenuButton>()[index].GetComponentInChildren<Button>(); }
+
+		static Button Battle { get { return Canvas.Find("MenuParent/HomeMenu(Clone)/Battle").GetComponent<Button>(); } }
+
+		static Transform Roster { get { return Canvas.Find("MenuParent/RosterMenu(Clone)"); } }
+
+		static EntitySelectionEntry Card(string id) { return Roster.Find("Collection").GetComponentsInChildren<EntitySelectionEntry>(true).Single(e => e.Data.ID == id); }
+
+		static Transform Popup(string name)
+		{
+			return GameObject.Find("Canvas/Popups").GetComponentsInChildren<PopupRegistration>().FirstOrDefault(p => p.Identifier.name == name)?.transform;
+		}
+
+		static JObject Stored() { return (JObject)JObject.Parse(File.ReadAllText(PlayFabBackend.AccountsPath))["Accounts"][0]; }
+
+		static string StoredUserData(string key) { return (string)Stored()["UserData"][key]?["Value"]; }
+
+		/// <summary>
+		/// The stored player after the first training battle, as the backend keeps it (its campaign level, copies of the turret to
+		/// upgrade, the tutorial's saved progress), then the client started again on it.
+		/// </summary>
+		static void RestartAfterTraining(int campaignLevel = 1, string progress = null, params string[] args)
+		{
+			JObject accounts = JObject.Parse(File.ReadAllText(PlayFabBackend.AccountsPath));
+			JToken account = accounts["Accounts"][0];
+			account["ReadOnlyData"]["CampaignLevel"]["Value"] = "{\"value\":" + campaignLevel + "}";
+			account["Inventory"].Single(i => (string)i["ItemId"] == "laser-turret-building")["RemainingUses"] = 3;
+			if (progress != null)
+			{
+				account["UserData"]["MetaGameProgress"] = new JObject { ["Value"] = progress, ["Permission"] = "Public" };
+			}
+			File.WriteAllText(PlayFabBackend.AccountsPath, accounts.ToString());
+			Client.StartIntoMetagame(args);
+		}
+
+		static void AssertStep(string step)
+		{
+			Assert.True(Client.RunUntil(() => Step == step && HandShown, 120), "the tutorial never pointed at " + step + " (at " + Step + ")");
+		}
+
+		[Fact]
+		public void D8_after_the_first_training_the_tutorial_points_the_player_through_the_roster_tab_the_turret_card_its_upgrade_and_the_battle_tab()
+		{
+			Client.NewDevice();
+			Client.StartIntoMetagame();
+			RestartAfterTraining();
+
+			AssertStep("RosterTab");
+			Assert.False(Battle.interactable);
+
+			Client.Tap(Tab(1));
+			AssertStep("TurretCard");
+			Assert.True(Client.RunUntil(() => StoredUserData("MetaGameProgress") == "1", 600), "the progress was never saved");
+			Assert.True(Card("laser-turret-building").GetComponent<Button>().interactable);
+			Assert.False(Card("shield-building").GetComponent<Button>().interactable);
+
+			// The hand waits for the window to slide in, then points at its upgrade button where the window's layout put it.
+			Client.Tap(Card("laser-turret-building").GetComponent<Button>());
+			Transform upgrade = Popup("UpgradeWindow").Find("Upgrade/Button");
+			upgrade.localPosition = new Vector3(300, -400, 0);
+			AssertStep("UpgradeButton");
+			Assert.True(Client.RunUntil(() => Near(Hand.localPosition, new Vector3(300, -400, 0)), 60), "the hand never pointed at the upgrade button");
+
+			Client.Tap(upgrade.GetComponent<Button>());
+			AssertStep("BattleTab");
+			Assert.True(Battle.interactable);
+			Assert.True(Card("shield-building").GetComponent<Button>().interactable);
+			Assert.Equal(2, Singletons.ExternalMainInstance.Get<MetagameSystem>().Player.UserInventory.list.Single(i => i.ItemId == "laser-turret-building").CustomData.Level.Value);
+
+			Client.Tap(Tab(2));
+			Assert.False(Canvas.Find("MetaGameTutorial").gameObject.activeSelf);
+			Assert.False(Canvas.Find("TutorialCharacter").gameObject.activeSelf);
+			Assert.True(Client.RunUntil(() => StoredUserData("MetaGameCompleted") == "true", 600), "the completion was never saved");
+			Assert.Equal("Public", (string)Stored()["UserData"]["MetaGameCompleted"]["Permission"]);
+
+			// Done once, it is not shown again.
+			Client.StartIntoMetagame();
+			Assert.True(Client.RunUntil(() => Controller.CompletedTutorials, 60), "the tutorial was not found done");
+			Assert.False(Canvas.Find("MetaGameTutorial").gameObject.activeSelf);
+			Assert.True(Battle.interactable);
+		}
+	}
+}
