@@ -93,7 +93,10 @@ namespace Tests.Screens
 			AssertStep("UpgradeButton");
 			Assert.True(Client.RunUntil(() => Near(Hand.localPosition, new Vector3(300, -400, 0)), 60), "the hand never pointed at the upgrade button");
 
+			// The upgrade moves the tutorial on to the battle tab; the hand waits until the upgrade's popup is closed.
 			Client.Tap(upgrade.GetComponent<Button>());
+			Assert.True(Client.RunUntil(() => Popup("UpgradeInfo") != null && Step == "BattleTab" && Hand.Find("Visual").localScale.x == 0, 60), "the hand showed over the upgrade's popup");
+			Client.Tap(Popup("UpgradeInfo").Find("Close").GetComponent<Button>());
 			AssertStep("BattleTab");
 			Assert.True(Battle.interactable);
 			Assert.True(Card("shield-building").GetComponent<Button>().interactable);

@@ -174,8 +174,8 @@ namespace Assets.Scripts.BootstrapGame
             var upgradeInfo = Add<SpawnUpgradeInfo>(upgrade, "popupId", Asset<PopupID>("Data/Popups/UpgradeInfo"));
             EmptyEvent canAfford = SerializedField<EntityButtonState>(cost, "canAfford").OnPress;
             PersistOn(canAfford, upgradeAction.UpgradeNextFrame);
-            PersistOn(canAfford, upgradeInfo.ShowPopup);
             TutorialUpgradeWindow(window, upgradeButton, canAfford);
+            PersistOn(canAfford, upgradeInfo.ShowPopup);
             PersistOnClick(upgradeButton, cost.Press);
             PersistOnClick(hitZone, cost.ShowNotEnoughCardsTooltip);
             Add<CostDisplayUpdater>(window, "cost", cost, "upgradeInfo", upgradeInfo);
