@@ -72,7 +72,7 @@ namespace Tests.Screens
 		}
 
 		/// <summary>Runs with a developer's own option values (Data/DeveloperOptions/Values), as a developer's project holds them.</summary>
-		static void WithOptionValues(Action run, params (string name, bool value)[] values)
+		internal static void WithOptionValues(Action run, params (string name, bool value)[] values)
 		{
 			string folder = Path.Combine(Client.Device, "Resources");
 			string dir = Path.Combine(folder, "Data", "DeveloperOptions", "Values");

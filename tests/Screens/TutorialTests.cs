@@ -114,5 +114,67 @@ namespace Tests.Screens
 			Assert.False(Canvas.Find("MetaGameTutorial").gameObject.activeSelf);
 			Assert.True(Battle.interactable);
 		}
+
+		[Fact]
+		public void D8_a_step_waits_for_its_own_control_the_hand_goes_with_another_tab_and_a_window_closed_before_the_upgrade_goes_back_a_step()
+		{
+			Client.NewDevice();
+			Client.StartIntoMetagame();
+			RestartAfterTraining(progress: "0");
+			AssertStep("RosterTab");
+
+			// Another tab is no step.
+			Client.Tap(Tab(0));
+			Client.Tap(Tab(2));
+			Assert.Equal("RosterTab", Step);
+
+			// Left for another tab, the turret card's step hides the hand at once; back on the roster, it shows again.
+			Client.Tap(Tab(1));
+			AssertStep("TurretCard");
+			Client.Tap(Tab(3));
+			Assert.Equal(0f, Hand.Find("Visual").localScale.x);
+			Assert.Equal("TurretCard", Step);
+			Transform roster = Roster;
+			Assert.True(Client.RunUntil(() => !roster.gameObject.activeSelf), "the roster never slid out");
+			Client.Tap(Tab(1));
+			AssertStep("TurretCard");
+
+			// A card the tutorial does not point at can't be tapped; the upgrade window closed without the upgrade goes back to the card.
+			Client.Tap(Card("shield-building").GetComponent<Button>());
+			Assert.Null(Popup("UpgradeWindow"));
+			Client.Tap(Card("laser-turret-building").GetComponent<Button>());
+			AssertStep("UpgradeButton");
+			Client.Tap(Popup("UpgradeWindow").Find("Close").GetComponent<Button>());
+			AssertStep("TurretCard");
+			Assert.True(Client.RunUntil(() => StoredUserData("MetaGameProgress") == "1", 600), "the rewind was never saved");
+			Client.Tap(Card("laser-turret-building").GetComponent<Button>());
+			AssertStep("UpgradeButton");
+		}
+
+		[Fact]
+		public void D8_the_tutorial_resumes_its_saved_step_and_is_not_shown_before_the_first_training_after_the_tutorials_or_when_they_are_not_forced()
+		{
+			Client.NewDevice();
+			Client.StartIntoMetagame();
+			Assert.True(Controller.CompletedTutorials);
+			Assert.False(Canvas.Find("MetaGameTutorial").gameObject.activeSelf);
+			Assert.True(Battle.interactable);
+
+			RestartAfterTraining(progress: "3");
+			AssertStep("BattleTab");
+			Assert.True(Battle.interactable);
+
+			RestartAfterTraining(campaignLevel: 2);
+			Assert.True(Controller.CompletedTutorials);
+			Assert.False(Canvas.Find("MetaGameTutorial").gameObject.activeSelf);
+
+			// A development build whose developer turned the forced tutorials off.
+			DevTests.WithOptionValues(() =>
+			{
+				RestartAfterTraining(args: "--development");
+				Assert.True(Controller.CompletedTutorials);
+				Assert.False(Canvas.Find("MetaGameTutorial").gameObject.activeSelf);
+			}, ("ForceTutorials", false));
+		}
 	}
 }
