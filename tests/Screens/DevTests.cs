@@ -289,5 +289,21 @@ namespace Tests.Screens
 			Assert.NotEqual(first, Player.AccountInfo.PlayFabId);
 			Assert.Equal((string)Stored(1)["PlayFabId"], Player.AccountInfo.PlayFabId);
 		}
+
+		[Fact]
+		public void D3_an_automatic_build_goes_into_a_battle_by_itself_and_a_release_build_does_not()
+		{
+			Client.NewDevice();
+			WithOptionValues(() =>
+			{
+				Client.StartIntoMetagame();
+				Engine.Frame();
+				Assert.True(Menus.Find("HomeMenu(Clone)/Battle").GetComponent<Button>().interactable);
+
+				Client.StartIntoMetagame("--development");
+				Assert.True(Client.RunUntil(() => LoadingText == "Preparing your training", 2), "the automatic build never joined a battle");
+				Assert.False(Menus.Find("HomeMenu(Clone)/Battle").GetComponent<Button>().interactable);
+			}, ("AutomaticBuild", true));
+		}
 	}
 }
