@@ -152,7 +152,7 @@ namespace Tests.Screens
 		}
 
 		[Fact]
-		public void D8_the_tutorial_resumes_its_saved_step_and_is_not_shown_before_the_first_training_after_the_tutorials_or_when_they_are_not_forced()
+		public void D8_D3_the_tutorial_resumes_its_saved_step_a_developer_turns_it_off_and_it_is_not_shown_before_the_first_training_after_the_tutorials_or_when_they_are_not_forced()
 		{
 			Client.NewDevice();
 			Client.StartIntoMetagame();
@@ -160,9 +160,15 @@ namespace Tests.Screens
 			Assert.False(Canvas.Find("MetaGameTutorial").gameObject.activeSelf);
 			Assert.True(Battle.interactable);
 
-			RestartAfterTraining(progress: "3");
+			RestartAfterTraining(progress: "3", args: "--development");
 			AssertStep("BattleTab");
 			Assert.True(Battle.interactable);
+
+			// A developer turns it off from the developer menu.
+			Client.Tap(Canvas.Find("TopBar/Developer").GetComponent<Button>());
+			Client.Tap(Canvas.Find("DeveloperMenu/Options/HideTutorial").GetComponent<Button>());
+			Assert.False(Canvas.Find("MetaGameTutorial").gameObject.activeSelf);
+			Assert.False(Canvas.Find("TutorialCharacter").gameObject.activeSelf);
 
 			RestartAfterTraining(campaignLevel: 2);
 			Assert.True(Controller.CompletedTutorials);
