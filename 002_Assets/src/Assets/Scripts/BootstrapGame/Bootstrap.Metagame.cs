@@ -24,6 +24,7 @@ namespace Assets.Scripts.BootstrapGame
     {
         private static void BuildMetagame()
         {
+            MainCamera();
             GameObject metagame = Make("Metagame");
             Add<MetagameBinder>(metagame);
             Add<MetagameSystem>(metagame);
@@ -51,6 +52,7 @@ namespace Assets.Scripts.BootstrapGame
             HomeScene(canvas.transform);
             ShopScene(canvas.transform);
             SocialScene(canvas.transform);
+            DevScene(canvas.transform);
             Activate();
         }
 
@@ -113,7 +115,8 @@ namespace Assets.Scripts.BootstrapGame
         private static GameObject TabListener(string name, string tutorialId)
         {
             GameObject listener = Prefab(name);
-            Add<MetaGameTutorialStateListener>(listener, "tutorialId", Asset<MetaGameTutorialId>("Data/Tutorial/MetaGame/" + tutorialId));
+            Add<MetaGameTutorialStateListener>(listener, "tutorialId", Asset<MetaGameTutorialId>("Data/Tutorial/MetaGame/" + tutorialId),
+                "setAtRectPosition", true);
             return listener;
         }
 
