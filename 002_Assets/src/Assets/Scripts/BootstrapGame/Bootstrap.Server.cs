@@ -32,9 +32,6 @@ namespace Assets.Scripts.BootstrapGame
         public const string ServerScene = "Server";
         public const string BattleLoadingScene = "BattleLoading";
 
-        private static GameObject playerPrefab;
-        private static GameObject userPrefab;
-
         private static void StartServer()
         {
             SceneManager.BuildScenes.Clear();
@@ -110,56 +107,12 @@ namespace Assets.Scripts.BootstrapGame
         }
 
         /// <summary>
-        /// The network prefabs that the player spawner spawns for each player: the player (team and identity) and the user who
-        /// plays it from a client (its team, the player it plays, the ping reported from the server's side).
-        /// </summary>
-        private static void BattlePrefabs()
-        {
-            if (playerPrefab != null)
-            {
-                return;
-            }
-            playerPrefab = Prefab("Player");
-            Add<NetworkIdentity>(playerPrefab, "assetId", "Player");
-            Add<Team>(playerPrefab);
-            Add<PlayerID>(playerPrefab);
-
-            userPrefab = Prefab("User");
-            Add<NetworkIdentity>(userPrefab, "assetId", "User");
-            Add<Team>(userPrefab);
-            Add<PlayerReference>(userPrefab);
-            Add<ReportClientPing>(userPrefab, "reporter", Json<StatsdReportFloatInterval>("{\"reportingInterval\":1,\"statsdSuffix\":\"ping\"}"),
-                "pingTimeout", 10f, "pingFrequency", 1f);
-        }
-
-        /// <summary>
         /// The client's way into a battle: the network manager, and the pre-connection that connects it before the battle loads.
         /// </summary>
         private static void BuildBattleLoading()
         {
             NetworkManagerObject();
             Add<ClientPreConnectionManager>(Make("PreConnection"));
-            Activate();
-        }
-
-        /// <summary>
-        /// The battle scene, the same in both programs: its network objects, and its server and client roots (each active
-        /// in its own program).
-        /// </summary>
-        private static void BuildBattle()
-        {
-            GameObject match = Make("Match");
-            Add<GameModeSync>(match, "gameModes", new[] { Asset<GameMode>("Data/GameModes/Multiplayer"), Asset<GameMode>("Data/GameModes/Training"),
-                Asset<GameMode>("Data/GameModes/Campaign") }, "tutorialMode", Asset<GameMode>("Data/GameModes/Training"));
-            Add<GameModeSyncServer>(match);
-            BattlePrefabs();
-            Add<PlayerSpawner>(Make("PlayerSpawner"), "campaignMode", Asset<GameMode>("Data/GameModes/Campaign"),
-                "playerPrefab", playerPrefab, "userPrefab", userPrefab);
-
-            GameObject startup = Make("ClientServerStartup");
-            GameObject serverRoot = Make("ServerRoot", startup.transform);
-            GameObject clientRoot = Make("ClientRoot", startup.transform);
-            Add<ClientServerStartup>(startup, "serverRoot", serverRoot, "clientRoot", clientRoot);
             Activate();
         }
     }
