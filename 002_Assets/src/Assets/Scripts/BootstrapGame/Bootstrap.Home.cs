@@ -74,19 +74,21 @@ namespace Assets.Scripts.BootstrapGame
             ThemedButton battle = Button("Battle", menu.transform);
             JoinBattle join = Add<JoinBattle>(battle.gameObject, "mode", Asset<GameMode>("Data/GameModes/Multiplayer"), "trainingMode", training,
                 "showCancelButton", true, "forceTutorials", forceTutorials);
-            OnClick(battle, join.Join);
+            UnityEventTools.AddPersistentListener(battle.onClick, join.Join);
             DevBattleButton(battle);
 
             ThemedButton train = Button("Training", menu.transform);
             Add<JoinBattle>(train.gameObject, "mode", training);
             StartTraining startTraining = Add<StartTraining>(train.gameObject, "tutorialCollection", Tutorials());
+            var onAccept = new EmptyEvent();
+            PersistOn(onAccept, startTraining.Train);
             TrainingConfirmation confirmation = Add<TrainingConfirmation>(train.gameObject, "InformationModalId", Asset<PopupID>("Data/Popups/InformationModal"),
-                "onAccept", Calls(startTraining, "Train"));
-            OnClick(train, confirmation.ShowModal);
+                "onAccept", onAccept);
+            UnityEventTools.AddPersistentListener(train.onClick, confirmation.ShowModal);
 
             GameObject progress = Make("CampaignProgress", menu.transform);
             GameObject tutorial = Make("Tutorial", progress.transform);
-            LocalizedTextSetter ratio = TextOf("Ratio", tutorial.transform, "CampaignProgress");
+            LocalizedTextSetter ratio = Text("Ratio", tutorial.transform, "CampaignProgress");
             Add<CampaignProgressUI>(progress, "progressBar", Add<Image>(Make("Bar", tutorial.transform)), "ratioTextSetter", ratio,
                 "firstNumber", Placeholder("TutorialsDone"), "secondsNumber", Placeholder("TutorialsTotal"), "forceTutorials", forceTutorials,
                 "objectToEnableDuringTutorial", tutorial, "objectsToDisableDuringTutorial", new[] { train.gameObject });
@@ -151,7 +153,7 @@ namespace Assets.Scripts.BootstrapGame
             Transform background = Add<Image>(Make("Background", root.transform)).transform;
             GameObject objects = Make("RevealObjects", root.transform);
             GameObject counter = Make("CardCounter", objects.transform);
-            LocalizedTextSetter count = TextOf("Count", counter.transform, "Dynamic");
+            LocalizedTextSetter count = Text("Count", counter.transform, "Dynamic");
             CardCountObjectTweener counterTweener = Add<CardCountObjectTweener>(counter, "cardTransform", Add<Image>(Make("Card", counter.transform)).transform,
                 "cardShadowTransform", Add<Image>(Make("Shadow", counter.transform)).transform, "cardTextTransform", count.transform,
                 "cardIconImage", Add<Image>(Make("Icon", counter.transform)));
@@ -197,7 +199,7 @@ namespace Assets.Scripts.BootstrapGame
             LocalizedTextSetter amount = Text("Amount", front.transform), title = Text("Title", front.transform), description = Text("Description", front.transform);
             GameObject progress = Make("Progress", front.transform);
             Image fill = Add<Image>(Make("Fill", progress.transform)), arrow = Add<Image>(Make("Arrow", progress.transform));
-            LocalizedTextSetter copies = TextOf("Copies", progress.transform, "CrateCardProgress");
+            LocalizedTextSetter copies = Text("Copies", progress.transform, "CrateCardProgress");
 
             CrateCardTween tween = Add<CrateCardTween>(card, "cardBacking", backing, "cardFront", front, "progressBarTransform", progress.transform,
                 "cardTitleTransform", title.transform, "cardDescriptionTransform", description.transform, "cardRewardAmountTransform", amount.transform,
@@ -233,7 +235,7 @@ namespace Assets.Scripts.BootstrapGame
             GameObject centered = Make("CenteredName", filled.transform);
             LocalizedTextSetter centeredName = Text("Text", centered.transform);
             GameObject timerRoot = Make("Timer", filled.transform);
-            LocalizedTextSetter timer = TextOf("Time", timerRoot.transform, "TimeHoursMinutesSeconds");
+            LocalizedTextSetter timer = Text("Time", timerRoot.transform, "TimeHoursMinutesSeconds");
             GameObject timerName = Make("CrateName", timerRoot.transform);
             LocalizedTextSetter crateName = Text("Text", timerName.transform);
             GameObject openNow = Make("OpenNow", timerRoot.transform);
@@ -242,7 +244,7 @@ namespace Assets.Scripts.BootstrapGame
             ThemedButton start = Button("Start", idle.transform);
             GameObject unlocking = Make("Unlocking", filled.transform);
             ThemedButton gems = Button("Gems", unlocking.transform);
-            LocalizedTextSetter gemCost = TextOf("Cost", gems.transform, "CrateSlotGemCost");
+            LocalizedTextSetter gemCost = Text("Cost", gems.transform, "CrateSlotGemCost");
             GameObject done = Make("Done", filled.transform);
             ThemedButton open = Button("Open", done.transform);
 
@@ -258,9 +260,9 @@ namespace Assets.Scripts.BootstrapGame
                 "crateUnlockPopupId", Asset<PopupID>("Data/Popups/CrateUnlockModal"), "crateImage", crate, "backingImage", backing,
                 "localNotificationMessage", Content("CrateReadyNotification"),
                 "crateNotificationId", Asset<LocalNotificationId>(Home + "Notifications/CrateSlot" + (index + 1) + "Ready"), "cratePlaceHolder", Placeholder("CrateName"));
-            OnClick(start, crateSlot.OnStartButtonPressed);
-            OnClick(gems, crateSlot.OnGemButtonPressed);
-            OnClick(open, crateSlot.OnOpenButtonPressed);
+            UnityEventTools.AddPersistentListener(start.onClick, crateSlot.OnStartButtonPressed);
+            UnityEventTools.AddPersistentListener(gems.onClick, crateSlot.OnGemButtonPressed);
+            UnityEventTools.AddPersistentListener(open.onClick, crateSlot.OnOpenButtonPressed);
             return crateSlot;
         }
 
@@ -270,13 +272,13 @@ namespace Assets.Scripts.BootstrapGame
             GameObject supply = Make("SupplyCrate", parent);
             ThemedButton button = Button("Button", supply.transform);
             GameObject timerRoot = Make("Timer", supply.transform);
-            LocalizedTextSetter timer = TextOf("Time", timerRoot.transform, "TimeHoursMinutesSeconds");
+            LocalizedTextSetter timer = Text("Time", timerRoot.transform, "TimeHoursMinutesSeconds");
             SupplyCrate crate = Add<SupplyCrate>(supply, "themedButton", button, "timerText", timer, "timerRoot", timerRoot,
                 "claimButtonRoot", Make("Claim", supply.transform), "localNotificationMessage", Content("SupplyCrateNotification"),
                 "crateNotReadyText", Content("SupplyCrateNotReady"), "supplyCrateNotificationId", Asset<LocalNotificationId>(Home + "Notifications/SupplyCrateReady"),
                 "backing", Add<Image>(supply), "crateImage", Add<Image>(Make("Crate", supply.transform)),
                 "highlightBar", Make("HighlightBar", supply.transform), "highlightShadow", Make("HighlightShadow", supply.transform));
-            OnClick(button, crate.AttemptClick);
+            UnityEventTools.AddPersistentListener(button.onClick, crate.AttemptClick);
         }
 
         /// <summary>The planet crate: the planet's wins towards it, then a claim button.</summary>
@@ -286,27 +288,24 @@ namespace Assets.Scripts.BootstrapGame
             GameObject claim = Make("Claim", planet.transform);
             ThemedButton button = Button("Button", claim.transform);
             GameObject wins = Make("Wins", planet.transform);
-            LocalizedTextSetter count = TextOf("Count", wins.transform, "PlanetCrateWins");
+            LocalizedTextSetter count = Text("Count", wins.transform, "PlanetCrateWins");
             PlanetCrate crate = Add<PlanetCrate>(planet, "themedButton", button, "progressBarImage", Add<Image>(Make("Bar", wins.transform)),
                 "winCounterText", count, "planetCurrentWinsId", Placeholder("PlanetCurrentWins"),
                 "planetRequiredWinsId", Placeholder("PlanetRequiredWins"), "claimButtonRoot", claim, "winCounterRoot", wins,
                 "backing", Add<Image>(planet), "crateImage", Add<Image>(Make("Crate", planet.transform)),
                 "highlightBar", Make("HighlightBar", planet.transform), "highlightShadow", Make("HighlightShadow", planet.transform));
-            OnClick(button, crate.OnClaimButtonClicked);
+            UnityEventTools.AddPersistentListener(button.onClick, crate.OnClaimButtonClicked);
         }
 
         /// <summary>The crate slot's modal: the crate, its contents, and the button that starts, speeds up or opens it.</summary>
         private static GameObject CrateUnlockModal()
         {
-            GameObject modal = Prefab("CrateUnlockModal");
-            Add<PopupRegistration>(modal, "identifier", Asset<PopupID>("Data/Popups/CrateUnlockModal"), "modal", true, "layer", PopupLayer.Middle,
-                "modalStyle", ModalBackgroundStyle.Darkened, "modalBehavior", ModalBackgroundBehavior.Closing);
-            Add<PopupAnimator>(modal);
+            GameObject modal = Popup("CrateUnlockModal", "CrateUnlockModal", PopupLayer.Middle);
             LocalizedTextSetter title = Text("Title", modal.transform);
             GameObject simple = Make("ContentsSimple", modal.transform);
-            LocalizedTextSetter coins = TextOf("Gold", simple.transform, "CrateContentsGold"), cards = TextOf("Cards", simple.transform, "CrateContentsCards");
+            LocalizedTextSetter coins = Text("Gold", simple.transform, "CrateContentsGold"), cards = Text("Cards", simple.transform, "CrateContentsCards");
             GameObject progress = Make("Progress", modal.transform);
-            LocalizedTextSetter timer = TextOf("Time", progress.transform, "TimeHoursMinutesSeconds");
+            LocalizedTextSetter timer = Text("Time", progress.transform, "TimeHoursMinutesSeconds");
             CrateContentsTooltipContent complex = CrateContents("ContentsComplex", modal.transform);
             ThemedButton confirm = Button("Confirm", modal.transform);
             GameObject extra = Make("Extra", confirm.transform);
@@ -325,10 +324,7 @@ namespace Assets.Scripts.BootstrapGame
         /// <summary>A planet's crates, one display each with its contents tooltip, and the gold a victory there gives.</summary>
         private static GameObject PlanetCratesModal()
         {
-            GameObject modal = Prefab("PlanetCratesModal");
-            Add<PopupRegistration>(modal, "identifier", Asset<PopupID>("Data/Popups/PlanetCratesModal"), "modal", true, "layer", PopupLayer.Middle,
-                "modalStyle", ModalBackgroundStyle.Darkened, "modalBehavior", ModalBackgroundBehavior.Closing);
-            Add<PopupAnimator>(modal);
+            GameObject modal = Popup("PlanetCratesModal", "PlanetCratesModal", PopupLayer.Middle);
             GameObject list = Make("Crates", modal.transform);
             GameObject display = Make("CrateDisplay", list.transform);
             display.SetActive(false);
@@ -336,8 +332,8 @@ namespace Assets.Scripts.BootstrapGame
             LocalizedTextSetter cards = Text("Cards", display.transform);
             CrateDisplay crateDisplay = Add<CrateDisplay>(display, "crateImage", crate.GetComponent<Image>(), "cardCount", cards, "cardCountId", Content("CrateContentsCards"),
                 "spriteId", Placeholder("InlineSprite"), "tooltipTemplate", Asset<CrateContentsTooltipTemplate>(Home + "CrateContentsTooltip"));
-            OnClick(crate, crateDisplay.ShowTooltip);
-            LocalizedTextSetter gold = TextOf("Gold", modal.transform, "CrateContentsGold");
+            UnityEventTools.AddPersistentListener(crate.onClick, crateDisplay.ShowTooltip);
+            LocalizedTextSetter gold = Text("Gold", modal.transform, "CrateContentsGold");
             Add<PlanetCratesModal>(modal, "planetNumber", Text("Number", modal.transform), "planetName", Text("Name", modal.transform), "coinAmount", gold,
                 "crateInstantiator", Add<PrefabInstantiator>(list, "container", list.transform, "prefab", display),
                 "minGoldValueId", Placeholder("MinGold"), "maxGoldValueId", Placeholder("MaxGold"), "playfabItems", Crates());
@@ -348,34 +344,11 @@ namespace Assets.Scripts.BootstrapGame
         private static CrateContentsTooltipContent CrateContents(string name, Transform parent)
         {
             GameObject contents = Make(name, parent);
-            LocalizedTextSetter coins = TextOf("Gold", contents.transform, "CrateContentsGold"), cards = TextOf("Cards", contents.transform, "CrateContentsCards");
-            var rarities = new[] { "Common", "Rare", "Epic", "Legendary" }.Select(r => TextOf(r, contents.transform, "CrateContentsRarity")).ToArray();
+            LocalizedTextSetter coins = Text("Gold", contents.transform, "CrateContentsGold"), cards = Text("Cards", contents.transform, "CrateContentsCards");
+            var rarities = new[] { "Common", "Rare", "Epic", "Legendary" }.Select(r => Text(r, contents.transform, "CrateContentsRarity")).ToArray();
             return Add<CrateContentsTooltipContent>(contents, "rarityMap", Asset<RarityFrameMapping>(Home + "RarityFrameMapping"), "coinAmount", coins,
                 "totalCardCount", cards, "verboseCardCounts", rarities, "minGoldValueId", Placeholder("MinGold"), "maxGoldValueId", Placeholder("MaxGold"),
                 "spriteId", Placeholder("InlineSprite"), "rarityId", Placeholder("Rarity"));
-        }
-
-        /// <summary>A text with its content set as the scene holds it, read once the localization starts.</summary>
-        private static LocalizedTextSetter TextOf(string name, Transform parent, string content)
-        {
-            GameObject go = Make(name, parent);
-            Add<TextMeshProUGUI>(go);
-            return Add<LocalizedTextSetter>(go, "contentId", Content(content));
-        }
-
-        /// <summary>A button's call, set as the scene's author sets it: kept by the button and by its copies.</summary>
-        private static void OnClick(Button button, UnityAction call)
-        {
-            UnityEventTools.AddPersistentListener(button.onClick, call);
-        }
-
-        /// <summary>An event holding the scene's call of a method of a component, kept by the copies of its object.</summary>
-        private static EmptyEvent Calls(Object target, string method)
-        {
-            var calls = new EmptyEvent();
-            typeof(SerializableEventBase).GetField("_serializedSubscribers", BindingFlags.Instance | BindingFlags.NonPublic)
-                .SetValue(calls, new SerializableDelegate[] { new SerializableAction { Object = target, MemberName = method } });
-            return calls;
         }
     }
 }

@@ -63,7 +63,7 @@ namespace Assets.Scripts.BootstrapGame
             GameObject toggle = Prefab("DeckToggle");
             Add<Image>(toggle);
             Add<Toggle>(toggle);
-            Caption("Label", toggle.transform, "RosterDeck");
+            Text("Label", toggle.transform, "RosterDeck");
             GameObject selector = Make("DeckSelector", root);
             Add<ToggleGroup>(selector);
             Add<DeckSelector>(selector, "selectorPrefab", toggle);
@@ -75,18 +75,18 @@ namespace Assets.Scripts.BootstrapGame
             Transform found = Make("Found", cards.transform).transform, notFoundDivider = Make("NotFoundDivider", cards.transform).transform;
             Transform notFound = Make("NotFound", cards.transform).transform, lockedDivider = Make("LockedDivider", cards.transform).transform;
             var scroll = Add<CollectionScrollHandler>(collection, "notFoundContentDivider", notFoundDivider, "lockedContentDivider", lockedDivider,
-                "collectionLabel", Caption("CollectionLabel", root, "RosterCollection"), "collectionContent", Content("RosterCollection"),
+                "collectionLabel", Text("CollectionLabel", root, "RosterCollection"), "collectionContent", Content("RosterCollection"),
                 "toBeFoundContent", Content("RosterToBeFound"));
             Add<EntityCardDeployer>(cards, "dragProxying", true, "dragProxyDot", 0.5f, "dragProxyDirection", Vector2.up, "blockWhileInDeck", true,
                 "snapTarget", true, "dragView", dragView, "scrollHandler", scroll, "prefab", card);
             Button sort = Add<Button>(Make("SortButton", root));
             var selection = Add<EntitySelection>(cards, "costStat", StatAsset("EnergyCost"), "foundContent", found, "notFoundContent", notFound,
                 "lockedContent", Make("Locked", cards.transform).transform, "notFoundContentDivider", notFoundDivider.gameObject, "lockedContentDivider", lockedDivider,
-                "minimumShipReqStat", StatAsset("MinimumShipLevel"), "sortButtonText", Caption("Label", sort.transform, "RosterSortCost"),
+                "minimumShipReqStat", StatAsset("MinimumShipLevel"), "sortButtonText", Text("Label", sort.transform, "RosterSortCost"),
                 "sortTypeEntries", new[] { Sorting(SortType.Cost, "RosterSortCost"), Sorting(SortType.Name, "RosterSortName"), Sorting(SortType.Rarity, "RosterSortRarity") },
-                "unitsFoundText", Caption("UnitsFound", root, "RosterUnitsFound"), "excludeInDeckCards", true,
+                "unitsFoundText", Text("UnitsFound", root, "RosterUnitsFound"), "excludeInDeckCards", true,
                 "foundUnitsPlaceholder", Placeholder("RosterFoundUnits"), "totalUnitsPlaceholder", Placeholder("RosterTotalUnits"));
-            PersistOnClick(sort, selection.SortingButtonPressed);
+            UnityEventTools.AddPersistentListener(sort.onClick, selection.SortingButtonPressed);
 
             GameObject remover = Make("Remover", root), preview = Make("Display", remover.transform);
             preview.SetActive(false);
@@ -105,14 +105,14 @@ namespace Assets.Scripts.BootstrapGame
             Image icon = Picture("Icon", t);
             GameObject energy = Make("Energy", t), locked = Make("Locked", t), count = Make("Count", t);
             Add<Image>(locked);
-            var entry = Add<EntitySelectionEntry>(card, "card", icon, "emptyText", use == CardUse.Deck ? Caption("Empty", t) : null,
+            var entry = Add<EntitySelectionEntry>(card, "card", icon, "emptyText", use == CardUse.Deck ? Text("Empty", t) : null,
                 "emptyLabel", Content("RosterEmptySlot"), "tooltipTemplate", Asset<QuickStatsTooltipTemplate>("Data/Roster/QuickStatsTooltip"),
                 "tooltipPosition", Make("TooltipAnchor", t).transform);
-            Add<EntityLevelDisplay>(card, "label", Caption("Level", t), "labelId", Content("RosterCardLevel"));
-            Add<EntityEnergyCostDisplay>(card, "cost", Caption("Cost", energy.transform, "Dynamic"), "costStat", StatAsset("EnergyCost"), "costContainer", energy);
+            Add<EntityLevelDisplay>(card, "label", Text("Level", t), "labelId", Content("RosterCardLevel"));
+            Add<EntityEnergyCostDisplay>(card, "cost", Text("Cost", energy.transform, "Dynamic"), "costStat", StatAsset("EnergyCost"), "costContainer", energy);
             Add<EntityLockedDisplay>(card, "lockedDisplay", locked, "energyIcon", Picture("Icon", energy.transform).gameObject);
             Add<CardRarityDisplay>(card, "frameImage", Picture("Frame", t), "frameMapping", Asset<RarityFrameMapping>("Data/Roster/RarityFrames"));
-            Add<CardCountDisplay>(card, "cardCountText", Caption("Text", count.transform, "RosterCardCount"), "_cardCountBar", Picture("Bar", count.transform),
+            Add<CardCountDisplay>(card, "cardCountText", Text("Text", count.transform, "RosterCardCount"), "_cardCountBar", Picture("Bar", count.transform),
                 "arrow", Picture("Arrow", count.transform), "display", count, "updateCardCost", StatAsset("UpgradeCardCost"),
                 "ownedCards", Placeholder("RosterOwnedCards"), "neededCards", Placeholder("RosterNeededCards"));
             if (use == CardUse.Display)
@@ -127,8 +127,8 @@ namespace Assets.Scripts.BootstrapGame
             var longPress = Add<LongPressHandler>(card);
             Add<EntitySnapTarget>(card);
             var upgrade = Add<SpawnUpgradeWindow>(card, "entity", entry, "popupId", Asset<PopupID>("Data/Popups/UpgradeWindow"));
-            PersistOnClick(button, upgrade.ShowPopup);
-            PersistOnClick(button, entry.Click);
+            UnityEventTools.AddPersistentListener(button.onClick, upgrade.ShowPopup);
+            UnityEventTools.AddPersistentListener(button.onClick, entry.Click);
             if (use == CardUse.Collection)
             {
                 PersistOn(longPress.OnLongPress, entry.ShowQuickStatsTooltip);
@@ -149,35 +149,35 @@ namespace Assets.Scripts.BootstrapGame
             RarityFrameMapping rarities = Asset<RarityFrameMapping>("Data/Roster/RarityFrames");
             GameObject window = RosterPopup("UpgradeWindow", PopupLayer.Middle);
             Transform t = window.transform;
-            Add<LevelDisplay>(window, "levelLabel", Caption("Level", t, "RosterCardLevel"));
-            Add<WindowTitleDisplay>(window, "turretTitle", Caption("Title", t));
+            Add<LevelDisplay>(window, "levelLabel", Text("Level", t, "RosterCardLevel"));
+            Add<WindowTitleDisplay>(window, "turretTitle", Text("Title", t));
             Add<TurretIconDisplay>(window, "turretImage", Picture("Icon", t));
-            Add<TurretDescriptionDisplay>(window, "descriptionText", Caption("Description", t));
-            Add<CardRarityTextDisplay>(window, "text", Caption("Rarity", t), "mapping", rarities);
+            Add<TurretDescriptionDisplay>(window, "descriptionText", Text("Description", t));
+            Add<CardRarityTextDisplay>(window, "text", Text("Rarity", t), "mapping", rarities);
             Add<StatBarsDisplay>(window, "statBarGroup", Make("Stats", t).transform, "statBarPrefab", RosterStatBar("StatBar", false));
             Add<WaitTimerDisplay>(window, "hoursId", Placeholder("Hours"), "minutesId", Placeholder("Minutes"), "secondsId", Placeholder("Seconds"),
-                "upgradeTimeStat", StatAsset("UpgradeTime"), "upgradeTimeText", Caption("WaitTime", t, "RosterUpgradeTime"));
+                "upgradeTimeStat", StatAsset("UpgradeTime"), "upgradeTimeText", Text("WaitTime", t, "RosterUpgradeTime"));
             RosterXpReward(window);
 
             // The upgrade button with its cost, the hit zone over it that tells how many cards are missing, and the max level sign in its place.
             GameObject upgrade = Make("Upgrade", t);
             Button upgradeButton = Add<Button>(Make("Button", upgrade.transform));
-            Caption("Label", upgradeButton.transform, "RosterUpgrade");
+            Text("Label", upgradeButton.transform, "RosterUpgrade");
             Button hitZone = Add<Button>(Make("NotEnoughCards", upgrade.transform));
             Add<FundsChecker>(upgrade);
             var cost = Add<UpgradeCostDisplay>(upgrade, "button", upgradeButton, "upgradeCostStat", StatAsset("UpgradeCost"), "upgradeCardCostStat", StatAsset("UpgradeCardCost"),
-                "upgradeXpStat", StatAsset("UpgradeXP"), "costDisplay", Caption("Cost", upgradeButton.transform, "RosterUpgradeCost"), "upgradeCost", Placeholder("RosterUpgradeCost"),
+                "upgradeXpStat", StatAsset("UpgradeXP"), "costDisplay", Text("Cost", upgradeButton.transform, "RosterUpgradeCost"), "upgradeCost", Placeholder("RosterUpgradeCost"),
                 "notEnoughCardsId", Content("RosterNotEnoughCards"), "notEnoughCardsSingularId", Content("RosterNotEnoughCardsSingular"),
                 "tooltipTemplate", Asset<TextTooltipTemplate>("Data/Roster/NotEnoughCardsTooltip"), "notEnoughCardsTooltipHitzone", hitZone.gameObject,
-                "maxLevelIndicator", Caption("MaxLevel", upgrade.transform, "RosterMaxLevel").gameObject);
+                "maxLevelIndicator", Text("MaxLevel", upgrade.transform, "RosterMaxLevel").gameObject);
             var upgradeAction = Add<UpgradeEntityAction>(upgrade);
             var upgradeInfo = Add<SpawnUpgradeInfo>(upgrade, "popupId", Asset<PopupID>("Data/Popups/UpgradeInfo"));
             EmptyEvent canAfford = SerializedField<EntityButtonState>(cost, "canAfford").OnPress;
             PersistOn(canAfford, upgradeAction.UpgradeNextFrame);
             TutorialUpgradeWindow(window, upgradeButton, canAfford);
             PersistOn(canAfford, upgradeInfo.ShowPopup);
-            PersistOnClick(upgradeButton, cost.Press);
-            PersistOnClick(hitZone, cost.ShowNotEnoughCardsTooltip);
+            UnityEventTools.AddPersistentListener(upgradeButton.onClick, cost.Press);
+            UnityEventTools.AddPersistentListener(hitZone.onClick, cost.ShowNotEnoughCardsTooltip);
             Add<CostDisplayUpdater>(window, "cost", cost, "upgradeInfo", upgradeInfo);
             yield return window;
 
@@ -185,7 +185,7 @@ namespace Assets.Scripts.BootstrapGame
             GameObject info = RosterPopup("UpgradeInfo", PopupLayer.Top);
             t = info.transform;
             Transform upgraded = Make("Card", t).transform;
-            LocalizedTextSetter title = Caption("Title", t, "RosterUpgradedTitle");
+            LocalizedTextSetter title = Text("Title", t, "RosterUpgradedTitle");
             Add<UpgradeInfoTitleTextAnimator>(info, "targetScaleUpScale", 1.2f, "timeToReachScaleUpScale", 0.1f, "timeToReachNormalScale", 0.1f, "textTransform", title.transform);
             Add<UpgradedTitleDisplay>(info, "turretTitle", title, "cardType", Placeholder("RosterCardType"));
             Add<TurretIconDisplay>(info, "turretImage", Picture("Icon", upgraded));
@@ -202,15 +202,12 @@ namespace Assets.Scripts.BootstrapGame
         /// <summary>A popup that shows an entry set on it (EntitySelectionEntryObject), with a close button.</summary>
         private static GameObject RosterPopup(string name, PopupLayer layer)
         {
-            GameObject popup = Prefab(name);
-            popup.AddComponent<RectTransform>();
-            var registration = Add<PopupRegistration>(popup, "identifier", Asset<PopupID>("Data/Popups/" + name), "modal", true, "layer", layer,
-                "modalStyle", ModalBackgroundStyle.Darkened, "modalBehavior", ModalBackgroundBehavior.Closing);
-            Add<PopupAnimator>(popup);
+            GameObject popup = Popup(name, name, layer);
+            var registration = popup.GetComponent<PopupRegistration>();
             Add<EntitySelectionEntryObject>(popup);
             Button close = Add<Button>(Make("Close", popup.transform));
-            Caption("Label", close.transform, "RosterClose");
-            PersistOnClick(close, registration.HideMyself);
+            Text("Label", close.transform, "RosterClose");
+            UnityEventTools.AddPersistentListener(close.onClick, registration.HideMyself);
             return popup;
         }
 
@@ -218,7 +215,7 @@ namespace Assets.Scripts.BootstrapGame
         private static GameObject RosterXpReward(GameObject popup)
         {
             GameObject xp = Make("Xp", popup.transform);
-            Add<XPRewardDisplay>(popup, "xpRewardStat", StatAsset("UpgradeXP"), "xpRewardText", Caption("Text", xp.transform, "RosterXpReward"),
+            Add<XPRewardDisplay>(popup, "xpRewardStat", StatAsset("UpgradeXP"), "xpRewardText", Text("Text", xp.transform, "RosterXpReward"),
                 "xpRewardId", Placeholder("RosterXpReward"), "relativeLevel", RelativeLevel.Next, "xpParent", xp);
             return xp;
         }
@@ -229,7 +226,7 @@ namespace Assets.Scripts.BootstrapGame
             GameObject bar = Prefab(name);
             Transform t = bar.AddComponent<RectTransform>();
             Image icon = Picture("Icon", t);
-            LocalizedTextSetter statName = Caption("Name", t), value = Caption("Value", t), gain = Caption("Upgrade", t);
+            LocalizedTextSetter statName = Text("Name", t), value = Text("Value", t), gain = Text("Upgrade", t);
             var statBar = Add<StatBar>(bar, "upgradeValueId", Content("RosterStatUpgrade"), "icon", icon, "background", Picture("Background", t),
                 "statNameText", statName, "statValueText", value, "statUpgradeValueText", gain);
             if (animated)
@@ -269,10 +266,10 @@ namespace Assets.Scripts.BootstrapGame
             GameObject levelUp = Make("LevelUp", canvas), ui = Make("Ui", levelUp.transform), stats = Make("Stats", ui.transform);
             ui.SetActive(false);
             Image background = Picture("Background", ui.transform), fade = Picture("FadeToBlack", ui.transform);
-            LocalizedTextSetter title = Caption("Title", ui.transform, "LevelUpTitle"), level = Caption("Level", ui.transform, "LevelUpLevel");
+            LocalizedTextSetter title = Text("Title", ui.transform, "LevelUpTitle"), level = Text("Level", ui.transform, "LevelUpLevel");
             SkeletonGraphic icon = Add<SkeletonGraphic>(Make("Icon", ui.transform), "skeletonDataAsset", Asset<SkeletonDataAsset>("Data/Roster/LevelUpIcon"));
             SkeletonGraphic particles = Add<SkeletonGraphic>(Make("Particles", ui.transform), "skeletonDataAsset", Asset<SkeletonDataAsset>("Data/Roster/LevelUpParticles"));
-            LocalizedTextSetter health = Caption("Health", stats.transform, "LevelUpShipHealth"), gain = Caption("Gain", stats.transform, "LevelUpShipHealthGain");
+            LocalizedTextSetter health = Text("Health", stats.transform, "LevelUpShipHealth"), gain = Text("Gain", stats.transform, "LevelUpShipHealthGain");
             Add<PlayerLevelLocalizer>(levelUp, "playerLevel", Placeholder("LevelUpLevel"));
             Add<PlayerLevelPopUp>(levelUp, "backgroundImage", background, "fadeToBlackImage", fade, "levelUpUiGameObject", ui,
                 "levelUpTextTweener", Tween(title.transform), "levelUpIconTweener", Tween(icon.transform), "levelUpStatsTweener", Tween(stats.transform),
@@ -292,15 +289,7 @@ namespace Assets.Scripts.BootstrapGame
         {
             Transform quickStats = Make("QuickStatsTooltip", bubble).transform;
             yield return Add<QuickStatsTooltipContent>(quickStats.gameObject, "stat1Icon", Picture("Stat1Icon", quickStats), "stat2Icon", Picture("Stat2Icon", quickStats),
-                "stat1Text", Caption("Stat1", quickStats, "Dynamic"), "stat2Text", Caption("Stat2", quickStats, "Dynamic"));
-        }
-
-        /// <summary>A text with its content id set as the inspector sets it; its content is set later by code when none is given.</summary>
-        private static LocalizedTextSetter Caption(string name, Transform parent, string content = null)
-        {
-            GameObject go = Make(name, parent);
-            Add<TextMeshProUGUI>(go);
-            return Add<LocalizedTextSetter>(go, "contentId", content == null ? null : Content(content));
+                "stat1Text", Text("Stat1", quickStats, "Dynamic"), "stat2Text", Text("Stat2", quickStats, "Dynamic"));
         }
 
         /// <summary>An image with no sprite: the art is not shipped.</summary>
@@ -314,25 +303,6 @@ namespace Assets.Scripts.BootstrapGame
         private static T SerializedField<T>(object owner, string field)
         {
             return (T)owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(owner);
-        }
-
-        /// <summary>A call set on a button's click in the inspector: kept with the prefab, so each copy calls its own object's copy.</summary>
-        private static void PersistOnClick(Button button, UnityAction call)
-        {
-            UnityEventTools.AddPersistentListener(button.onClick, call);
-        }
-
-        /// <summary>
-        /// A call set on a serialized event in the inspector, likewise kept and copied. On an event that passes arguments, a method
-        /// without any is called with its cached arguments (none).
-        /// </summary>
-        private static void PersistOn(SerializableEventBase evt, Action call)
-        {
-            FieldInfo field = typeof(SerializableEventBase).GetField("_serializedSubscribers", BindingFlags.Instance | BindingFlags.NonPublic);
-            var subscribers = new List<SerializableDelegate>((SerializableDelegate[])field.GetValue(evt));
-            bool cached = !(evt is SerializableEvent);
-            subscribers.Add(new SerializableAction { Object = (UnityEngine.Object)call.Target, MemberName = call.Method.Name, UseCachedArguments = cached, Arguments = cached ? new Variant[0] : null });
-            field.SetValue(evt, subscribers.ToArray());
         }
     }
 }

@@ -68,16 +68,5 @@ namespace Assets.Scripts.BootstrapGame
             UnityEventTools.AddPersistentListener(button.onClick, Add<ShowPopupWrapper>(button.gameObject, "popupId", Asset<PopupID>("Data/Popups/Settings")).ShowPopup);
             Add<AskForLanguage>(Make("AskForLanguage", canvas), "languageSelectionId", Asset<PopupID>("Data/Popups/LanguageSelection"));
         }
-
-        /// <summary>A popup prefab: its registration under its PopupID, modal and closed by a tap on the background, and its animator.</summary>
-        private static GameObject Popup(string name, string id, PopupLayer layer)
-        {
-            GameObject popup = Prefab(name);
-            Add<PopupRegistration>(popup, "identifier", Asset<PopupID>("Data/Popups/" + id), "modal", true, "layer", layer,
-                "modalStyle", ModalBackgroundStyle.Darkened, "modalBehavior", ModalBackgroundBehavior.Closing);
-            Add<CanvasGroup>(popup);
-            Add<PopupAnimator>(popup);
-            return popup;
-        }
     }
 }

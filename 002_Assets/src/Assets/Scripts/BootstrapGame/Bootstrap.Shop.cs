@@ -47,7 +47,7 @@ namespace Assets.Scripts.BootstrapGame
             GameObject menu = MenuPrefab("ShopMenu", "MenuShop");
             Add<Canvas>(menu);
             Add<CanvasScaler>(menu);
-            LocalizedTextSetter title = ShopText("Title", menu.transform, "ShopTitle");
+            LocalizedTextSetter title = Text("Title", menu.transform, "ShopTitle");
 
             GameObject scroll = Make("Scroll", menu.transform);
             scroll.AddComponent<RectTransform>().sizeDelta = new Vector2(ShopSectionWidth, ShopSectionHeight);
@@ -59,7 +59,7 @@ namespace Assets.Scripts.BootstrapGame
             var items = Asset<PlayfabItemList>("Data/Shop/ItemList");
 
             GameObject deals = ShopSection(content.transform, 0, "Deals", "ShopDeals", dividers);
-            Add<DailyDealCountdown>(ShopText("Countdown", deals.transform, "ShopDealsCountdown").gameObject);
+            Add<DailyDealCountdown>(Text("Countdown", deals.transform, "ShopDealsCountdown").gameObject);
             ShopPurchasing(deals, null);
             Add<DealsShop>(deals, "storeId", Asset<StoreReference>("Data/Stores/DealsShop"), "shopCardPrefab", DealCard().gameObject,
                 "cardContainer", Make("Cards", deals.transform), "playfabItemList", items, "confirmDealPopUpId", Asset<PopupID>("Data/Popups/DealModal"),
@@ -123,9 +123,9 @@ namespace Assets.Scripts.BootstrapGame
             GameObject go = Prefab(name);
             Add<Image>(go);
             var button = Add<ThemedButton>(go);
-            var card = Add<ShopCard>(go, "itemHeader", ShopText("Header", go.transform).GetComponent<TextMeshProUGUI>(),
-                "itemCost", ShopText("Cost", go.transform, cost).GetComponent<TextMeshProUGUI>(),
-                "itemAmount", ShopText("Amount", go.transform, amount).GetComponent<TextMeshProUGUI>(),
+            var card = Add<ShopCard>(go, "itemHeader", Text("Header", go.transform).GetComponent<TextMeshProUGUI>(),
+                "itemCost", Text("Cost", go.transform, cost).GetComponent<TextMeshProUGUI>(),
+                "itemAmount", Text("Amount", go.transform, amount).GetComponent<TextMeshProUGUI>(),
                 "iconAnimation", Add<VisualSpineUI>(Make("Animation", go.transform)), "itemImage", Add<Image>(Make("Image", go.transform)));
             if (tapBuys)
             {
@@ -155,12 +155,12 @@ namespace Assets.Scripts.BootstrapGame
             GameObject available = Make("Available", go.transform);
             GameObject entry = Make("Card", available.transform);
             Add<EntitySelectionEntry>(entry, "card", Add<Image>(entry));
-            Add<EntityQuantityDisplay>(entry, "quantityText", ShopText("Quantity", entry.transform, "ShopDealQuantity"));
+            Add<EntityQuantityDisplay>(entry, "quantityText", Text("Quantity", entry.transform, "ShopDealQuantity"));
             GameObject locked = Make("Locked", go.transform);
             GameObject purchased = Make("Purchased", go.transform);
-            var card = Add<DealsShopCard>(go, "itemHeader", ShopText("Header", available.transform).GetComponent<TextMeshProUGUI>(),
-                "itemCost", ShopText("Cost", available.transform).GetComponent<TextMeshProUGUI>(),
-                "entitySelectionEntry", entry.GetComponent<EntitySelectionEntry>(), "levelLabel", ShopText("Level", locked.transform, "ShopDealLocked"),
+            var card = Add<DealsShopCard>(go, "itemHeader", Text("Header", available.transform).GetComponent<TextMeshProUGUI>(),
+                "itemCost", Text("Cost", available.transform).GetComponent<TextMeshProUGUI>(),
+                "entitySelectionEntry", entry.GetComponent<EntitySelectionEntry>(), "levelLabel", Text("Level", locked.transform, "ShopDealLocked"),
                 "cardContainer", available, "lockedContainer", locked, "purchasedContainer", purchased);
             UnityEventTools.AddPersistentListener(button.onClick, card.OnClick);
             return card;
@@ -173,8 +173,8 @@ namespace Assets.Scripts.BootstrapGame
             shopIconSpine = spine;
 
             GameObject crate = ShopPopup("CratePurchaseModal", "CratePurchase");
-            var buyCrate = ShopButton("Buy", crate.transform, "Dynamic");
-            Add<CratePurchaseModalUI>(crate, "titleLocalizer", ShopText("Title", crate.transform, "ShopCratePurchaseTitle"),
+            var buyCrate = Button("Buy", crate.transform, "Dynamic");
+            Add<CratePurchaseModalUI>(crate, "titleLocalizer", Text("Title", crate.transform, "ShopCratePurchaseTitle"),
                 "totalCardsDisplay", ShopAmount("TotalCards", crate.transform, "ShopCrateCards"), "coinsDisplay", ShopAmount("Gold", crate.transform, "ShopAmountGold"),
                 "commonCardsDisplay", ShopAmount("Common", crate.transform, "ShopCrateCommon"), "rareCardsDisplay", ShopAmount("Rare", crate.transform, "ShopCrateRare"),
                 "epicCardsDisplay", ShopAmount("Epic", crate.transform, "ShopCrateEpic"), "gemCostLocalizer", buyCrate.GetComponentInChildren<LocalizedTextSetter>(true),
@@ -183,9 +183,9 @@ namespace Assets.Scripts.BootstrapGame
             yield return crate;
 
             GameObject gold = ShopPopup("GoldPurchaseModal", "GoldPurchase");
-            var buyGold = ShopButton("Buy", gold.transform, "Dynamic");
+            var buyGold = Button("Buy", gold.transform, "Dynamic");
             Add<GoldPurchaseModal>(gold, "purchaseButton", buyGold, "gemCostLocalizer", buyGold.GetComponentInChildren<LocalizedTextSetter>(true),
-                "iconAnimation", ShopSpineIcon(gold.transform), "goldPackLocalizer", ShopText("Amount", gold.transform, "ShopAmountGold"));
+                "iconAnimation", ShopSpineIcon(gold.transform), "goldPackLocalizer", Text("Amount", gold.transform, "ShopAmountGold"));
             yield return gold;
 
             yield return DealPopup();
@@ -204,10 +204,10 @@ namespace Assets.Scripts.BootstrapGame
             Add<DealModalCardVisual>(card, "CardImage", icon, "CardBorder", border);
             Add<EntitySelectionEntry>(deal, "card", icon);
             Add<FundsChecker>(deal);
-            var buy = ShopButton("Buy", deal.transform);
+            var buy = Button("Buy", deal.transform);
             GameObject complete = Make("PurchaseComplete", deal.transform);
             Add<DealModalAnimator>(deal, "buttonTransfrom", buy.transform, "purchaseCompleteContainerTransform", complete.transform,
-                "purchaseTextTransform", ShopText("Text", complete.transform, "ShopDealPurchased").transform, "timeToHideButton", 0.15f,
+                "purchaseTextTransform", Text("Text", complete.transform, "ShopDealPurchased").transform, "timeToHideButton", 0.15f,
                 "intervalBetweenButtonAndConfirmation", 0.1f, "timeToSclaeUpContainer", 0.15f, "timeToNormalizeContainer", 0.1f,
                 "timeToScaleUpText", 0.15f, "timeToNormalizeText", 0.1f);
             Add<DealModalProgressBarAnimator>(deal, "progressBarTransform", Make("ProgressBar", deal.transform).transform,
@@ -216,8 +216,8 @@ namespace Assets.Scripts.BootstrapGame
                 "parentContainer", Make("Shower", deal.transform).transform, "defaultColor", Color.white, "startingYTarget", 200f, "startingTargetScale", 1.2f,
                 "timeToReachStartingYTarget", 0.2f, "endingYTarget", 400f, "endingTargetScale", 0.5f, "timeToReachEndingYTarget", 0.2f);
             var modal = Add<DealModal>(deal, "frameMapping", Asset<RarityFrameMapping>("Data/Shop/RarityFrames"), "cardIcon", icon,
-                "modalHeaderLocalizer", ShopText("Title", deal.transform, "ShopDealTitle"), "costLocalizer", buy.GetComponentInChildren<LocalizedTextSetter>(true),
-                "cardNameLocalizer", ShopText("CardName", deal.transform, "ShopDealCardName"), "cardAmountAndRarityLocalizer", ShopText("Cards", deal.transform, "ShopDealCards"),
+                "modalHeaderLocalizer", Text("Title", deal.transform, "ShopDealTitle"), "costLocalizer", buy.GetComponentInChildren<LocalizedTextSetter>(true),
+                "cardNameLocalizer", Text("CardName", deal.transform, "ShopDealCardName"), "cardAmountAndRarityLocalizer", Text("Cards", deal.transform, "ShopDealCards"),
                 "premiumCostContentId", Content("ShopPriceGems"), "softCostContentId", Content("ShopPriceGold"), "unavaliableColor", Color.gray, "defaultColor", Color.white,
                 "cardName", Placeholder("ShopCardName"), "cardAmountPlaceholderId", Placeholder("ShopCardAmount"),
                 "cardColorPlaceholderId", Placeholder("ShopCardColor"), "cardRarityPlaceholderId", Placeholder("ShopCardRarity"));
@@ -228,11 +228,9 @@ namespace Assets.Scripts.BootstrapGame
         /// <summary>A shop popup over the menus, under the information modal, with its close button.</summary>
         private static GameObject ShopPopup(string name, string id)
         {
-            GameObject popup = Prefab(name);
-            var registration = Add<PopupRegistration>(popup, "identifier", Asset<PopupID>("Data/Popups/" + id), "modal", true, "layer", PopupLayer.Middle,
-                "modalStyle", ModalBackgroundStyle.Darkened);
-            Add<PopupAnimator>(popup);
-            UnityEventTools.AddPersistentListener(ShopButton("Close", popup.transform).onClick, registration.HideMyself);
+            GameObject popup = Popup(name, id, PopupLayer.Middle, ModalBackgroundBehavior.Blocking);
+            var registration = popup.GetComponent<PopupRegistration>();
+            UnityEventTools.AddPersistentListener(Button("Close", popup.transform).onClick, registration.HideMyself);
             return popup;
         }
 
@@ -247,23 +245,7 @@ namespace Assets.Scripts.BootstrapGame
         private static ItemAmountDisplay ShopAmount(string name, Transform parent, string content)
         {
             GameObject go = Make(name, parent);
-            return Add<ItemAmountDisplay>(go, "amountText", ShopText("Amount", go.transform, content));
-        }
-
-        private static ThemedButton ShopButton(string name, Transform parent, string label = null)
-        {
-            GameObject go = Make(name, parent);
-            Add<Image>(go);
-            ShopText("Label", go.transform, label);
-            return Add<ThemedButton>(go);
-        }
-
-        /// <summary>A text of a prefab, with its content id as the prefab keeps it.</summary>
-        private static LocalizedTextSetter ShopText(string name, Transform parent, string content = null)
-        {
-            GameObject go = Make(name, parent);
-            Add<TextMeshProUGUI>(go);
-            return Add<LocalizedTextSetter>(go, "contentId", content == null ? null : Content(content));
+            return Add<ItemAmountDisplay>(go, "amountText", Text("Amount", go.transform, content));
         }
 
         /// <summary>The information modal's configurations that this menu's flows show.</summary>

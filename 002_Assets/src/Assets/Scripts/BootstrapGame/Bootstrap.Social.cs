@@ -37,9 +37,9 @@ namespace Assets.Scripts.BootstrapGame
             Add<Leaderboard>(board, "maxResults", 10, "parent", Make("Entries", board.transform).transform, "tabParent", Make("Tabs", board.transform).transform,
                 "tabPrefab", LeaderboardTabPrefab(), "entryPrefab", LeaderboardEntryPrefab(views, profile, informationModal), "views", views);
             Add<LeaderboardText>(board, "localPlayerMmrId", Placeholder("LeaderboardMmr"));
-            SocialText("Score", board.transform, "LeaderboardScore");
+            Text("Score", board.transform, "LeaderboardScore");
 
-            ThemedButton own = SocialButton("Profile", menu.transform, "SocialMyProfile");
+            ThemedButton own = Button("Profile", menu.transform, "SocialMyProfile");
             UnityEventTools.AddPersistentListener(own.onClick, Add<ShowPlayerProfilePopup>(own.gameObject, "popupId", profile, "localPlayer", true, "informationModal", informationModal).ShowPopup);
             return menu;
         }
@@ -58,12 +58,12 @@ namespace Assets.Scripts.BootstrapGame
         {
             GameObject entry = Prefab("LeaderboardEntry");
             Image background = Add<Image>(entry);
-            LocalizedTextSetter number = SocialText("Rank", entry.transform, "Dynamic"), name = SocialText("Name", entry.transform, "LeaderboardName"),
-                flag = SocialText("Flag", entry.transform, "LeaderboardFlag");
+            LocalizedTextSetter number = Text("Rank", entry.transform, "Dynamic"), name = Text("Name", entry.transform, "LeaderboardName"),
+                flag = Text("Flag", entry.transform, "LeaderboardFlag");
             var stats = new object[views.Length][];
             for (int i = 0; i < views.Length; i++)
             {
-                stats[i] = new object[] { "Stat", views[i].Stat, "Text", SocialText(views[i].Stat.name, entry.transform, "Dynamic") };
+                stats[i] = new object[] { "Stat", views[i].Stat, "Text", Text(views[i].Stat.name, entry.transform, "Dynamic") };
             }
             Add<LeaderboardEntry>(entry, "number", number, "displayName", name, "countryText", flag, "defaultPlayerName", Content("LeaderboardDefaultName"),
                 "stats", SocialRows<LeaderboardEntry>("LeaderboardStatEntry", stats), "background", background,
@@ -84,22 +84,20 @@ namespace Assets.Scripts.BootstrapGame
         /// </summary>
         private static GameObject PlayerProfilePopup()
         {
-            GameObject popup = Prefab("PlayerProfile");
-            var registration = Add<PopupRegistration>(popup, "identifier", Asset<PopupID>("Data/Popups/PlayerProfile"), "modal", true,
-                "layer", PopupLayer.Middle, "modalStyle", ModalBackgroundStyle.Darkened);
-            Add<PopupAnimator>(popup);
+            GameObject popup = Popup("PlayerProfile", "PlayerProfile", PopupLayer.Middle, ModalBackgroundBehavior.Blocking);
+            var registration = popup.GetComponent<PopupRegistration>();
             Add<PlayerObject>(popup);
             Transform content = Make("Content", popup.transform).transform;
             Add<PlayerHideOnAwakeMissingDisplay>(popup, "toHide", new[] { content.gameObject });
 
-            Add<PlayerNameDisplay>(popup, "playerName", SocialText("Name", content, "Dynamic"), "defaultName", Content("LeaderboardDefaultName"));
+            Add<PlayerNameDisplay>(popup, "playerName", Text("Name", content, "Dynamic"), "defaultName", Content("LeaderboardDefaultName"));
             GameObject card = Prefab("ProfileCard");
             SimpleCard(card);
             Add<PlayerDeckDisplay>(popup, "deckGrid", Make("Deck", content).transform, "cardPrefab", card);
-            Add<PlayerCardsFoundDisplay>(popup, "text", SocialText("CardsFound", content, "ProfileCardsFound"),
+            Add<PlayerCardsFoundDisplay>(popup, "text", Text("CardsFound", content, "ProfileCardsFound"),
                 "foundId", Placeholder("ProfileCardsFound"), "toFindId", Placeholder("ProfileCardsToFind"));
             Add<PlayerFavoriteCardDisplay>(popup, "card", SimpleCard(Make("FavoriteCard", content)),
-                "cardName", SocialText("FavoriteCardName", content, "ProfileNoFavoriteCard"));
+                "cardName", Text("FavoriteCardName", content, "ProfileNoFavoriteCard"));
             var planets = new object[3][];
             for (int i = 0; i < planets.Length; i++)
             {
@@ -107,14 +105,14 @@ namespace Assets.Scripts.BootstrapGame
             }
             Add<PlayerPlanetDisplay>(popup, "playerPlanetImage", Add<Image>(Make("Planet", content)), "playerPlanetName", Text("PlanetName", content),
                 "planetData", SocialRows<PlayerPlanetDisplay>("PlanetPair", planets));
-            Add<PlayerShipDisplay>(popup, "playerShipHealth", SocialText("ShipHealth", content, "ProfileShipHealth"),
+            Add<PlayerShipDisplay>(popup, "playerShipHealth", Text("ShipHealth", content, "ProfileShipHealth"),
                 "shipBuilding", Asset<EntityId>("Data/Towers/ship-building"), "healthStat", Asset<Stat>("Data/Stats/Health"));
-            Add<PlayerStatisticDisplay>(popup, "key", "Skill Rating", "text", SocialText("SkillRating", content, "ProfileSkillRating"));
-            Add<PlayerStatisticDisplay>(popup, "key", "Skill Record High", "text", SocialText("SkillRecordHigh", content, "ProfileSkillRecordHigh"));
-            Add<PlayerStatisticDisplay>(popup, "key", "Wins", "text", SocialText("Wins", content, "ProfileWins"));
+            Add<PlayerStatisticDisplay>(popup, "key", "Skill Rating", "text", Text("SkillRating", content, "ProfileSkillRating"));
+            Add<PlayerStatisticDisplay>(popup, "key", "Skill Record High", "text", Text("SkillRecordHigh", content, "ProfileSkillRecordHigh"));
+            Add<PlayerStatisticDisplay>(popup, "key", "Wins", "text", Text("Wins", content, "ProfileWins"));
             Add<PlayerWinPercentDisplay>(popup, "text", SocialText("WinPercent", content, "ProfileWinPercent", "numberFormatOverride", "P0"));
 
-            ThemedButton close = SocialButton("Close", popup.transform, "ButtonOk");
+            ThemedButton close = Button("Close", popup.transform, "ButtonOk");
             UnityEventTools.AddPersistentListener(close.onClick, registration.HideMyself);
             return popup;
         }
@@ -122,7 +120,7 @@ namespace Assets.Scripts.BootstrapGame
         /// <summary>A card as the profile shows it: icon, rarity frame, energy cost and level.</summary>
         private static SimpleCardObject SimpleCard(GameObject card)
         {
-            return Add<SimpleCardObject>(card, "cost", SocialText("Cost", card.transform, "Dynamic"), "level", SocialText("Level", card.transform, "ProfileCardLevel"),
+            return Add<SimpleCardObject>(card, "cost", Text("Cost", card.transform, "Dynamic"), "level", Text("Level", card.transform, "ProfileCardLevel"),
                 "cardImage", Add<Image>(Make("Icon", card.transform)), "rarityFrame", Add<Image>(Make("Frame", card.transform)),
                 "costStat", Asset<Stat>("Data/Stats/EnergyCost"), "rarityMap", Asset<RarityFrameMapping>("Data/Social/RarityFrames"),
                 "entityLabel", Placeholder("ProfileCardLevel"));
@@ -146,14 +144,6 @@ namespace Assets.Scripts.BootstrapGame
             var all = new List<object> { "contentId", Content(content) };
             all.AddRange(fields);
             return Add<LocalizedTextSetter>(go, all.ToArray());
-        }
-
-        private static ThemedButton SocialButton(string name, Transform parent, string label)
-        {
-            GameObject go = Make(name, parent);
-            Add<Image>(go);
-            SocialText("Label", go.transform, label);
-            return Add<ThemedButton>(go);
         }
 
         /// <summary>Serialized rows of a type that the class keeps to itself (a private struct), each row's fields by name.</summary>
