@@ -38,18 +38,18 @@ namespace Tests.Screens
 
 		static string LoadingText { get { return Client.Find<TextMeshProUGUI>("Canvas/LoadingScreen/Description").text; } }
 
-		static JObject Stored(int account = 0) { return (JObject)JObject.Parse(File.ReadAllText(PlayFabBackend.AccountsPath))["Accounts"][account]; }
+		static JObject Stored(int account = 0) { return Client.StoredAccount(account); }
 
 		/// <summary>Changes the stored player's read-only data, as the backend keeps it, then starts the client again on it.</summary>
 		static void RestartWith(Action<Func<string, JToken>> change, params string[] args)
 		{
-			JObject accounts = JObject.Parse(File.ReadAllText(PlayFabBackend.AccountsPath));
-			JToken data = accounts["Accounts"][0]["ReadOnlyData"];
-			var values = new Dictionary<string, JToken>();
-			change(key => values.TryGetValue(key, out var v) ? v : values[key] = JToken.Parse((string)data[key]["Value"]));
-			foreach (var pair in values) { data[pair.Key]["Value"] = pair.Value.ToString(Newtonsoft.Json.Formatting.None); }
-			File.WriteAllText(PlayFabBackend.AccountsPath, accounts.ToString());
-			Client.StartIntoMetagame(args);
+			Client.RestartWith(account =>
+			{
+				JToken data = account["ReadOnlyData"];
+				var values = new Dictionary<string, JToken>();
+				change(key => values.TryGetValue(key, out var v) ? v : values[key] = JToken.Parse((string)data[key]["Value"]));
+				foreach (var pair in values) { data[pair.Key]["Value"] = pair.Value.ToString(Newtonsoft.Json.Formatting.None); }
+			}, args);
 		}
 
 		static JToken StoredData(string key) { return JToken.Parse((string)Stored()["ReadOnlyData"][key]["Value"]); }

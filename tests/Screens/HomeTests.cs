@@ -42,20 +42,12 @@ namespace Tests.Screens
 
 		static int Currency(string code) { return Player.UserVirtualCurrency.dict[code].Value; }
 
-		static JObject Stored() { return (JObject)JObject.Parse(File.ReadAllText(PlayFabBackend.AccountsPath))["Accounts"][0]; }
+		static JObject Stored() { return Client.StoredAccount(); }
 
 		static JToken StoredData(string key) { return JToken.Parse((string)Stored()["ReadOnlyData"][key]["Value"]); }
 
-		/// <summary>Changes the stored player, as the backend keeps it, then starts the client again on it.</summary>
-		static void Restart(Action<JToken> change)
-		{
-			JObject accounts = JObject.Parse(File.ReadAllText(PlayFabBackend.AccountsPath));
-			change(accounts["Accounts"][0]);
-			File.WriteAllText(PlayFabBackend.AccountsPath, accounts.ToString());
-			Client.StartIntoMetagame();
-		}
 
-		static void RestartWith(string key, Action<JToken> change) { Restart(account => ChangeData(account, key, change)); }
+		static void RestartWith(string key, Action<JToken> change) { Client.RestartWith(account => ChangeData(account, key, change)); }
 
 		static void ChangeData(JToken account, string key, Action<JToken> change)
 		{
@@ -154,12 +146,8 @@ namespace Tests.Screens
 			Client.NewDevice();
 			Client.StartIntoMetagame();
 			int gold = Currency("SO");
-			JObject accounts = JObject.Parse(File.ReadAllText(PlayFabBackend.AccountsPath));
-			((JArray)accounts["Accounts"][0]["Inventory"]).Add(JObject.FromObject(new { ItemId = "GoldCrate", ItemInstanceId = "left-over", RemainingUses = 1,
-				CustomData = new { Variant = "1" } }));
-			File.WriteAllText(PlayFabBackend.AccountsPath, accounts.ToString());
-
-			Client.StartIntoMetagame();
+			Client.RestartWith(account => ((JArray)account["Inventory"]).Add(JObject.FromObject(new { ItemId = "GoldCrate", ItemInstanceId = "left-over", RemainingUses = 1,
+				CustomData = new { Variant = "1" } })));
 
 			Assert.True(RevealDisplay.activeSelf);
 			AssertCratesOpened(gold);
@@ -171,7 +159,7 @@ namespace Tests.Screens
 		{
 			Client.NewDevice();
 			Client.StartIntoMetagame();
-			Restart(account => account["VirtualCurrency"]["PR"] = 1000);
+			Client.RestartWith(account => account["VirtualCurrency"]["PR"] = 1000);
 			int gold = Currency("SO");
 			Client.Tap(GameObject.Find("MetagameCanvas/NavigationBar").GetComponentsInChildren<Button>()[0]);
 			Transform crates = GameObject.Find("MetagameCanvas/MenuParent/ShopMenu(Clone)/Scroll/Content/Crates/Cards").transform;
@@ -344,7 +332,7 @@ namespace Tests.Screens
 			TapThroughReveal();
 
 			// Without the gems, the gem modal says so and the slot goes on unlocking.
-			Restart(account =>
+			Client.RestartWith(account =>
 			{
 				account["VirtualCurrency"]["PR"] = 5;
 				ChangeData(account, "CrateSlots", slots => FillSlot(slots, 0, "SilverCrate", TimeUtil.GetLocalUTCNow() + 3600));

@@ -68,24 +68,15 @@ namespace Tests.Screens
 			Assert.True(Client.RunUntil(() => !view.activeSelf, 120), "the drag view never let the card go");
 		}
 
-		/// <summary>Changes the stored player in the PlayFab stand-in's accounts, as its backend's tools would, then starts the client again on it.</summary>
-		static void RestartWith(Action<JObject> change)
-		{
-			var accounts = JObject.Parse(File.ReadAllText(PlayFabBackend.AccountsPath));
-			change((JObject)accounts["Accounts"][0]);
-			File.WriteAllText(PlayFabBackend.AccountsPath, accounts.ToString());
-			Client.StartIntoMetagame();
-		}
 
 		static JObject Item(JObject account, string id) { return (JObject)account["Inventory"].Single(i => (string)i["ItemId"] == id); }
 
 		static GameObject Popup(string name) { return GameObject.Find("Canvas/Popups").GetComponentsInChildren<Assets.Scripts.UI.Popup.PopupRegistration>(true).FirstOrDefault(p => p.Identifier.name == name)?.gameObject; }
 
-		static JObject StoredAccount() { return (JObject)JObject.Parse(File.ReadAllText(PlayFabBackend.AccountsPath))["Accounts"][0]; }
 
 		static string[] StoredDeck(int deck)
 		{
-			var data = JObject.Parse((string)StoredAccount()["ReadOnlyData"]["Decks"]["Value"]);
+			var data = JObject.Parse((string)Client.StoredAccount()["ReadOnlyData"]["Decks"]["Value"]);
 			return data["list"][deck]["Entities"]["list"].Select(s => (string)s["value"]).ToArray();
 		}
 
@@ -191,7 +182,7 @@ namespace Tests.Screens
 			Assert.False(Roster().transform.Find("DragView").gameObject.activeSelf);
 
 			Assert.True(Client.RunUntil(() => StoredDeck(0).SequenceEqual(Slots()), 600), "the deck never reached the stored player");
-			Assert.Equal(0, (int)JObject.Parse((string)StoredAccount()["ReadOnlyData"]["SelectedDeck"]["Value"])["value"]);
+			Assert.Equal(0, (int)JObject.Parse((string)Client.StoredAccount()["ReadOnlyData"]["SelectedDeck"]["Value"])["value"]);
 		}
 	
 		static Transform Window() { return Popup("UpgradeWindow").transform; }
@@ -208,7 +199,7 @@ namespace Tests.Screens
 		{
 			Client.NewDevice();
 			Client.StartIntoMetagame();
-			RestartWith(account => Item(account, "laser-turret-building")["RemainingUses"] = 3);
+			Client.RestartWith(account => Item(account, "laser-turret-building")["RemainingUses"] = 3);
 			OpenRoster();
 			var player = Singletons.Get<MetagameSystem>().Player;
 			var laser = player.UserInventory.list.Single(i => i.ItemId == "laser-turret-building");
@@ -234,9 +225,9 @@ namespace Tests.Screens
 			Assert.True(Client.RunUntil(() => Popup("UpgradeInfo") != null && Popup("UpgradeInfo").activeSelf, 10), "no upgrade info");
 			Assert.Equal("Laser Turret upgraded!", Text(Popup("UpgradeInfo").transform, "Title"));
 
-			Assert.True(Client.RunUntil(() => (string)Item(StoredAccount(), "laser-turret-building")["CustomData"]["Level"] == "2", 600), "the upgrade never reached the stored player");
-			Assert.Equal(1, (int)Item(StoredAccount(), "laser-turret-building")["RemainingUses"]);
-			Assert.Equal(474, (int)StoredAccount()["VirtualCurrency"]["SO"]);
+			Assert.True(Client.RunUntil(() => (string)Item(Client.StoredAccount(), "laser-turret-building")["CustomData"]["Level"] == "2", 600), "the upgrade never reached the stored player");
+			Assert.Equal(1, (int)Item(Client.StoredAccount(), "laser-turret-building")["RemainingUses"]);
+			Assert.Equal(474, (int)Client.StoredAccount()["VirtualCurrency"]["SO"]);
 		}
 
 		[Fact]
@@ -244,7 +235,7 @@ namespace Tests.Screens
 		{
 			Client.NewDevice();
 			Client.StartIntoMetagame();
-			RestartWith(account =>
+			Client.RestartWith(account =>
 			{
 				account["VirtualCurrency"]["SO"] = 20;
 				Item(account, "laser-turret-building")["RemainingUses"] = 3;
@@ -290,7 +281,7 @@ namespace Tests.Screens
 		{
 			Client.NewDevice();
 			Client.StartIntoMetagame();
-			RestartWith(account =>
+			Client.RestartWith(account =>
 			{
 				Item(account, "laser-turret-building")["RemainingUses"] = 3;
 				account["Statistics"]["XP"]["Value"] = 18;
@@ -319,8 +310,8 @@ namespace Tests.Screens
 			Assert.Equal("12/30", Text(GameObject.Find("MetagameCanvas/TopBar").transform, "Xp"));
 			Client.Click();
 			Assert.True(Client.RunUntil(() => !levelUp.activeSelf, 120), "the level-up stayed");
-			Assert.True(Client.RunUntil(() => (int)StoredAccount()["Statistics"]["Level"]["Value"] == 2, 600), "the level never reached the stored player");
-			Assert.Equal(32, (int)StoredAccount()["Statistics"]["XP"]["Value"]);
+			Assert.True(Client.RunUntil(() => (int)Client.StoredAccount()["Statistics"]["Level"]["Value"] == 2, 600), "the level never reached the stored player");
+			Assert.Equal(32, (int)Client.StoredAccount()["Statistics"]["XP"]["Value"]);
 		}
 	}
 }

@@ -20,7 +20,6 @@ namespace Tests.Screens
 
 		const string Shop = "MetagameCanvas/MenuParent/ShopMenu(Clone)/Scroll/Content/";
 
-		static JObject StoredAccount() { return (JObject)JObject.Parse(File.ReadAllText(PlayFabBackend.AccountsPath))["Accounts"][0]; }
 
 		static void OpenShop()
 		{
@@ -56,11 +55,11 @@ namespace Tests.Screens
 		{
 			Client.NewDevice();
 			Client.StartIntoMetagame();
-			var root = JObject.Parse(File.ReadAllText(PlayFabBackend.AccountsPath));
-			root["Accounts"][0]["VirtualCurrency"]["SO"] = gold;
-			root["Accounts"][0]["VirtualCurrency"]["PR"] = gems;
-			File.WriteAllText(PlayFabBackend.AccountsPath, root.ToString());
-			Client.StartIntoMetagame();
+			Client.RestartWith(account =>
+			{
+				account["VirtualCurrency"]["SO"] = gold;
+				account["VirtualCurrency"]["PR"] = gems;
+			});
 		}
 
 		[Fact]
@@ -80,8 +79,8 @@ namespace Tests.Screens
 
 			Assert.True(Client.RunUntil(() => Gold == gold + 500), "the gold never came");
 			Assert.Equal(gems - 50, Gems);
-			Assert.Equal(gold + 500, (int)StoredAccount()["VirtualCurrency"]["SO"]);
-			Assert.Equal(gems - 50, (int)StoredAccount()["VirtualCurrency"]["PR"]);
+			Assert.Equal(gold + 500, (int)Client.StoredAccount()["VirtualCurrency"]["SO"]);
+			Assert.Equal(gems - 50, (int)Client.StoredAccount()["VirtualCurrency"]["PR"]);
 			Assert.Equal("You got 500 gold!", GameObject.Find("MetagameCanvas/Plate").GetComponentInChildren<TextMeshProUGUI>().text);
 			Assert.Equal((gold + 500).ToString("N0"), Client.Find<TextMeshProUGUI>("MetagameCanvas/TopBar/Gold").text);
 		}
@@ -107,8 +106,8 @@ namespace Tests.Screens
 
 			Assert.True(Client.RunUntil(() => Gold == gold - 100), "the gold was never spent");
 			Assert.Equal(copies + 10, player.UserInventory.list.Single(e => e.ItemId == "basic-turret-building").RemainingUses.Value);
-			Assert.Equal(gold - 100, (int)StoredAccount()["VirtualCurrency"]["SO"]);
-			Assert.Equal(copies + 10, (int)StoredAccount()["Inventory"].Single(e => (string)e["ItemId"] == "basic-turret-building")["RemainingUses"]);
+			Assert.Equal(gold - 100, (int)Client.StoredAccount()["VirtualCurrency"]["SO"]);
+			Assert.Equal(copies + 10, (int)Client.StoredAccount()["Inventory"].Single(e => (string)e["ItemId"] == "basic-turret-building")["RemainingUses"]);
 			Assert.False(player.UserReadOnlyData.DailyDealHistory.Value.Availability.list[0].value);
 			Assert.True(Card("Deals", 0).transform.Find("Purchased").gameObject.activeSelf);
 			Assert.False(Card("Deals", 0).GetComponent<Button>().interactable);
@@ -140,7 +139,7 @@ namespace Tests.Screens
 			TapButton(Popup("GoldPurchaseModal"), "Buy");
 			Assert.Equal("Get gems | Not enough gems | Get more gems in the shop.", Texts(Popup("InformationModal")));
 			Assert.Equal(new[] { gold, gems }, new[] { Gold, Gems });
-			Assert.Equal(gems, (int)StoredAccount()["VirtualCurrency"]["PR"]);
+			Assert.Equal(gems, (int)Client.StoredAccount()["VirtualCurrency"]["PR"]);
 		}
 
 		[Fact]
@@ -157,8 +156,8 @@ namespace Tests.Screens
 			TapButton(modal, "Button1");
 
 			Assert.Equal(new[] { 100, 45 }, new[] { Gold, Gems });
-			Assert.True(Client.RunUntil(() => (int)StoredAccount()["VirtualCurrency"]["SO"] == 100, 600), "the conversion never reached the stored player");
-			Assert.Equal(45, (int)StoredAccount()["VirtualCurrency"]["PR"]);
+			Assert.True(Client.RunUntil(() => (int)Client.StoredAccount()["VirtualCurrency"]["SO"] == 100, 600), "the conversion never reached the stored player");
+			Assert.Equal(45, (int)Client.StoredAccount()["VirtualCurrency"]["PR"]);
 		}
 
 		[Fact]

@@ -43,7 +43,7 @@ namespace Tests.Screens
 			return GameObject.Find("Canvas/Popups").GetComponentsInChildren<PopupRegistration>().FirstOrDefault(p => p.Identifier.name == name)?.transform;
 		}
 
-		static JObject Stored() { return (JObject)JObject.Parse(File.ReadAllText(PlayFabBackend.AccountsPath))["Accounts"][0]; }
+		static JObject Stored() { return Client.StoredAccount(); }
 
 		static string StoredUserData(string key) { return (string)Stored()["UserData"][key]?["Value"]; }
 
@@ -53,16 +53,15 @@ namespace Tests.Screens
 		/// </summary>
 		static void RestartAfterTraining(int campaignLevel = 1, string progress = null, params string[] args)
 		{
-			JObject accounts = JObject.Parse(File.ReadAllText(PlayFabBackend.AccountsPath));
-			JToken account = accounts["Accounts"][0];
-			account["ReadOnlyData"]["CampaignLevel"]["Value"] = "{\"value\":" + campaignLevel + "}";
-			account["Inventory"].Single(i => (string)i["ItemId"] == "laser-turret-building")["RemainingUses"] = 3;
-			if (progress != null)
+			Client.RestartWith(account =>
 			{
-				account["UserData"]["MetaGameProgress"] = new JObject { ["Value"] = progress, ["Permission"] = "Public" };
-			}
-			File.WriteAllText(PlayFabBackend.AccountsPath, accounts.ToString());
-			Client.StartIntoMetagame(args);
+				account["ReadOnlyData"]["CampaignLevel"]["Value"] = "{\"value\":" + campaignLevel + "}";
+				account["Inventory"].Single(i => (string)i["ItemId"] == "laser-turret-building")["RemainingUses"] = 3;
+				if (progress != null)
+				{
+					account["UserData"]["MetaGameProgress"] = new JObject { ["Value"] = progress, ["Permission"] = "Public" };
+				}
+			}, args);
 		}
 
 		static void AssertStep(string step)

@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.IO;
 using Assets.Scripts.BootstrapGame;
+using Newtonsoft.Json.Linq;
 using PlayFab.Backend;
 using RalneVia.SingletonSystem;
 using UnityEngine;
@@ -52,6 +53,21 @@ namespace Tests.Start
 			Xunit.Assert.True(RunUntil(() => Singletons.ExternalMainInstance.IsRegistered<Assets.Scripts.Metagame.MetagameSystem>()
 				&& UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Metagame"), "the client never reached the metagame");
 			Engine.Frame();
+		}
+
+		/// <summary>The stored player, as the PlayFab stand-in keeps it.</summary>
+		public static JObject StoredAccount(int index = 0)
+		{
+			return (JObject)JObject.Parse(File.ReadAllText(PlayFabBackend.AccountsPath))["Accounts"][index];
+		}
+
+		/// <summary>Changes the stored player, as the backend's tools would, then starts the client again on it.</summary>
+		public static void RestartWith(Action<JObject> change, params string[] args)
+		{
+			var accounts = JObject.Parse(File.ReadAllText(PlayFabBackend.AccountsPath));
+			change((JObject)accounts["Accounts"][0]);
+			File.WriteAllText(PlayFabBackend.AccountsPath, accounts.ToString());
+			StartIntoMetagame(args);
 		}
 
 		/// <summary>Runs frames until the condition holds; false if it never did.</summary>
