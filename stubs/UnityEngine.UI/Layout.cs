@@ -1,4 +1,6 @@
 // Stand-in for Unity UI (UnityEngine.UI) layout: groups, elements and the canvas scaler keep their settings; sizes are answered from the values set.
+// A horizontal layout group lines its active children up side by side from its upper left corner (its padding, then each child at
+// its size, its spacing between them), each frame, as Unity's does with its default alignment.
 using System.Linq;
 using UnityEngine.EventSystems;
 
@@ -17,7 +19,19 @@ namespace UnityEngine.UI
 		public float spacing { get; set; }
 	}
 
-	public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
+	public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup
+	{
+		void LateUpdate()
+		{
+			float x = padding.left;
+			foreach (RectTransform child in transform.Children.Where(c => c.gameObject.activeSelf).OfType<RectTransform>())
+			{
+				child.anchorMin = child.anchorMax = new Vector2(0, 1);
+				child.anchoredPosition = new Vector2(x + child.sizeDelta.x * child.pivot.x, -(padding.top + child.sizeDelta.y * (1 - child.pivot.y)));
+				x += child.sizeDelta.x + spacing;
+			}
+		}
+	}
 
 	public class GridLayoutGroup : LayoutGroup
 	{

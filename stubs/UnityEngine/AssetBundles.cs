@@ -3,7 +3,8 @@
 // without extension (or by its file name alone), case ignored. What a file becomes:
 //   asked for as AssetBundleManifest: its lines name the bundles ("bundleName" or "bundleName hash");
 //   .png/.jpg: a blank Sprite of the image's size (a Texture2D when asked for one), standing in for the art;
-//   .prefab: an empty GameObject named after the file, held outside the scene as a prefab is (Instantiate it);
+//   .prefab: the prefab its JSON describes (see Prefabs.cs; an empty file is an empty GameObject named after it), held outside
+//     the scene as a prefab is (Instantiate it);
 //   .json asked for as a ScriptableObject type: that object, its fields read from the JSON;
 //   anything else: a TextAsset.
 // Caching keeps downloaded bundles under Application.temporaryCachePath/AssetBundleCache/<bundle name>/<hash>/.
@@ -143,12 +144,7 @@ namespace UnityEngine
 				Sprite sprite = Sprite.Blank(assetName, w, h);
 				asset = typeof(Texture).IsAssignableFrom(type) ? (Object)sprite.texture : sprite;
 			}
-			else if (ext == ".prefab")
-			{
-				var prefab = new GameObject(assetName, false);
-				GameObject.All.Remove(prefab);
-				asset = prefab;
-			}
+			else if (ext == ".prefab") { asset = PrefabFile.Read(assetName, Encoding.UTF8.GetString(data)); }
 			else if (ext == ".json" && typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract)
 			{
 				ScriptableObject so = ScriptableObject.CreateInstance(type);

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's assets (ScriptableObject, TextAsset, Resources, PlayerPrefs, JsonUtility):
-// Resources load the files shipped with the project, PlayerPrefs are kept in a JSON file, JSON goes through Newtonsoft.Json.
+// Resources load the files shipped with the project (a .prefab file: the prefab it describes, see Prefabs.cs), PlayerPrefs are kept in a JSON file, JSON goes through Newtonsoft.Json.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -94,7 +94,8 @@ namespace UnityEngine
 			if (file == null) { return null; }
 			Object loaded;
 			if (cache.TryGetValue(file, out loaded) && loaded != null) { return type.IsInstanceOfType(loaded) ? loaded : null; }
-			if (type.IsAssignableFrom(typeof(TextAsset))) { loaded = new TextAsset(File.ReadAllBytes(file)); }
+			if (file.EndsWith(".prefab") && type.IsAssignableFrom(typeof(GameObject))) { loaded = PrefabFile.Read(Path.GetFileNameWithoutExtension(file), File.ReadAllText(file)); }
+			else if (type.IsAssignableFrom(typeof(TextAsset))) { loaded = new TextAsset(File.ReadAllBytes(file)); }
 			else if (file.EndsWith(".json") && !typeof(GameObject).IsAssignableFrom(type) && !typeof(Component).IsAssignableFrom(type))
 			{
 				// A data asset (a ScriptableObject, or another engine asset such as an AudioMixer): its serialized fields in JSON.
@@ -165,7 +166,7 @@ namespace UnityEngine
 	/// <summary>Unity's serializer rules (public or [SerializeField] fields, no properties) over Newtonsoft.Json.</summary>
 	public static class JsonUtility
 	{
-		sealed class FieldsResolver : DefaultContractResolver
+		internal sealed class FieldsResolver : DefaultContractResolver
 		{
 			protected override List<System.Reflection.MemberInfo> GetSerializableMembers(Type objectType)
 			{

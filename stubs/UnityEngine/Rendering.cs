@@ -66,6 +66,8 @@ namespace UnityEngine
 		readonly Dictionary<int, object> values = new Dictionary<int, object>();
 		readonly Dictionary<int, Vector2> offsets = new Dictionary<int, Vector2>(), scales = new Dictionary<int, Vector2>();
 		public Material(Shader shader) { this.shader = shader; }
+		// A material asset read from its file.
+		Material() { }
 		public Material(Material source)
 		{
 			shader = source.shader;

@@ -176,9 +176,16 @@ namespace Assets.Scripts.Battles.MatchOpening
 			StartCoroutine(DoStartEntrance());
 		}
 
+		// The server runs the entrance beside its clients: the names shown while the map spawns, then the ships placed and the match started
 		private IEnumerator DoStartEntrance()
 		{
 			yield return null;
+
+			RpcDoNameAnimation();
+			yield return StartCoroutine(DoNameAnimation());
+
+			RpcHideWaitingMessageAndStartMatch();
+			yield return StartCoroutine(DoPlaceShipsAndStartMatch());
 		}
 	}
 }
