@@ -64,6 +64,8 @@ namespace UnityEngine
 		internal readonly IEnumerator Routine;
 		internal object Waiting;
 		internal bool Done;
+		// The frame it last yielded in: a "yield return null" goes on in the next frame's update, as Unity's does.
+		int yieldFrame = -1;
 
 		internal Coroutine(MonoBehaviour owner, IEnumerator routine)
 		{
@@ -79,7 +81,7 @@ namespace UnityEngine
 		{
 			switch (Waiting)
 			{
-				case null: return phase == Engine.Phase.Update;
+				case null: return phase == Engine.Phase.Update && Time.frameCount > yieldFrame;
 				case WaitForEndOfFrame _: return phase == Engine.Phase.EndOfFrame;
 				case WaitForFixedUpdate _: return phase == Engine.Phase.FixedUpdate;
 				case WaitForSeconds w: return phase == Engine.Phase.Update && Time.time >= w.Due;
@@ -114,6 +116,7 @@ namespace UnityEngine
 				if (current is IEnumerator nested) { stack.Push(nested); continue; }
 				if (current is WaitForSeconds w) { w.Due = Time.time + w.Seconds; }
 				Waiting = current;
+				yieldFrame = Time.frameCount;
 				return;
 			}
 		}
