@@ -5,7 +5,7 @@ using UnityEngine.Networking;
 
 namespace Assets.Scripts.Battles.Entities {
     public partial class PlayerReference : DJNetworkBehaviour {
-        [SyncVar]
+        [SyncVar(hook = nameof(SetPlayer))]
         GameObject player;
         public OneTimeEvent<GameObject> OnSetPlayer;
 
