@@ -93,12 +93,16 @@ namespace Assets.Scripts.Battles {
         }
 
         void ServerEndMatch (TeamID winnerId) {
-            
+            outcomeDetermined = true;
+            StartCoroutine (ServerEndMatchSequence (winnerId));
         }
 
+        // The match ends a frame later, once the stars that decided it have been sent; only the first outcome ends it
         IEnumerator ServerEndMatchSequence (TeamID winnerId) {
             yield return null;
-            
+            if (!gameCycle.OnMatchEnd.Fired) {
+                gameCycle.RaiseOnMatchEnd (winnerId);
+            }
         }
 
         protected override void Awake () {
