@@ -5,6 +5,7 @@ using Assets.External.Localization.Scripts.Localization.Core;
 using Assets.External.Localization.Scripts.Localization.Data;
 using Assets.Scripts.Battles.Players;
 using Assets.Scripts.Battles.Teams;
+using Assets.Scripts.PlayFab;
 using UnityEngine;
 
 namespace Assets.Scripts.Battles.PlayerInfo
@@ -126,6 +127,28 @@ namespace Assets.Scripts.Battles.PlayerInfo
             {
                 RpcSetNames(Mine.Name, Mine.Country, Opponent.Name, Opponent.Country);
             }
+        }
+
+        /// <summary>
+        /// Host-only. Once both players are in, name them to this player: its own display name and its opponent's.
+        /// </summary>
+        private void Start()
+        {
+            if (NetworkServer.active)
+            {
+                Singletons.Get<PlayerSpawner>().OnAllPlayersSpawned.Event += () =>
+                {
+                    var me = GetComponent<PlayerID>().PlayerEntry;
+                    var opponent = Singletons.Get<PlayFabPlayers>().GetPlayer(p => p != me);
+                    SetNames(NameOf(me), string.Empty, NameOf(opponent), string.Empty);
+                };
+            }
+        }
+
+        private static string NameOf(PlayFabPlayers.PlayerEntry entry)
+        {
+            return entry == null || entry.Player == null || entry.Player.AccountInfo == null || entry.Player.AccountInfo.TitleInfo == null
+                ? string.Empty : entry.Player.AccountInfo.TitleInfo.DisplayName;
         }
 
         private void OnEnable()
