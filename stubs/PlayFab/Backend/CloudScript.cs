@@ -1,5 +1,5 @@
 // Stand-in for the PlayFab backend: the game's CloudScript functions (the absent server half), answered by handing on
-// to the HeliumMetagame rules: getPlayerData, applyActions, openCrates, getTime, getPlayerProfile, getSecurePacket.
+// to the HeliumMetagame rules: getPlayerData, applyActions, applyRewards, openCrates, getTime, getPlayerProfile, getSecurePacket.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -33,6 +33,7 @@ namespace PlayFab.Backend
                 {
                     case "getPlayerData": return GetPlayerData(account);
                     case "applyActions": return ApplyActions(account, parameter);
+                    case "applyRewards": return ApplyRewards(account, parameter);
                     case "openCrates": return OpenCrates(account, parameter);
                     case "getTime": return (ulong)TimeUtil.GetLocalUTCNow();
                     case "getPlayerProfile": return GetPlayerProfile(parameter);
@@ -68,6 +69,27 @@ namespace PlayFab.Backend
             RunRules(player, manager => manager.ExecuteActionQueue(actions.ToArray()));
             StorePlayer(account, player);
             return new { ID = id, Executed = actions.Count };
+        }
+
+        /// <summary>A finished match's rewards, sent by the player who played it with its secure packet (the one getSecurePacket signed for
+        /// this player): run as applyActions runs its actions, then the player's planet follows the skill rating.</summary>
+        static object ApplyRewards(Account account, JToken parameter)
+        {
+            var request = parameter as JObject ?? throw new BackendException(PlayFabErrorCode.InvalidParams, "applyRewards needs a rewards request");
+            string packet = (string)request["SecurePacket"], salt = (string)request["SecurePacketSalt"];
+            if (packet == null || salt == null || (string)request["SecurePacketHash"] != Sign(packet, salt)
+                || (string)JObject.Parse(packet)["PlayFabId"] != account.PlayFabId)
+                throw new BackendException(PlayFabErrorCode.NotAuthenticated, "The rewards' secure packet is not this player's");
+            var actions = (request["Actions"] as JArray ?? new JArray()).Select(t => RebuildAction(t as JObject)).Where(a => a is MatchRewardAction).ToArray();
+
+            var player = BuildPlayer(account);
+            RunRules(player, manager =>
+            {
+                manager.ExecuteActionQueue(actions);
+                player.TitleData.Config.PlanetInfo.UpdateCurrentPlanet(player);
+            });
+            StorePlayer(account, player);
+            return new { Executed = actions.Length };
         }
 
         /// <summary>An action is rebuilt from its Type name through its copy constructor, as the server did.</summary>

@@ -11,6 +11,7 @@ using Assets.Scripts.Metagame.Campaign.Selection;
 using Assets.Scripts.Utilities;
 using Assets.Scripts.Battles.PlayerRating;
 using Assets.Scripts.Battles.StarSystem;
+using Assets.Scripts.PlayFab;
 using RalneVia;
 using RalneVia.SingletonSystem;
 using RalneVia.Utils;
@@ -66,6 +67,12 @@ namespace Assets.Scripts.Metagame
             Singletons.Get<BIManager>().RecordBattleRewards(action);
 
             OnRewarded.Fire(action);
+
+            // The stored player gets the same reward from the CloudScript, which checks that it comes from the player who played
+            var request = new RewardsRequest { Actions = new MatchRewardAction[] { action } };
+            Singletons.Get<MatchmakingLogin>().StampTicket(request);
+            cloudScript.ExecuteCloudScript(new ExecuteCloudScriptRequest { FunctionName = "applyRewards", FunctionParameter = request, GeneratePlayStreamEvent = true },
+                ok => LogInfo("Sent the match rewards to PlayFab"), err => LogError("Error sending the match rewards to PlayFab:\n%", err.ToString()));
 
             Debug.Log("match rewards applied");
         }
