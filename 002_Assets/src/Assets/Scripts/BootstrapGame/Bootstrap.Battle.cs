@@ -40,6 +40,7 @@ using Assets.Scripts.PlayFab;
 using Assets.Scripts.Pooling;
 using Assets.Scripts.SceneElements;
 using Assets.Scripts.Settings;
+using Assets.Scripts.SpriteAtlasses;
 using Assets.Scripts.UI;
 using Assets.Scripts.UI.ProgressIndicator;
 using Assets.Scripts.Utilities;
@@ -265,7 +266,8 @@ namespace Assets.Scripts.BootstrapGame
             GameObject radius = Make("SpellRadius", ghost.transform);
             Add<SpriteRenderer>(radius);
             Add<EntityGhostSpellVisual>(ghost, "aoeRangeVisual", radius);
-            Add<EntityGhostWrenches>(ghost, "poolId", Asset<PoolId>(BattleData + "Pools/BuildDots"), "baseWrenchTransparency", 0.3f);
+            Add<EntityGhostWrenches>(ghost, "poolId", Asset<PoolId>(BattleData + "Pools/BuildDots"), "baseWrenchTransparency", 0.3f,
+                "defaultBuildDot", Json<SpriteAtlasReference>("{\"spriteAtlasName\":\"ClientUIAtlas\",\"spriteName\":\"BuildDot\"}"));
             tower.SetActive(false);
             cantAfford.SetActive(false);
             light.SetActive(false);

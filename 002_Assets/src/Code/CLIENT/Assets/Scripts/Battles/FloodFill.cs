@@ -25,6 +25,13 @@ namespace Assets.Scripts.Battles
 		{
 			BakedCenter = transform.position;
 			BakedRadius = radius;
+
+			// The lit area is also where the area's collider reaches (what placement in the area of influence tests)
+			CircleCollider2D area = GetComponent<CircleCollider2D>();
+			if (area != null)
+			{
+				area.radius = radius;
+			}
 		}
 	}
 }
