@@ -187,15 +187,15 @@ namespace UnityEngine
 		public int pixelHeight { get { return (int)(Screen.height * rect.height); } }
 		public float aspect { get { return (float)pixelWidth / Mathf.Max(1, pixelHeight); } }
 
+		// An orthographic view along the camera's own axes: a camera turned about its up axis sees the world mirrored.
 		public Vector3 ViewportToWorldPoint(Vector3 v)
 		{
-			Vector3 p = transform.position;
-			return new Vector3(p.x + (v.x - 0.5f) * 2f * orthographicSize * aspect, p.y + (v.y - 0.5f) * 2f * orthographicSize, p.z + v.z);
+			return transform.TransformPoint(new Vector3((v.x - 0.5f) * 2f * orthographicSize * aspect, (v.y - 0.5f) * 2f * orthographicSize, v.z));
 		}
 		public Vector3 WorldToViewportPoint(Vector3 w)
 		{
-			Vector3 p = transform.position;
-			return new Vector3((w.x - p.x) / (2f * orthographicSize * aspect) + 0.5f, (w.y - p.y) / (2f * orthographicSize) + 0.5f, w.z - p.z);
+			Vector3 l = transform.InverseTransformPoint(w);
+			return new Vector3(l.x / (2f * orthographicSize * aspect) + 0.5f, l.y / (2f * orthographicSize) + 0.5f, l.z);
 		}
 		public Vector3 ScreenToViewportPoint(Vector3 s) { return new Vector3(s.x / pixelWidth, s.y / pixelHeight, s.z); }
 		public Vector3 ViewportToScreenPoint(Vector3 v) { return new Vector3(v.x * pixelWidth, v.y * pixelHeight, v.z); }
