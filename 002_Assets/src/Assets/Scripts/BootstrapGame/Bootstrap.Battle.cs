@@ -7,7 +7,9 @@ using Assets.Scripts.Battles.CameraComponents;
 using Assets.Scripts.Battles.CameraComponents.Flipping;
 using Assets.Scripts.Battles.Effects;
 using Assets.Scripts.Battles.Chat;
+using Assets.Scripts.Battles.Entities.Bootstrapping;
 using Assets.Scripts.Battles.Entities.Bootstrapping.Data;
+using Assets.Scripts.Battles.Entities.ChildrenObjects;
 using Assets.Scripts.Battles.Entities.EntityHands;
 using Assets.Scripts.Battles.Entities.Tagging;
 using Assets.Scripts.Battles.Entities.Visual;
@@ -16,9 +18,11 @@ using Assets.Scripts.Battles.PlayerRating;
 using Assets.Scripts.Battles.Players.Placement;
 using Assets.Scripts.Battles.Players.Placement.EntityGhostVisuals;
 using Assets.Scripts.Battles.Players.PlayerInput;
+using Assets.Scripts.Battles.Players.PlayerInput.MenuItems;
 using Assets.Scripts.Battles.Towers.Builders;
 using Assets.Scripts.Battles.Towers.Display;
 using Assets.Scripts.Developer;
+using Assets.Scripts.Developer.Cheats;
 using Assets.Scripts.Loading;
 using Assets.Scripts.Metagame;
 using Assets.Scripts.Metagame.PlayfabStats;
@@ -88,12 +92,13 @@ namespace Assets.Scripts.BootstrapGame
             Team team = Add<Team>(playerPrefab);
             Add<TeamProxy>(playerPrefab, "origin", team);
             Add<PlayerID>(playerPrefab);
-            Add<LocalPlayer>(playerPrefab);
             Add<ClientPlayerIdSetter>(playerPrefab);
             Add<TeamProximityChecker>(playerPrefab);
             Add<ColourSync>(playerPrefab);
             GameObject gold = Make("GoldDisplay", playerPrefab.transform);
             Add<GoldDisplay>(gold, "dynamicValue", Placeholder("Dynamic"), "goldDisplayPopUp", WorldText("GoldPopUp"));
+            // Last: what waits for the local player finds the player's other parts awake.
+            Add<LocalPlayer>(playerPrefab);
 
             userPrefab = Prefab("User");
             Add<NetworkIdentity>(userPrefab, "assetId", "User");
@@ -108,6 +113,12 @@ namespace Assets.Scripts.BootstrapGame
             Add<HotbarDragPlacement>(userPrefab);
             Add<AssetBundleSync>(userPrefab);
             Add<EntityHandContainer>(userPrefab);
+            Add<SalvageMenuItem>(userPrefab, "refundText", Text("Refund", userPrefab.transform, "Dynamic"));
+            // A development build's cheats the battle's timer and stars answer to: a star for the player's team, the time run out.
+            Add<UserCheatSender>(userPrefab);
+            Add<AwardStarCheat>(userPrefab, "Category", CheatCategory.General, "FriendlyName", "Award star", "key", KeyCode.F10);
+            Add<DepleteTimeCheat>(userPrefab, "Category", CheatCategory.Time, "FriendlyName", "Deplete time", "key", KeyCode.F11);
+            Add<UserChatManager>(userPrefab, "chatCooldown", 3f, "teamOneChatReference", Element("TeamOneChat"), "teamTwoChatReference", Element("TeamTwoChat"));
         }
 
         /// <summary>A text in the world, its content set by code (an "+N" or "-N" pop-up).</summary>
@@ -195,15 +206,15 @@ namespace Assets.Scripts.BootstrapGame
         }
 
         /// <summary>
-        /// The map's network objects: the map chosen (at random among the collection's maps, as a debug build's players ask) and
-        /// spawned from Resources/Maps on every side, the terrain's changes, and the grid of nodes where cards are placed.
+        /// The map's network objects: the map chosen (by the mode's prefabs: at random among the collection's maps, as a debug build's
+        /// players ask, or the campaign level's) and spawned from Resources/Maps on every side, the terrain's changes, and the grid of
+        /// nodes where cards are placed.
         /// </summary>
         private static void BattleMap()
         {
             MapCollection maps = Asset<MapCollection>("Data/Developer/Maps");
             GameObject map = Make("Map");
             Add<MapSelector>(map, "maps", maps);
-            Add<RandomMapSelector>(map, "maps", maps);
             Add<TerrainManager>(map);
             Add<EntityManager>(map);
             Add<GlobalEntitySpawner>(map);
@@ -212,14 +223,16 @@ namespace Assets.Scripts.BootstrapGame
         }
 
         /// <summary>
-        /// The client's camera: followed and shaken (CameraLerp, ScreenShake), zoomed (CameraZoom, EntranceZoom), and pivoted with
-        /// the handedness setting once the local team is known (CameraFlipSetting).
+        /// The client's camera: its rig raised to the map's height and moved by the ending, the camera in it followed and shaken
+        /// (CameraLerp, ScreenShake) and zoomed (CameraZoom, EntranceZoom), all pivoted with the handedness setting once the local
+        /// team is known (CameraFlipSetting).
         /// </summary>
         private static void BattleCamera(Transform clientRoot)
         {
             GameObject pivot = Make("CameraPivot", clientRoot);
             Add<PivotWithCameraFlip>(pivot);
-            GameObject view = Make("BattleCamera", pivot.transform);
+            GameObject rig = Make("CameraRig", pivot.transform);
+            GameObject view = Make("BattleCamera", rig.transform);
             view.tag = "MainCamera";
             view.transform.localPosition = new Vector3(0, 0, -10);
             Camera camera = Add<Camera>(view);
@@ -227,10 +240,10 @@ namespace Assets.Scripts.BootstrapGame
             Add<CameraLerp>(view, "lerpSpeed", 5f);
             Add<ScreenShake>(view, "shakeDamp", 10f);
             Add<CameraZoom>(view);
-            Add<Animator>(view);
-            Add<EntranceZoom>(view);
-            Add<CameraManager>(view, "cam", camera);
-            Add<CameraFlipSetting>(view, "handednessSetting", Asset<Setting>("Data/Settings/Handedness"),
+            Add<Animator>(rig);
+            Add<EntranceZoom>(rig);
+            Add<CameraManager>(rig, "cam", camera);
+            Add<CameraFlipSetting>(rig, "handednessSetting", Asset<Setting>("Data/Settings/Handedness"),
                 "leftHand", Asset<SettingChoice>("Data/Settings/Choices/LeftHand"), "rightHand", Asset<SettingChoice>("Data/Settings/Choices/RightHand"));
         }
 
@@ -360,11 +373,13 @@ namespace Assets.Scripts.BootstrapGame
             RectTransform bottomRect = bottomBar.AddComponent<RectTransform>();
             GameObject energy = Make("Energy", bottomBar.transform);
             GameObject hotbar = Make("Hotbar", bottomBar.transform);
-            Add<EntranceBottomBarSlideIn>(bottomBar, "bottomBar", bottomRect, "chatButton", Make("ChatButton", bottomBar.transform).AddComponent<RectTransform>(),
+            ThemedButton chat = Button("ChatButton", bottomBar.transform);
+            Add<EntranceBottomBarSlideIn>(bottomBar, "bottomBar", bottomRect, "chatButton", chat.GetComponent<RectTransform>(),
                 "energyDisplay", energy.AddComponent<RectTransform>(), "hotbar", hotbar.AddComponent<RectTransform>());
             Add<PlayerCurrencyLocalization>(energy, "inGameCurrentPlayerGold", Placeholder("BattleGold"), "maxIngameGoldId", Placeholder("BattleMaxGold"),
                 "maxGoldDisplay", Text("Gold", energy.transform, "BattleGold"));
             BattleHotbar(hotbar);
+            BattleChat(canvas.transform, chat);
 
             GameObject entrance = Make("Entrance", canvas.transform);
             GameObject fade = Make("Fade", entrance.transform);
@@ -393,10 +408,10 @@ namespace Assets.Scripts.BootstrapGame
             LocalizedTextSetter castleMessage = Text("CastleMessage", canvas.transform, "BattleWaitingForShips");
             castleMessage.GetComponent<TextMeshProUGUI>().enabled = false;
             Element(castleMessage.gameObject, "CastleMessage");
-            GameObject blocker = Make("UiBlocker", canvas.transform);
+            GameObject blocking = Make("UiBlocking", canvas.transform);
+            GameObject blocker = Inactive("UiBlocker", blocking.transform);
             Add<Image>(blocker);
-            Element(blocker, "UiBlocker");
-            blocker.SetActive(false);
+            Add<SceneElement>(blocking, "reference", Element("UiBlocker"), "targetOverride", blocker);
 
             GameObject outcome = Make("Outcome", canvas.transform);
             Add<OutcomeMessage>(outcome, "textSetter", Text("Text", outcome.transform, (string)null), "winContentId", Content("BattleVictory"),
@@ -408,6 +423,46 @@ namespace Assets.Scripts.BootstrapGame
                 "zoomLevel", 10f, "castleId", Asset<EntityId>("Data/Towers/ship-building"), "timeToShowOutcome", 1f,
                 "topBarRef", Element("TopBar"), "bottomBarRef", Element("BottomBar"), "uiBlockerRef", Element("UiBlocker"));
             Add<MatchRewardComponent>(Make("MatchReward", clientRoot));
+        }
+
+        /// <summary>
+        /// The emotes: the chat button opens the options (one per emote of Data/ChatOptions/DefaultEmotes), an option sends its emote,
+        /// which the bubble on its sender's side shows (each bubble with its Spine emote, bootstrapped, and its text).
+        /// </summary>
+        private static void BattleChat(Transform canvas, ThemedButton chat)
+        {
+            UnityEventTools.AddPersistentListener(chat.onClick, Add<ChatButton>(chat.gameObject).Toggle);
+
+            GameObject options = Make("ChatOptions", canvas);
+            ChatOptionsManager manager = Add<ChatOptionsManager>(options, "animator", Add<Animator>(options));
+            var chatOptions = new ChatOption[4];
+            for (int i = 0; i < chatOptions.Length; i++)
+            {
+                ThemedButton button = Button("Option" + i, options.transform);
+                LocalizedTextSetter text = button.GetComponentInChildren<LocalizedTextSetter>(true);
+                text.gameObject.SetActive(false);
+                GameObject image = Inactive("Image", button.transform);
+                chatOptions[i] = Add<ChatOption>(button.gameObject, "index", i, "text", text, "image", Add<Image>(image));
+                UnityEventTools.AddPersistentListener(button.onClick, chatOptions[i].SendRequest);
+                UnityEventTools.AddPersistentListener(button.onClick, manager.Close);
+            }
+            Add<ChatButtonUpdater>(options, "chatOptions", chatOptions);
+
+            GameObject spine = Prefab("EmoteSpine");
+            Add<SkeletonObjectUI>(spine, "SkeletonChildObject", Add<SkeletonGraphic>(Make("Skeleton", spine.transform)));
+            foreach (string side in new[] { "TeamOneChat", "TeamTwoChat" })
+            {
+                GameObject bubble = Make(side, canvas);
+                Element(bubble, side);
+                Add<Animator>(bubble);
+                GameObject container = Make("Container", bubble.transform);
+                GameObject emoteRoot = Make("Emote", container.transform);
+                Add<Bootstrapper>(emoteRoot, "rootId", Asset<BootstrapId>(BattleData + "Bootstrap/Root"));
+                VisualSpineUI emote = Add<VisualSpineUI>(emoteRoot, "spinePrefab", spine, "parentID", Asset<BootstrapId>(BattleData + "Bootstrap/Root"),
+                    "selfID", Asset<BootstrapId>(BattleData + "Bootstrap/Visual"), "skeletonDataAsset", Asset<SkeletonDataAsset>(BattleData + "Spine/Emote"), "setSkin", true);
+                Add<ChatUI>(bubble, "chatEmoteSpine", emote, "chatText", Text("Text", container.transform, (string)null), "chatContainer", container.transform,
+                    "chatBubble", Make("Bubble", container.transform));
+            }
         }
 
         /// <summary>Each side's name with its flag, and its rank, on the top bar.</summary>
