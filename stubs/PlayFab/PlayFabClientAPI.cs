@@ -310,6 +310,15 @@ namespace PlayFab
             });
         }
 
+        // ------------------------------------------------------------------ matchmaking
+
+        /// <summary>PlayFab's matchmaker: a game server for the mode, on this machine (see PlayFabBackend.Matchmake).</summary>
+        public static void Matchmake(MatchmakeRequest request, Action<MatchmakeResult> resultCallback,
+            Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
+        {
+            Call(request, resultCallback, errorCallback, customData, true, id => PlayFabBackend.Matchmake(id, request));
+        }
+
         // ------------------------------------------------------------------ CloudScript
 
         /// <summary>FunctionResult arrives as plain JSON values (objects as dictionaries, whole numbers as ulong/long).</summary>

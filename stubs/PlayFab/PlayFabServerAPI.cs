@@ -2,7 +2,9 @@
 // backend as the client's (the accounts file both programs share). Answers are delivered as PlayFabClientAPI delivers them.
 using System;
 using System.Collections.Generic;
+using Newtonsoft.Json.Linq;
 using PlayFab.Backend;
+using PlayFab.Json;
 using PlayFab.ServerModels;
 using PlayFab.SharedModels;
 
@@ -20,6 +22,29 @@ namespace PlayFab
                 if (account == null) throw new BackendException(PlayFabErrorCode.InvalidSessionTicket, "Invalid session ticket");
                 return new AuthenticateSessionTicketResult { UserInfo = new UserAccountInfo { PlayFabId = account.PlayFabId } };
             });
+        }
+
+        public static void GetTitleData(GetTitleDataRequest request, Action<GetTitleDataResult> resultCallback,
+            Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
+        {
+            PlayFabClientAPI.Call(request, resultCallback, errorCallback, customData, false, _ => new GetTitleDataResult { Data = PlayFabBackend.TitleData(request.Keys) });
+        }
+
+        /// <summary>A CloudScript function run for the player PlayFabId names, as the client's own call runs it; FunctionResult arrives deserialized to TOut.</summary>
+        public static void ExecuteCloudScript<TOut>(ExecuteCloudScriptServerRequest request, Action<ServerModels.ExecuteCloudScriptResult> resultCallback,
+            Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
+        {
+            string resultJson = null;
+            PlayFabClientAPI.Call(request, resultCallback, errorCallback, customData, false, _ =>
+            {
+                if (string.IsNullOrEmpty(request.FunctionName)) throw new BackendException(PlayFabErrorCode.InvalidParams, "FunctionName is required");
+                PlayFabBackend.Get(request.PlayFabId);
+                var parameter = request.FunctionParameter == null ? null : JToken.Parse(JsonWrapper.SerializeObject(request.FunctionParameter));
+                var logs = new List<ClientModels.LogStatement>();
+                object output = CloudScript.Execute(request.PlayFabId, request.FunctionName, parameter, logs);
+                resultJson = output == null ? null : JsonWrapper.SerializeObject(output);
+                return new ServerModels.ExecuteCloudScriptResult { FunctionName = request.FunctionName, Logs = logs };
+            }, result => result.FunctionResult = resultJson == null ? null : JsonWrapper.DeserializeObject<TOut>(resultJson));
         }
     }
 }
@@ -39,5 +64,29 @@ namespace PlayFab.ServerModels
     public class UserAccountInfo
     {
         public string PlayFabId;
+    }
+
+    public class GetTitleDataRequest : PlayFabRequestCommon
+    {
+        public List<string> Keys;
+    }
+
+    public class GetTitleDataResult : PlayFabResultCommon
+    {
+        public Dictionary<string, string> Data;
+    }
+
+    public class ExecuteCloudScriptServerRequest : PlayFabRequestCommon
+    {
+        public string PlayFabId;
+        public string FunctionName;
+        public object FunctionParameter;
+    }
+
+    public class ExecuteCloudScriptResult : PlayFabResultCommon
+    {
+        public string FunctionName;
+        public object FunctionResult;
+        public List<PlayFab.ClientModels.LogStatement> Logs;
     }
 }

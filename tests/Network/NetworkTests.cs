@@ -31,7 +31,7 @@ namespace Tests.Network
 			{
 				Client.StartIntoMetagame();
 				server.Join();
-				Assert.True(Server.RunUntil(() => NetworkingManager.Instance.OnClientConnectedEvent.Fired && Singletons.IsRegistered<PlayerSpawner>()
+				Assert.True(Server.RunUntil(() => NetworkingManager.Instance != null && NetworkingManager.Instance.OnClientConnectedEvent.Fired && Singletons.IsRegistered<PlayerSpawner>()
 					&& Singletons.Get<PlayerSpawner>().netId.Value != 0), "the client never got the battle's network objects:\n" + server.Log);
 				var spawner = Singletons.Get<PlayerSpawner>();
 				Assert.True(spawner.isClient);
@@ -70,6 +70,7 @@ namespace Tests.Network
 					Client.StartIntoMetagame();
 					server.Join();
 					float averagePing = -1f;
+					Assert.True(Server.RunUntil(() => NetworkingManager.Instance != null), "the battle never started loading");
 					NetworkingManager.Instance.GetComponent<Pinger>().OnAveragePing += ping => averagePing = ping;
 					Assert.True(Server.RunUntil(() => ClientScene.localPlayers.Any(p => p != null && p.IsValid)), "the server never spawned the player's user:\n" + server.Log);
 					var user = ClientScene.localPlayers.First(p => p != null && p.IsValid).gameObject;

@@ -6,7 +6,10 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using Assets.Scripts.BootstrapGame;
+using Assets.Scripts.Battles.MatchManagement.GameModes;
 using Assets.Scripts.NetworkComms;
+using Assets.Scripts.PlayFab;
+using RalneVia.SingletonSystem;
 using PlayFab.Backend;
 using Tests.Start;
 using UnityEngine;
@@ -23,11 +26,13 @@ namespace Tests.Network
 		bool disposed;
 
 		public int Port { get; }
+		public string GameMode { get; }
 		public string Log { get { lock (output) { return output.ToString(); } } }
 
 		public Server(string gameMode = "Multiplayer", params string[] args)
 		{
 			Port = FreePort();
+			GameMode = gameMode;
 			string bin = AppContext.BaseDirectory;
 			string configuration = new DirectoryInfo(bin).Parent.Name;
 			string host = Path.GetFullPath(Path.Combine(bin, "..", "..", "..", "..", "host", "bin", configuration, "net10.0", "Helium.dll"));
@@ -66,15 +71,19 @@ namespace Tests.Network
 			}
 		}
 
-		/// <summary>The client's way into the battle: the pre-connection connects to this server, then the battle scene loads beside it.</summary>
+		/// <summary>The client's way into this server's battle, as the battle button takes it: matchmaking in the server's mode, where
+		/// the PlayFab stand-in's matchmaker names this server.</summary>
 		public void Join()
 		{
-			SceneManager.LoadScene(Bootstrap.BattleLoadingScene);
-			Engine.Frame();
-			NetworkingManager.Instance.networkAddress = "localhost";
-			NetworkingManager.Instance.networkPort = Port;
-			Client.Find<ClientPreConnectionManager>("PreConnection").Connect();
-			SceneManager.LoadScene(Bootstrap.BattleScene, LoadSceneMode.Additive);
+			Matchmaker();
+			var mode = Resources.Load<GameMode>("Data/GameModes/" + GameMode);
+			Singletons.ExternalMainInstance.Get<PlayFabMatchmaking>().StartMatchmaking(mode, mode.LoadingMessageId, true, null, false);
+		}
+
+		/// <summary>The PlayFab stand-in's matchmaker answers with this server.</summary>
+		public void Matchmaker()
+		{
+			Environment.SetEnvironmentVariable(PlayFabBackend.MatchmakerVariable, "localhost:" + Port);
 		}
 
 		/// <summary>Runs the client's frames at the player's pace, as the server runs its own, until the condition holds.</summary>

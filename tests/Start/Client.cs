@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using Assets.Scripts.BootstrapGame;
 using PlayFab.Backend;
 using RalneVia.SingletonSystem;
@@ -30,6 +31,11 @@ namespace Tests.Start
 			typeof(Assets.Scripts.Battles.Entities.Data.EntityDB).GetProperty("IDs").SetValue(null, null);
 			// Nor is the new process closing, as the last one was when it quit.
 			typeof(Assets.Scripts.Battles.App).GetProperty("Closing").SetValue(null, false);
+			// Nor does it keep what a battle server run in this process left behind: its entity database's subscription to the
+			// player's loading and its Logstash appender.
+			Assets.Scripts.Metagame.ClientPlayerLoader.OnPlayerLoaded = new RalneVia.Utils.OneTimeEvent<HeliumMetagame.DataModels.Player>();
+			var root = ((log4net.Repository.Hierarchy.Hierarchy)log4net.LogManager.GetRepository(typeof(PL.Prolog).Assembly)).Root;
+			foreach (var appender in root.Appenders.OfType<PL.LogstashAppender>().ToArray()) { root.RemoveAppender(appender); }
 			PlayFabBackend.AccountsPath = Path.Combine(Device, "accounts.json");
 			Application.persistentDataPath = Device;
 			// As the host: a development build with --development, the game's arguments after.

@@ -13,7 +13,7 @@ using PlayFab.Json;
 
 namespace PlayFab.Backend
 {
-    public static class PlayFabBackend
+    public static partial class PlayFabBackend
     {
         public const string AccountsPathVariable = "HELIUM_PLAYFAB_ACCOUNTS";
         public const string DataFolderVariable = "HELIUM_PLAYFAB_DATA";

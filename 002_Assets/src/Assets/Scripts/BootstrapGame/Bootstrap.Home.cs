@@ -54,7 +54,8 @@ namespace Assets.Scripts.BootstrapGame
             GameObject matchmaking = Make("Matchmaking");
             Object.DontDestroyOnLoad(matchmaking);
             Add<PlayFabMatchmaking>(matchmaking, "matchmakingProcess", Asset<LoadingProcessData>(Home + "Matchmaking"),
-                "matchmakingTask", Asset<LoadingTaskId>(Home + "TaskMatchmaking"));
+                "matchmakingTask", Asset<LoadingTaskId>(Home + "TaskMatchmaking"), "cancelButtonPrefab", CancelButtonPrefab(),
+                "battleLoadingScene", Scene(BattleLoadingScene), "informationModalId", Asset<PopupID>("Data/Popups/InformationModal"));
 
             GameObject notifications = Make("Notifications");
             Object.DontDestroyOnLoad(notifications);

@@ -53,6 +53,7 @@ namespace Assets.Scripts.BootstrapGame
             ShopScene(canvas.transform);
             SocialScene(canvas.transform);
             DevScene(canvas.transform);
+            JoinMetagame();
             Activate();
         }
 

@@ -4,10 +4,13 @@ using Assets.Scripts.Developer.Info;
 using Assets.Scripts.Battles;
 using Assets.Scripts.Battles.Entities;
 using Assets.Scripts.Battles.Players;
+using Assets.Scripts.Battles.Players.Ai;
 using Assets.Scripts.Battles.Teams;
 using Assets.Scripts.Battles.MatchManagement.GameModes;
 using Assets.Scripts.Battles.MatchOpening;
+using Assets.Scripts.Metagame;
 using Assets.Scripts.NetworkComms;
+using Assets.Scripts.NetworkComms.RequestProcessors;
 using Assets.Scripts.PlayFab;
 using Assets.Scripts.UI.Popup;
 using Assets.Scripts.Utilities;
@@ -34,13 +37,14 @@ namespace Assets.Scripts.BootstrapGame
 
         private static GameObject playerPrefab;
         private static GameObject userPrefab;
+        private static GameObject aiPrefab;
 
         private static void StartServer()
         {
             SceneManager.BuildScenes.Clear();
             SceneManager.BuildScenes.AddRange(new[] { ServerScene, BattleScene });
             SceneManager.Contents[ServerScene] = BuildServer;
-            SceneManager.Contents[BattleScene] = BuildBattle;
+            SceneManager.Contents[BattleScene] = BuildBattleScene;
             SceneManager.LoadFirstScene(ServerScene);
         }
 
@@ -49,7 +53,7 @@ namespace Assets.Scripts.BootstrapGame
         {
             SceneManager.BuildScenes.AddRange(new[] { BattleLoadingScene, BattleScene });
             SceneManager.Contents[BattleLoadingScene] = BuildBattleLoading;
-            SceneManager.Contents[BattleScene] = BuildBattle;
+            SceneManager.Contents[BattleScene] = BuildBattleScene;
         }
 
         private static void BuildServer()
@@ -66,15 +70,24 @@ namespace Assets.Scripts.BootstrapGame
             Add<StatsdClientManager>(app, "statsdHostname", "localhost", "statsdPort", 8125, "statsdPrefix", "helium.server", "statsdMaxUdpSize", 512);
             Add<TickMonitor>(app, "updateInterval", 1f, "reporter", Json<StatsdReportFloatInterval>("{\"reportingInterval\":1,\"statsdSuffix\":\"tps\"}"));
             Add<HttpServer>(app);
+            Add<StatusProcessor>(app);
+            Add<PreConnectProcessor>(app);
+            Add<AddAiProcessor>(app);
+            Add<IncomingPlayerProcessor>(app, "playerConnectionTimeout", 15f);
+            ServerEntities();
 
             GameObject network = NetworkManagerObject();
 
             GameObject playFab = Make("PlayFab");
             UnityEngine.Object.DontDestroyOnLoad(playFab);
+            Add<PlayFabDataSourceSetter>(playFab, "prodSourceToUse", Asset<PlayFabDataSource>("Data/PlayFab/Prod"),
+                "debugSourceToUse", Asset<PlayFabDataSource>("Data/PlayFab/Debug"), "useProdInDebug", Option("UseProdInDebug"));
+            Add<PlayerLoader>(playFab, "localData", Option("LocalData"));
+            Add<ServerPlayerLoader>(playFab);
             Add<PlayFabPlayers>(playFab);
             var authentication = Add<PlayFabPlayerAuthentication>(playFab);
-            Add<BattleDataLoader>(playFab, "campaignGameMode", Asset<GameMode>("Data/GameModes/Campaign"), "authenticator", authentication,
-                "localData", Option("LocalData"));
+            Add<BattleDataLoader>(playFab, "aiDefinition", Asset<ScriptedAiDefinition>(JoinData + "ScriptedAi"), "campaignGameMode", Asset<GameMode>("Data/GameModes/Campaign"), "authenticator", authentication,
+                "localData", Option("LocalData"), "gameStatsJson", Asset<TextAsset>(JoinData + "GameStats"));
             Activate();
 
             var manager = network.GetComponent<NetworkingManager>();
@@ -128,18 +141,14 @@ namespace Assets.Scripts.BootstrapGame
             Add<NetworkIdentity>(userPrefab, "assetId", "User");
             Add<Team>(userPrefab);
             Add<PlayerReference>(userPrefab);
+            Add<AssetBundleSync>(userPrefab);
             Add<ReportClientPing>(userPrefab, "reporter", Json<StatsdReportFloatInterval>("{\"reportingInterval\":1,\"statsdSuffix\":\"ping\"}"),
                 "pingTimeout", 10f, "pingFrequency", 1f);
-        }
 
-        /// <summary>
-        /// The client's way into a battle: the network manager, and the pre-connection that connects it before the battle loads.
-        /// </summary>
-        private static void BuildBattleLoading()
-        {
-            NetworkManagerObject();
-            Add<ClientPreConnectionManager>(Make("PreConnection"));
-            Activate();
+            aiPrefab = Prefab("Ai");
+            Add<Team>(aiPrefab);
+            Add<PlayerReference>(aiPrefab);
+            Add<ScriptedAi>(aiPrefab);
         }
 
         /// <summary>
@@ -154,7 +163,7 @@ namespace Assets.Scripts.BootstrapGame
             Add<GameModeSyncServer>(match);
             BattlePrefabs();
             Add<PlayerSpawner>(Make("PlayerSpawner"), "campaignMode", Asset<GameMode>("Data/GameModes/Campaign"),
-                "playerPrefab", playerPrefab, "userPrefab", userPrefab);
+                "playerPrefab", playerPrefab, "userPrefab", userPrefab, "aiPrefab", aiPrefab);
 
             GameObject startup = Make("ClientServerStartup");
             GameObject serverRoot = Make("ServerRoot", startup.transform);

@@ -5,9 +5,11 @@ using Assets.Scripts.Developer;
 using Assets.Scripts.Loading;
 using Assets.Scripts.PlayFab;
 using Assets.Scripts.UI.Popup;
+using Assets.Scripts.Utilities;
 using RalneVia;
 using UnityEngine;
 using UnityEngine.Networking;
+using UnityEngine.SceneManagement;
 
 namespace Assets.Scripts.NetworkComms
 {
@@ -23,6 +25,7 @@ namespace Assets.Scripts.NetworkComms
 
 		private float timeoutTime;
 		[SerializeField] private float totalTimeout = 15;
+		[SerializeField] private SceneField battleScene;
 		
 		public void Connect()
 		{
@@ -62,9 +65,11 @@ namespace Assets.Scripts.NetworkComms
 			StartCoroutine(TryReconnect());
 		}
 
-		// Once connected, the player joins the battle with the secure packet of the matchmaking log-in, the map and the deck picked for it
+		// Once connected, the battle scene loads beside this one (before the server's objects arrive), and the player joins the battle
+		// with the secure packet of the matchmaking log-in, the map and the deck picked for it
 		private void Join()
 		{
+			SceneManager.LoadScene(battleScene, LoadSceneMode.Additive);
 			ClientRequest ticket = Singletons.Get<MatchmakingLogin>().Ticket;
 			string map = MapSelection.SelectedMapId != null ? MapSelection.SelectedMapId.name : "";
 			ClientScene.AddPlayer(NetworkingManager.Instance.client.connection, 0, new PlayFabDataMessage(ticket, map, AiSelect.SelectedAiDeck));

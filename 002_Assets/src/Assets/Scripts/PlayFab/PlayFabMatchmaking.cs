@@ -1,10 +1,15 @@
 using System;
+using System.Collections;
 using Assets.External.Localization.Scripts.Localization.Data;
 using Assets.Scripts.Battles;
 using Assets.Scripts.Battles.MatchManagement.GameModes;
 using Assets.Scripts.Loading;
 using Assets.Scripts.NetworkComms;
 using Assets.Scripts.UI;
+using Assets.Scripts.UI.Popup;
+using Assets.Scripts.Utilities;
+using global::PlayFab;
+using global::PlayFab.ClientModels;
 using RalneVia;
 using RalneVia.SingletonSystem;
 using RalneVia.Utils;
@@ -23,6 +28,8 @@ namespace Assets.Scripts.PlayFab
 		[SerializeField] private LoadingProcessData matchmakingProcess;
 		[SerializeField] private LoadingTaskId matchmakingTask;
 		[SerializeField] private CancelConnectButton cancelButtonPrefab;
+		[SerializeField] private SceneField battleLoadingScene;
+		[SerializeField] private PopupID informationModalId;
 
 		public event Action OnStartMatchmaking;
 
@@ -67,7 +74,7 @@ namespace Assets.Scripts.PlayFab
 
 			if (showCancel && mode.SupportsCanceling && cancelButtonPrefab)
 			{
-				Instantiate(cancelButtonPrefab);
+				Instantiate(cancelButtonPrefab, loadingScreen.transform);
 			}
 
 			if (instantLoading)
@@ -76,31 +83,69 @@ namespace Assets.Scripts.PlayFab
 			}
 		}
 
+		// The battle's loading scene comes first (its network manager connects), then the server: the previous one when rejoining,
+		// else the one PlayFab's matchmaker answers a request stamped with the secure packet of the matchmaking log-in.
 		private void RequestMatch(GameMode mode, ServerConnectionData previousServer)
 		{
+			Singletons.Depend<GameModeSync>(sync => sync.SetGameMode(mode));
+			DJSceneManager.LoadScene(battleLoadingScene);
+			StartCoroutine(FindServer(mode, previousServer));
+		}
+
+		private IEnumerator FindServer(GameMode mode, ServerConnectionData previousServer)
+		{
+			yield return null;
+
 			if (previousServer != null)
 			{
 				LogInfo("Rejoining the previous server %:%", previousServer.IpAddress, previousServer.Port);
 				Connect(previousServer);
-				return;
+				yield break;
 			}
 
 			Singletons.Depend<MatchmakingLogin>(login => login.OnReady.Event += () =>
 			{
 				var ticket = new ClientRequest();
 				login.StampTicket(ticket);
+				double now = DateTime.Now.Subtract(DateTime.MinValue).TotalSeconds;
 
-				// The matchmaker answers with the game server at the configured address (or the developer IP override).
-				string address = PlayerPrefs.GetInt(IpField.UseIpOverrideKey) > 0 ? PlayerPrefs.GetString(IpField.IpKey)
-					: Singletons.Get<PlayFabDataSourceSetter>().ClientDataSource.MatchmakingAddress;
-				string[] hostPort = address.Split(':');
-				int port = hostPort.Length > 1 ? int.Parse(hostPort[1]) : NetworkingManager.Instance.networkPort;
+				// A developer's IP override skips the matchmaker.
+				if (PlayerPrefs.GetInt(IpField.UseIpOverrideKey) > 0)
+				{
+					string[] hostPort = PlayerPrefs.GetString(IpField.IpKey).Split(':');
+					int port = hostPort.Length > 1 ? int.Parse(hostPort[1]) : NetworkingManager.Instance.networkPort;
+					Matched(new ServerConnectionData(hostPort[0], port, ticket, mode.name, now) { forceUseIP = true });
+					return;
+				}
 
-				var server = new ServerConnectionData(hostPort[0], port, ticket, mode.name, DateTime.Now.Subtract(DateTime.MinValue).TotalSeconds) { forceUseIP = true };
-				PlayerPrefs.SetString(PreviousServerKey, server.EncodeToString());
-				LogInfo("Matched on % for %", address, mode.name);
-				Connect(server);
+				var request = new MatchmakeRequest
+				{
+					BuildVersion = Application.version,
+					GameMode = mode.Id,
+					SecurePacket = ticket.SecurePacket,
+					SecurePacketHash = ticket.SecurePacketHash,
+					SecurePacketSalt = ticket.SecurePacketSalt,
+				};
+				PlayFabClientAPI.Matchmake(request, result =>
+				{
+					LogInfo("Matchmaker ticket % for lobby %", result.Ticket, result.LobbyID);
+					// No region was picked for the request, so the server is reached by the address the matchmaker gave.
+					Matched(new ServerConnectionData(result.ServerHostname, result.ServerPort.Value, ticket, mode.name, now, null, string.Empty));
+				}, error =>
+				{
+					LogWarning("Matchmaking failed: %", error.GenerateErrorReport());
+					Singletons.Get<PopupManager>().QueuePopup(informationModalId, popup => popup.GetComponent<InformationModalConfigurer>()
+						.Configure(InformationModalConfigurer.InformationModalType.FAILED_TO_MATCHMAKE));
+					ClientConnectionManager.CancelBattleLoadMetagame();
+				});
 			});
+		}
+
+		private void Matched(ServerConnectionData server)
+		{
+			PlayerPrefs.SetString(PreviousServerKey, server.EncodeToString());
+			LogInfo("Matched on %:% for %", server.ServerHost, server.Port, server.GameMode);
+			Connect(server);
 		}
 
 		private void Connect(ServerConnectionData server)
@@ -108,7 +153,7 @@ namespace Assets.Scripts.PlayFab
 			NetworkingManager manager = NetworkingManager.Instance;
 			manager.networkAddress = server.ServerHost;
 			manager.networkPort = server.Port;
-			manager.ConnectClient();
+			FindObjectOfType<ClientPreConnectionManager>().Connect();
 		}
 	}
 }

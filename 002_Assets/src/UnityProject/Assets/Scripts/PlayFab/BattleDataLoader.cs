@@ -1,14 +1,25 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using Assets.Scripts.Battles;
 using Assets.Scripts.Battles.BattleData;
+using Assets.Scripts.Battles.Entities.Data;
 using Assets.Scripts.Battles.MatchManagement.GameModes;
 using Assets.Scripts.Battles.Players.Ai;
+using Assets.Scripts.Battles.Stats;
 using Assets.Scripts.Developer;
+using Assets.Scripts.Metagame;
 using Assets.Scripts.Utilities;
 using Assets.Scripts.Utilities.Extensions;
 using RalneVia;
 using RalneVia.SingletonSystem;
+using global::PlayFab;
+using global::PlayFab.Json;
+using global::PlayFab.ServerModels;
+using HeliumMetagame.DataModels;
+using RalneVia.Utils;
 using UnityEngine;
+using PlayerData = Assets.Scripts.Battles.BattleData.PlayerData;
 using Random = UnityEngine.Random;
 
 namespace Assets.Scripts.PlayFab {
@@ -34,16 +45,76 @@ namespace Assets.Scripts.PlayFab {
         [SerializeField] private TextAsset gameStatsJson;
         [SerializeField] private DeveloperOption localData;
         private GameDataCache dataCache;
+        private bool aiRequested;
+        private bool aiAdded;
 
         protected override void Awake() {
             base.Awake();
+            Singletons.Register(this);
             authenticator.OnPlayerValidated += entry => {
                 LoadBattleDataForPlayer(entry);
-                CreatePlayer(entry, null);
+                CreatePlayer(entry, entry.IsAi ? (Action)(() => entry.UserObject.GetComponent<ScriptedAi>().Definition = aiDefinition) : null);
+                if (!entry.IsAi) {
+                    AiRequest.PlayerMmr = entry.Player.PlayerStatistics.list.DJFirst(s => s.StatisticName, "Skill Rating").Value.Value;
+                    GameModeSync sync = Singletons.Get<GameModeSync>();
+                    if (aiRequested || AiRequest.Deck >= 0 || sync.IsTutorial() || sync.GameMode == campaignGameMode) {
+                        AddAi();
+                    }
+                }
             };
         }
 
-        public void LoadBattleDataForPlayer(PlayFabPlayers.PlayerEntry entry) { }
+        // The AI opponent, for a mode that plays one, a player's request of an AI deck or the matchmaker's: its record is the
+        // player's own (title data, levels) under the AI's id, with the requested AI deck of the title, else the scripted AI's
+        // deck, else the title's strongest AI deck for the player's rating
+        public void AddAi() {
+            aiRequested = true;
+            PlayFabPlayers.PlayerEntry opponent = Singletons.Get<PlayFabPlayers>().GetPlayer(p => !p.IsAi);
+            if (aiAdded || opponent == null) {
+                // Asked for before any player joined: it comes with the first
+                return;
+            }
+            aiAdded = true;
+
+            var request = new GetTitleDataRequest { Keys = new List<string> { "AIDecks" } };
+            PlayFabServerAPI.GetTitleData(request, titleData => {
+                var decks = JsonWrapper.DeserializeObject<AiDeckDefinition[]>(titleData.Data["AIDecks"]);
+                string[] towers = AiRequest.Deck >= 0 && AiRequest.Deck < decks.Length ? decks[AiRequest.Deck].Towers
+                    : aiDefinition.TutorialDeck != null ? aiDefinition.TutorialDeck.Ids.Select(id => id.Id).ToArray()
+                    : decks.Last(d => d.MinimumMmr <= AiRequest.PlayerMmr).Towers;
+
+                Singletons.Get<ServerPlayerLoader>().LoadPlayer(opponent.PlayFabId, player => {
+                    player.AccountInfo.PlayFabId = AiPlayFabId;
+                    player.UserReadOnlyData.Decks.Value.list = new[] {
+                        new EntityDeck { Entities = new DirtyArray<DString> { list = towers.Select(t => DString.New(t)).ToArray() } }
+                    };
+                    player.UserReadOnlyData.SelectedDeck.Value.value = 0;
+                    player.UserInventory.list = player.UserInventory.list
+                        .Concat(towers.Where(t => player.UserInventory.list.All(i => i.ItemId != t)).Select(EntityItem.New)).ToArray();
+                    LogInfo("AI opponent with %", string.Join(", ", towers));
+                    authenticator.AddPlayer(new PlayFabPlayers.PlayerEntry(AiPlayFabId, player, null, true));
+                }, error => LogError("No record for the AI: %", error.ErrorMessage));
+            }, error => LogError("No AI decks: %", error.ErrorMessage));
+        }
+
+        private void OnDestroy() {
+            if (!App.Closing) {
+                Singletons.Remove<BattleDataLoader>();
+            }
+        }
+
+        // The match's data: the game's stats (the mode's own, else the default) and each player's battle stats under them
+        public void LoadBattleDataForPlayer(PlayFabPlayers.PlayerEntry entry) {
+            if (dataCache == null) {
+                GameMode mode = Singletons.Get<GameModeSync>().GameMode;
+                TextAsset stats = mode.GameStats != null ? mode.GameStats : gameStatsJson;
+                dataCache = new GameDataCache(new Dictionary<string, PlayerData>(),
+                    new StatCollection(JsonWrapper.DeserializeObject<Dictionary<string, float>>(stats.text), null));
+            }
+
+            var data = new PlayerData(entry, dataCache.Stats);
+            dataCache.Players[entry.PlayFabId] = data;
+        }
 
         private void CreatePlayer(PlayFabPlayers.PlayerEntry entry, Action onSpawned) {
             Singletons.Get<PlayerSpawner>().SpawnPlayer(entry, onSpawned);

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using Assets.Scripts.Battles;
+using Assets.Scripts.Metagame;
 using Assets.Scripts.NetworkComms;
 using global::PlayFab;
 using global::PlayFab.Json;
@@ -26,6 +28,13 @@ namespace Assets.Scripts.PlayFab {
             Singletons.Remove<PlayFabPlayerAuthentication>();
         }
 
+        // A player of the battle (one who joined, or its AI opponent) is in
+        public void AddPlayer(PlayFabPlayers.PlayerEntry entry) {
+            Singletons.Get<PlayFabPlayers>().Players.Add(entry);
+            LogInfo("Player % validated", entry.PlayFabId);
+            OnPlayerValidated.Fire(entry);
+        }
+
         // A client asks to join with its secure packet: the session in it must be the player's own
         private void OnAddPlayer(NetworkMessage message) {
             NetworkConnection connection = message.conn;
@@ -37,10 +46,24 @@ namespace Assets.Scripts.PlayFab {
             string ticket;
             packet.TryGetValue("SessionTicket", out ticket);
             PlayFabServerAPI.AuthenticateSessionTicket(new AuthenticateSessionTicketRequest { SessionTicket = ticket }, result => {
-                var entry = new PlayFabPlayers.PlayerEntry(result.UserInfo.PlayFabId, null, connection);
-                Singletons.Get<PlayFabPlayers>().Players.Add(entry);
-                LogInfo("Player % validated", entry.PlayFabId);
-                OnPlayerValidated.Fire(entry);
+                string playFabId = result.UserInfo.PlayFabId;
+                var players = Singletons.Get<PlayFabPlayers>();
+                PlayFabPlayers.PlayerEntry known = players.GetPlayer(playFabId);
+                if (known != null) {
+                    // A player of this battle whose link dropped comes back to it
+                    LogInfo("Player % reconnected", playFabId);
+                    known.Connection = connection;
+                    Singletons.Get<PlayerSpawner>().ReconnectPlayer(known);
+                    return;
+                }
+
+                BattleDataLoader.AiRequest.Deck = join.RequestedDeck;
+                Singletons.Get<ServerPlayerLoader>().LoadPlayer(playFabId, player => {
+                    AddPlayer(new PlayFabPlayers.PlayerEntry(playFabId, player, connection));
+                }, error => {
+                    LogWarning("Refused player %, whose record could not be read: %", playFabId, error.ErrorMessage);
+                    connection.Disconnect();
+                });
             }, error => {
                 LogWarning("Refused a player: %", error.ErrorMessage);
                 connection.Disconnect();

@@ -1,3 +1,4 @@
+using Assets.Scripts.PlayFab;
 using RalneVia;
 using RalneVia.SingletonSystem;
 
@@ -12,9 +13,12 @@ namespace Assets.Scripts.NetworkComms.RequestProcessors
             server.RegisterProcessor<HttpRequest>("add-ai", true, Process);
         }
 
+        // The matchmaker found no opponent: the player plays the AI
         object Process(object o)
         {
-            return null;
+            LogInfo("The matchmaker asks for an AI opponent");
+            Singletons.Get<BattleDataLoader>().AddAi();
+            return "OK";
         }
     }
 }

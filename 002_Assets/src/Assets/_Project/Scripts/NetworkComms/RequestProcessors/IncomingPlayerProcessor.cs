@@ -1,3 +1,4 @@
+using System.Collections;
 using Assets.Scripts.Battles.MatchManagement;
 using Assets.Scripts.Metagame;
 using Assets.Scripts.PlayFab;
@@ -29,9 +30,22 @@ namespace Assets.Scripts.NetworkComms.RequestProcessors
             server.RegisterProcessor<IncomingPlayer>("incomming-player", true, Process);
         }
 
+        // The matchmaker sends a player here, who has playerConnectionTimeout seconds to join
         public object Process(IncomingPlayer request)
         {
-            return null;
+            string playFabId = request.Player.PlayfabID;
+            LogInfo("Player % is coming", playFabId);
+            StartCoroutine(AwaitPlayer(playFabId));
+            return "OK";
+        }
+
+        private IEnumerator AwaitPlayer(string playFabId)
+        {
+            yield return new WaitForSeconds(playerConnectionTimeout);
+            if (players.GetPlayer(playFabId) == null)
+            {
+                LogWarning("Player % never joined within % s", playFabId, playerConnectionTimeout);
+            }
         }
     }
 }
