@@ -57,7 +57,7 @@ namespace UnityEngine
 				if (!t.Repeat) { timers.Remove(t); }
 				Run(t.Callback);
 			}
-			foreach (Behaviour b in LiveBehaviours()) { if (!b.started && b.isActiveAndEnabled) { StartBehaviour(b); } }
+			foreach (Behaviour b in LiveBehaviours()) { if (!b.started && b.isActiveAndEnabled && !Doomed(b)) { StartBehaviour(b); } }
 			Broadcast("FixedUpdate");
 			Coroutines(Phase.FixedUpdate);
 			Broadcast("Update");
@@ -144,7 +144,11 @@ namespace UnityEngine
 			foreach (Behaviour b in LiveBehaviours())
 			{
 				if (!b.isActiveAndEnabled) { continue; }
-				if (!b.started) { StartBehaviour(b); }
+				if (!b.started)
+				{
+					if (Doomed(b)) { continue; }
+					StartBehaviour(b);
+				}
 				if (b is MonoBehaviour m) { Message(m, message, null); }
 			}
 		}
@@ -160,6 +164,9 @@ namespace UnityEngine
 				}
 			}
 		}
+
+		// A behaviour whose object is destroyed before its first frame (a duplicate destroying itself in Awake) is never started.
+		static bool Doomed(Behaviour b) { return b.destroyQueued || b.gameObject.destroyQueued; }
 
 		static void StartBehaviour(Behaviour b)
 		{
@@ -227,7 +234,10 @@ namespace UnityEngine
 			{
 				foreach (Transform child in go.transform.Children.ToArray()) { DestroyNow(child.gameObject); }
 				foreach (Component c in go.components.ToArray()) { if (c is Behaviour b) { Disable(b); } }
-				foreach (Component c in go.components.ToArray()) { DestroyComponent(c); }
+				// Each component's OnDestroy still finds its siblings on the object; all go together after.
+				Component[] components = go.components.ToArray();
+				foreach (Component c in components) { Destroying(c); }
+				foreach (Component c in components) { c.destroyed = true; }
 				go.transform.parent?.Children.Remove(go.transform);
 				GameObject.All.Remove(go);
 				go.destroyed = true;
@@ -244,13 +254,18 @@ namespace UnityEngine
 
 		static void DestroyComponent(Component c)
 		{
+			Destroying(c);
+			c.destroyed = true;
+		}
+
+		static void Destroying(Component c)
+		{
 			if (c is MonoBehaviour m)
 			{
 				m.StopAllCoroutines();
 				m.CancelInvoke();
 				if (c.awoken) { Message(m, "OnDestroy", null); }
 			}
-			c.destroyed = true;
 		}
 
 		internal static MethodInfo Find(Type type, string name)

@@ -35,6 +35,8 @@ namespace Assets.Scripts.PlayFab
 
 		public static float TotalStartTime { get; private set; }
 
+		private ClientPreConnectionManager preConnection;
+
 		// Kept in the prefs so a game left by a crash can be rejoined at the next start.
 		public static bool DoReconnect
 		{
@@ -87,6 +89,7 @@ namespace Assets.Scripts.PlayFab
 		// else the one PlayFab's matchmaker answers a request stamped with the secure packet of the matchmaking log-in.
 		private void RequestMatch(GameMode mode, ServerConnectionData previousServer)
 		{
+			preConnection = null;
 			Singletons.Depend<GameModeSync>(sync => sync.SetGameMode(mode));
 			DJSceneManager.LoadScene(battleLoadingScene);
 			StartCoroutine(FindServer(mode, previousServer));
@@ -94,6 +97,11 @@ namespace Assets.Scripts.PlayFab
 
 		private IEnumerator FindServer(GameMode mode, ServerConnectionData previousServer)
 		{
+			while (preConnection == null)
+			{
+				yield return null;
+				preConnection = FindObjectOfType<ClientPreConnectionManager>();
+			}
 			yield return null;
 
 			if (previousServer != null)
@@ -153,7 +161,7 @@ namespace Assets.Scripts.PlayFab
 			NetworkingManager manager = NetworkingManager.Instance;
 			manager.networkAddress = server.ServerHost;
 			manager.networkPort = server.Port;
-			FindObjectOfType<ClientPreConnectionManager>().Connect();
+			preConnection.Connect();
 		}
 	}
 }

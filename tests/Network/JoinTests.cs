@@ -1,0 +1,118 @@
+using System;
+using System.IO;
+using System.Linq;
+using Assets.Scripts.Battles;
+using Assets.Scripts.Battles.Entities;
+using Assets.Scripts.Battles.Entities.Data;
+using Assets.Scripts.Battles.Players;
+using Assets.Scripts.Battles.Teams;
+using Assets.Scripts.Developer;
+using Assets.Scripts.Metagame.Authentication;
+using Assets.Scripts.NetworkComms;
+using Assets.Scripts.PlayFab;
+using Assets.Scripts.UI;
+using Newtonsoft.Json.Linq;
+using PlayFab.Backend;
+using RalneVia.SingletonSystem;
+using Tests.Start;
+using TMPro;
+using UnityEngine;
+using UnityEngine.Networking;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests.Network
+{
+	// The player's way into a battle on a battle server of this machine, from the metagame's battle button.
+	public class JoinTests
+	{
+		static Singletons Singletons { get { return Singletons.ExternalMainInstance; } }
+
+		static Button HomeButton(string name) { return GameObject.Find("MetagameCanvas/MenuParent/HomeMenu(Clone)/" + name).GetComponent<Button>(); }
+
+		static string Loading { get { return Client.Find<TextMeshProUGUI>("Canvas/LoadingScreen/Description").text; } }
+
+		static string Modal { get { return GameObject.FindObjectsOfType<InformationModalUI>().Single().transform.Find("Title").GetComponent<TextMeshProUGUI>().text; } }
+
+		internal static bool BackInMetagame()
+		{
+			GameObject battle = GameObject.Find("MetagameCanvas/MenuParent/HomeMenu(Clone)/Battle");
+			return SceneManager.GetActiveScene().name == "Metagame" && battle != null && battle.GetComponent<Button>().interactable;
+		}
+
+		static bool ModalShown { get { return GameObject.FindObjectsOfType<InformationModalUI>().Any(m => m.gameObject.activeSelf); } }
+
+		static bool LocalUser { get { return ClientScene.localPlayers.Any(p => p != null && p.IsValid); } }
+
+		/// <summary>A player who is done with the tutorials, whose battle button looks for an opponent.</summary>
+		internal static void StartDoneWithTutorials()
+		{
+			Client.StartIntoMetagame();
+			JObject accounts = JObject.Parse(File.ReadAllText(PlayFabBackend.AccountsPath));
+			accounts["Accounts"][0]["ReadOnlyData"]["CampaignLevel"]["Value"] = "{\"value\":2}";
+			File.WriteAllText(PlayFabBackend.AccountsPath, accounts.ToString());
+			Client.StartIntoMetagame();
+		}
+
+		[Fact]
+		public void U14_N3_N4_the_battle_button_matches_on_this_machines_server_connects_and_joins_its_battle()
+		{
+			Client.NewDevice();
+			using (var server = new Server())
+			{
+				StartDoneWithTutorials();
+				server.Matchmaker();
+				Button battle = HomeButton("Battle");
+				Client.Tap(battle);
+				Assert.False(battle.interactable);
+				Assert.Equal("Looking for an opponent", Loading);
+
+				Assert.True(Server.RunUntil(() => LocalUser), "the server never spawned the player's user:\n" + server.Log);
+				ServerConnectionData matched = PlayFabMatchmaking.GetPreviousServer();
+				Assert.Equal("localhost", matched.ServerHost);
+				Assert.Equal(server.Port, matched.Port);
+				Assert.Equal("Multiplayer", matched.GameMode);
+				Assert.Equal(Singletons.Get<MatchmakingLogin>().Ticket.SecurePacketHash, matched.Secret.SecurePacketHash);
+				Assert.Contains("Player " + Singletons.Get<PlayerLogin>().PlayfabID + " validated", server.Log);
+				Assert.True(SceneManager.GetSceneByName("BattleLoading").isLoaded);
+				Assert.True(SceneManager.GetSceneByName("Battle").isLoaded);
+				Assert.Equal(TeamID.TeamTwo, ClientScene.localPlayers.First(p => p != null && p.IsValid).gameObject.GetComponent<Team>().TeamIdentifier);
+				// The opponent is not there yet: the loading screen waits with its cancel button.
+				Assert.False(Singletons.Get<PlayerSpawner>().OnAllPlayersSpawned.Fired);
+				Assert.Equal("Looking for an opponent", Loading);
+				Assert.NotNull(Client.Find<CancelConnectButton>("Canvas/LoadingScreen/CancelConnectButton(Clone)"));
+			}
+		}
+
+		[Fact]
+		public void U14_N3_N4_a_refused_match_and_a_server_that_never_answers_take_the_player_back_to_the_metagame()
+		{
+			Client.NewDevice();
+			StartDoneWithTutorials();
+			try
+			{
+				// The matchmaker knows no server.
+				Environment.SetEnvironmentVariable(PlayFabBackend.MatchmakerVariable, "nowhere");
+				Client.Tap(HomeButton("Battle"));
+				Assert.True(Client.RunUntil(() => ModalShown), "no modal");
+				Assert.Equal("No battle found", Modal);
+				Client.Tap(GameObject.FindObjectsOfType<InformationModalUI>().Single().transform.Find("Close").GetComponent<Button>());
+				Assert.True(Client.RunUntil(() => !ModalShown), "the modal never closed");
+				Assert.True(Client.RunUntil(BackInMetagame), "never back in the metagame");
+				Assert.True(NetworkingManager.Instance == null, "the battle's network manager is still there");
+
+				// The server it names is gone: the client tries again until its time-out.
+				Environment.SetEnvironmentVariable(PlayFabBackend.MatchmakerVariable, "localhost:" + Server.FreePort());
+				Client.Tap(HomeButton("Battle"));
+				Assert.True(Client.RunUntil(() => NetworkingManager.Instance != null), "no battle loading");
+				float start = Time.time;
+				Assert.True(Client.RunUntil(() => ModalShown), "no modal");
+				Assert.Equal("Can't reach the battle", Modal);
+				Assert.InRange(Time.time - start, 14f, 16f);
+				Assert.True(Client.RunUntil(BackInMetagame), "never back in the metagame");
+			}
+			finally { Environment.SetEnvironmentVariable(PlayFabBackend.MatchmakerVariable, null); }
+		}
+	}
+}
