@@ -114,5 +114,36 @@ namespace Tests.Network
 			}
 			finally { Environment.SetEnvironmentVariable(PlayFabBackend.MatchmakerVariable, null); }
 		}
+
+		[Fact]
+		public void N5_the_server_admits_the_player_and_an_ai_opponent_with_their_decks_and_both_programs_spawn_them()
+		{
+			Client.NewDevice();
+			using (var server = new Server("Training"))
+			{
+				Client.StartIntoMetagame();
+				server.Matchmaker();
+				// The developer's AI deck for the next battle goes with the join payload.
+				AiSelect.SelectedAiDeck = 1;
+				Client.Tap(HomeButton("Battle"));
+				Assert.Equal("Preparing your training", Loading);
+
+				Assert.True(Server.RunUntil(() => Singletons.IsRegistered<PlayerSpawner>() && Singletons.Get<PlayerSpawner>().OnAllPlayersSpawned.Fired),
+					"the players were never all spawned:\n" + server.Log);
+				Assert.Contains("Loaded player " + Singletons.Get<PlayerLogin>().PlayfabID, server.Log);
+				Assert.Contains("AI opponent with laser-turret-building, shield-building, basic-turret-building, miner-building", server.Log);
+				Assert.True(Server.RunUntil(() => Loading == "Done!"), "the loading never completed");
+
+				// Both players' objects, on their teams: the player's first, then the AI's; the user plays the player's.
+				var players = GameObject.FindObjectsOfType<PlayerID>().Select(p => p.GetComponent<Team>().TeamIdentifier).OrderBy(t => t).ToArray();
+				Assert.Equal(new[] { TeamID.TeamOne, TeamID.TeamTwo }, players);
+				GameObject user = ClientScene.localPlayers.First(p => p != null && p.IsValid).gameObject;
+				Assert.True(Server.RunUntil(() => user.GetComponent<PlayerReference>().Player != null));
+				Assert.Equal(TeamID.TeamTwo, user.GetComponent<PlayerReference>().Player.GetComponent<Team>().TeamIdentifier);
+				// The entities of both decks, which the server loaded, are loaded on the client.
+				Assert.Equal(new[] { "basic-turret-building", "laser-turret-building", "machine-gun-turret-building", "miner-building", "shield-building", "ship-building" },
+					Singletons.Get<EntityDB>().EntitiesInUse.OrderBy(e => e).ToArray());
+			}
+		}
 	}
 }

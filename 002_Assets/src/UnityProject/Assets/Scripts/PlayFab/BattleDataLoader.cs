@@ -103,7 +103,8 @@ namespace Assets.Scripts.PlayFab {
             }
         }
 
-        // The match's data: the game's stats (the mode's own, else the default) and each player's battle stats under them
+        // The match's data: the game's stats (the mode's own, else the default), each player's battle stats under them, and the
+        // player's deck, whose entities get their prefabs and their stats at the player's levels
         public void LoadBattleDataForPlayer(PlayFabPlayers.PlayerEntry entry) {
             if (dataCache == null) {
                 GameMode mode = Singletons.Get<GameModeSync>().GameMode;
@@ -114,6 +115,7 @@ namespace Assets.Scripts.PlayFab {
 
             var data = new PlayerData(entry, dataCache.Stats);
             dataCache.Players[entry.PlayFabId] = data;
+            Singletons.Get<EntityDB>().LoadPlayerBattleDeck(entry, data.Stats);
         }
 
         private void CreatePlayer(PlayFabPlayers.PlayerEntry entry, Action onSpawned) {

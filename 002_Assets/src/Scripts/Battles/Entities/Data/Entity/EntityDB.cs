@@ -216,7 +216,7 @@ public class EntityDB : DJBehaviour, RalneVia.SingletonSystem.Singleton
       AddUsedEntity(entityID);
     }
 
-    OnLoadedEntities(entry.Player);
+    OnLoadedEntities.Fire(entry.Player);
   }
 
   /// <summary>
