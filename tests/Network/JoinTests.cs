@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using Assets.Scripts.Battles;
 using Assets.Scripts.Battles.Entities;
@@ -11,7 +10,6 @@ using Assets.Scripts.Metagame.Authentication;
 using Assets.Scripts.NetworkComms;
 using Assets.Scripts.PlayFab;
 using Assets.Scripts.UI;
-using Newtonsoft.Json.Linq;
 using PlayFab.Backend;
 using RalneVia.SingletonSystem;
 using Tests.Start;
@@ -49,10 +47,7 @@ namespace Tests.Network
 		internal static void StartDoneWithTutorials()
 		{
 			Client.StartIntoMetagame();
-			JObject accounts = JObject.Parse(File.ReadAllText(PlayFabBackend.AccountsPath));
-			accounts["Accounts"][0]["ReadOnlyData"]["CampaignLevel"]["Value"] = "{\"value\":2}";
-			File.WriteAllText(PlayFabBackend.AccountsPath, accounts.ToString());
-			Client.StartIntoMetagame();
+			Client.RestartWith(account => account["ReadOnlyData"]["CampaignLevel"]["Value"] = "{\"value\":2}");
 		}
 
 		[Fact]

@@ -44,8 +44,8 @@ namespace Assets.Scripts.BootstrapGame
             Add<RegisterLifecycleLandmark>(prefab, "state", ApplicationState.Metagame);
             var cancel = Add<CancelConnectButton>(prefab);
             Add<Image>(prefab);
-            Text("Label", prefab.transform, Content("ButtonCancel"));
-            OnClick(Add<Button>(prefab), cancel.AttemptCancel);
+            Text("Label", prefab.transform, "ButtonCancel");
+            UnityEventTools.AddPersistentListener(Add<Button>(prefab).onClick, cancel.AttemptCancel);
             return cancel;
         }
 
