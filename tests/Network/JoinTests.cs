@@ -69,7 +69,7 @@ namespace Tests.Network
 				Assert.Equal(server.Port, matched.Port);
 				Assert.Equal("Multiplayer", matched.GameMode);
 				Assert.Equal(Singletons.Get<MatchmakingLogin>().Ticket.SecurePacketHash, matched.Secret.SecurePacketHash);
-				Assert.Contains("Player " + Singletons.Get<PlayerLogin>().PlayfabID + " validated", server.Log);
+				Assert.True(server.Logs("Player " + Singletons.Get<PlayerLogin>().PlayfabID + " validated"), server.Log);
 				Assert.True(SceneManager.GetSceneByName("BattleLoading").isLoaded);
 				Assert.True(SceneManager.GetSceneByName("Battle").isLoaded);
 				Assert.Equal(TeamID.TeamTwo, ClientScene.localPlayers.First(p => p != null && p.IsValid).gameObject.GetComponent<Team>().TeamIdentifier);
@@ -125,8 +125,8 @@ namespace Tests.Network
 
 				Assert.True(Server.RunUntil(() => Singletons.IsRegistered<PlayerSpawner>() && Singletons.Get<PlayerSpawner>().OnAllPlayersSpawned.Fired),
 					"the players were never all spawned:\n" + server.Log);
-				Assert.Contains("Loaded player " + Singletons.Get<PlayerLogin>().PlayfabID, server.Log);
-				Assert.Contains("AI opponent with laser-turret-building, shield-building, basic-turret-building, miner-building", server.Log);
+				Assert.True(server.Logs("Loaded player " + Singletons.Get<PlayerLogin>().PlayfabID), server.Log);
+				Assert.True(server.Logs("AI opponent with laser-turret-building, shield-building, basic-turret-building, miner-building"), server.Log);
 				Assert.True(Server.RunUntil(() => Loading == "Done!"), "the loading never completed");
 
 				// Both players' objects, on their teams: the player's first, then the AI's; the user plays the player's.

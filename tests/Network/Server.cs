@@ -56,6 +56,14 @@ namespace Tests.Network
 			}
 		}
 
+		/// <summary>Whether the server logs the text within the time given.</summary>
+		public bool Logs(string text, float seconds = 5f)
+		{
+			var clock = Stopwatch.StartNew();
+			while (!Log.Contains(text) && clock.Elapsed.TotalSeconds < seconds) { Thread.Sleep(20); }
+			return Log.Contains(text);
+		}
+
 		/// <summary>A free port whose operations port (2000 above it) is free too.</summary>
 		public static int FreePort()
 		{
