@@ -39,6 +39,8 @@ namespace Tests.Network
 			return SceneManager.GetActiveScene().name == "Metagame" && battle != null && battle.GetComponent<Button>().interactable;
 		}
 
+		static int Occurrences(string text, string part) { return text.Split(part).Length - 1; }
+
 		static bool ModalShown { get { return GameObject.FindObjectsOfType<InformationModalUI>().Any(m => m.gameObject.activeSelf); } }
 
 		static bool LocalUser { get { return ClientScene.localPlayers.Any(p => p != null && p.IsValid); } }
@@ -120,24 +122,60 @@ namespace Tests.Network
 				server.Matchmaker();
 				// The developer's AI deck for the next battle goes with the join payload.
 				AiSelect.SelectedAiDeck = 1;
+				try
+				{
+					Client.Tap(HomeButton("Battle"));
+					Assert.Equal("Preparing your training", Loading);
+
+					Assert.True(Server.RunUntil(() => Singletons.IsRegistered<PlayerSpawner>() && Singletons.Get<PlayerSpawner>().OnAllPlayersSpawned.Fired),
+						"the players were never all spawned:\n" + server.Log);
+					Assert.True(server.Logs("Loaded player " + Singletons.Get<PlayerLogin>().PlayfabID), server.Log);
+					Assert.True(server.Logs("AI opponent with laser-turret-building, shield-building, basic-turret-building, miner-building"), server.Log);
+					Assert.True(Server.RunUntil(() => Loading == "Done!"), "the loading never completed");
+
+					// Both players' objects, on their teams: the player's first, then the AI's; the user plays the player's.
+					var players = GameObject.FindObjectsOfType<PlayerID>().Select(p => p.GetComponent<Team>().TeamIdentifier).OrderBy(t => t).ToArray();
+					Assert.Equal(new[] { TeamID.TeamOne, TeamID.TeamTwo }, players);
+					GameObject user = ClientScene.localPlayers.First(p => p != null && p.IsValid).gameObject;
+					Assert.True(Server.RunUntil(() => user.GetComponent<PlayerReference>().Player != null));
+					Assert.Equal(TeamID.TeamTwo, user.GetComponent<PlayerReference>().Player.GetComponent<Team>().TeamIdentifier);
+					// The entities of both decks, which the server loaded, are loaded on the client.
+					Assert.Equal(new[] { "basic-turret-building", "laser-turret-building", "machine-gun-turret-building", "miner-building", "shield-building", "ship-building" },
+						Singletons.Get<EntityDB>().EntitiesInUse.OrderBy(e => e).ToArray());
+				}
+				finally { AiSelect.SelectedAiDeck = -1; }
+			}
+		}
+
+		[Fact]
+		public void N6_a_cancel_from_the_opponent_prompt_or_the_loading_screen_takes_the_player_back_and_the_server_is_ready_for_the_next()
+		{
+			Client.NewDevice();
+			using (var server = new Server())
+			{
+				StartDoneWithTutorials();
+				server.Matchmaker();
 				Client.Tap(HomeButton("Battle"));
-				Assert.Equal("Preparing your training", Loading);
+				Assert.True(Server.RunUntil(() => LocalUser), "never joined:\n" + server.Log);
 
-				Assert.True(Server.RunUntil(() => Singletons.IsRegistered<PlayerSpawner>() && Singletons.Get<PlayerSpawner>().OnAllPlayersSpawned.Fired),
-					"the players were never all spawned:\n" + server.Log);
-				Assert.True(server.Logs("Loaded player " + Singletons.Get<PlayerLogin>().PlayfabID), server.Log);
-				Assert.True(server.Logs("AI opponent with laser-turret-building, shield-building, basic-turret-building, miner-building"), server.Log);
-				Assert.True(Server.RunUntil(() => Loading == "Done!"), "the loading never completed");
-
-				// Both players' objects, on their teams: the player's first, then the AI's; the user plays the player's.
-				var players = GameObject.FindObjectsOfType<PlayerID>().Select(p => p.GetComponent<Team>().TeamIdentifier).OrderBy(t => t).ToArray();
-				Assert.Equal(new[] { TeamID.TeamOne, TeamID.TeamTwo }, players);
-				GameObject user = ClientScene.localPlayers.First(p => p != null && p.IsValid).gameObject;
-				Assert.True(Server.RunUntil(() => user.GetComponent<PlayerReference>().Player != null));
-				Assert.Equal(TeamID.TeamTwo, user.GetComponent<PlayerReference>().Player.GetComponent<Team>().TeamIdentifier);
-				// The entities of both decks, which the server loaded, are loaded on the client.
-				Assert.Equal(new[] { "basic-turret-building", "laser-turret-building", "machine-gun-turret-building", "miner-building", "shield-building", "ship-building" },
-					Singletons.Get<EntityDB>().EntitiesInUse.OrderBy(e => e).ToArray());
+				// No opponent comes: the prompt asks, again after a retry; its cancel leaves the battle.
+				Assert.True(Client.RunUntil(() => ModalShown), "no prompt");
+				Assert.Equal("No opponent yet", Modal);
+				Client.Tap(GameObject.FindObjectsOfType<InformationModalUI>().Single().transform.Find("Button1").GetComponent<Button>());
+				Assert.True(Client.RunUntil(() => !ModalShown), "the prompt stayed");
+				Assert.True(Client.RunUntil(() => ModalShown, 2000), "no prompt after the retry");
+				Client.Tap(GameObject.FindObjectsOfType<InformationModalUI>().Single().transform.Find("Close").GetComponent<Button>());
+				Assert.True(Server.RunUntil(BackInMetagame), "never back in the metagame");
+				Assert.True(server.Logs("Player " + Singletons.Get<PlayerLogin>().PlayfabID + " cancelled"), server.Log);
+				// The server empty, it is recycled for the next match, which the player joins; the loading screen's button cancels it.
+				Assert.True(Server.RunUntil(() => Occurrences(server.Log, "Started HTTP server") == 2), server.Log);
+				Client.Tap(HomeButton("Battle"));
+				Assert.True(Server.RunUntil(() => LocalUser), "never joined again:\n" + server.Log);
+				Assert.Equal(TeamID.TeamTwo, ClientScene.localPlayers.First(p => p != null && p.IsValid).gameObject.GetComponent<Team>().TeamIdentifier);
+				Client.Tap(Client.Find<CancelConnectButton>("Canvas/LoadingScreen/CancelConnectButton(Clone)"));
+				Assert.True(Server.RunUntil(BackInMetagame), "never back in the metagame");
+				Assert.Null(Client.Find<CancelConnectButton>("Canvas/LoadingScreen/CancelConnectButton(Clone)"));
+				Assert.True(Server.RunUntil(() => Occurrences(server.Log, "Started HTTP server") == 3), server.Log);
 			}
 		}
 	}

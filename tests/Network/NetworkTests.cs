@@ -120,7 +120,7 @@ namespace Tests.Network
 				Assert.Equal("Multiplayer", (string)started["GameMode"]);
 				Assert.Equal(server.Port.ToString(), (string)started["Port"]);
 				Assert.Equal("INFO", (string)started["Level"]);
-				Assert.Equal("App", (string)started["SourceContext"]);
+				Assert.Equal("Operations", (string)started["SourceContext"]);
 				Assert.Empty(started["Players"] ?? new JArray());
 				JObject spawning = events().First(e => ((string)e["Message"]).Contains("starting spawn player " + player));
 				Assert.Equal(new[] { player }, spawning["Players"].Select(p => (string)p));

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Net.Sockets;
 using Assets.Plugins;
-using Assets.Scripts.Loading;
+using Assets.Scripts.Developer;
 using Assets.Scripts.PlayFab;
 using RalneVia.SingletonSystem;
 using log4net.Appender;

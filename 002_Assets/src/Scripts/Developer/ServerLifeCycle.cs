@@ -1,6 +1,6 @@
 using System;
 
-namespace Assets.Scripts.Loading
+namespace Assets.Scripts.Developer
 {
     /// <summary>
     /// Life of a dedicated battle server that is reused for match after match.

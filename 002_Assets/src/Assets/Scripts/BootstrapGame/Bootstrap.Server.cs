@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using AssemblyCSharp;
+using Assets.Scripts.Developer;
 using Assets.Scripts.Developer.Info;
 using Assets.Scripts.Battles;
 using Assets.Scripts.Battles.Entities;
@@ -56,32 +57,52 @@ namespace Assets.Scripts.BootstrapGame
             SceneManager.Contents[BattleScene] = BuildBattleScene;
         }
 
+        /// <summary>
+        /// The server scene, loaded at the start and again for each match after the first: what lives as long as the server is made
+        /// once; the match's network manager, operations API and players' authentication and battle data are made anew each time,
+        /// the server is recycled (a recycle follows the end of the network manager: at the match's end, or once its last player
+        /// cancelled), then starts its network and loads the battle beside.
+        /// </summary>
         private static void BuildServer()
         {
-            GameObject app = Make("App");
-            UnityEngine.Object.DontDestroyOnLoad(app);
-            Add<App>(app);
-            Add<ApplicationLifeCycle>(app);
-            Add<BIManager>(app, "serverMode", true);
-            Add<ServerBI>(app);
-            Add<PrologErrorAnalytics>(app, "minimumSeverity", GAErrorSeverity.Error);
-            BuildInfoStats(app.transform);
-            Add<LogstashAppenderComponent>(app);
-            Add<StatsdClientManager>(app, "statsdHostname", "localhost", "statsdPort", 8125, "statsdPrefix", "helium.server", "statsdMaxUdpSize", 512);
-            Add<TickMonitor>(app, "updateInterval", 1f, "reporter", Json<StatsdReportFloatInterval>("{\"reportingInterval\":1,\"statsdSuffix\":\"tps\"}"));
-            Add<HttpServer>(app);
-            Add<StatusProcessor>(app);
-            Add<PreConnectProcessor>(app);
-            Add<AddAiProcessor>(app);
-            Add<IncomingPlayerProcessor>(app, "playerConnectionTimeout", 15f);
-            ServerEntities();
+            bool recycled = GameObject.Find("App") != null;
+            if (!recycled)
+            {
+                GameObject app = Make("App");
+                UnityEngine.Object.DontDestroyOnLoad(app);
+                Add<App>(app);
+                Add<ApplicationLifeCycle>(app);
+                Add<BIManager>(app, "serverMode", true);
+                Add<ServerBI>(app);
+                Add<PrologErrorAnalytics>(app, "minimumSeverity", GAErrorSeverity.Error);
+                BuildInfoStats(app.transform);
+                Add<LogstashAppenderComponent>(app);
+                Add<StatsdClientManager>(app, "statsdHostname", "localhost", "statsdPort", 8125, "statsdPrefix", "helium.server", "statsdMaxUdpSize", 512);
+                Add<TickMonitor>(app, "updateInterval", 1f, "reporter", Json<StatsdReportFloatInterval>("{\"reportingInterval\":1,\"statsdSuffix\":\"tps\"}"));
+                Add<PlayFabDataSourceSetter>(app, "prodSourceToUse", Asset<PlayFabDataSource>("Data/PlayFab/Prod"),
+                    "debugSourceToUse", Asset<PlayFabDataSource>("Data/PlayFab/Debug"), "useProdInDebug", Option("UseProdInDebug"));
+                ServerEntities();
+            }
+
+            GameObject operations = Make("Operations");
+            Add<HttpServer>(operations);
+            Add<StatusProcessor>(operations);
+            Add<PreConnectProcessor>(operations);
+            Add<AddAiProcessor>(operations);
+            Add<IncomingPlayerProcessor>(operations, "playerConnectionTimeout", 15f);
 
             GameObject network = NetworkManagerObject();
+            network.GetComponent<NetworkingManager>().dontDestroyOnLoad = false;
+            Add<CancelHandler>(network);
+            OnDestroyEvent.QuickAdd(network, () =>
+            {
+                if (!App.Closing)
+                {
+                    SceneManager.LoadScene(ServerScene);
+                }
+            });
 
             GameObject playFab = Make("PlayFab");
-            UnityEngine.Object.DontDestroyOnLoad(playFab);
-            Add<PlayFabDataSourceSetter>(playFab, "prodSourceToUse", Asset<PlayFabDataSource>("Data/PlayFab/Prod"),
-                "debugSourceToUse", Asset<PlayFabDataSource>("Data/PlayFab/Debug"), "useProdInDebug", Option("UseProdInDebug"));
             Add<PlayerLoader>(playFab, "localData", Option("LocalData"));
             Add<ServerPlayerLoader>(playFab);
             Add<PlayFabPlayers>(playFab);
@@ -92,8 +113,13 @@ namespace Assets.Scripts.BootstrapGame
 
             var manager = network.GetComponent<NetworkingManager>();
             manager.networkPort = PlayFabServerSettings.Instance.Port;
+            if (recycled)
+            {
+                manager.StopServer();
+                ServerLifeCycle.Recycle();
+            }
             manager.StartHeliumServer();
-            SceneManager.LoadScene(BattleScene);
+            SceneManager.LoadScene(BattleScene, LoadSceneMode.Additive);
         }
 
         /// <summary>

@@ -100,6 +100,9 @@ namespace Assets.Scripts.PlayFab {
         private void OnDestroy() {
             if (!App.Closing) {
                 Singletons.Remove<BattleDataLoader>();
+                if (dataCache != null) {
+                    Singletons.Remove<GameDataCache>();
+                }
             }
         }
 
