@@ -10,6 +10,7 @@ using Assets.Scripts.Metagame.Authentication;
 using Assets.Scripts.NetworkComms;
 using Assets.Scripts.PlayFab;
 using Assets.Scripts.UI;
+using Newtonsoft.Json.Linq;
 using PlayFab.Backend;
 using RalneVia.SingletonSystem;
 using Tests.Start;
@@ -151,6 +152,7 @@ namespace Tests.Network
 		public void N6_a_cancel_from_the_opponent_prompt_or_the_loading_screen_takes_the_player_back_and_the_server_is_ready_for_the_next()
 		{
 			Client.NewDevice();
+			using (var logstash = new Server.Datagrams(22244))
 			using (var server = new Server())
 			{
 				StartDoneWithTutorials();
@@ -172,6 +174,8 @@ namespace Tests.Network
 				Client.Tap(HomeButton("Battle"));
 				Assert.True(Server.RunUntil(() => LocalUser), "never joined again:\n" + server.Log);
 				Assert.Equal(TeamID.TeamTwo, ClientScene.localPlayers.First(p => p != null && p.IsValid).gameObject.GetComponent<Team>().TeamIdentifier);
+				Assert.True(Server.RunUntil(() => logstash.Received.Select(JObject.Parse).Any(e => (int)e["Recycles"] == 1 && ((string)e["Message"]).EndsWith("validated"))),
+					"the server's logs never counted the recycle");
 				Client.Tap(Client.Find<CancelConnectButton>("Canvas/LoadingScreen/CancelConnectButton(Clone)"));
 				Assert.True(Server.RunUntil(BackInMetagame), "never back in the metagame");
 				Assert.Null(Client.Find<CancelConnectButton>("Canvas/LoadingScreen/CancelConnectButton(Clone)"));
