@@ -182,5 +182,31 @@ namespace Tests.Network
 				Assert.True(Server.RunUntil(() => Occurrences(server.Log, "Started HTTP server") == 3), server.Log);
 			}
 		}
+
+		[Fact]
+		public void N4_a_battle_server_lost_during_the_battle_shows_the_sudden_disconnect_modal_and_takes_the_player_back()
+		{
+			Client.NewDevice();
+			var server = new Server("Training");
+			try
+			{
+				Client.StartIntoMetagame();
+				server.Matchmaker();
+				Client.Tap(HomeButton("Battle"));
+				Assert.True(Server.RunUntil(() => Singletons.IsRegistered<PlayerSpawner>() && Singletons.Get<PlayerSpawner>().OnAllPlayersSpawned.Fired),
+					"the players were never all spawned:\n" + server.Log);
+				Assert.Equal(ApplicationState.Battle, Singletons.Get<ApplicationLifeCycle>().CurrentState);
+				// The client has its entities (and has told the server so) when the server goes.
+				var db = Singletons.Get<EntityDB>();
+				Assert.True(Server.RunUntil(() => db.EntitiesInUse.Count > 0 && db.EntitiesInUse.All(id => db.All[id].Prefab != null)), "the entities never loaded");
+				Server.RunUntil(() => false, 0.2f);
+
+				server.Dispose();
+				Assert.True(Server.RunUntil(() => ModalShown), "no modal");
+				Assert.Equal("Disconnected", Modal);
+				Assert.True(Server.RunUntil(BackInMetagame), "never back in the metagame");
+			}
+			finally { server.Dispose(); }
+		}
 	}
 }
