@@ -112,6 +112,12 @@ namespace Assets.Scripts.NetworkComms
             OnServerConnectEvent.Fire(conn);
         }
 
+        public override void OnServerDisconnect(NetworkConnection conn)
+        {
+            OnServerDisconnectEvent.Fire(conn);
+            base.OnServerDisconnect(conn);
+        }
+
         public override void OnClientDisconnect(NetworkConnection conn)
         {
             if (conn.lastError == NetworkError.Ok)

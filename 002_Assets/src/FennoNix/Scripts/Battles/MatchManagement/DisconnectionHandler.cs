@@ -296,6 +296,19 @@ namespace Assets.Scripts.Battles.MatchManagement
         {
             if (!App.Closing)
             {
+                if (Singletons.TryGet<DisconnectionHandler>() == this)
+                {
+                    Singletons.Remove<DisconnectionHandler>();
+                }
+                if (NetworkingManager.Instance)
+                {
+                    NetworkingManager.Instance.OnServerDisconnectEvent -= OnDisconnect;
+                }
+                if (spawner)
+                {
+                    spawner.OnPlayerSpawned -= OnSpawn;
+                    spawner.OnPlayerReconnected -= OnReconnect;
+                }
             }
         }
     }
