@@ -134,9 +134,10 @@ namespace Tests.Network
 					Assert.True(server.Logs("AI opponent with laser-turret-building, shield-building, basic-turret-building, miner-building"), server.Log);
 					Assert.True(Server.RunUntil(() => Loading == "Done!"), "the loading never completed");
 
-					// Both players' objects, on their teams: the player's first, then the AI's; the user plays the player's.
-					var players = GameObject.FindObjectsOfType<PlayerID>().Select(p => p.GetComponent<Team>().TeamIdentifier).OrderBy(t => t).ToArray();
-					Assert.Equal(new[] { TeamID.TeamOne, TeamID.TeamTwo }, players);
+					// The player spawned first, on the second team, then the AI on the first; the user plays the player's object.
+					Assert.True(server.Logs("done spawning player " + Singletons.Get<PlayerLogin>().PlayfabID), server.Log);
+					Assert.True(server.Logs("done spawning player " + BattleDataLoader.AiPlayFabId), server.Log);
+					Assert.True(server.Log.IndexOf("done spawning player " + Singletons.Get<PlayerLogin>().PlayfabID) < server.Log.IndexOf("starting spawn player " + BattleDataLoader.AiPlayFabId));
 					GameObject user = ClientScene.localPlayers.First(p => p != null && p.IsValid).gameObject;
 					Assert.True(Server.RunUntil(() => user.GetComponent<PlayerReference>().Player != null));
 					Assert.Equal(TeamID.TeamTwo, user.GetComponent<PlayerReference>().Player.GetComponent<Team>().TeamIdentifier);

@@ -9,7 +9,7 @@ namespace Tests.Network
 	// The battle server's operations API, as the matchmaker and the clients call it over HTTP on the game port + 2000.
 	public class OperationsTests
 	{
-		static (HttpStatusCode, string) Post(Server server, string endpoint, string body)
+		internal static (HttpStatusCode, string) Post(Server server, string endpoint, string body)
 		{
 			using (var http = new HttpClient())
 			{
