@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Net;
 using Assets.Scripts.Battles;
 using Assets.Scripts.Battles.Entities;
 using Assets.Scripts.Battles.Entities.Data;
@@ -24,8 +25,11 @@ using Xunit;
 namespace Tests.Network
 {
 	// The player's way into a battle on a battle server of this machine, from the metagame's battle button.
-	public class JoinTests
+	public class JoinTests : IDisposable
 	{
+		// The test's client program ends with the test, as its server does.
+		public void Dispose() { UnityEngine.Engine.Shutdown(); }
+
 		static Singletons Singletons { get { return Singletons.ExternalMainInstance; } }
 
 		static Button HomeButton(string name) { return GameObject.Find("MetagameCanvas/MenuParent/HomeMenu(Clone)/" + name).GetComponent<Button>(); }
@@ -208,6 +212,42 @@ namespace Tests.Network
 				Assert.True(Server.RunUntil(BackInMetagame), "never back in the metagame");
 			}
 			finally { server.Dispose(); }
+		}
+
+		[Fact]
+		public void N7_a_player_whose_link_dropped_rejoins_the_battle_within_the_limit_and_is_refused_past_it()
+		{
+			Client.NewDevice();
+			using (var server = new Server())
+			{
+				StartDoneWithTutorials();
+				// The matchmaker found no opponent: the player plays its AI.
+				Assert.Equal(HttpStatusCode.OK, OperationsTests.Post(server, "add-ai", "{\"Token\":\"test-token\"}").Item1);
+				server.Matchmaker();
+				Client.Tap(HomeButton("Battle"));
+				Assert.True(Server.RunUntil(() => Singletons.IsRegistered<PlayerSpawner>() && Singletons.Get<PlayerSpawner>().OnAllPlayersSpawned.Fired),
+					"the players were never all spawned:\n" + server.Log);
+				Assert.True(PlayFabMatchmaking.DoReconnect);
+
+				// The game ends on the device; at its next start it offers the battle, whose server still keeps the player.
+				Client.Start();
+				Assert.True(Server.RunUntil(() => ModalShown), "no reconnection offered:\n" + server.Log);
+				Assert.Equal("Battle in progress", Modal);
+				Client.Tap(GameObject.FindObjectsOfType<InformationModalUI>().Single().transform.Find("Button1").GetComponent<Button>());
+				Assert.True(Server.RunUntil(() => LocalUser && Singletons.IsRegistered<PlayerSpawner>() && Singletons.Get<PlayerSpawner>().OnAllPlayersSpawned.Fired),
+					"never back in the battle:\n" + server.Log);
+				Assert.True(server.Logs("Player " + Singletons.Get<PlayerLogin>().PlayfabID + " reconnected"), server.Log);
+				Assert.Equal(TeamID.TeamTwo, ClientScene.localPlayers.First(p => p != null && p.IsValid).gameObject.GetComponent<Team>().TeamIdentifier);
+				Assert.True(Server.RunUntil(() => Loading == "Done!"), "the loading never completed");
+
+				// Past its limit (the server's game long over), the battle is not offered again.
+				ServerConnectionData previous = PlayFabMatchmaking.GetPreviousServer();
+				previous.TimeCreated -= 2000;
+				PlayerPrefs.SetString("previous-server-connection", previous.EncodeToString());
+				Client.StartIntoMetagame();
+				Assert.False(ModalShown);
+				Assert.False(PlayFabMatchmaking.DoReconnect);
+			}
 		}
 	}
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -19,8 +20,11 @@ using Xunit;
 
 namespace Tests.Network
 {
-	public class NetworkTests
+	public class NetworkTests : IDisposable
 	{
+		// The test's client program ends with the test, as its server does.
+		public void Dispose() { UnityEngine.Engine.Shutdown(); }
+
 		static Singletons Singletons { get { return Singletons.ExternalMainInstance; } }
 
 		[Fact]

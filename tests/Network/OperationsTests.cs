@@ -1,3 +1,4 @@
+using System;
 using System.Net;
 using System.Net.Http;
 using System.Text;
@@ -7,8 +8,11 @@ using Xunit;
 namespace Tests.Network
 {
 	// The battle server's operations API, as the matchmaker and the clients call it over HTTP on the game port + 2000.
-	public class OperationsTests
+	public class OperationsTests : IDisposable
 	{
+		// The test's client program ends with the test, as its server does.
+		public void Dispose() { UnityEngine.Engine.Shutdown(); }
+
 		internal static (HttpStatusCode, string) Post(Server server, string endpoint, string body)
 		{
 			using (var http = new HttpClient())

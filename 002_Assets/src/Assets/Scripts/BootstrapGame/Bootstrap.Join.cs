@@ -8,6 +8,7 @@ using Assets.Scripts.Battles;
 using Assets.Scripts.Battles.BattleStartup;
 using Assets.Scripts.Battles.Entities.Data;
 using Assets.Scripts.Battles.Stats;
+using Assets.Scripts.Battles.MatchManagement;
 using Assets.Scripts.Battles.MatchManagement.GameModes;
 using Assets.Scripts.Battles.MatchOpening;
 using Assets.Scripts.Loading;
@@ -15,9 +16,11 @@ using Assets.Scripts.NetworkComms;
 using Assets.Scripts.PlayFab;
 using Assets.Scripts.SceneElements;
 using Assets.Scripts.UI;
+using Assets.Scripts.UI.NestedUIFramework;
 using Assets.Scripts.UI.Popup;
 using Assets.Scripts.Utilities;
 using Assets.Scripts.Utilities.ScriptableValues;
+using TMPro;
 using UnityEditor.Events;
 using UnityEngine;
 using UnityEngine.UI;
@@ -90,7 +93,8 @@ namespace Assets.Scripts.BootstrapGame
         /// <summary>
         /// The battle scene's part of the way in, the same in both programs: on the client, the watch over the link (the loading
         /// task completed once all players are spawned, the connection-issue icon, the return to the metagame on a dropped link),
-        /// the opponent search prompt, and the landmark of the battle state.
+        /// the opponent search prompt, and the landmark of the battle state; in both, the disconnection handler (a dropped player's
+        /// time to come back, its messages and badge) and what keeps the client's right to rejoin while the match runs.
         /// </summary>
         private static void JoinBattleScene()
         {
@@ -108,6 +112,19 @@ namespace Assets.Scripts.BootstrapGame
             Add<BattleTimeOutPrompt>(clientRoot, "timeBeforeShowingOpponentPrompt", 30f, "multiplayerGameModeId", Asset<GameMode>("Data/GameModes/Multiplayer"));
             var landmark = Add<RegisterLifecycleLandmark>(clientRoot, "state", ApplicationState.Battle);
             UnityEventTools.AddPersistentListener(Add<UnityEventOnStart>(clientRoot).OnStart, landmark.SetState);
+
+            Add<DisconnectionHandler>(Make("Disconnection"), "messageShowLength", 4f, "disconnectMessageId", Content("BattlePlayerDisconnected"),
+                "reconnectMessageId", Content("BattlePlayerReconnected"));
+            Add<ClearSecretAfterGame>(Make("ClearSecretAfterGame"), "InformationModal", Asset<PopupID>("Data/Popups/InformationModal"));
+        }
+
+        /// <summary>A team's badge on the battle's HUD while its player's link is down: the seconds left to come back.</summary>
+        private static GameObject DisconnectionBadge(string name, Transform parent)
+        {
+            GameObject badge = Make(name, parent);
+            badge.SetActive(false);
+            Add<TextWrapper>(badge, "text", Text("Time", badge.transform, "BattleDisconnectedTimer").GetComponent<TextMeshProUGUI>());
+            return badge;
         }
 
         /// <summary>

@@ -162,6 +162,7 @@ namespace Assets.Scripts.BootstrapGame
             Add<NetworkIdentity>(playerPrefab, "assetId", "Player");
             Add<Team>(playerPrefab);
             Add<PlayerID>(playerPrefab);
+            Add<Battles.PlayerInfo.DisplayNames>(playerPrefab);
 
             userPrefab = Prefab("User");
             Add<NetworkIdentity>(userPrefab, "assetId", "User");
