@@ -90,6 +90,7 @@ namespace Assets.Scripts.PlayFab
 		private void RequestMatch(GameMode mode, ServerConnectionData previousServer)
 		{
 			preConnection = null;
+			// The client's battle plays the mode it is matched for.
 			Singletons.Depend<GameModeSync>(sync => sync.SetGameMode(mode));
 			DJSceneManager.LoadScene(battleLoadingScene);
 			StartCoroutine(FindServer(mode, previousServer));
