@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -19,8 +20,11 @@ using Xunit;
 
 namespace Tests.Network
 {
-	public class NetworkTests
+	public class NetworkTests : IDisposable
 	{
+		// The test's client program ends with the test, as its server does.
+		public void Dispose() { UnityEngine.Engine.Shutdown(); }
+
 		static Singletons Singletons { get { return Singletons.ExternalMainInstance; } }
 
 		[Fact]
@@ -31,7 +35,7 @@ namespace Tests.Network
 			{
 				Client.StartIntoMetagame();
 				server.Join();
-				Assert.True(Server.RunUntil(() => NetworkingManager.Instance.OnClientConnectedEvent.Fired && Singletons.IsRegistered<PlayerSpawner>()
+				Assert.True(Server.RunUntil(() => NetworkingManager.Instance != null && NetworkingManager.Instance.OnClientConnectedEvent.Fired && Singletons.IsRegistered<PlayerSpawner>()
 					&& Singletons.Get<PlayerSpawner>().netId.Value != 0), "the client never got the battle's network objects:\n" + server.Log);
 				var spawner = Singletons.Get<PlayerSpawner>();
 				Assert.True(spawner.isClient);
@@ -70,6 +74,7 @@ namespace Tests.Network
 					Client.StartIntoMetagame();
 					server.Join();
 					float averagePing = -1f;
+					Assert.True(Server.RunUntil(() => NetworkingManager.Instance != null), "the battle never started loading");
 					NetworkingManager.Instance.GetComponent<Pinger>().OnAveragePing += ping => averagePing = ping;
 					Assert.True(Server.RunUntil(() => ClientScene.localPlayers.Any(p => p != null && p.IsValid)), "the server never spawned the player's user:\n" + server.Log);
 					var user = ClientScene.localPlayers.First(p => p != null && p.IsValid).gameObject;
@@ -119,7 +124,7 @@ namespace Tests.Network
 				Assert.Equal("Multiplayer", (string)started["GameMode"]);
 				Assert.Equal(server.Port.ToString(), (string)started["Port"]);
 				Assert.Equal("INFO", (string)started["Level"]);
-				Assert.Equal("App", (string)started["SourceContext"]);
+				Assert.Equal("Operations", (string)started["SourceContext"]);
 				Assert.Empty(started["Players"] ?? new JArray());
 				JObject spawning = events().First(e => ((string)e["Message"]).Contains("starting spawn player " + player));
 				Assert.Equal(new[] { player }, spawning["Players"].Select(p => (string)p));

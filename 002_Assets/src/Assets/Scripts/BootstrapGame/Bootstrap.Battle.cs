@@ -14,6 +14,7 @@ using Assets.Scripts.Battles.Entities.EntityHands;
 using Assets.Scripts.Battles.Entities.Tagging;
 using Assets.Scripts.Battles.Entities.Visual;
 using Assets.Scripts.Battles.PlayerInfo;
+using Assets.Scripts.Battles.Players.Ai;
 using Assets.Scripts.Battles.PlayerRating;
 using Assets.Scripts.Battles.Players.Placement;
 using Assets.Scripts.Battles.Players.Placement.EntityGhostVisuals;
@@ -74,6 +75,7 @@ namespace Assets.Scripts.BootstrapGame
 
         private static GameObject playerPrefab;
         private static GameObject userPrefab;
+        private static GameObject aiPrefab;
 
         /// <summary>
         /// The network prefabs that the player spawner spawns for each player: the player (team, identity, stats, gold, hand,
@@ -95,6 +97,7 @@ namespace Assets.Scripts.BootstrapGame
             Add<ClientPlayerIdSetter>(playerPrefab);
             Add<TeamProximityChecker>(playerPrefab);
             Add<ColourSync>(playerPrefab);
+            Add<DisplayNames>(playerPrefab, "playerNameWhenEmpty", Content("BattlePlayerWithoutName"));
             GameObject gold = Make("GoldDisplay", playerPrefab.transform);
             Add<GoldDisplay>(gold, "dynamicValue", Placeholder("Dynamic"), "goldDisplayPopUp", WorldText("GoldPopUp"));
             // Last: what waits for the local player finds the player's other parts awake.
@@ -119,6 +122,11 @@ namespace Assets.Scripts.BootstrapGame
             Add<AwardStarCheat>(userPrefab, "Category", CheatCategory.General, "FriendlyName", "Award star", "key", KeyCode.F10);
             Add<DepleteTimeCheat>(userPrefab, "Category", CheatCategory.Time, "FriendlyName", "Deplete time", "key", KeyCode.F11);
             Add<UserChatManager>(userPrefab, "chatCooldown", 3f, "teamOneChatReference", Element("TeamOneChat"), "teamTwoChatReference", Element("TeamTwoChat"));
+
+            aiPrefab = Prefab("Ai");
+            Add<Team>(aiPrefab);
+            Add<PlayerReference>(aiPrefab);
+            Add<ScriptedAi>(aiPrefab);
         }
 
         /// <summary>A text in the world, its content set by code (an "+N" or "-N" pop-up).</summary>
@@ -149,7 +157,7 @@ namespace Assets.Scripts.BootstrapGame
             Add<MatchStarter>(match);
             BattlePrefabs();
             Add<PlayerSpawner>(Make("PlayerSpawner"), "campaignMode", Asset<GameMode>("Data/GameModes/Campaign"),
-                "playerPrefab", playerPrefab, "userPrefab", userPrefab);
+                "playerPrefab", playerPrefab, "userPrefab", userPrefab, "aiPrefab", aiPrefab);
 
             GameObject startup = Make("ClientServerStartup");
             GameObject serverRoot = Make("ServerRoot", startup.transform);

@@ -1,13 +1,17 @@
 using System.Collections.Generic;
 using AssemblyCSharp;
+using Assets.Scripts.Developer;
 using Assets.Scripts.Developer.Info;
 using Assets.Scripts.Battles;
 using Assets.Scripts.Battles.Entities;
 using Assets.Scripts.Battles.Players;
+using Assets.Scripts.Battles.Players.Ai;
 using Assets.Scripts.Battles.Teams;
 using Assets.Scripts.Battles.MatchManagement.GameModes;
 using Assets.Scripts.Battles.MatchOpening;
+using Assets.Scripts.Metagame;
 using Assets.Scripts.NetworkComms;
+using Assets.Scripts.NetworkComms.RequestProcessors;
 using Assets.Scripts.PlayFab;
 using Assets.Scripts.UI.Popup;
 using Assets.Scripts.Utilities;
@@ -37,7 +41,7 @@ namespace Assets.Scripts.BootstrapGame
             SceneManager.BuildScenes.Clear();
             SceneManager.BuildScenes.AddRange(new[] { ServerScene, BattleScene });
             SceneManager.Contents[ServerScene] = BuildServer;
-            SceneManager.Contents[BattleScene] = BuildBattle;
+            SceneManager.Contents[BattleScene] = BuildBattleScene;
             SceneManager.LoadFirstScene(ServerScene);
         }
 
@@ -46,38 +50,72 @@ namespace Assets.Scripts.BootstrapGame
         {
             SceneManager.BuildScenes.AddRange(new[] { BattleLoadingScene, BattleScene });
             SceneManager.Contents[BattleLoadingScene] = BuildBattleLoading;
-            SceneManager.Contents[BattleScene] = BuildBattle;
+            SceneManager.Contents[BattleScene] = BuildBattleScene;
         }
 
+        /// <summary>
+        /// The server scene, loaded at the start and again for each match after the first: what lives as long as the server is made
+        /// once; the match's network manager, operations API and players' authentication and battle data are made anew each time,
+        /// the server is recycled (a recycle follows the end of the network manager: at the match's end, or once its last player
+        /// cancelled), then starts its network and loads the battle beside.
+        /// </summary>
         private static void BuildServer()
         {
-            GameObject app = Make("App");
-            UnityEngine.Object.DontDestroyOnLoad(app);
-            Add<App>(app);
-            Add<ApplicationLifeCycle>(app);
-            Add<BIManager>(app, "serverMode", true);
-            Add<ServerBI>(app);
-            Add<PrologErrorAnalytics>(app, "minimumSeverity", GAErrorSeverity.Error);
-            BuildInfoStats(app.transform);
-            Add<LogstashAppenderComponent>(app);
-            Add<StatsdClientManager>(app, "statsdHostname", "localhost", "statsdPort", 8125, "statsdPrefix", "helium.server", "statsdMaxUdpSize", 512);
-            Add<TickMonitor>(app, "updateInterval", 1f, "reporter", Json<StatsdReportFloatInterval>("{\"reportingInterval\":1,\"statsdSuffix\":\"tps\"}"));
-            Add<HttpServer>(app);
+            bool recycled = GameObject.Find("App") != null;
+            if (!recycled)
+            {
+                GameObject app = Make("App");
+                UnityEngine.Object.DontDestroyOnLoad(app);
+                Add<App>(app);
+                Add<ApplicationLifeCycle>(app);
+                Add<BIManager>(app, "serverMode", true);
+                Add<ServerBI>(app);
+                Add<PrologErrorAnalytics>(app, "minimumSeverity", GAErrorSeverity.Error);
+                BuildInfoStats(app.transform);
+                Add<LogstashAppenderComponent>(app);
+                Add<StatsdClientManager>(app, "statsdHostname", "localhost", "statsdPort", 8125, "statsdPrefix", "helium.server", "statsdMaxUdpSize", 512);
+                Add<TickMonitor>(app, "updateInterval", 1f, "reporter", Json<StatsdReportFloatInterval>("{\"reportingInterval\":1,\"statsdSuffix\":\"tps\"}"));
+                Add<PlayFabDataSourceSetter>(app, "prodSourceToUse", Asset<PlayFabDataSource>("Data/PlayFab/Prod"),
+                    "debugSourceToUse", Asset<PlayFabDataSource>("Data/PlayFab/Debug"), "useProdInDebug", Option("UseProdInDebug"));
+                ServerEntities();
+            }
+
+            GameObject operations = Make("Operations");
+            Add<HttpServer>(operations);
+            Add<StatusProcessor>(operations);
+            Add<PreConnectProcessor>(operations);
+            Add<AddAiProcessor>(operations);
+            Add<IncomingPlayerProcessor>(operations, "playerConnectionTimeout", 15f);
 
             GameObject network = NetworkManagerObject();
+            network.GetComponent<NetworkingManager>().dontDestroyOnLoad = false;
+            Add<CancelHandler>(network);
+            OnDestroyEvent.QuickAdd(network, () =>
+            {
+                if (!App.Closing)
+                {
+                    SceneManager.LoadScene(ServerScene);
+                }
+            });
 
             GameObject playFab = Make("PlayFab");
-            UnityEngine.Object.DontDestroyOnLoad(playFab);
+            Add<PlayerLoader>(playFab, "localData", Option("LocalData"));
+            Add<ServerPlayerLoader>(playFab);
             Add<PlayFabPlayers>(playFab);
             var authentication = Add<PlayFabPlayerAuthentication>(playFab);
-            Add<BattleDataLoader>(playFab, "campaignGameMode", Asset<GameMode>("Data/GameModes/Campaign"), "authenticator", authentication,
-                "localData", Option("LocalData"));
+            Add<BattleDataLoader>(playFab, "aiDefinition", Asset<ScriptedAiDefinition>(JoinData + "ScriptedAi"), "campaignGameMode", Asset<GameMode>("Data/GameModes/Campaign"), "authenticator", authentication,
+                "localData", Option("LocalData"), "gameStatsJson", Asset<TextAsset>(JoinData + "GameStats"));
             Activate();
 
             var manager = network.GetComponent<NetworkingManager>();
             manager.networkPort = PlayFabServerSettings.Instance.Port;
+            if (recycled)
+            {
+                manager.StopServer();
+                ServerLifeCycle.Recycle();
+            }
             manager.StartHeliumServer();
-            SceneManager.LoadScene(BattleScene);
+            SceneManager.LoadScene(BattleScene, LoadSceneMode.Additive);
         }
 
         /// <summary>
@@ -104,16 +142,6 @@ namespace Assets.Scripts.BootstrapGame
                 "autoCreatePlayer", false, "spawnPrefabs", new List<GameObject> { playerPrefab, userPrefab });
             Add<Pinger>(network, "interval", 1f, "averageSamples", 5, "startAverage", 0f);
             return network;
-        }
-
-        /// <summary>
-        /// The client's way into a battle: the network manager, and the pre-connection that connects it before the battle loads.
-        /// </summary>
-        private static void BuildBattleLoading()
-        {
-            NetworkManagerObject();
-            Add<ClientPreConnectionManager>(Make("PreConnection"));
-            Activate();
         }
     }
 }
