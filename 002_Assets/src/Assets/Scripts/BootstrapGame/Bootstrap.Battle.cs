@@ -98,6 +98,24 @@ namespace Assets.Scripts.BootstrapGame
             Add<TeamProximityChecker>(playerPrefab);
             Add<ColourSync>(playerPrefab);
             Add<DisplayNames>(playerPrefab, "playerNameWhenEmpty", Content("BattlePlayerWithoutName"));
+            Add<StatLoader>(playerPrefab, "synchronizedStats", new[] { Stat("MaxGold") });
+            Add<PlayerStatLoader>(playerPrefab);
+            Add<StaticEntityStatLoader>(playerPrefab, "synchronizedStats", new[] { Stat("EnergyCost"), Stat("AoiRadius") });
+            Add<SyncCurrency>(playerPrefab);
+            Add<PlayerCurrency>(playerPrefab, "costStat", Stat("EnergyCost"), "maxGoldStat", Stat("MaxGold"), "startingGoldStat", Stat("StartingGold"));
+            Add<EntitySpawner>(playerPrefab);
+            Add<EntityHandManager>(playerPrefab, "numCardsInRotation", 4);
+            Add<EntityDropper>(playerPrefab, "placeOnWrenchId", Content("BattlePlaceOnWrench"), "notEnoughMoneyId", Content("BattleNotEnoughMoney"),
+                "lanternTag", Asset<Tag>(BattleData + "Tags/Lantern"));
+            Add<PlacementLocationRestrictor>(playerPrefab, "aoeLayer", (LayerMask)LayerMask.GetMask("AreaOfInfluence"),
+                "territoryLayer", (LayerMask)LayerMask.GetMask("Territory"));
+            Add<PlacementRestrictorVisualizer>(playerPrefab);
+            Add<StandardEntityHand>(playerPrefab, "CastleId", Asset<EntityId>("Data/Towers/ship-building"));
+            Add<AutoPlaceShip>(playerPrefab, "dynamicValue", Placeholder("Dynamic"), "placeShipContent", Content("BattlePlaceShipCountdown"), "timeToPlace", 10f,
+                "autoPlace", Option("AutoPlace"), "castleMessageSceneElement", Element("CastleMessage"));
+            Add<PlayerShip>(playerPrefab);
+            Add<RatedPlayer>(playerPrefab);
+            Add<PlayerRater>(playerPrefab, "kFactor", 32, "ratingStat", Asset<PlayFabPlayerStatistic>("Data/Social/Skill Rating"));
             GameObject gold = Make("GoldDisplay", playerPrefab.transform);
             Add<GoldDisplay>(gold, "dynamicValue", Placeholder("Dynamic"), "goldDisplayPopUp", WorldText("GoldPopUp"));
             // Last: what waits for the local player finds the player's other parts awake.
@@ -373,7 +391,7 @@ namespace Assets.Scripts.BootstrapGame
                 "playerTwoHealth", Add<Image>(Make("TwoHealth", health.transform)),
                 "playerTwoOneStarBar", Add<Image>(Make("TwoOneStar", health.transform)), "playerTwoTwoStarBar", Add<Image>(Make("TwoTwoStars", health.transform)),
                 "teamTwoHealth", Text("TwoHealthText", health.transform, "Dynamic"),
-                "playerOneDisconnection", Inactive("OneDisconnected", health.transform), "playerTwoDisconnection", Inactive("TwoDisconnected", health.transform),
+                "playerOneDisconnection", DisconnectionBadge("OneDisconnected", health.transform), "playerTwoDisconnection", DisconnectionBadge("TwoDisconnected", health.transform),
                 "lerpSpeed", 5f);
 
             GameObject bottomBar = Make("BottomBar", canvas.transform);
@@ -399,12 +417,11 @@ namespace Assets.Scripts.BootstrapGame
                     "fadeInCurve", new AnimationCurve(new Keyframe(0, 1), new Keyframe(0.5f, 0))));
 
             GameObject placement = Make("ShipPlacement", canvas.transform);
-            GameObject countdown = Make("Countdown", placement.transform);
-            Text("Text", countdown.transform, "BattleCountdown");
+            GameObject countdown = Text("Countdown", placement.transform, "BattleCountdown").gameObject;
             Add<BattleMessageTweener>(countdown);
             Add<ShipPlacementDisplay>(placement, "display", Text("PlaceShip", placement.transform, "BattlePlaceShip").gameObject,
-                "battleMessageUpdater", Add<BattleMessageStringUpdater>(countdown.transform.Find("Text").gameObject));
-            countdown.SetActive(false);
+                "battleMessageUpdater", Add<BattleMessageStringUpdater>(countdown));
+            countdown.transform.localScale = Vector3.zero;
 
             GameObject popUp = Make("MessagePopUp", canvas.transform);
             popUp.AddComponent<RectTransform>();
@@ -536,7 +553,7 @@ namespace Assets.Scripts.BootstrapGame
             var metagame = Add<Assets.Scripts.Utilities.LoadScene>(back.gameObject, "scene", Scene(FirstScene));
             var onOpen = new EmptyEvent();
             onOpen.Add(metagame.Load);
-            var process = Add<LoadingProcess>(back.gameObject, "processData", Asset<LoadingProcessData>(BattleData + "ReturnToMetagame"), "onLoadingScreenOpen", onOpen);
+            var process = Add<LoadingProcess>(back.gameObject, "processData", Asset<LoadingProcessData>("Data/Loading/Restart"), "onLoadingScreenOpen", onOpen);
             UnityEventTools.AddPersistentListener(back.onClick, Add<StopNetworkClient>(back.gameObject).Stop);
             UnityEventTools.AddPersistentListener(back.onClick, process.StartProcess);
             panel.SetActive(false);

@@ -142,6 +142,7 @@ namespace Assets.Scripts.BootstrapGame
             Object.DontDestroyOnLoad(assets);
             Add<EntityDB>(assets);
             Add<StatRegistry>(assets, "folder", "Data/Stats");
+            Add<Assets.Scripts.Metagame.PlayerEntityDecks>(assets);
             Add<AssetManager>(assets, "taskId", Task("Assets"), "realAssetBundleServerPath", bundleServer,
                 "debugAssetBundleServerPath", bundleServer, "useLocalBundleServer", Option("UseLocalBundleServer"));
         }

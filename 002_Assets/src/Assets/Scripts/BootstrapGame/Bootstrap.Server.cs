@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using AssemblyCSharp;
 using Assets.Scripts.Developer;
@@ -94,7 +95,7 @@ namespace Assets.Scripts.BootstrapGame
             {
                 if (!App.Closing)
                 {
-                    SceneManager.LoadScene(ServerScene);
+                    GameObject.Find("App").GetComponent<App>().StartCoroutine(RecycleOnceLeft());
                 }
             });
 
@@ -116,6 +117,16 @@ namespace Assets.Scripts.BootstrapGame
             }
             manager.StartHeliumServer();
             SceneManager.LoadScene(BattleScene, LoadSceneMode.Additive);
+        }
+
+        /// <summary>The next match's server, once this match's players have left it (after their end screen).</summary>
+        private static IEnumerator RecycleOnceLeft()
+        {
+            while (NetworkServer.connections.Count > 0)
+            {
+                yield return null;
+            }
+            SceneManager.LoadScene(ServerScene);
         }
 
         /// <summary>

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Battles;
 using Assets.Scripts.Battles.BattleData;
+using Assets.Scripts.Battles.Maps;
 using Assets.Scripts.Battles.Entities.Data;
 using Assets.Scripts.Battles.MatchManagement.GameModes;
 using Assets.Scripts.Battles.Players.Ai;
@@ -92,6 +93,10 @@ namespace Assets.Scripts.PlayFab {
                     player.UserInventory.list = player.UserInventory.list
                         .Concat(towers.Where(t => player.UserInventory.list.All(i => i.ItemId != t)).Select(EntityItem.New)).ToArray();
                     LogInfo("AI opponent with %", string.Join(", ", towers));
+                    RandomMapSelector maps = Singletons.TryGet<RandomMapSelector>();
+                    if (maps != null) {
+                        maps.Request(string.Empty);
+                    }
                     authenticator.AddPlayer(new PlayFabPlayers.PlayerEntry(AiPlayFabId, player, null, true));
                 }, error => LogError("No record for the AI: %", error.ErrorMessage));
             }, error => LogError("No AI decks: %", error.ErrorMessage));

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Assets.Scripts.Battles;
+using Assets.Scripts.Battles.Maps;
 using Assets.Scripts.Metagame;
 using Assets.Scripts.NetworkComms;
 using global::PlayFab;
@@ -58,6 +59,10 @@ namespace Assets.Scripts.PlayFab {
                 }
 
                 BattleDataLoader.AiRequest.Deck = join.RequestedDeck;
+                RandomMapSelector maps = Singletons.TryGet<RandomMapSelector>();
+                if (maps != null) {
+                    maps.Request(join.SelectedMap);
+                }
                 Singletons.Get<ServerPlayerLoader>().LoadPlayer(playFabId, player => {
                     AddPlayer(new PlayFabPlayers.PlayerEntry(playFabId, player, connection));
                 }, error => {
