@@ -130,7 +130,7 @@ namespace Assets.Scripts.Battles.Grids
 
       Nodes.Clear();
 
-      if (entity.Definition.Type == EntityTypeDefinition.Tower)
+      if (entity.Definition.Type != EntityTypeDefinition.Tower)
       {
         return;
       }
