@@ -95,5 +95,48 @@ namespace Tests.Battle
 				Assert.False(Hud("ShipPlacement/PlaceShip").activeInHierarchy);
 			}
 		}
+
+		[Fact]
+		public void B10_B26_a_placed_card_is_carried_by_the_builder_robot_then_built_with_its_levels_stats_and_one_still_building_can_be_cancelled()
+		{
+			Client.NewDevice();
+			using (var server = new Server("Training"))
+			{
+				// The player's basic turret upgraded to level 2.
+				Battle.Train(server, account => ((JObject)account["Inventory"].Single(i => (string)i["ItemId"] == "basic-turret-building"))["CustomData"]["Level"] = "2");
+				Battle.Start(server);
+				Assert.True(Server.RunUntil(() => Battle.Game.OnMatchEntranceEnd.Fired, 5));
+
+				// Queued while the robot flies it from the ship, then placed on its node and built in the build time.
+				Battle.Drag(Battle.Card("basic-turret-building"), new Vector2(9, 2));
+				Assert.True(Server.RunUntil(() => Entities("basic-turret-building").Length == 1, 3), server.Log);
+				GameObject turret = Entities("basic-turret-building")[0];
+				BuildTimer timer = turret.GetComponent<BuildTimer>();
+				Assert.Equal(LayerMask.NameToLayer("QueuedBuilding"), turret.layer);
+				Assert.False(timer.FinishedPlacing);
+				Assert.NotNull(GameObject.Find("BuilderRobot(Clone)"));
+				Assert.True(Server.RunUntil(() => timer.FinishedPlacing, 3));
+				Assert.Equal(LayerMask.NameToLayer("Building"), turret.layer);
+				Assert.False(timer.FinishedBuilding);
+				float placed = Time.time;
+				Assert.True(Server.RunUntil(() => timer.OnBuiltClient.Fired, 5));
+				Assert.InRange(Time.time - placed, 2.5f, 3.5f);
+				// The stats synced to the client: the turret's at its level from the title data (health 330 at level 2), the player's and the game's.
+				Assert.Equal(330f, turret.GetComponent<StatLoader>().GetValue(Resources.Load<Stat>("Data/Stats/Health")));
+				Assert.Equal(10f, Singletons.Get<LocalPlayer>().GetComponent<StatLoader>().GetValue(Resources.Load<Stat>("Data/Stats/MaxGold")));
+				Assert.Equal(180f, GameObject.Find("RoundTimer").GetComponent<StatLoader>().GetValue(Resources.Load<Stat>("Data/Stats/GameLength")));
+
+				// The cancel button of a building still being built: the building salvaged, half its cost back (in whole gold).
+				Assert.True(Server.RunUntil(() => Battle.Gold >= 3, 8));
+				Battle.Drag(Battle.Card("miner-building"), new Vector2(13, 5));
+				Assert.True(Server.RunUntil(() => Entities("miner-building").Length == 1, 3), server.Log);
+				CancelButton cancel = null;
+				Assert.True(Server.RunUntil(() => (cancel = Object.FindObjectOfType<CancelButton>()) != null, 3));
+				float gold = Battle.Gold;
+				Client.Tap(cancel);
+				Assert.True(Server.RunUntil(() => Entities("miner-building").Length == 0, 3), server.Log);
+				Assert.InRange(Battle.Gold - gold, 1f, 1.5f);
+			}
+		}
 	}
 }

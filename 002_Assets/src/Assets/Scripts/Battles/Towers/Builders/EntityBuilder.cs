@@ -109,8 +109,11 @@ namespace Assets.Scripts.Battles.Towers.Builders
 
             StartCoroutine(PlayCapsuleSounds());
 
-            anim.OpenCapsule();
-            anim.QueueState("IdleLoop", true);
+            if (!NetworkServer.active)
+            {
+                anim.OpenCapsule();
+                anim.QueueState("IdleLoop", true);
+            }
 
             if (NetworkServer.active && command.Entity != null)
                 command.Dropper.PlaceEntity(command.Entity);
@@ -122,8 +125,11 @@ namespace Assets.Scripts.Battles.Towers.Builders
 
             PlayMovementSound();
 
-            anim.SetAnimation("MoveStart");
-            anim.QueueState("MoveLoop", true);
+            if (!NetworkServer.active)
+            {
+                anim.SetAnimation("MoveStart");
+                anim.QueueState("MoveLoop", true);
+            }
 
             FaceDirection(command.Start);
 
@@ -171,6 +177,11 @@ namespace Assets.Scripts.Battles.Towers.Builders
 
         private void FaceDirection(Vector2 target)
         {
+            if (NetworkServer.active)
+            {
+                return;
+            }
+
             Vector3 position = transform.position;
             anim.Flip(position.x > target.x);
         }
