@@ -58,6 +58,9 @@ namespace Assets.Scripts.UI
             Transform currentParent = null;
             var targetContainer = myTeam == TeamID.TeamOne ? leftContainerDisplay : rightContainerDisplay;
             currentParent = targetContainer.TopRow.transform;
+            // Each side's cards at their levels in the owner's entities (the opponent is the other player the entity database holds)
+            otherId = entityDb.PlayerEntities.Keys.FirstOrDefault(id => id != myId);
+            playerDict = EntitiesOf(myId);
             
             
             int cardCount = 0;
@@ -76,6 +79,7 @@ namespace Assets.Scripts.UI
                 
                 endCard.CardIcon.sprite = turret.UnityID.Icon;
                 endCard.CardFrame.sprite = frameMapping.GetPureFrame(turret.Definition.Rarity);
+                LocalizeLevel(endCard, turretString);
 
                 cardCount++;
                 if (cardCount == cardsPerRow)
@@ -87,6 +91,7 @@ namespace Assets.Scripts.UI
             
             targetContainer = myTeam != TeamID.TeamOne ? leftContainerDisplay : rightContainerDisplay;
             currentParent = targetContainer.TopRow.transform;
+            playerDict = EntitiesOf(otherId);
             
             
             cardCount = 0;
@@ -105,6 +110,7 @@ namespace Assets.Scripts.UI
                 
                 endCard.CardIcon.sprite = turret.UnityID.Icon;
                 endCard.CardFrame.sprite = frameMapping.GetPureFrame(turret.Definition.Rarity);
+                LocalizeLevel(endCard, turretString);
 
                 cardCount++;
                 if (cardCount == cardsPerRow)
@@ -113,6 +119,12 @@ namespace Assets.Scripts.UI
                     currentParent = targetContainer.BottomRow.transform;
                 }
             }
+        }
+
+        private Dictionary<string, Entity> EntitiesOf(string id)
+        {
+            Dictionary<string, Entity> entities;
+            return id != null && entityDb.PlayerEntities.TryGetValue(id, out entities) ? entities : new Dictionary<string, Entity>();
         }
 
         public void LocalizeLevel(EndScreenTurretCard turretCard, string entityId)

@@ -47,6 +47,12 @@ namespace Tests.Battle
 			Assert.InRange(int.Parse(shown[0]), (int)Battle.Gold - 1, (int)Battle.Gold + 1);
 		}
 
+		/// <summary>The levels shown on a team's cards of the end screen.</summary>
+		static string[] CardLevels(string team)
+		{
+			return Hud("EndScreen/Panel/" + team).GetComponentsInChildren<TMP_Text>().Where(t => t.name == "Level").Select(t => t.text).OrderBy(l => l).ToArray();
+		}
+
 		static string[] Hand { get { return Singletons.Get<HotbarManager>().EntryMap.Keys.Select(k => k.name).OrderBy(n => n).ToArray(); } }
 
 		[Fact]
@@ -138,5 +144,65 @@ namespace Tests.Battle
 				Assert.InRange(Battle.Gold - gold, 1f, 1.5f);
 			}
 		}
-	}
+	
+		[Fact]
+		public void B3_B4_B5_B6_M5_a_match_won_on_stars_when_the_time_runs_out_ends_on_its_end_screen_and_rewards_the_stored_player()
+		{
+			Client.NewDevice();
+			using (var server = new Server("Multiplayer", "--development"))
+			{
+				// A rated player named Ada, whose basic turret is at level 2, against an AI opponent, in a development build.
+				Battle.AgainstAi(server, account =>
+				{
+					account["DisplayName"] = "Ada";
+					account["Statistics"]["Skill Rating"] = JObject.FromObject(new { Value = 1200, Version = 0 });
+					((JObject)account["Inventory"].Single(i => (string)i["ItemId"] == "basic-turret-building"))["CustomData"]["Level"] = "2";
+				}, "--development");
+				Battle.Start(server);
+
+				// B5: the player's side (team two, on the right) named with its flag and rated.
+				Assert.Equal("<sprite name=\"US\"> Ada", Text("TopBar/TeamTwo/Name"));
+				Assert.Equal("1200", Text("TopBar/TeamTwo/Rank"));
+				// B6: the chat button's first emote opens in the bubble on the player's side only.
+				Client.Tap(Hud("BottomBar/ChatButton").GetComponent<Button>());
+				Client.Tap(Hud("ChatOptions/Option0").GetComponent<Button>());
+				Transform theirs = Hud("TeamOneChat/Container").transform, mine = Hud("TeamTwoChat/Container").transform;
+				Assert.True(Server.RunUntil(() => mine.localScale.x > 0.5f, 3), server.Log);
+				Assert.Equal(Vector3.zero, theirs.localScale);
+
+				// B3: a star for the player (the development build's cheat), then the time run out: the leader wins at the end of the round.
+				Assert.Equal("2:5", Text("TopBar/Timer").Substring(0, 3));
+				Battle.Press(KeyCode.F10);
+				Assert.True(Server.RunUntil(() => Text("TopBar/Stars/TeamTwo") == "1", 5), server.Log);
+				Battle.Press(KeyCode.F11);
+				Assert.True(Server.RunUntil(() => Battle.Game.OnMatchEnd.Fired, 5), server.Log);
+				Assert.Equal(TeamID.TeamTwo, Battle.Game.OnMatchEnd.SavedValue);
+				Assert.Equal("0:00", Text("TopBar/Timer"));
+
+				// B4: the ending in slow motion with the outcome, then the end screen: the outcome on the player's panel, each deck's
+				// cards but the ship, at their levels, the rating won and the crate.
+				Assert.True(Server.RunUntil(() => Text("Outcome/Text") == "Victory!", 10), server.Log);
+				Assert.True(Time.timeScale < 1);
+				Assert.True(Server.RunUntil(() => Hud("EndScreen/Panel").activeSelf, 10), server.Log);
+				Assert.Equal("Victory!", Text("EndScreen/Panel/Team2/Outcome"));
+				Assert.Equal(new[] { "Level 1", "Level 1", "Level 2" }, CardLevels("Team2"));
+				Assert.Equal(4, CardLevels("Team1").Length);
+				Assert.Equal("+16", Text("EndScreen/Panel/Rewards/RightRating/Text"));
+				Assert.Equal("Silver Crate", Text("EndScreen/Panel/Rewards/Crate/Name"));
+
+				// M5: the stored player rewarded by the CloudScript: the game, the win and the rating, the crate in its first slot.
+				JObject stored = null;
+				Assert.True(Server.RunUntil(() => (int)(stored = Client.StoredAccount())["Statistics"]["Wins"]["Value"] == 1, 5));
+				Assert.Equal(1216, (int)stored["Statistics"]["Skill Rating"]["Value"]);
+				Assert.Equal(1, (int)stored["Statistics"]["Games Played"]["Value"]);
+				Assert.Equal("SilverCrate", (string)JObject.Parse((string)stored["ReadOnlyData"]["CrateSlots"]["Value"])["Slots"]["list"][0]["CrateType"]["value"]);
+
+				// The way back: the metagame's battle menu shows the crate won in its first slot.
+				Client.Tap(Hud("EndScreen/Panel/Continue").GetComponent<Button>());
+				GameObject slot = null;
+				Assert.True(Client.RunUntil(() => (slot = GameObject.Find("MetagameCanvas/MenuParent/HomeMenu(Clone)/CrateSlots/Slot1")) != null));
+				Assert.True(Client.RunUntil(() => slot.GetComponentsInChildren<TMP_Text>().Any(t => t.text == "Silver Crate")));
+			}
+		}
+}
 }
