@@ -36,11 +36,11 @@ namespace Assets.Scripts.UI
             {
                 Debug.Log("In First Condition");
 
-                ownScore = myTeam.CameraFlipped() != TeamID.TeamOne
+                ownScore = myTeam.CameraFlipped() == TeamID.TeamOne
                     ? starManager.TeamOneCount
                     : starManager.TeamTwoCount;
 
-                otherScore = myTeam.CameraFlipped() != TeamID.TeamOne
+                otherScore = myTeam.CameraFlipped() == TeamID.TeamOne
                     ? starManager.TeamTwoCount
                     : starManager.TeamOneCount;
             }
@@ -48,11 +48,11 @@ namespace Assets.Scripts.UI
             {
                 Debug.Log("In Second Condition");
 
-                ownScore = myTeam.CameraFlipped() != TeamID.TeamTwo
+                ownScore = myTeam.CameraFlipped() == TeamID.TeamTwo
                     ? starManager.TeamTwoCount
                     : starManager.TeamOneCount; 
 
-                otherScore = myTeam.CameraFlipped() != TeamID.TeamTwo
+                otherScore = myTeam.CameraFlipped() == TeamID.TeamTwo
                     ? starManager.TeamOneCount
                     : starManager.TeamTwoCount;
                 

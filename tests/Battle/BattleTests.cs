@@ -185,6 +185,8 @@ namespace Tests.Battle
 				Assert.True(Time.timeScale < 1);
 				Assert.True(Server.RunUntil(() => Hud("EndScreen/Panel").activeSelf, 10), server.Log);
 				Assert.Equal("Victory!", Text("EndScreen/Panel/Team2/Outcome"));
+				// The score: the player's stars first.
+				Assert.Equal("1 - 0", Text("EndScreen/Panel/Score"));
 				Assert.Equal(new[] { "Level 1", "Level 1", "Level 2" }, CardLevels("Team2"));
 				Assert.Equal(4, CardLevels("Team1").Length);
 				Assert.Equal("+16", Text("EndScreen/Panel/Rewards/RightRating/Text"));
