@@ -6,6 +6,7 @@ using Assets.Scripts.Battles.CameraComponents.Flipping;
 using Assets.Scripts.Battles.Entities;
 using Assets.Scripts.Battles.Maps;
 using Assets.Scripts.Battles.Players;
+using Assets.Scripts.Battles.Players.PlayerInput;
 using Assets.Scripts.Battles.Stats;
 using Assets.Scripts.Battles.Teams;
 using Assets.Scripts.Battles.Towers;
@@ -204,6 +205,64 @@ namespace Tests.Battle
 				GameObject slot = null;
 				Assert.True(Client.RunUntil(() => (slot = GameObject.Find("MetagameCanvas/MenuParent/HomeMenu(Clone)/CrateSlots/Slot1")) != null));
 				Assert.True(Client.RunUntil(() => slot.GetComponentsInChildren<TMP_Text>().Any(t => t.text == "Silver Crate")));
+			}
+		}
+
+		[Fact]
+		public void B8_B9_B17_the_hand_dealt_after_the_ship_its_cards_placed_for_their_gold_and_refused_off_the_grid_without_gold_or_out_of_the_hand()
+		{
+			Client.NewDevice();
+			using (var server = new Server("Training"))
+			{
+				// B8, B17: the ship's card alone first; the starting gold, shown out of the maximum.
+				Battle.Train(server);
+				Assert.Equal(new[] { "ship-building" }, Hand);
+				Assert.Equal(5f, Battle.Gold);
+				AssertGoldShown();
+				Battle.Start(server);
+
+				// B9: a card the server's hand does not hold (the ship, once placed) is refused.
+				Singletons.Get<LocalUser>().GetComponent<UserHotbarInput>().CallCmdSpawnEntity("ship-building", new Vector2(9, 2));
+				Assert.True(server.Logs("Player tried to spawn an entity that wasn't in their hand!"), server.Log);
+				Assert.Equal(2, Ships.Length);
+
+				// B8: the deck's cards dealt at the entrance's end, each with its cost; B17: gold earned from the match's start.
+				Assert.True(Server.RunUntil(() => Battle.Game.OnMatchEntranceEnd.Fired, 5));
+				Assert.True(Server.RunUntil(() => Hand.Length == 3, 2));
+				Assert.Equal(new[] { "basic-turret-building", "machine-gun-turret-building", "miner-building" }, Hand);
+				Assert.All(Singletons.Get<HotbarManager>().EntryMap.Values, card => Assert.Equal("3", card.transform.Find("Cost/CostText").GetComponent<TMP_Text>().text));
+				float gold = Battle.Gold;
+				Battle.Frames(60);
+				Assert.InRange(Battle.Gold - gold, 0.3f, 0.8f);
+
+				// B9: the opponent's side has no node for the player: a warning where it was dropped, nothing built, no gold spent.
+				gold = Battle.Gold;
+				Battle.Drag(Battle.Card("basic-turret-building"), new Vector2(-9, 2));
+				Assert.Contains("Place it on a wrench", Warnings);
+				Assert.Empty(Entities("basic-turret-building"));
+				Assert.True(Battle.Gold >= gold);
+
+				// B9, B17: placed on the player's side, for its cost (shown over it).
+				gold = Battle.Gold;
+				Battle.Drag(Battle.Card("basic-turret-building"), new Vector2(9, 2));
+				Assert.True(Server.RunUntil(() => Entities("basic-turret-building").Length == 1, 3), server.Log);
+				Assert.InRange(gold - Battle.Gold, 2.5f, 3f);
+				Assert.Contains(Object.FindObjectsOfType<TextMeshPro>(), t => t.transform.parent.name == "CostPopUp(Clone)" && t.text == "-3");
+				AssertGoldShown();
+
+				// A second building leaves less gold than a card costs: every card is shown unaffordable and none can be picked up; the
+				// server refuses one sent all the same, with its warning.
+				Battle.Drag(Battle.Card("machine-gun-turret-building"), new Vector2(12, 2));
+				Assert.True(Server.RunUntil(() => Entities("machine-gun-turret-building").Length == 1, 3), server.Log);
+				Assert.True(Battle.Gold < 3);
+				Assert.All(Singletons.Get<HotbarManager>().EntryMap.Values, card => Assert.False(card.GetComponentInChildren<HotbarEntryHitbox>().GetComponent<Graphic>().raycastTarget));
+				UserInputState input = Singletons.Get<LocalUser>().GetComponent<UserInputState>();
+				Battle.Hold(Battle.Card("miner-building"), new Vector2(5, 2));
+				Assert.Equal(Assets.Scripts.Battles.Players.PlayerInput.State.Idle, input.State);
+				Battle.Release();
+				input.GetComponent<UserHotbarInput>().CallCmdSpawnEntity("miner-building", new Vector2(5, 2));
+				Assert.True(Server.RunUntil(() => Warnings.Contains("Not enough gold"), 3), server.Log);
+				Assert.Empty(Entities("miner-building"));
 			}
 		}
 }
