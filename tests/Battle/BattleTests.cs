@@ -265,5 +265,47 @@ namespace Tests.Battle
 				Assert.Empty(Entities("miner-building"));
 			}
 		}
+
+		[Fact]
+		public void B3_B4_M5_a_training_level_tied_at_the_time_goes_to_overtime_where_the_next_star_wins_it_and_its_crate_and_progress()
+		{
+			Client.NewDevice();
+			using (var server = new Server("Training", "--development"))
+			{
+				// A new player's first tutorial level, in a development build.
+				Battle.Train(server, "--development");
+				Battle.Start(server);
+				Assert.True(Server.RunUntil(() => Battle.Game.OnMatchEntranceEnd.Fired, 5));
+
+				// B3: the time run out with no star on either side: overtime, announced, on its own clock.
+				Battle.Press(KeyCode.F11);
+				Assert.True(Server.RunUntil(() => Text("TopBar/TimerHeader") == "Overtime", 3), server.Log);
+				Assert.Equal("Overtime! The next star wins.", Text("MessagePopUp/Message"));
+				Assert.Matches(@"^(1:00|0:5\d)$", Text("TopBar/Timer"));
+				Assert.False(Battle.Game.OnMatchEnd.Fired);
+				// The next star wins.
+				Battle.Press(KeyCode.F10);
+				Assert.True(Server.RunUntil(() => Battle.Game.OnMatchEnd.Fired, 5), server.Log);
+				Assert.Equal(TeamID.TeamTwo, Battle.Game.OnMatchEnd.SavedValue);
+
+				// B4: a training's end screen, without the decks' cards or ratings; M5: the level's crate.
+				Assert.True(Server.RunUntil(() => Hud("EndScreen/Panel").activeSelf, 15), server.Log);
+				Assert.Equal("Victory!", Text("EndScreen/Panel/Team2/Outcome"));
+				Assert.Equal("1 - 0", Text("EndScreen/Panel/Score"));
+				Assert.Empty(CardLevels("Team1").Concat(CardLevels("Team2")));
+				Assert.False(Hud("EndScreen/Panel/Rewards/RightRating").activeSelf);
+				Assert.Equal("Silver Crate", Text("EndScreen/Panel/Rewards/Crate/Name"));
+
+				// M5, U15: back in the metagame, the stored player has the win and the crate in its first slot, and the next level is the one to play.
+				Client.Tap(Hud("EndScreen/Panel/Continue").GetComponent<Button>());
+				Transform home = null;
+				Assert.True(Client.RunUntil(() => (home = GameObject.Find("MetagameCanvas/MenuParent/HomeMenu(Clone)")?.transform) != null));
+				JObject stored = Client.StoredAccount();
+				Assert.Equal(1, (int)stored["Statistics"]["Wins"]["Value"]);
+				Assert.Equal("SilverCrate", (string)JObject.Parse((string)stored["ReadOnlyData"]["CrateSlots"]["Value"])["Slots"]["list"][0]["CrateType"]["value"]);
+				Assert.True(Client.RunUntil(() => home.Find("CampaignProgress/Tutorial/Ratio").GetComponent<TMP_Text>().text == "1/2"));
+				Assert.True(Client.RunUntil(() => home.Find("CrateSlots/Slot1").GetComponentsInChildren<TMP_Text>().Any(t => t.text == "Silver Crate")));
+			}
+		}
 }
 }

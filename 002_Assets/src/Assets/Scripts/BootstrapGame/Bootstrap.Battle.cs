@@ -443,11 +443,10 @@ namespace Assets.Scripts.BootstrapGame
                 "lossContentId", Content("BattleDefeat"), "drawContentId", Content("BattleDraw"), "outComeAnimator", Add<Animator>(outcome));
 
             BattleNames(topBar.transform);
-            BattleEndScreen(canvas.transform);
+            BattleEndScreen(canvas.transform, clientRoot);
             Add<CinematicEnding>(Make("CinematicEnding", clientRoot), "cutsceneTime", 2f, "cameraAcceleration", 2f, "timeDeceleration", 0.5f,
                 "zoomLevel", 10f, "castleId", Asset<EntityId>("Data/Towers/ship-building"), "timeToShowOutcome", 1f,
                 "topBarRef", Element("TopBar"), "bottomBarRef", Element("BottomBar"), "uiBlockerRef", Element("UiBlocker"));
-            Add<MatchRewardComponent>(Make("MatchReward", clientRoot));
         }
 
         /// <summary>
@@ -507,8 +506,10 @@ namespace Assets.Scripts.BootstrapGame
         /// <summary>
         /// The end screen: the outcome on the local team's panel, the score in stars, both decks' cards, the rating change and the
         /// crate won; its button goes back to the metagame (the client stops, the loading screen opens on MainLoading's loading).
+        /// The match's reward and its display are on an object active from the start, so the reward is shown as it is given, before
+        /// the end screen hides what a training does not show.
         /// </summary>
-        private static void BattleEndScreen(Transform canvas)
+        private static void BattleEndScreen(Transform canvas, Transform clientRoot)
         {
             GameObject end = Make("EndScreen", canvas);
             GameObject panel = Make("Panel", end.transform);
@@ -539,7 +540,10 @@ namespace Assets.Scripts.BootstrapGame
             GameObject crate = Inactive("Crate", rewards.transform);
             GameObject left = Inactive("LeftRating", rewards.transform);
             GameObject right = Inactive("RightRating", rewards.transform);
-            Add<EndScreenMatchRewards>(rewards, "leftRatingRoot", left, "rightRatingRoot", right, "rewardHeader", header, "crateRewardRoot", crate,
+            GameObject reward = Make("MatchReward", clientRoot);
+            Add<MatchRewardComponent>(reward);
+            Add<UpdateCampaignProgress>(reward, "tutorials", Asset<Assets.Scripts.Tutorial.TutorialCollection>("Data/Tutorial/Campaign/Tutorials"));
+            Add<EndScreenMatchRewards>(reward, "leftRatingRoot", left, "rightRatingRoot", right, "rewardHeader", header, "crateRewardRoot", crate,
                 "leftTextSetter", Text("Text", left.transform, (string)null), "rightTextSetter", Text("Text", right.transform, (string)null),
                 "crateRewardText", Text("Name", crate.transform, (string)null), "playfabItems", Asset<PlayfabItemList>("Data/Home/Crates/Crates"),
                 "crateRewardIcon", Add<Image>(Make("Icon", crate.transform)), "plusDynamicContent", Content("BattleRatingUp"),
