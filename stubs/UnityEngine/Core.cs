@@ -87,6 +87,15 @@ namespace UnityEngine
 		public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
 		public static string version { get; set; } = "1.0";
 		public static string unityVersion { get { return "2018.4"; } }
+		/// <summary>The build's own identity: that of the game's compiled scripts (the Assets assembly), new with each build.</summary>
+		public static string buildGUID
+		{
+			get
+			{
+				System.Reflection.Assembly game = Array.Find(AppDomain.CurrentDomain.GetAssemblies(), a => a.GetName().Name == "Assets");
+				return game == null ? string.Empty : game.ManifestModule.ModuleVersionId.ToString("N");
+			}
+		}
 		public static string identifier { get; set; } = "com.helium.game";
 		public static string productName { get; set; } = "Helium";
 		public static string companyName { get; set; } = "Helium";

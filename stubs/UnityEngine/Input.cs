@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's input (Input, Touch, TouchPhase, KeyCode): there is no input device; the pointer stays where it
 // was put (the screen's origin unless a host or test moves it) and a mouse button is held only while the host or a test holds it
-// with SetMouseButton, and a key only while the host or a test holds it with SetKey, which the next frame sees; nothing is touched.
+// with SetMouseButton, and a key only while the host or a test holds it with SetKey, which the next frame sees; fingers touch the
+// screen only while a test puts them there with SetTouchCount (the touches themselves are not kept).
 using System;
 using System.Collections.Generic;
 
@@ -25,7 +26,10 @@ namespace UnityEngine
 		public static bool mousePresent { get { return false; } }
 		public static bool touchSupported { get { return false; } }
 		public static bool multiTouchEnabled { get; set; } = true;
-		public static int touchCount { get { return 0; } }
+		static int deviceTouches, touchesHeld;
+		public static int touchCount { get { return touchesHeld; } }
+		/// <summary>The number of fingers on the device's screen from the next frame on. Not part of Unity's API.</summary>
+		public static void SetTouchCount(int count) { deviceTouches = count; }
 		public static Touch[] touches { get { return new Touch[0]; } }
 		public static Touch GetTouch(int index) { throw new ArgumentException("Index out of bounds."); }
 		public static bool anyKey { get { return false; } }
@@ -38,6 +42,7 @@ namespace UnityEngine
 		internal static void BeginFrame()
 		{
 			for (int i = 0; i < held.Length; i++) { wasHeld[i] = held[i]; held[i] = device[i]; }
+			touchesHeld = deviceTouches;
 			keysWereHeld.Clear();
 			keysWereHeld.UnionWith(keysHeld);
 			keysHeld.Clear();

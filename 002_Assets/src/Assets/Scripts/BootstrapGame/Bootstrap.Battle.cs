@@ -139,6 +139,7 @@ namespace Assets.Scripts.BootstrapGame
             Add<UserCheatSender>(userPrefab);
             Add<AwardStarCheat>(userPrefab, "Category", CheatCategory.General, "FriendlyName", "Award star", "key", KeyCode.F10);
             Add<DepleteTimeCheat>(userPrefab, "Category", CheatCategory.Time, "FriendlyName", "Deplete time", "key", KeyCode.F11);
+            BattleCheats(userPrefab);
             Add<UserChatManager>(userPrefab, "chatCooldown", 3f, "teamOneChatReference", Element("TeamOneChat"), "teamTwoChatReference", Element("TeamTwoChat"));
 
             aiPrefab = Prefab("Ai");
@@ -187,6 +188,7 @@ namespace Assets.Scripts.BootstrapGame
             BattleCamera(clientRoot.transform);
             BattleGhost(clientRoot.transform);
             BattleHud(clientRoot.transform);
+            BattleDev(clientRoot.transform);
 
             // The client plays the mode its matchmaking asked for (the server sets its own from its command line).
             ServerConnectionData server = PlayFabMatchmaking.GetPreviousServer();
