@@ -114,6 +114,7 @@ namespace UnityEngine
 			Resources.Unload();
 			PlayerPrefs.Unload();
 			QuitRequested = false;
+			Time.timeScale = 1f;
 		}
 
 		/// <summary>Sends OnApplicationPause / OnApplicationFocus / OnApplicationQuit to every live script.</summary>

@@ -12,6 +12,9 @@ namespace Tests.Common
 {
 	public class CommonTests
 	{
+		// What an earlier test's program left running is ended first.
+		public CommonTests() { Engine.Shutdown(); }
+
 		public class Target : MonoBehaviour
 		{
 			public int Calls;
