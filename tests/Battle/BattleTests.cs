@@ -212,10 +212,10 @@ namespace Tests.Battle
 		public void B8_B9_B17_the_hand_dealt_after_the_ship_its_cards_placed_for_their_gold_and_refused_off_the_grid_without_gold_or_out_of_the_hand()
 		{
 			Client.NewDevice();
-			using (var server = new Server("Training"))
+			using (var server = new Server("Multiplayer"))
 			{
-				// B8, B17: the ship's card alone first; the starting gold, shown out of the maximum.
-				Battle.Train(server);
+				// A player done with the tutorials, against an AI opponent. B8, B17: the ship's card alone first; the starting gold, shown out of the maximum.
+				Battle.AgainstAi(server, account => { });
 				Assert.Equal(new[] { "ship-building" }, Hand);
 				Assert.Equal(5f, Battle.Gold);
 				AssertGoldShown();
