@@ -185,6 +185,10 @@ namespace Tests.Battle
 				Assert.True(Server.RunUntil(() => Text("Outcome/Text") == "Victory!", 10), server.Log);
 				Assert.True(Time.timeScale < 1);
 				Assert.True(Server.RunUntil(() => Hud("EndScreen/Panel").activeSelf, 10), server.Log);
+				// The bottom bar gone with its chat button.
+				float hotbarY = ((RectTransform)Hud("BottomBar/Hotbar").transform).anchoredPosition.y;
+				Assert.True(hotbarY < -100, hotbarY.ToString());
+				Assert.Equal(hotbarY, ((RectTransform)Hud("BottomBar/ChatButton").transform).anchoredPosition.y);
 				Assert.Equal("Victory!", Text("EndScreen/Panel/Team2/Outcome"));
 				// The score: the player's stars first.
 				Assert.Equal("1 - 0", Text("EndScreen/Panel/Score"));

@@ -61,6 +61,7 @@ namespace Assets.Scripts.Battles.MatchOpening
 			}
 			else
 			{
+				chatButton.DOAnchorPosY(chatButtonInitialY + bottomBarTweenDistance, tweenDuration).SetEase(Ease.InBack);
 				energyDisplay.DOAnchorPosY(energyDisplayInitialY + bottomBarTweenDistance, tweenDuration).SetEase(Ease.InBack);
 				hotbar.DOAnchorPosY(hotbarInitialY + bottomBarTweenDistance, tweenDuration).SetEase(Ease.InBack);
 			}
