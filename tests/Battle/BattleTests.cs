@@ -184,6 +184,8 @@ namespace Tests.Battle
 				// cards but the ship, at their levels, the rating won and the crate.
 				Assert.True(Server.RunUntil(() => Text("Outcome/Text") == "Victory!", 10), server.Log);
 				Assert.True(Time.timeScale < 1);
+				// C5: the ending's request turns the UI blocker on (the scene element, through the activator).
+				Assert.True(Hud("UiBlocking/UiBlocker").activeSelf);
 				Assert.True(Server.RunUntil(() => Hud("EndScreen/Panel").activeSelf, 10), server.Log);
 				// The bottom bar gone with its chat button.
 				float hotbarY = ((RectTransform)Hud("BottomBar/Hotbar").transform).anchoredPosition.y;
