@@ -218,9 +218,10 @@ namespace UnityEngine
 				foreach (object o in list) { copy.Add(CopyValue(o, map)); }
 				return copy;
 			}
-			if (type.IsDefined(typeof(SerializableAttribute)) && !type.IsGenericType && type.GetConstructor(Type.EmptyTypes) != null)
+			if (type.IsDefined(typeof(SerializableAttribute)) && !type.IsGenericType
+				&& type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
 			{
-				object copy = Activator.CreateInstance(type);
+				object copy = Activator.CreateInstance(type, true);
 				CopyFields(value, copy, map);
 				(value as Events.UnityEventBase)?.CopyPersistent((Events.UnityEventBase)copy, map);
 				return copy;
