@@ -154,7 +154,7 @@ namespace UnityEngine
 		public int positionCount { get { return positions.Length; } set { Array.Resize(ref positions, value); } }
 		public void SetPosition(int index, Vector3 position) { positions[index] = position; }
 		public Vector3 GetPosition(int index) { return positions[index]; }
-		public void SetPositions(Vector3[] values) { positions = values.ToArray(); }
+		public void SetPositions(Vector3[] values) { Array.Copy(values, positions, Math.Min(values.Length, positions.Length)); }
 		public bool useWorldSpace { get; set; } = true;
 		public float startWidth { get; set; } = 1f;
 		public float endWidth { get; set; } = 1f;
