@@ -187,6 +187,7 @@ namespace Assets.Scripts.BootstrapGame
             BattleCamera(clientRoot.transform);
             BattleGhost(clientRoot.transform);
             BattleHud(clientRoot.transform);
+            BattleFight(clientRoot.transform);
 
             // The client plays the mode its matchmaking asked for (the server sets its own from its command line).
             ServerConnectionData server = PlayFabMatchmaking.GetPreviousServer();

@@ -1,0 +1,69 @@
+using System.Reflection;
+using Assets.Scripts.Battles;
+using Assets.Scripts.Battles.Entities.Tagging;
+using Assets.Scripts.Battles.Players.PlayerInput;
+using Assets.Scripts.Battles.Players.PlayerInput.MenuItems;
+using Assets.Scripts.Pooling;
+using Assets.Scripts.UI;
+using Assets.Scripts.Utilities;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Assets.Scripts.BootstrapGame
+{
+    /// <summary>
+    /// The fight: the user's input that aims a tower and fires it (the tower pressed, the slingshot drag, the release that
+    /// activates its ability), and the client's pool of the dots that draw a tower's predicted arc. The towers' abilities and
+    /// the missiles they fire are their JSON prefabs (the entities in the asset bundles, the missiles under Resources/Prefabs/Battle/Missiles).
+    /// </summary>
+    public static partial class Bootstrap
+    {
+        private static void BattleFight(Transform clientRoot)
+        {
+            if (userPrefab.GetComponent<UserTowerInput>() == null)
+            {
+                Add<UserTowerInput>(userPrefab, "towerPressLayer", (LayerMask)LayerMask.GetMask("Building"), "towerTag", Asset<Tag>(BattleData + "Tags/Tower"),
+                    "collisionRadius", 1.5f);
+                Add<UserTowerInputInfo>(userPrefab, "timeBeforeCancelable", 0.2f, "screenCancelRadius", 0.5f, "worldCancelRadius", 1f, "cursorVelocitySmoothing", 10f);
+                Add<UserAbilityInput>(userPrefab, "edgeSlideDetectDistance", 0.05f, "edgeSlideDetectSpeed", 20f);
+                Add<UserAimInput>(userPrefab, "maxPowerDistance", 6f, "cancelIndicator", Inactive("CancelIndicator", userPrefab.transform));
+                TowerMenu();
+            }
+
+            // The camera's pixels per world unit, which the user's input reads, from the battle's own camera.
+            Add<App>(clientRoot.GetComponentInChildren<Camera>(true).gameObject);
+
+            GameObject dot = Prefab("ArcDot");
+            Add<SpriteRenderer>(dot);
+            Add<ObjectPoolQueue>(Make("ArcDots", clientRoot), "poolId", Asset<PoolId>(BattleData + "Pools/ArcDots"), "prefab", dot, "queueSize", 40);
+        }
+
+        /// <summary>
+        /// A tower's radial menu, opened by a tap on one of the player's towers: its starburst, and its items on a canvas in the world
+        /// by the tower, each pressed and released on its own button (the salvage item's button, with its refund).
+        /// </summary>
+        private static void TowerMenu()
+        {
+            GameObject menu = Make("TowerMenu", userPrefab.transform);
+            menu.AddComponent<RectTransform>();
+            Add<Canvas>(menu);
+            Add<GraphicRaycaster>(menu);
+            CanvasGroup group = Add<CanvasGroup>(menu);
+            group.alpha = 0;
+            group.interactable = false;
+            group.blocksRaycasts = false;
+            GameObject salvage = Make("Salvage", menu.transform);
+            salvage.AddComponent<RectTransform>().sizeDelta = new Vector2(1.5f, 1.5f);
+            Add<Image>(salvage);
+            SalvageMenuItem item = userPrefab.GetComponent<SalvageMenuItem>();
+            foreach (var (field, value) in new (string, object)[] { ("button", Add<PointerEvents>(salvage)), ("root", salvage) })
+            {
+                typeof(UserMenuItem).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(item, value);
+            }
+            GameObject starburst = Make("Starburst", userPrefab.transform);
+            starburst.transform.localScale = Vector3.zero;
+            Add<UserMenuInput>(userPrefab, "starurstRotateSpeed", 90f, "starburstScale", 2f, "starburst", Add<SpriteRenderer>(starburst), "menuGroup", group,
+                "popupOffset", new Vector2(0, 2));
+        }
+    }
+}
