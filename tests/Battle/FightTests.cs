@@ -5,6 +5,8 @@ using Assets.Scripts.Battles.Missiles;
 using Assets.Scripts.Battles.Players.PlayerInput;
 using Assets.Scripts.Battles.Teams;
 using Assets.Scripts.Battles.Towers;
+using Assets.Scripts.Battles.Towers.Abilities;
+using Assets.Scripts.Battles.Towers.Portal;
 using Assets.Scripts.UI;
 using Assets.Scripts.Utilities;
 using Newtonsoft.Json.Linq;
@@ -26,9 +28,9 @@ namespace Tests.Battle
 		static GameObject Mine(string id) { return Entities(id).SingleOrDefault(e => e.GetComponent<Team>().Mine); }
 
 		/// <summary>A card placed where given, then waited for until its tower is built; returns the tower.</summary>
-		static GameObject Build(Server server, string id, Vector2 where)
+		static GameObject Build(Server server, string id, Vector2 where, float cost = 3)
 		{
-			Assert.True(Server.RunUntil(() => Battle.Gold >= 3, 10));
+			Assert.True(Server.RunUntil(() => Battle.Gold >= cost, 10));
 			Battle.Drag(Battle.Card(id), where);
 			GameObject tower = null;
 			Assert.True(Server.RunUntil(() => (tower = Mine(id)) != null && tower.GetComponent<BuildTimer>().OnBuiltClient.Fired, 10), server.Log);
@@ -124,15 +126,10 @@ namespace Tests.Battle
 		public void B13_a_machine_gun_fires_its_burst_and_a_laser_hits_at_once_drawing_its_beam_on_the_client()
 		{
 			Client.NewDevice();
-			using (var server = new Server("Training"))
+			using (var server = new Server("Multiplayer"))
 			{
 				// A player with the machine gun and the laser in the deck.
-				Battle.Train(server, account =>
-				{
-					JObject decks = JObject.Parse((string)account["ReadOnlyData"]["Decks"]["Value"]);
-					decks["list"][0]["Entities"]["list"][3] = new JObject { ["value"] = "laser-turret-building" };
-					account["ReadOnlyData"]["Decks"]["Value"] = decks.ToString(Newtonsoft.Json.Formatting.None);
-				});
+				Battle.AgainstAi(server, account => Deck(account, "basic-turret-building", "machine-gun-turret-building", "miner-building", "laser-turret-building"));
 				Battle.Start(server);
 				Assert.True(Server.RunUntil(() => Battle.Game.OnMatchEntranceEnd.Fired, 5));
 				GameObject ship = Theirs("ship-building");
@@ -145,7 +142,7 @@ namespace Tests.Battle
 				Assert.Equal(2000f - 60, health.CurrentHealth);
 
 				// The laser's shot simulated at once on the server, its path drawn on the client.
-				GameObject laser = Build(server, "laser-turret-building", new Vector2(12, 2));
+				GameObject laser = Build(server, "laser-turret-building", new Vector2(12, 2), 4);
 				LineRenderer beam = laser.transform.Find("Beam0").GetComponent<LineRenderer>();
 				Assert.Equal(0, beam.positionCount);
 				Fire(laser, ((Vector2)ship.transform.position - (Vector2)laser.transform.position).normalized);
@@ -154,6 +151,104 @@ namespace Tests.Battle
 				Assert.True(Server.RunUntil(() => beam.positionCount > 0, 1));
 				Assert.True(Vector2.Distance(beam.GetPosition(beam.positionCount - 1), ship.transform.position) < 2);
 			}
+		}
+
+		[Fact]
+		public void B14_B20_B22_a_shield_fired_stands_where_aimed_with_its_health_from_its_stat_and_replaces_the_last_one_a_miner_earns_a_healing_spell_lasts_its_time()
+		{
+			Client.NewDevice();
+			using (var server = new Server("Multiplayer"))
+			{
+				Battle.AgainstAi(server, account => Deck(account, "shield-building", "miner-building", "healing-building", "basic-turret-building"));
+				Battle.Start(server);
+				Assert.True(Server.RunUntil(() => Battle.Game.OnMatchEntranceEnd.Fired, 5));
+
+				// The miner adds its income to the ship's.
+				Build(server, "miner-building", new Vector2(13, 2));
+				float gold = Battle.Gold;
+				Battle.Frames(120);
+				Assert.InRange(Battle.Gold - gold, 1.7f, 2.3f);
+
+				GameObject tower = Build(server, "shield-building", new Vector2(9, 2), 4);
+				Vector2 aim = new Vector2(-1, 1).normalized;
+				Fire(tower, aim);
+				Health shield = null;
+				Assert.True(Server.RunUntil(() => (shield = Shields(tower).SingleOrDefault()) != null, 3), server.Log);
+				Assert.True(Server.RunUntil(() => shield.MaxHealth == 150 && shield.CurrentHealth == 150, 2));
+				// In front of the tower along the aim, at full power as far as the size curve gives.
+				Vector2 offset = shield.transform.position - tower.transform.position;
+				Assert.True(Vector2.Angle(offset, aim) < 5, offset.ToString());
+				Assert.InRange(offset.magnitude, 5.5f, 6.5f);
+
+				// Fired again once ready: the old shield gone, a new one in its place.
+				Assert.True(Server.RunUntil(() => !tower.GetComponent<AbilityManager>().IsOnCooldown, 4));
+				Fire(tower, Vector2.up);
+				Assert.True(Server.RunUntil(() => shield == null, 3), server.Log);
+				Assert.True(Server.RunUntil(() => Shields(tower).Length == 1, 2));
+
+				// B20, B22: the healing spell cast over the towers regenerates them for its duration, then is gone.
+				Assert.True(Server.RunUntil(() => Battle.Gold >= 4, 10));
+				Battle.Drag(Battle.Card("healing-building"), tower.transform.position);
+				GameObject spell = null;
+				Assert.True(Server.RunUntil(() => (spell = Mine("healing-building")) != null, 3), server.Log);
+				float cast = Time.time;
+				SyncHealFloat regeneration = tower.GetComponent<SyncHealFloat>();
+				Assert.True(Server.RunUntil(() => regeneration.Increment == 40, 2), regeneration.Increment + server.Log);
+				Assert.True(Server.RunUntil(() => spell == null, 6), server.Log);
+				Assert.InRange(Time.time - cast, 2.5f, 4.5f);
+				Assert.Equal(0, regeneration.Increment);
+			}
+		}
+
+		[Fact]
+		public void B15_a_portal_fired_opens_its_exit_where_the_shot_lands_replaces_the_last_one_and_teleports_friendly_shots()
+		{
+			Client.NewDevice();
+			using (var server = new Server("Multiplayer"))
+			{
+				Battle.AgainstAi(server, account => Deck(account, "portal-building", "basic-turret-building", "miner-building", "machine-gun-turret-building"));
+				Battle.Start(server);
+				Assert.True(Server.RunUntil(() => Battle.Game.OnMatchEntranceEnd.Fired, 5));
+
+				// The exit portal, spawned by the server where the portal's shot lands, one per portal.
+				GameObject tower = Build(server, "portal-building", new Vector2(9, 2), 4);
+				Portal portal = tower.GetComponent<Portal>();
+				Fire(tower, AimAt(tower.GetComponent<Aimer>(), new Vector2(-4, 0), 10));
+				Assert.True(Server.RunUntil(() => portal.ExitPortal != null, 4), server.Log);
+				GameObject first = portal.ExitPortal;
+				Assert.InRange(first.transform.position.x, -6f, -2f);
+				Assert.True(Server.RunUntil(() => !tower.GetComponent<AbilityManager>().IsOnCooldown, 4));
+				Fire(tower, AimAt(tower.GetComponent<Aimer>(), new Vector2(-12, 0), 10));
+				Assert.True(Server.RunUntil(() => first == null && portal.ExitPortal != null, 4), server.Log);
+				Assert.InRange(portal.ExitPortal.transform.position.x, -14f, -10f);
+
+				// A turret's shot through the portal comes out of its exit.
+				GameObject turret = Build(server, "basic-turret-building", new Vector2(14, 2));
+				GameObject teleported = null;
+				portal.OnTeleport.Add(go => teleported = go);
+				Fire(turret, AimAt(turret.GetComponent<Aimer>(), tower.transform.position, 10));
+				Assert.True(Server.RunUntil(() => teleported != null, 4), server.Log);
+				Assert.True(teleported.transform.position.x < -5, teleported.transform.position.ToString());
+			}
+		}
+
+		/// <summary>The shields a shield tower holds (its children with a health of their own).</summary>
+		static Health[] Shields(GameObject tower) { return tower.GetComponentsInChildren<Health>().Where(h => h.gameObject != tower).ToArray(); }
+
+		/// <summary>The player's first deck made of these cards, each owned.</summary>
+		static void Deck(JObject account, params string[] cards)
+		{
+			var inventory = (JArray)account["Inventory"];
+			foreach (string card in cards.Where(c => !inventory.Any(i => (string)i["ItemId"] == c)))
+			{
+				var item = (JObject)inventory.First(i => (string)i["ItemId"] == "basic-turret-building").DeepClone();
+				item["ItemId"] = card;
+				item["ItemInstanceId"] = card;
+				inventory.Add(item);
+			}
+			JObject decks = JObject.Parse((string)account["ReadOnlyData"]["Decks"]["Value"]);
+			decks["list"][0]["Entities"]["list"] = new JArray(cards.Select(c => new JObject { ["value"] = c }));
+			account["ReadOnlyData"]["Decks"]["Value"] = decks.ToString(Newtonsoft.Json.Formatting.None);
 		}
 	}
 }

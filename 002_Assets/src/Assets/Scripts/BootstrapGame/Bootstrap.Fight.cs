@@ -3,6 +3,7 @@ using Assets.Scripts.Battles;
 using Assets.Scripts.Battles.Entities.Tagging;
 using Assets.Scripts.Battles.Players.PlayerInput;
 using Assets.Scripts.Battles.Players.PlayerInput.MenuItems;
+using Assets.Scripts.Battles.Spells;
 using Assets.Scripts.Pooling;
 using Assets.Scripts.UI;
 using Assets.Scripts.Utilities;
@@ -12,7 +13,7 @@ using UnityEngine.UI;
 namespace Assets.Scripts.BootstrapGame
 {
     /// <summary>
-    /// The fight: the user's input that aims a tower and fires it (the tower pressed, the slingshot drag, the release that
+    /// The fight: the spells' keeper, the user's input that aims a tower and fires it (the tower pressed, the slingshot drag, the release that
     /// activates its ability), and the client's pool of the dots that draw a tower's predicted arc. The towers' abilities and
     /// the missiles they fire are their JSON prefabs (the entities in the asset bundles, the missiles under Resources/Prefabs/Battle/Missiles).
     /// </summary>
@@ -29,6 +30,9 @@ namespace Assets.Scripts.BootstrapGame
                 Add<UserAimInput>(userPrefab, "maxPowerDistance", 6f, "cancelIndicator", Inactive("CancelIndicator", userPrefab.transform));
                 TowerMenu();
             }
+
+            // The spells each team has going, on every side.
+            Add<SpellManager>(Make("Spells"));
 
             // The camera's pixels per world unit, which the user's input reads, from the battle's own camera.
             Add<App>(clientRoot.GetComponentInChildren<Camera>(true).gameObject);
