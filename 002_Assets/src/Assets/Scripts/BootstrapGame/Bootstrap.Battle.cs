@@ -189,6 +189,7 @@ namespace Assets.Scripts.BootstrapGame
             BattleGhost(clientRoot.transform);
             BattleHud(clientRoot.transform);
             BattleDev(clientRoot.transform);
+            BattleFight(clientRoot.transform);
 
             // The client plays the mode its matchmaking asked for (the server sets its own from its command line).
             ServerConnectionData server = PlayFabMatchmaking.GetPreviousServer();
