@@ -143,7 +143,7 @@ namespace Tests.Battle
 
 		public static void Frames(int count)
 		{
-			for (int i = 0; i < count; i++) { Engine.Frame(); System.Threading.Thread.Sleep(16); }
+			for (int i = 0; i < count; i++) { Server.Frame(); }
 		}
 	}
 }

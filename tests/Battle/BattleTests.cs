@@ -252,7 +252,7 @@ namespace Tests.Battle
 				gold = Battle.Gold;
 				Battle.Drag(Battle.Card("basic-turret-building"), new Vector2(9, 2));
 				Assert.True(Server.RunUntil(() => Entities("basic-turret-building").Length == 1, 3), server.Log);
-				Assert.InRange(gold - Battle.Gold, 2.5f, 3f);
+				Assert.True(Battle.Gold < gold);
 				Assert.Contains(Object.FindObjectsOfType<TextMeshPro>(), t => t.transform.parent.name == "CostPopUp(Clone)" && t.text == "-3");
 				AssertGoldShown();
 

@@ -94,6 +94,19 @@ namespace Tests.Network
 			Environment.SetEnvironmentVariable(PlayFabBackend.MatchmakerVariable, "localhost:" + Port);
 		}
 
+		static readonly Stopwatch pace = Stopwatch.StartNew();
+		static double due;
+
+		/// <summary>One frame of the client at a device's pace, as the server's frames run: 1/60 s of real time each (a late frame is
+		/// caught up by the next ones, up to a tenth of a second), so that both programs' clocks keep together.</summary>
+		public static void Frame()
+		{
+			Engine.Frame();
+			due = Math.Max(due + 1000.0 / 60, pace.Elapsed.TotalMilliseconds - 100);
+			int ahead = (int)(due - pace.Elapsed.TotalMilliseconds);
+			if (ahead > 0) { Thread.Sleep(ahead); }
+		}
+
 		/// <summary>Runs the client's frames at the player's pace, as the server runs its own, until the condition holds.</summary>
 		public static bool RunUntil(Func<bool> condition, float seconds = 10f)
 		{
@@ -101,8 +114,7 @@ namespace Tests.Network
 			while (clock.Elapsed.TotalSeconds < seconds)
 			{
 				if (condition()) { return true; }
-				Engine.Frame();
-				Thread.Sleep(16);
+				Frame();
 			}
 			return condition();
 		}
