@@ -49,16 +49,20 @@ namespace Assets.Scripts.Battles.Chat
         {
             if (NetworkClient.active)
             {
-                leftChatUI = SceneElements.SceneElements.Get(teamOneChatReference).GetComponent<ChatUI>();
-                rightChatUI = SceneElements.SceneElements.Get(teamTwoChatReference).GetComponent<ChatUI>();
-                SetChatUISkins();
+                // The player's object may reach this client after its user: the skins and emotes wait for it.
+                Singletons.Depend<LocalPlayer>(player =>
+                {
+                    leftChatUI = SceneElements.SceneElements.Get(teamOneChatReference).GetComponent<ChatUI>();
+                    rightChatUI = SceneElements.SceneElements.Get(teamTwoChatReference).GetComponent<ChatUI>();
+                    SetChatUISkins();
 
-                EmoteDefinition defaultEmotes = Resources.Load<EmoteDefinition>("Data/ChatOptions/DefaultEmotes");
-                Assert(defaultEmotes != null,
-                    "Couldn't load chat options from resources at %",
-                    "Data/ChatOptions/DefaultEmotes");
-                
-                SetEmotes(defaultEmotes);
+                    EmoteDefinition defaultEmotes = Resources.Load<EmoteDefinition>("Data/ChatOptions/DefaultEmotes");
+                    Assert(defaultEmotes != null,
+                        "Couldn't load chat options from resources at %",
+                        "Data/ChatOptions/DefaultEmotes");
+                    
+                    SetEmotes(defaultEmotes);
+                });
             }
         }
 
