@@ -10,7 +10,10 @@ using Assets.Scripts.Battles.Players.PlayerInput;
 using Assets.Scripts.Battles.Stats;
 using Assets.Scripts.Battles.Teams;
 using Assets.Scripts.Battles.Towers;
+using Assets.Scripts.Battles.MatchManagement.GameModes;
 using Assets.Scripts.Metagame.Campaign.Selection;
+using Assets.Scripts.PlayFab;
+using Assets.Scripts.Tutorial;
 using Assets.Scripts.Settings;
 using Assets.Scripts.UI.Hotbar;
 using Newtonsoft.Json.Linq;
@@ -311,6 +314,31 @@ namespace Tests.Battle
 				Assert.Equal("SilverCrate", (string)JObject.Parse((string)stored["ReadOnlyData"]["CrateSlots"]["Value"])["Slots"]["list"][0]["CrateType"]["value"]);
 				Assert.True(Client.RunUntil(() => home.Find("CampaignProgress/Tutorial/Ratio").GetComponent<TMP_Text>().text == "1/2"));
 				Assert.True(Client.RunUntil(() => home.Find("CrateSlots/Slot1").GetComponentsInChildren<TMP_Text>().Any(t => t.text == "Silver Crate")));
+			}
+		}
+
+		[Fact]
+		public void B31_the_campaign_server_plays_the_level_the_client_chose_on_its_map_against_its_ai()
+		{
+			Client.NewDevice();
+			using (var server = new Server("Campaign"))
+			{
+				// A player done with the tutorials picks the second campaign level (as the developer's campaign list sets it), and its
+				// battle button joins in the campaign mode.
+				Client.StartIntoMetagame();
+				Client.RestartWith(a => a["ReadOnlyData"]["CampaignLevel"]["Value"] = "{\"value\":2}");
+				server.Matchmaker();
+				TutorialId level = Resources.Load<TutorialCollection>("Data/Tutorial/Campaign/Tutorials").Tutorials[1];
+				Singletons.Get<CampaignData>().Set(level);
+				GameObject battle = GameObject.Find("MetagameCanvas/MenuParent/HomeMenu(Clone)/Battle");
+				battle.GetComponent<JoinBattle>().SetMode(Resources.Load<GameMode>("Data/GameModes/Campaign"));
+				Client.Tap(battle.GetComponent<Button>());
+				Battle.Entered(server);
+
+				// The server took the client's level (message 51), spawned its map, which the client shows, and plays it against the AI.
+				Assert.True(server.Logs("Selected campaign " + level), server.Log);
+				Assert.Equal("Map1", Singletons.Get<MapSelector>().OnMapSpawned.SavedValue.name.Replace("(Clone)", ""));
+				Assert.True(server.Logs("AI opponent with"), server.Log);
 			}
 		}
 }

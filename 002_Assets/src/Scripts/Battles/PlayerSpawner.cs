@@ -116,6 +116,11 @@ namespace Assets.Scripts.Battles
 
             var campaignData = Singletons.TryGet<CampaignData>();
             var gm = Singletons.Get<GameModeSync>().GameMode;
+            // The campaign level is taken once all its players are validated (CampaignSyncServer), after the first ones' spawns began.
+            while (gm == campaignMode && campaignData != null && campaignData.Campaign == null)
+            {
+                yield return null;
+            }
 
             if (!entry.IsAi)
             {

@@ -42,6 +42,8 @@ using Assets.Scripts.Battles.StarSystem;
 using Assets.Scripts.Battles.Teams;
 using Assets.Scripts.Maps;
 using Assets.Scripts.PlayFab;
+using Assets.Scripts.Metagame.Campaign.Selection;
+using Assets.Scripts.Tutorial;
 using Assets.Scripts.Pooling;
 using Assets.Scripts.SceneElements;
 using Assets.Scripts.Settings;
@@ -190,6 +192,7 @@ namespace Assets.Scripts.BootstrapGame
             BattleHud(clientRoot.transform);
             BattleDev(clientRoot.transform);
             BattleFight(clientRoot.transform);
+            BattleCampaign(serverRoot.transform, clientRoot.transform);
 
             // The client plays the mode its matchmaking asked for (the server sets its own from its command line).
             ServerConnectionData server = PlayFabMatchmaking.GetPreviousServer();
@@ -198,6 +201,21 @@ namespace Assets.Scripts.BootstrapGame
                 modes.Set(server.GameMode);
             }
             Activate();
+        }
+
+        /// <summary>
+        /// A campaign level, in the campaign mode: the client sends the level it chose (CampaignSyncClient, UNet message 51), which
+        /// the server takes once its players are validated (CampaignSyncServer, beside the level it keeps for the match and the
+        /// players' authentication of the server scene); the mode's prefab then sets the level's map (CampaignLoader).
+        /// </summary>
+        private static void BattleCampaign(Transform serverRoot, Transform clientRoot)
+        {
+            GameMode campaignMode = Asset<GameMode>("Data/GameModes/Campaign");
+            TutorialCollection levels = Asset<TutorialCollection>("Data/Tutorial/Campaign/Tutorials");
+            GameObject level = Make("CampaignData", serverRoot);
+            Add<CampaignData>(level, "tutoralCollection", levels);
+            Add<CampaignSyncServer>(level, "campaignGameMode", campaignMode, "authentication", Object.FindObjectOfType<PlayFabPlayerAuthentication>());
+            Add<CampaignSyncClient>(Make("CampaignSync", clientRoot), "campaignGameMode", campaignMode, "campaignList", levels);
         }
 
         /// <summary>
