@@ -54,6 +54,16 @@ namespace Tests.Battle
 				string time = Text("TopBar/Timer");
 				Battle.Frames(90);
 				Assert.Equal(time, Text("TopBar/Timer"));
+				// Brought on to its last step, the tutorial ends on the player's team's star.
+				TutorialComponent training = Object.FindObjectOfType<TutorialComponent>();
+				bool finished = false;
+				Singletons.Get<TutorialManager>().OnFinished += id => finished = true;
+				while (!training.transform.Find("Star").GetComponent<OnStarGained>().enabled)
+				{
+					Singletons.Get<TutorialManager>().AdvanceTutorial(training);
+				}
+				Battle.Press(KeyCode.F10);
+				Assert.True(Server.RunUntil(() => finished, 4));
 
 				// The cheat menu (Tab): each cheat with its shortcut under its category; a stat cheat switched on from its entry.
 				GameObject menu = GameObject.Find(Battle.Hud + "CheatMenu/Menu");

@@ -182,9 +182,9 @@ namespace Assets.Scripts.BootstrapGame
 
         /// <summary>
         /// The training's tutorial, which the training mode spawns on the client: its steps in order, each waiting for the player's move.
-        /// The cards dealt; the ship dragged onto the player's side; a turret placed in front of the ship (the hand holding only the turret);
+        /// The cards dealt; the ship dragged onto the player's side; the deck dealt; a turret placed in front of the ship (the hand holding only the turret);
         /// then, the hand whole again, the enemy ship aimed at and shot (its reticule shown), hit, and a star earned.
-        /// The player plays the training on team two, on the map's right.
+        /// The player plays the training on team two, on the map's right; the enemy ship stands where the map places it, on its left.
         /// </summary>
         private static GameObject TrainingTutorial()
         {
@@ -195,7 +195,7 @@ namespace Assets.Scripts.BootstrapGame
             Transform shipSpot = Spot(tutorial, "ShipSpot", new Vector2(15, 3));
             Transform turretSpot = Spot(tutorial, "TurretSpot", new Vector2(9, 2));
             Transform handSpot = Spot(tutorial, "HandSpot", new Vector2(6, -6));
-            Transform enemySpot = Spot(tutorial, "EnemyShipSpot", new Vector2(-15, 3));
+            Transform enemySpot = Spot(tutorial, "EnemyShipSpot", new Vector2(-22, 1.2f));
             GameObject reticule = Make("Reticule", enemySpot);
             Add<SpriteRenderer>(reticule);
             reticule.SetActive(false);
@@ -213,13 +213,15 @@ namespace Assets.Scripts.BootstrapGame
             step = Step(tutorial, "PlaceShip", "TutorialPlaceShip", ScreenSide.Right);
             PointerCaller pointer = Pointer(step, handSpot, shipSpot);
             OnEntityDropped dropped = Reaction<OnEntityDropped>(step, "id", ship, "entityId", Asset<TutorialRegistryId>(TutorialData + "Ship"), "onSpawnEntity", new EmptyEvent());
-            Next(step, (EmptyEvent)Field(dropped, "onSpawnEntity"), pointer.HidePointer);
+            Next(step, (EmptyEvent)Field(dropped, "onSpawnEntity"), pointer.HidePointer, step.GetComponent<DudeCaller>().HideDude);
+
+            // The deck's cards come at the match entrance's end, once the enemy ship is placed too and the countdown is over.
+            step = Step(tutorial, "Deck", null, ScreenSide.Right);
+            Next(step, (EmptyEvent)Field(Reaction<OnHandChanged>(step, "onHandChanged", new EmptyEvent()), "onHandChanged"));
 
             step = Step(tutorial, "PlaceTurret", "TutorialPlaceTurret", ScreenSide.Right);
             HandLimiter limiter = Add<HandLimiter>(step.gameObject, "entities", new[] { turret });
             UnityEventTools.AddPersistentListener((UnityEvent)Field(step, "onEnableCards"), limiter.LimitHand);
-            // The cards the placed ship brings are limited as they come.
-            PersistOn((EmptyEvent)Field(Reaction<OnHandChanged>(step, "onHandChanged", new EmptyEvent()), "onHandChanged"), limiter.LimitHand);
             pointer = Pointer(step, handSpot, turretSpot);
             OnSpawnedEntity spawned = Reaction<OnSpawnedEntity>(step, "acceptableIds", new[] { turret }, "entityId", Asset<TutorialRegistryId>(TutorialData + "Turret"),
                 "onSpawnEntity", new EmptyEvent());
