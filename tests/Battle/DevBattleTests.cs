@@ -72,7 +72,7 @@ namespace Tests.Battle
 				Assert.True(menu.activeSelf);
 				string[] lines = menu.GetComponentsInChildren<TextMeshProUGUI>().Select(t => t.text).ToArray();
 				Assert.Equal(new[] { "General", "[F10] Award star", "Time", "[F11] Deplete time", "[F5] Skip countdown", "[F6] Infinite time",
-					"Currency", "[F3] Add gold", "[F4] Consume gold", "Stats", "[F7] Fast building" }.OrderBy(l => l), lines.OrderBy(l => l));
+					"Currency", "[F3] Add gold", "[F4] Consume gold", "Stats", "[F7] Fast building", "[F8] Fast cooldown", "[F9] Long arc" }.OrderBy(l => l), lines.OrderBy(l => l));
 				CheatMenuEntry fast = menu.GetComponentsInChildren<CheatMenuEntry>().Single(e => e.GetComponentInChildren<TextMeshProUGUI>().text.EndsWith("Fast building"));
 				Image toggle = fast.transform.Find("Toggle").GetComponent<Image>();
 				Assert.Equal("ToggleOff", toggle.sprite.name);

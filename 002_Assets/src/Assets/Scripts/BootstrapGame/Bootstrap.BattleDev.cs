@@ -46,6 +46,10 @@ namespace Assets.Scripts.BootstrapGame
             Add<InfiniteTimeCheat>(user, "Category", CheatCategory.Time, "FriendlyName", "Infinite time", "key", KeyCode.F6);
             Add<BuildTimeCheat>(user, "Type", CheatType.Toggle, "Category", CheatCategory.Stats, "FriendlyName", "Fast building", "key", KeyCode.F7,
                 "stats", new[] { new StatValuePair { Level = StatLevel.Game, Stat = Stat("BuildTime"), Modifier = -0.9f } });
+            Add<CooldownCheat>(user, "Type", CheatType.Toggle, "Category", CheatCategory.Stats, "FriendlyName", "Fast cooldown", "key", KeyCode.F8,
+                "stats", new[] { new StatValuePair { Level = StatLevel.Game, Stat = Stat("Cooldown"), Modifier = -0.9f } });
+            Add<LongArcCheat>(user, "Type", CheatType.Toggle, "Category", CheatCategory.Stats, "FriendlyName", "Long arc", "key", KeyCode.F9,
+                "stats", new[] { new StatValuePair { Level = StatLevel.Game, Stat = Stat("ArcLength"), Modifier = 2f } });
         }
 
         /// <summary>The battle's client root: the tutorial's manager and characters, and in a development build the cheat menu and the debug read-outs.</summary>
