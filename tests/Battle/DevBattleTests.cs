@@ -54,6 +54,16 @@ namespace Tests.Battle
 				string time = Text("TopBar/Timer");
 				Battle.Frames(90);
 				Assert.Equal(time, Text("TopBar/Timer"));
+				// Brought on to its last step, the tutorial ends on the player's team's star.
+				TutorialComponent training = Object.FindObjectOfType<TutorialComponent>();
+				bool finished = false;
+				Singletons.Get<TutorialManager>().OnFinished += id => finished = true;
+				while (!training.transform.Find("Star").GetComponent<OnStarGained>().enabled)
+				{
+					Singletons.Get<TutorialManager>().AdvanceTutorial(training);
+				}
+				Battle.Press(KeyCode.F10);
+				Assert.True(Server.RunUntil(() => finished, 4));
 
 				// The cheat menu (Tab): each cheat with its shortcut under its category; a stat cheat switched on from its entry.
 				GameObject menu = GameObject.Find(Battle.Hud + "CheatMenu/Menu");
@@ -62,7 +72,7 @@ namespace Tests.Battle
 				Assert.True(menu.activeSelf);
 				string[] lines = menu.GetComponentsInChildren<TextMeshProUGUI>().Select(t => t.text).ToArray();
 				Assert.Equal(new[] { "General", "[F10] Award star", "Time", "[F11] Deplete time", "[F5] Skip countdown", "[F6] Infinite time",
-					"Currency", "[F3] Add gold", "[F4] Consume gold", "Stats", "[F7] Fast building" }.OrderBy(l => l), lines.OrderBy(l => l));
+					"Currency", "[F3] Add gold", "[F4] Consume gold", "Stats", "[F7] Fast building", "[F8] Fast cooldown", "[F9] Long arc" }.OrderBy(l => l), lines.OrderBy(l => l));
 				CheatMenuEntry fast = menu.GetComponentsInChildren<CheatMenuEntry>().Single(e => e.GetComponentInChildren<TextMeshProUGUI>().text.EndsWith("Fast building"));
 				Image toggle = fast.transform.Find("Toggle").GetComponent<Image>();
 				Assert.Equal("ToggleOff", toggle.sprite.name);
