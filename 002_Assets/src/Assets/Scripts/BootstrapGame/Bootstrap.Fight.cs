@@ -1,5 +1,7 @@
 using System.Reflection;
 using Assets.Scripts.Battles;
+using Assets.Scripts.Battles.AI.Turrets;
+using Assets.Scripts.Battles.Entities;
 using Assets.Scripts.Battles.Entities.Tagging;
 using Assets.Scripts.Battles.Players.PlayerInput;
 using Assets.Scripts.Battles.Players.PlayerInput.MenuItems;
@@ -29,6 +31,10 @@ namespace Assets.Scripts.BootstrapGame
                 Add<UserAbilityInput>(userPrefab, "edgeSlideDetectDistance", 0.05f, "edgeSlideDetectSpeed", 20f);
                 Add<UserAimInput>(userPrefab, "maxPowerDistance", 6f, "cancelIndicator", Inactive("CancelIndicator", userPrefab.transform));
                 TowerMenu();
+                // The AI's choice of where to place its turrets (its scripted behaviour decides what and when).
+                Add<SimpleAiTurretPlacement>(aiPrefab, "shieldId", Asset<EntityId>("Data/Towers/shield-building"), "shipId", Asset<EntityId>("Data/Towers/ship-building"),
+                    "nearMyOwnShip", 0.3f, "nearMyShield", 0.3f, "hatesEnemyShields", 0.5f, "nearFrontLine", 0.6f, "nearEnemyTurret", 0.4f, "nearFriendlyTurret", 0.2f,
+                    "behindFriendlyTurret", 0.3f);
             }
 
             // The spells each team has going, on every side.

@@ -6,11 +6,13 @@ using Assets.Scripts.Battles.Entities;
 using Assets.Scripts.Battles.Entities.Data;
 using Assets.Scripts.Battles.Entities.EntityHands;
 using Assets.Scripts.Battles.Maps;
+using Assets.Scripts.Battles.Players.Placement;
 using Assets.Scripts.Battles.Stats;
 using Assets.Scripts.Battles.Teams;
 using Assets.Scripts.PlayFab;
 using static Assets.Scripts.PlayFab.PlayFabPlayers;
 using RalneVia;
+using RalneVia.SingletonSystem;
 using UnityEngine;
 using UnityEngine.Assertions;
 using UnityEngine.Serialization;
@@ -140,5 +142,76 @@ namespace Assets.Scripts.Battles.Players.Ai
         Team playerTeam;
 
         bool isCurrentlyAiming;
+
+        // When the AI next decides what to place.
+        float nextDecision;
+
+        public override void Begin(ScriptedAi ai)
+        {
+            difficulty = ai.Difficulty;
+            entities = Singletons.ExternalMainInstance.Get<EntityManager>();
+            mapHints = Singletons.ExternalMainInstance.TryGet<MapHintManager>();
+            db = Singletons.ExternalMainInstance.TryGet<EntityDB>();
+        }
+
+        // Once its player is spawned and the match has started, the AI decides at its difficulty's pace what to place
+        public override void Tick(ScriptedAi ai)
+        {
+            if (dropper == null)
+            {
+                if (ai.Player == null)
+                {
+                    return;
+                }
+                dropper = ai.Player.GetComponent<EntityDropper>();
+                hand = ai.Player.GetComponent<EntityHandManager>();
+                currency = ai.Player.GetComponent<PlayerCurrency>();
+                playerTeam = ai.Player.GetComponent<Team>();
+            }
+            GameLifeCycle game = Singletons.ExternalMainInstance.Get<GameLifeCycle>();
+            if (!game.OnMatchStart.Fired || game.OnMatchEnd.Fired || Time.time < nextDecision)
+            {
+                return;
+            }
+            nextDecision = Time.time + difficulty.DecisionMakingSlowness;
+            TryPlaceResult result = TryPlace(ai);
+            if (LogActionDecisionMaking)
+            {
+                Debug.Log("AI placement: " + result);
+            }
+        }
+
+        // A card of the hand it can afford (the ship's and lanterns' aside), the costlier wanted more when it is saving up, placed
+        // where its placement weights want it most
+        private TryPlaceResult TryPlace(ScriptedAi ai)
+        {
+            var stats = ai.Player.GetComponent<StaticEntityStatLoader>();
+            possiblePlacements.Clear();
+            foreach (HandEntry card in hand.CurrentHand)
+            {
+                if (!card.InHand || card.Entity.ID == castleId.Id || (lanternId != null && card.Entity.ID == lanternId.Id))
+                {
+                    continue;
+                }
+                int cost = stats.Get(card.Entity.ID, costStat).IntValue;
+                if (cost + cantAffordBuffer > currency.Currency)
+                {
+                    continue;
+                }
+                possiblePlacements.Add(new AiPlacementWeight(card.Entity, UnityEngine.Random.Range(0f, 1f) + Mathf.Clamp(cost / (float)currency.MaxGold, 0, ReallyWantToPlaceBuffer)));
+            }
+            if (possiblePlacements.Count == 0)
+            {
+                return TryPlaceResult.CantAffordAnything;
+            }
+            Entity entity = possiblePlacements.OrderByDescending(p => p.Weight).First().Entity;
+            Vector2 position;
+            if (!ai.GetComponent<SimpleAiTurretPlacement>().TryGetPosition(entity, playerTeam, ai.Player.GetComponent<PlacementLocationRestrictor>(),
+                difficulty.DecisionMakingSkill, out position))
+            {
+                return TryPlaceResult.NoNodes;
+            }
+            return dropper.TrySpawnEntity(entity.ID, position, Grids.GameGrid.PlacingNodeDistance) != null ? TryPlaceResult.DidPlace : TryPlaceResult.NoGoodPlaces;
+        }
     }
 }
