@@ -101,7 +101,7 @@ namespace UnityEngine
 				// A data asset (a ScriptableObject, or another engine asset such as an AudioMixer): its serialized fields in JSON.
 				string text = File.ReadAllText(file);
 				Type concrete = type;
-				var typed = JsonConvert.DeserializeObject<Dictionary<string, object>>(text);
+				var typed = JsonConvert.DeserializeObject<Dictionary<string, object>>(text, new JsonSerializerSettings { MetadataPropertyHandling = MetadataPropertyHandling.Ignore });
 				object typeName;
 				if (typed != null && typed.TryGetValue("$type", out typeName)) { concrete = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType((string)typeName)).FirstOrDefault(t => t != null) ?? type; }
 				if (!type.IsAssignableFrom(concrete) || concrete.IsAbstract || concrete.GetConstructor(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null) { return null; }
