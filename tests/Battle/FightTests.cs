@@ -232,6 +232,24 @@ namespace Tests.Battle
 			}
 		}
 
+		[Fact]
+		public void B27_the_ai_opponent_places_a_tower_of_its_deck_on_its_side_and_fires_it_at_the_players_side()
+		{
+			Client.NewDevice();
+			using (var server = new Server("Multiplayer"))
+			{
+				Battle.AgainstAi(server, account => { });
+				Battle.Start(server);
+				Health ship = Mine("ship-building").GetComponent<Health>();
+				float full = ship.CurrentHealth;
+				GameObject tower = null;
+				Assert.True(Server.RunUntil(() => (tower = Object.FindObjectsOfType<EntityReference>().Select(e => e.gameObject)
+					.FirstOrDefault(e => e.GetComponent<Aimer>() != null && !e.GetComponent<Team>().Mine && e.GetComponent<EntityReference>().Entity.ID != "ship-building")) != null, 20), server.Log);
+				Assert.True(tower.transform.position.x < 0);
+				Assert.True(Server.RunUntil(() => ship.CurrentHealth < full, 30), server.Log);
+			}
+		}
+
 		/// <summary>The shields a shield tower holds (its children with a health of their own).</summary>
 		static Health[] Shields(GameObject tower) { return tower.GetComponentsInChildren<Health>().Where(h => h.gameObject != tower).ToArray(); }
 

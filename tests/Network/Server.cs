@@ -54,6 +54,12 @@ namespace Tests.Network
 				if (process.HasExited || clock.Elapsed > TimeSpan.FromSeconds(30)) { throw new Exception("the server never listened on port " + Port + ":\n" + Log); }
 				Thread.Sleep(50);
 			}
+			// A battle server has its asset bundles (the entities' prefabs) long before its first player comes.
+			while (!Log.Contains("READY!!!"))
+			{
+				if (process.HasExited || clock.Elapsed > TimeSpan.FromSeconds(30)) { throw new Exception("the server never loaded its asset bundles:\n" + Log); }
+				Thread.Sleep(50);
+			}
 		}
 
 		/// <summary>Whether the server logs the text within the time given.</summary>
