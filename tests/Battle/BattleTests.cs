@@ -38,6 +38,9 @@ namespace Tests.Battle
 
 		static GameObject[] Entities(string id) { return Object.FindObjectsOfType<EntityReference>().Where(e => e.Entity != null && e.Entity.ID == id).Select(e => e.gameObject).ToArray(); }
 
+		/// <summary>The player's own entities of this kind (the AI opponent builds its own beside them).</summary>
+		static GameObject[] Mine(string id) { return Entities(id).Where(e => e.GetComponent<Team>().Mine).ToArray(); }
+
 		static GameObject[] Ships { get { return Entities("ship-building"); } }
 
 		/// <summary>The warnings shown in the world, where a card could not be placed.</summary>
@@ -119,8 +122,8 @@ namespace Tests.Battle
 
 				// Queued while the robot flies it from the ship, then placed on its node and built in the build time.
 				Battle.Drag(Battle.Card("basic-turret-building"), new Vector2(9, 2));
-				Assert.True(Server.RunUntil(() => Entities("basic-turret-building").Length == 1, 3), server.Log);
-				GameObject turret = Entities("basic-turret-building")[0];
+				Assert.True(Server.RunUntil(() => Mine("basic-turret-building").Length == 1, 3), server.Log);
+				GameObject turret = Mine("basic-turret-building")[0];
 				BuildTimer timer = turret.GetComponent<BuildTimer>();
 				Assert.Equal(LayerMask.NameToLayer("QueuedBuilding"), turret.layer);
 				Assert.False(timer.FinishedPlacing);
@@ -139,12 +142,12 @@ namespace Tests.Battle
 				// The cancel button of a building still being built: the building salvaged, half its cost back (in whole gold).
 				Assert.True(Server.RunUntil(() => Battle.Gold >= 3, 8));
 				Battle.Drag(Battle.Card("miner-building"), new Vector2(13, 5));
-				Assert.True(Server.RunUntil(() => Entities("miner-building").Length == 1, 3), server.Log);
+				Assert.True(Server.RunUntil(() => Mine("miner-building").Length == 1, 3), server.Log);
 				CancelButton cancel = null;
 				Assert.True(Server.RunUntil(() => (cancel = Object.FindObjectOfType<CancelButton>()) != null, 3));
 				float gold = Battle.Gold;
 				Client.Tap(cancel);
-				Assert.True(Server.RunUntil(() => Entities("miner-building").Length == 0, 3), server.Log);
+				Assert.True(Server.RunUntil(() => Mine("miner-building").Length == 0, 3), server.Log);
 				Assert.InRange(Battle.Gold - gold, 1f, 1.5f);
 			}
 		}
@@ -248,13 +251,13 @@ namespace Tests.Battle
 				gold = Battle.Gold;
 				Battle.Drag(Battle.Card("basic-turret-building"), new Vector2(-9, 2));
 				Assert.Contains("Place it on a wrench", Warnings);
-				Assert.Empty(Entities("basic-turret-building"));
+				Assert.Empty(Mine("basic-turret-building"));
 				Assert.True(Battle.Gold >= gold);
 
 				// B9, B17: placed on the player's side, for its cost (shown over it).
 				gold = Battle.Gold;
 				Battle.Drag(Battle.Card("basic-turret-building"), new Vector2(9, 2));
-				Assert.True(Server.RunUntil(() => Entities("basic-turret-building").Length == 1, 3), server.Log);
+				Assert.True(Server.RunUntil(() => Mine("basic-turret-building").Length == 1, 3), server.Log);
 				Assert.True(Battle.Gold < gold);
 				Assert.Contains(Object.FindObjectsOfType<TextMeshPro>(), t => t.transform.parent.name == "CostPopUp(Clone)" && t.text == "-3");
 				AssertGoldShown();
@@ -262,7 +265,7 @@ namespace Tests.Battle
 				// A second building leaves less gold than a card costs: every card is shown unaffordable and none can be picked up; the
 				// server refuses one sent all the same, with its warning.
 				Battle.Drag(Battle.Card("machine-gun-turret-building"), new Vector2(12, 2));
-				Assert.True(Server.RunUntil(() => Entities("machine-gun-turret-building").Length == 1, 3), server.Log);
+				Assert.True(Server.RunUntil(() => Mine("machine-gun-turret-building").Length == 1, 3), server.Log);
 				Assert.True(Battle.Gold < 3);
 				Assert.All(Singletons.Get<HotbarManager>().EntryMap.Values, card => Assert.False(card.GetComponentInChildren<HotbarEntryHitbox>().GetComponent<Graphic>().raycastTarget));
 				UserInputState input = Singletons.Get<LocalUser>().GetComponent<UserInputState>();
@@ -271,7 +274,7 @@ namespace Tests.Battle
 				Battle.Release();
 				input.GetComponent<UserHotbarInput>().CallCmdSpawnEntity("miner-building", new Vector2(5, 2));
 				Assert.True(Server.RunUntil(() => Warnings.Contains("Not enough gold"), 3), server.Log);
-				Assert.Empty(Entities("miner-building"));
+				Assert.Empty(Mine("miner-building"));
 			}
 		}
 

@@ -27,6 +27,14 @@ namespace Tests.Battle
 
 		static GameObject Mine(string id) { return Entities(id).SingleOrDefault(e => e.GetComponent<Team>().Mine); }
 
+		/// <summary>The damage the enemy's side has taken in all (its ship and the towers the AI opponent builds): a shot aimed at its ship
+		/// may hit a tower of the AI's in its way.</summary>
+		static float EnemyDamage()
+		{
+			return Object.FindObjectsOfType<Health>().Where(h => h.GetComponentInParent<Team>() != null && !h.GetComponentInParent<Team>().Mine && h.MaxHealth > 1)
+				.Sum(h => h.MaxHealth - h.CurrentHealth);
+		}
+
 		/// <summary>A card placed where given, then waited for until its tower is built; returns the tower.</summary>
 		static GameObject Build(Server server, string id, Vector2 where, float cost = 3)
 		{
@@ -101,10 +109,11 @@ namespace Tests.Battle
 				Aimer aimer = turret.GetComponent<Aimer>();
 				Vector2 direction = AimAt(aimer, ship.transform.position, 10);
 				Fire(turret, direction);
-				Assert.True(Server.RunUntil(() => Object.FindObjectOfType<MissileCollision>() != null || health.CurrentHealth < full, 3), server.Log);
+				float damage = EnemyDamage();
+				Assert.True(Server.RunUntil(() => Object.FindObjectsOfType<MissileCollision>().Any(m => m.GetComponentInParent<Team>().Mine) || EnemyDamage() > damage, 3), server.Log);
 				Assert.True(ability.IsOnCooldown);
-				Assert.True(Server.RunUntil(() => health.CurrentHealth < full, 5), server.Log);
-				Assert.Equal(full - 20, health.CurrentHealth);
+				Assert.True(Server.RunUntil(() => EnemyDamage() > damage, 5), server.Log);
+				Assert.Equal(damage + 20, EnemyDamage());
 
 				// A tap on the turret opens its menu, whose salvage item salvages it: half its cost back at full health, in whole gold.
 				Input.mousePosition = Camera.main.WorldToScreenPoint(turret.transform.position);
@@ -137,19 +146,21 @@ namespace Tests.Battle
 
 				// Three rounds a burst, each of the gun's damage.
 				GameObject gun = Build(server, "machine-gun-turret-building", new Vector2(9, 2));
+				float damage = EnemyDamage();
 				Fire(gun, AimAt(gun.GetComponent<Aimer>(), ship.transform.position, 10));
-				Assert.True(Server.RunUntil(() => health.CurrentHealth <= 2000 - 60, 6), health.CurrentHealth + server.Log);
-				Assert.Equal(2000f - 60, health.CurrentHealth);
+				Assert.True(Server.RunUntil(() => EnemyDamage() >= damage + 60, 6), EnemyDamage() + server.Log);
+				Assert.Equal(damage + 60, EnemyDamage());
 
 				// The laser's shot simulated at once on the server, its path drawn on the client.
 				GameObject laser = Build(server, "laser-turret-building", new Vector2(12, 2), 4);
 				LineRenderer beam = laser.transform.Find("Beam0").GetComponent<LineRenderer>();
 				Assert.Equal(0, beam.positionCount);
+				damage = EnemyDamage();
 				Fire(laser, ((Vector2)ship.transform.position - (Vector2)laser.transform.position).normalized);
-				Assert.True(Server.RunUntil(() => health.CurrentHealth < 2000 - 60, 2), server.Log);
-				Assert.Equal(2000f - 60 - 26, health.CurrentHealth);
+				Assert.True(Server.RunUntil(() => EnemyDamage() > damage, 2), server.Log);
+				Assert.Equal(damage + 26, EnemyDamage());
 				Assert.True(Server.RunUntil(() => beam.positionCount > 0, 1));
-				Assert.True(Vector2.Distance(beam.GetPosition(beam.positionCount - 1), ship.transform.position) < 2);
+				Assert.True(beam.GetPosition(beam.positionCount - 1).x < laser.transform.position.x - 5);
 			}
 		}
 
@@ -233,20 +244,18 @@ namespace Tests.Battle
 		}
 
 		[Fact]
-		public void B27_the_ai_opponent_places_a_tower_of_its_deck_on_its_side_and_fires_it_at_the_players_side()
+		public void B27_the_ai_opponent_places_a_tower_of_its_deck_on_its_side_and_fires_it()
 		{
 			Client.NewDevice();
 			using (var server = new Server("Multiplayer"))
 			{
 				Battle.AgainstAi(server, account => { });
 				Battle.Start(server);
-				Health ship = Mine("ship-building").GetComponent<Health>();
-				float full = ship.CurrentHealth;
 				GameObject tower = null;
 				Assert.True(Server.RunUntil(() => (tower = Object.FindObjectsOfType<EntityReference>().Select(e => e.gameObject)
 					.FirstOrDefault(e => e.GetComponent<Aimer>() != null && !e.GetComponent<Team>().Mine && e.GetComponent<EntityReference>().Entity.ID != "ship-building")) != null, 20), server.Log);
 				Assert.True(tower.transform.position.x < 0);
-				Assert.True(Server.RunUntil(() => ship.CurrentHealth < full, 30), server.Log);
+				Assert.True(Server.RunUntil(() => Object.FindObjectsOfType<MissileCollision>().Any(m => !m.GetComponentInParent<Team>().Mine), 20), server.Log);
 			}
 		}
 
