@@ -129,7 +129,14 @@ namespace Tests.Battle
 				Assert.True(Server.RunUntil(() => At(tutorial, "Hit"), 3), server.Log);
 				Assert.False(reticule.activeSelf);
 				Assert.Equal(full, health.CurrentHealth);
-				Assert.True(Server.RunUntil(() => health.CurrentHealth < full, 5), server.Log);
+				// A tower the AI opponent built in the way takes the shot: the player fires again once the turret is ready.
+				for (int shot = 1; shot < 4 && !Server.RunUntil(() => health.CurrentHealth < full, 5); shot++)
+				{
+					Assert.True(At(tutorial, "Hit"));
+					Assert.True(Server.RunUntil(() => !turret.GetComponent<AbilityManager>().IsOnCooldown, 5));
+					Fire(turret, AimAt(turret.GetComponent<Aimer>(), ship.transform.position));
+				}
+				Assert.True(health.CurrentHealth < full, server.Log);
 				Assert.True(Server.RunUntil(() => At(tutorial, "Star"), 2));
 				Assert.True(Server.RunUntil(() => Text("Tutorial/Dude/Padding/Bubble/Text") == "Damage their ship to earn a star", 2));
 			}
