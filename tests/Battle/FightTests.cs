@@ -1,6 +1,7 @@
 using System.Linq;
 using Assets.Scripts.Battles.Entities;
 using Assets.Scripts.Battles.Entities.Healths;
+using Assets.Scripts.Battles.Maps;
 using Assets.Scripts.Battles.Missiles;
 using Assets.Scripts.Battles.Players.PlayerInput;
 using Assets.Scripts.Battles.Teams;
@@ -9,6 +10,7 @@ using Assets.Scripts.Battles.Towers.Abilities;
 using Assets.Scripts.Battles.Towers.Portal;
 using Assets.Scripts.UI;
 using Assets.Scripts.Utilities;
+using Destructible2D;
 using Newtonsoft.Json.Linq;
 using Tests.Network;
 using Tests.Start;
@@ -248,6 +250,61 @@ namespace Tests.Battle
 				Assert.True(tower.transform.position.x < 0);
 				Assert.True(Server.RunUntil(() => ship.CurrentHealth < full, 30), server.Log);
 			}
+		}
+
+		[Fact]
+		public void B23_B29_a_tower_of_the_ai_shot_down_dies_on_both_sides_and_its_explosion_stamps_the_ground_beneath_it_on_each_side()
+		{
+			Client.NewDevice();
+			using (var server = new Server("Multiplayer", "--development"))
+			{
+				Battle.AgainstAi(server, account => Deck(account, "machine-gun-turret-building", "basic-turret-building", "miner-building", "laser-turret-building"), "--development");
+				// A development build's cheats: the countdown skipped, the cooldown shortened.
+				Battle.Press(KeyCode.F5);
+				Battle.Start(server);
+				Assert.True(Server.RunUntil(() => Battle.Game.OnMatchEntranceEnd.Fired, 5));
+				Battle.Press(KeyCode.F8);
+				var changes = new System.Collections.Generic.List<Vector2>();
+				RalneVia.SingletonSystem.Singletons.ExternalMainInstance.Get<TerrainManager>().OnTerrainChanged += (position, radius) => changes.Add(position);
+				GameObject gun = Build(server, "machine-gun-turret-building", new Vector2(9, 2));
+
+				// The AI's first tower, shot at until it dies: gone from the client, its explosion shown there once, the ground beneath it stamped
+				// (by the explosion's Rpc, then by the server's own stamp, which found the ground there), the ground deeper down and far off whole.
+				GameObject tower = null;
+				Assert.True(Server.RunUntil(() => (tower = Object.FindObjectsOfType<EntityReference>().Select(e => e.gameObject)
+					.FirstOrDefault(e => e.GetComponent<Aimer>() != null && !e.GetComponent<Team>().Mine && e.GetComponent<EntityReference>().Entity.ID != "ship-building")) != null, 20), server.Log);
+				Health health = tower.GetComponent<Health>();
+				Vector2 where = tower.transform.position;
+				Assert.True(FireUntil(gun, where, () => !health.Alive), health.CurrentHealth + server.Log);
+				Assert.True(Server.RunUntil(() => tower == null, 3), server.Log);
+				Assert.Single(Object.FindObjectsOfType<Transform>().Where(t => t.name == "DeathExplosion" && Vector2.Distance(t.position, where) < 0.01f));
+				D2dDestructible ground = Object.FindObjectsOfType<D2dDestructible>().Single();
+				Assert.True(Server.RunUntil(() => changes.Count(c => Vector2.Distance(c, where) < 0.01f) >= 2, 2), changes.Count.ToString());
+				Assert.False(Solid(ground, new Vector2(where.x, -0.1f)));
+				Assert.True(Solid(ground, new Vector2(25, -0.1f)));
+				Assert.True(Solid(ground, new Vector2(where.x, -5)));
+			}
+		}
+
+		/// <summary>The tower fired at the target each time it is ready, until the condition holds (false if it never does).</summary>
+		static bool FireUntil(GameObject tower, Vector2 target, System.Func<bool> done)
+		{
+			Vector2 direction = AimAt(tower.GetComponent<Aimer>(), target, 10);
+			AbilityManager ability = tower.GetComponent<AbilityManager>();
+			var clock = System.Diagnostics.Stopwatch.StartNew();
+			while (!done() && clock.Elapsed.TotalSeconds < 20)
+			{
+				if (ability.IsOnCooldown) { Battle.Frames(1); }
+				else { Fire(tower, direction); }
+			}
+			return done();
+		}
+
+		/// <summary>Whether the terrain's cell at this point is solid.</summary>
+		static bool Solid(D2dDestructible terrain, Vector2 point)
+		{
+			Vector2 cell = (point - (Vector2)terrain.transform.position) * D2dDestructible.CellsPerUnit + new Vector2(terrain.AlphaWidth, terrain.AlphaHeight) * 0.5f;
+			return terrain.AlphaData[Mathf.FloorToInt(cell.y) * terrain.AlphaWidth + Mathf.FloorToInt(cell.x)] > 0;
 		}
 
 		/// <summary>The shields a shield tower holds (its children with a health of their own).</summary>

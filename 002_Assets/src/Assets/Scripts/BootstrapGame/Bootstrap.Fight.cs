@@ -3,6 +3,7 @@ using Assets.Scripts.Battles;
 using Assets.Scripts.Battles.AI.Turrets;
 using Assets.Scripts.Battles.Entities;
 using Assets.Scripts.Battles.Entities.Tagging;
+using Assets.Scripts.Battles.Maps;
 using Assets.Scripts.Battles.Players.PlayerInput;
 using Assets.Scripts.Battles.Players.PlayerInput.MenuItems;
 using Assets.Scripts.Battles.Spells;
@@ -46,6 +47,13 @@ namespace Assets.Scripts.BootstrapGame
             GameObject dot = Prefab("ArcDot");
             Add<SpriteRenderer>(dot);
             Add<ObjectPoolQueue>(Make("ArcDots", clientRoot), "poolId", Asset<PoolId>(BattleData + "Pools/ArcDots"), "prefab", dot, "queueSize", 40);
+
+            // The terrain's stamps and land blocks, run on every side, with the client's charred ground where it is stamped.
+            Add<D2dManager>(Make("Terrain"), "stampMask", (LayerMask)LayerMask.GetMask("World"), "worldMask", (LayerMask)LayerMask.GetMask("World"),
+                "charredGroundId", Asset<PoolId>(BattleData + "Pools/CharredGround"), "landBuilderLandPrefab", Resources.Load<GameObject>("Prefabs/Battle/LandBlock"));
+            GameObject charred = Prefab("CharredGround");
+            Add<SpriteRenderer>(charred);
+            Add<ObjectPoolQueue>(Make("CharredGround", clientRoot), "poolId", Asset<PoolId>(BattleData + "Pools/CharredGround"), "prefab", charred, "queueSize", 10);
         }
 
         /// <summary>
