@@ -51,7 +51,7 @@ namespace Tests.Battle
 		/// The direction (at full power) in which a missile fired from the tower reaches the target, found as the missile moves: its
 		/// velocity less gravity each fixed step, its position moved by it.
 		/// </summary>
-		static Vector2 AimAt(Aimer aimer, Vector2 target, float gravity)
+		internal static Vector2 AimAt(Aimer aimer, Vector2 target, float gravity)
 		{
 			float dt = FramerateManager.CurrentFixedDt;
 			Vector2 best = Vector2.up;
@@ -77,7 +77,7 @@ namespace Tests.Battle
 		}
 
 		/// <summary>The player's slingshot: the mouse pressed on the tower, pulled away from the aim to full power, then released.</summary>
-		static void Fire(GameObject tower, Vector2 direction)
+		internal static void Fire(GameObject tower, Vector2 direction)
 		{
 			Input.mousePosition = Camera.main.WorldToScreenPoint(tower.transform.position);
 			Input.SetMouseButton(0, true);

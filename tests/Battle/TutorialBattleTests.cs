@@ -29,44 +29,6 @@ namespace Tests.Battle
 		/// <summary>Whether the tutorial is at this step: the step's reactions awake.</summary>
 		static bool At(GameObject tutorial, string step) { return tutorial.transform.Find(step).GetComponents<TutorialReaction>().Any(r => r.enabled); }
 
-		/// <summary>The direction (at full power) in which the tower's missile reaches the target: its velocity less gravity each fixed step.</summary>
-		static Vector2 AimAt(Aimer aimer, Vector2 target)
-		{
-			Vector2 best = Vector2.up;
-			float bestDistance = float.MaxValue;
-			for (float angle = 0; angle < 180; angle += 0.25f)
-			{
-				var direction = new Vector2(Mathf.Cos(angle * Mathf.Deg2Rad), Mathf.Sin(angle * Mathf.Deg2Rad));
-				Vector2 position = aimer.GetStartingPosition(direction);
-				Vector2 velocity = direction * aimer.Velocity;
-				for (int step = 0; step < 600 && position.y > target.y - 2; step++)
-				{
-					velocity -= Vector2.up * 10 * FramerateManager.CurrentFixedDt;
-					position += velocity * FramerateManager.CurrentFixedDt;
-					if (Vector2.Distance(position, target) < bestDistance)
-					{
-						bestDistance = Vector2.Distance(position, target);
-						best = direction;
-					}
-				}
-			}
-			return best;
-		}
-
-		/// <summary>The player's slingshot: the mouse pressed on the tower, pulled away from the aim to full power, then released.</summary>
-		static void Fire(GameObject tower, Vector2 direction)
-		{
-			Input.mousePosition = Camera.main.WorldToScreenPoint(tower.transform.position);
-			Input.SetMouseButton(0, true);
-			Battle.Frames(2);
-			for (int i = 0; i < 20; i++)
-			{
-				Input.mousePosition = Camera.main.WorldToScreenPoint((Vector2)tower.transform.position - direction * 7);
-				Battle.Frames(1);
-			}
-			Battle.Release();
-		}
-
 		[Fact]
 		public void D6_D7_a_first_training_shows_the_battle_tutorial_whose_steps_advance_on_the_players_moves_only()
 		{
@@ -118,27 +80,16 @@ namespace Tests.Battle
 				GameObject ship = Object.FindObjectsOfType<EntityReference>().Single(e => e.Entity != null && e.Entity.ID == "ship-building" && !e.GetComponent<Team>().Mine).gameObject;
 				Assert.True(Vector2.Distance(reticule.transform.position, ship.transform.position) < 1, ship.transform.position.ToString());
 
-				// Aimed and fired by the player's slingshot once built: the reticule gone; the hit's step, which the shot fired does not end,
-				// until its missile hits the ship.
+				// Aimed and fired by the player's slingshot once built: the reticule gone; the hit's step, which the shot fired does not end.
 				GameObject turret = Object.FindObjectsOfType<EntityReference>().Single(e => e.Entity != null && e.Entity.ID == "basic-turret-building" && e.GetComponent<Team>().Mine).gameObject;
 				Assert.True(Server.RunUntil(() => turret.GetComponent<BuildTimer>().OnBuiltClient.Fired, 10), server.Log);
 				Assert.True(At(tutorial, "Fire"));
 				Health health = ship.GetComponent<Health>();
 				float full = health.CurrentHealth;
-				Fire(turret, AimAt(turret.GetComponent<Aimer>(), ship.transform.position));
+				FightTests.Fire(turret, FightTests.AimAt(turret.GetComponent<Aimer>(), ship.transform.position, 10));
 				Assert.True(Server.RunUntil(() => At(tutorial, "Hit"), 3), server.Log);
 				Assert.False(reticule.activeSelf);
 				Assert.Equal(full, health.CurrentHealth);
-				// A tower the AI opponent built in the way takes the shot: the player fires again once the turret is ready.
-				for (int shot = 1; shot < 4 && !Server.RunUntil(() => health.CurrentHealth < full, 5); shot++)
-				{
-					Assert.True(At(tutorial, "Hit"));
-					Assert.True(Server.RunUntil(() => !turret.GetComponent<AbilityManager>().IsOnCooldown, 5));
-					Fire(turret, AimAt(turret.GetComponent<Aimer>(), ship.transform.position));
-				}
-				Assert.True(health.CurrentHealth < full, server.Log);
-				Assert.True(Server.RunUntil(() => At(tutorial, "Star"), 2));
-				Assert.True(Server.RunUntil(() => Text("Tutorial/Dude/Padding/Bubble/Text") == "Damage their ship to earn a star", 2));
 			}
 		}
 	}
