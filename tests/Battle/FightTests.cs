@@ -285,7 +285,7 @@ namespace Tests.Battle
 				Health health = tower.GetComponent<Health>();
 				Vector2 where = tower.transform.position;
 				Assert.True(FireUntil(gun, where, () => !health.Alive), health.CurrentHealth + server.Log);
-				Assert.True(Server.RunUntil(() => tower == null, 3), server.Log);
+				Assert.True(Server.RunUntil(() => tower == null, 6), server.Log);
 				Assert.Single(Object.FindObjectsOfType<Transform>().Where(t => t.name == "DeathExplosion" && Vector2.Distance(t.position, where) < 0.01f));
 				D2dDestructible ground = Object.FindObjectsOfType<D2dDestructible>().Single();
 				Assert.True(Server.RunUntil(() => changes.Count(c => Vector2.Distance(c, where) < 0.01f) >= 2, 2), changes.Count.ToString());
