@@ -259,7 +259,7 @@ namespace Tests.Battle
 				Battle.Drag(Battle.Card("basic-turret-building"), new Vector2(9, 2));
 				Assert.True(Server.RunUntil(() => Mine("basic-turret-building").Length == 1, 3), server.Log);
 				Assert.True(Battle.Gold < gold);
-				Assert.Contains(Object.FindObjectsOfType<TextMeshPro>(), t => t.transform.parent.name == "CostPopUp(Clone)" && t.text == "-3");
+				Assert.True(Server.RunUntil(() => Object.FindObjectsOfType<TextMeshPro>().Any(t => t.transform.parent.name == "CostPopUp(Clone)" && t.text == "-3"), 1));
 				AssertGoldShown();
 
 				// A second building leaves less gold than a card costs: every card is shown unaffordable and none can be picked up; the

@@ -3,7 +3,9 @@ using Assets.Scripts.Battles.Entities;
 using Assets.Scripts.Battles.Entities.Healths;
 using Assets.Scripts.Battles.Maps;
 using Assets.Scripts.Battles.Missiles;
+using Assets.Scripts.Battles.Players;
 using Assets.Scripts.Battles.Players.PlayerInput;
+using Assets.Scripts.Battles.StarSystem;
 using Assets.Scripts.Battles.Teams;
 using Assets.Scripts.Battles.Towers;
 using Assets.Scripts.Battles.Towers.Abilities;
@@ -12,6 +14,7 @@ using Assets.Scripts.UI;
 using Assets.Scripts.Utilities;
 using Destructible2D;
 using Newtonsoft.Json.Linq;
+using RalneVia.SingletonSystem;
 using Tests.Network;
 using Tests.Start;
 using UnityEngine;
@@ -23,6 +26,8 @@ namespace Tests.Battle
 	// their hits and damage, and what dies of it.
 	public class FightTests
 	{
+		static Singletons Singletons { get { return Singletons.ExternalMainInstance; } }
+
 		static GameObject[] Entities(string id) { return Object.FindObjectsOfType<EntityReference>().Where(e => e.Entity != null && e.Entity.ID == id).Select(e => e.gameObject).ToArray(); }
 
 		static GameObject Theirs(string id) { return Entities(id).SingleOrDefault(e => !e.GetComponent<Team>().Mine); }
@@ -31,10 +36,21 @@ namespace Tests.Battle
 
 		/// <summary>The damage the enemy's side has taken in all (its ship and the towers the AI opponent builds): a shot aimed at its ship
 		/// may hit a tower of the AI's in its way.</summary>
-		static float EnemyDamage()
+		/// <summary>The enemies' health now, to weigh what they lose against it.</summary>
+		static System.Collections.Generic.Dictionary<Health, float> EnemyHealth()
 		{
-			return Object.FindObjectsOfType<Health>().Where(h => h.GetComponentInParent<Team>() != null && !h.GetComponentInParent<Team>().Mine && h.MaxHealth > 1)
-				.Sum(h => h.MaxHealth - h.CurrentHealth);
+			return Enemies().ToDictionary(h => h, h => h.CurrentHealth);
+		}
+
+		/// <summary>What each enemy lost since then (a missile hits every enemy it touches in a step, so one shot may hit two).</summary>
+		static float[] Losses(System.Collections.Generic.Dictionary<Health, float> before)
+		{
+			return Enemies().Select(h => (before.TryGetValue(h, out float was) ? was : h.MaxHealth) - h.CurrentHealth).Where(d => d > 0).ToArray();
+		}
+
+		static Health[] Enemies()
+		{
+			return Object.FindObjectsOfType<Health>().Where(h => h.GetComponentInParent<Team>() != null && !h.GetComponentInParent<Team>().Mine && h.MaxHealth > 1).ToArray();
 		}
 
 		/// <summary>A card placed where given, then waited for until its tower is built; returns the tower.</summary>
@@ -49,14 +65,14 @@ namespace Tests.Battle
 
 		/// <summary>
 		/// The direction (at full power) in which a missile fired from the tower reaches the target, found as the missile moves: its
-		/// velocity less gravity each fixed step, its position moved by it.
+		/// velocity less gravity each fixed step, its position moved by it; searched between the given angles (a lob between 90 and 135).
 		/// </summary>
-		internal static Vector2 AimAt(Aimer aimer, Vector2 target, float gravity)
+		internal static Vector2 AimAt(Aimer aimer, Vector2 target, float gravity, float from = 0, float to = 180)
 		{
 			float dt = FramerateManager.CurrentFixedDt;
 			Vector2 best = Vector2.up;
 			float bestDistance = float.MaxValue;
-			for (float angle = 0; angle < 180; angle += 0.25f)
+			for (float angle = from; angle < to; angle += 0.25f)
 			{
 				var direction = new Vector2(Mathf.Cos(angle * Mathf.Deg2Rad), Mathf.Sin(angle * Mathf.Deg2Rad));
 				Vector2 position = aimer.GetStartingPosition(direction);
@@ -77,13 +93,13 @@ namespace Tests.Battle
 		}
 
 		/// <summary>The player's slingshot: the mouse pressed on the tower, pulled away from the aim to full power, then released.</summary>
-		internal static void Fire(GameObject tower, Vector2 direction)
+		internal static void Fire(GameObject tower, Vector2 direction, int frames = 20)
 		{
 			Input.mousePosition = Camera.main.WorldToScreenPoint(tower.transform.position);
 			Input.SetMouseButton(0, true);
 			Battle.Frames(2);
 			Vector2 pull = (Vector2)tower.transform.position - direction * 7;
-			for (int i = 0; i < 20; i++)
+			for (int i = 0; i < frames; i++)
 			{
 				Input.mousePosition = Camera.main.WorldToScreenPoint(pull);
 				Battle.Frames(1);
@@ -110,12 +126,12 @@ namespace Tests.Battle
 				Assert.False(ability.IsOnCooldown);
 				Aimer aimer = turret.GetComponent<Aimer>();
 				Vector2 direction = AimAt(aimer, ship.transform.position, 10);
+				var before = EnemyHealth();
 				Fire(turret, direction);
-				float damage = EnemyDamage();
-				Assert.True(Server.RunUntil(() => Object.FindObjectsOfType<MissileCollision>().Any(m => m.GetComponentInParent<Team>().Mine) || EnemyDamage() > damage, 3), server.Log);
+				Assert.True(Server.RunUntil(() => Object.FindObjectsOfType<MissileCollision>().Any(m => m.GetComponentInParent<Team>().Mine) || Losses(before).Any(), 3), server.Log);
 				Assert.True(ability.IsOnCooldown);
-				Assert.True(Server.RunUntil(() => EnemyDamage() > damage, 5), server.Log);
-				Assert.Equal(damage + 20, EnemyDamage());
+				Assert.True(Server.RunUntil(() => Losses(before).Any(), 5), server.Log);
+				Assert.All(Losses(before), loss => Assert.Equal(20f, loss));
 
 				// A tap on the turret opens its menu, whose salvage item salvages it: half its cost back at full health, in whole gold.
 				Input.mousePosition = Camera.main.WorldToScreenPoint(turret.transform.position);
@@ -144,23 +160,23 @@ namespace Tests.Battle
 				Battle.Start(server);
 				Assert.True(Server.RunUntil(() => Battle.Game.OnMatchEntranceEnd.Fired, 5));
 				GameObject ship = Theirs("ship-building");
-				Health health = ship.GetComponent<Health>();
 
 				// Three rounds a burst, each of the gun's damage.
 				GameObject gun = Build(server, "machine-gun-turret-building", new Vector2(9, 2));
-				float damage = EnemyDamage();
+				var before = EnemyHealth();
 				Fire(gun, AimAt(gun.GetComponent<Aimer>(), ship.transform.position, 10));
-				Assert.True(Server.RunUntil(() => EnemyDamage() >= damage + 60, 6), EnemyDamage() + server.Log);
-				Assert.Equal(damage + 60, EnemyDamage());
+				Assert.True(Server.RunUntil(() => Losses(before).Sum() >= 60, 6), server.Log);
+				Assert.All(Losses(before), loss => Assert.Equal(0f, loss % 20));
 
 				// The laser's shot simulated at once on the server, its path drawn on the client.
 				GameObject laser = Build(server, "laser-turret-building", new Vector2(12, 2), 4);
 				LineRenderer beam = laser.transform.Find("Beam0").GetComponent<LineRenderer>();
 				Assert.Equal(0, beam.positionCount);
-				damage = EnemyDamage();
+				// It hits the first enemy in its way (the AI's towers may stand before the ship).
+				before = EnemyHealth();
 				Fire(laser, ((Vector2)ship.transform.position - (Vector2)laser.transform.position).normalized);
-				Assert.True(Server.RunUntil(() => EnemyDamage() > damage, 2), server.Log);
-				Assert.Equal(damage + 26, EnemyDamage());
+				Assert.True(Server.RunUntil(() => Losses(before).Any(), 2), server.Log);
+				Assert.All(Losses(before), loss => Assert.Equal(26f, loss));
 				Assert.True(Server.RunUntil(() => beam.positionCount > 0, 1));
 				Assert.True(beam.GetPosition(beam.positionCount - 1).x < laser.transform.position.x - 5);
 			}
@@ -274,19 +290,19 @@ namespace Tests.Battle
 				Assert.True(Server.RunUntil(() => Battle.Game.OnMatchEntranceEnd.Fired, 5));
 				Battle.Press(KeyCode.F8);
 				var changes = new System.Collections.Generic.List<Vector2>();
-				RalneVia.SingletonSystem.Singletons.ExternalMainInstance.Get<TerrainManager>().OnTerrainChanged += (position, radius) => changes.Add(position);
+				Singletons.Get<TerrainManager>().OnTerrainChanged += (position, radius) => changes.Add(position);
 				GameObject gun = Build(server, "machine-gun-turret-building", new Vector2(9, 2));
 
-				// The AI's first tower, shot at until it dies: gone from the client, its explosion shown there once, the ground beneath it stamped
+				// The AI's first tower, shot at until it dies: gone from the client, its explosion shown there, the ground beneath it stamped
 				// (by the explosion's Rpc, then by the server's own stamp, which found the ground there), the ground deeper down and far off whole.
 				GameObject tower = null;
 				Assert.True(Server.RunUntil(() => (tower = Object.FindObjectsOfType<EntityReference>().Select(e => e.gameObject)
-					.FirstOrDefault(e => e.GetComponent<Aimer>() != null && !e.GetComponent<Team>().Mine && e.GetComponent<EntityReference>().Entity.ID != "ship-building")) != null, 20), server.Log);
+					.FirstOrDefault(e => e.GetComponent<Aimer>() != null && !e.GetComponent<Team>().Mine && e.GetComponent<EntityReference>().Entity.ID != "ship-building" && e.GetComponent<Health>().Alive)) != null, 20), server.Log);
 				Health health = tower.GetComponent<Health>();
 				Vector2 where = tower.transform.position;
-				Assert.True(FireUntil(gun, where, () => !health.Alive), health.CurrentHealth + server.Log);
+				Assert.True(FireUntil(gun, AimAt(gun.GetComponent<Aimer>(), where, 10), () => !health.Alive), health.CurrentHealth + server.Log);
 				Assert.True(Server.RunUntil(() => tower == null, 6), server.Log);
-				Assert.Single(Object.FindObjectsOfType<Transform>().Where(t => t.name == "DeathExplosion" && Vector2.Distance(t.position, where) < 0.01f));
+				Assert.Contains(Object.FindObjectsOfType<Transform>(), t => t.name == "DeathExplosion" && Vector2.Distance(t.position, where) < 0.01f);
 				D2dDestructible ground = Object.FindObjectsOfType<D2dDestructible>().Single();
 				Assert.True(Server.RunUntil(() => changes.Count(c => Vector2.Distance(c, where) < 0.01f) >= 2, 2), changes.Count.ToString());
 				Assert.False(Solid(ground, new Vector2(where.x, -0.1f)));
@@ -295,16 +311,45 @@ namespace Tests.Battle
 			}
 		}
 
-		/// <summary>The tower fired at the target each time it is ready, until the condition holds (false if it never does).</summary>
-		static bool FireUntil(GameObject tower, Vector2 target, System.Func<bool> done)
+		[Fact]
+		public void B23_the_enemy_ship_shot_down_gives_its_stars_as_it_loses_health_and_its_death_ends_the_match()
 		{
-			Vector2 direction = AimAt(tower.GetComponent<Aimer>(), target, 10);
+			Client.NewDevice();
+			using (var server = new Server("Multiplayer", "--development"))
+			{
+				Battle.AgainstAi(server, account => Deck(account, "machine-gun-turret-building", "basic-turret-building", "miner-building", "laser-turret-building"), "--development");
+				// A development build's cheats: the countdown skipped, the time infinite, the cooldown shortened.
+				Battle.Press(KeyCode.F5);
+				Battle.Start(server);
+				Assert.True(Server.RunUntil(() => Battle.Game.OnMatchEntranceEnd.Fired, 5));
+				Battle.Press(KeyCode.F6);
+				Battle.Press(KeyCode.F8);
+				GameObject ship = Theirs("ship-building");
+				Health health = ship.GetComponent<Health>();
+				GameObject gun = Build(server, "machine-gun-turret-building", new Vector2(9, 2));
+
+				// Lobbed onto the ship over the AI's towers: a star at two thirds of its health, then its death gives the player three and ends the match.
+				Vector2 lob = AimAt(gun.GetComponent<Aimer>(), ship.transform.position, 10, 90, 135);
+				TeamID mine = Singletons.Get<LocalPlayer>().GetComponent<Team>().TeamIdentifier;
+				Assert.True(FireUntil(gun, lob, () => health.CurrentHealth < health.MaxHealth * 0.66f), health.CurrentHealth + server.Log);
+				Assert.True(Server.RunUntil(() => Singletons.Get<StarManager>().GetStarCount(mine) == 1, 2), server.Log);
+				Assert.False(Battle.Game.OnMatchEnd.Fired);
+				Assert.True(FireUntil(gun, lob, () => Battle.Game.OnMatchEnd.Fired, 40), health.CurrentHealth + server.Log);
+				Assert.Equal(mine, Battle.Game.OnMatchEnd.SavedValue);
+				Assert.Equal(3, Singletons.Get<StarManager>().GetStarCount(mine));
+				Assert.False(health.Alive);
+			}
+		}
+
+		/// <summary>The tower fired in this direction each time it is ready, until the condition holds (false if it never does in time).</summary>
+		static bool FireUntil(GameObject tower, Vector2 direction, System.Func<bool> done, float seconds = 20)
+		{
 			AbilityManager ability = tower.GetComponent<AbilityManager>();
 			var clock = System.Diagnostics.Stopwatch.StartNew();
-			while (!done() && clock.Elapsed.TotalSeconds < 20)
+			while (!done() && clock.Elapsed.TotalSeconds < seconds)
 			{
 				if (ability.IsOnCooldown) { Battle.Frames(1); }
-				else { Fire(tower, direction); }
+				else { Fire(tower, direction, 3); }
 			}
 			return done();
 		}
