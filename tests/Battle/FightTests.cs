@@ -77,7 +77,7 @@ namespace Tests.Battle
 				var direction = new Vector2(Mathf.Cos(angle * Mathf.Deg2Rad), Mathf.Sin(angle * Mathf.Deg2Rad));
 				Vector2 position = aimer.GetStartingPosition(direction);
 				Vector2 velocity = direction * aimer.Velocity;
-				for (int step = 0; step < 600 && position.y > target.y - 2; step++)
+				for (int step = 0; step < 600 && (velocity.y > 0 || position.y > target.y - 2); step++)
 				{
 					velocity -= Vector2.up * gravity * dt;
 					position += velocity * dt;
@@ -163,9 +163,14 @@ namespace Tests.Battle
 
 				// Three rounds a burst, each of the gun's damage.
 				GameObject gun = Build(server, "machine-gun-turret-building", new Vector2(9, 2));
+				// (A shield of the AI may deflect a round: the gun fires again until three rounds' damage is dealt.)
 				var before = EnemyHealth();
-				Fire(gun, AimAt(gun.GetComponent<Aimer>(), ship.transform.position, 10));
-				Assert.True(Server.RunUntil(() => Losses(before).Sum() >= 60, 6), server.Log);
+				Vector2 aim = AimAt(gun.GetComponent<Aimer>(), ship.transform.position, 10);
+				Fire(gun, aim);
+				var rounds = new System.Collections.Generic.HashSet<MissileCollision>();
+				Server.RunUntil(() => { rounds.UnionWith(Object.FindObjectsOfType<MissileCollision>().Where(m => m.GetComponentInParent<Team>().Mine)); return false; }, 1.5f);
+				Assert.Equal(3, rounds.Count);
+				Assert.True(FireUntil(gun, aim, () => Losses(before).Sum() >= 60, 10), server.Log);
 				Assert.All(Losses(before), loss => Assert.Equal(0f, loss % 20));
 
 				// The laser's shot simulated at once on the server, its path drawn on the client.
@@ -183,7 +188,7 @@ namespace Tests.Battle
 		}
 
 		[Fact]
-		public void B14_B20_B22_a_shield_fired_stands_where_aimed_with_its_health_from_its_stat_and_replaces_the_last_one_a_miner_earns_a_healing_spell_lasts_its_time()
+		public void B14_B20_B22_a_shield_fired_stands_where_aimed_with_its_health_from_its_stat_and_replaces_the_last_one_an_enemy_shield_deflects_a_shot_a_miner_earns_a_healing_spell_lasts_its_time()
 		{
 			Client.NewDevice();
 			using (var server = new Server("Multiplayer"))
@@ -226,6 +231,32 @@ namespace Tests.Battle
 				Assert.True(Server.RunUntil(() => spell == null, 6), server.Log);
 				Assert.InRange(Time.time - cast, 2.5f, 4.5f);
 				Assert.Equal(0, regeneration.Increment);
+
+				// B14: a shield of the AI deflects the player's shot, which bounces off it (the deflection raised on the client too).
+				GameObject turret = Build(server, "basic-turret-building", new Vector2(5, 2));
+				var watched = new System.Collections.Generic.HashSet<Deflector>();
+				bool deflected = false;
+				System.Func<bool> watch = () =>
+				{
+					foreach (Deflector theirs in Object.FindObjectsOfType<Deflector>().Where(d => !d.GetComponent<Team>().Mine && watched.Add(d)))
+					{
+						theirs.OnDeflect += () => deflected = true;
+					}
+					return deflected;
+				};
+				// The AI fires a new shield at a random angle each time it is ready, so the shot is fired low, at one just placed.
+				for (int shot = 0; shot < 4 && !deflected; shot++)
+				{
+					Deflector target = null;
+					Assert.True(Server.RunUntil(() => !turret.GetComponent<AbilityManager>().IsOnCooldown, 4));
+					watch();
+					Assert.True(Server.RunUntil(() => (target = Object.FindObjectsOfType<Deflector>()
+						.FirstOrDefault(d => !d.GetComponent<Team>().Mine && d.transform.parent != null && !watched.Contains(d))) != null, 20), server.Log);
+					watch();
+					Fire(turret, AimAt(turret.GetComponent<Aimer>(), target.transform.position, 10, 135, 180), 3);
+					Server.RunUntil(watch, 3);
+				}
+				Assert.True(deflected, server.Log);
 			}
 		}
 
@@ -331,7 +362,7 @@ namespace Tests.Battle
 				// Lobbed onto the ship over the AI's towers: a star at two thirds of its health, then its death gives the player three and ends the match.
 				Vector2 lob = AimAt(gun.GetComponent<Aimer>(), ship.transform.position, 10, 90, 135);
 				TeamID mine = Singletons.Get<LocalPlayer>().GetComponent<Team>().TeamIdentifier;
-				Assert.True(FireUntil(gun, lob, () => health.CurrentHealth < health.MaxHealth * 0.66f), health.CurrentHealth + server.Log);
+				Assert.True(FireUntil(gun, lob, () => health.CurrentHealth < health.MaxHealth * 0.66f, 30), health.CurrentHealth + server.Log);
 				Assert.True(Server.RunUntil(() => Singletons.Get<StarManager>().GetStarCount(mine) == 1, 2), server.Log);
 				Assert.False(Battle.Game.OnMatchEnd.Fired);
 				Assert.True(FireUntil(gun, lob, () => Battle.Game.OnMatchEnd.Fired, 40), health.CurrentHealth + server.Log);
