@@ -1,6 +1,8 @@
 using System.Linq;
 using Assets.Scripts.Battles;
 using Assets.Scripts.Battles.StarSystem;
+using Assets.Scripts.Battles.Teams;
+using Assets.Scripts.Battles.Towers;
 using Assets.Scripts.Developer.Cheats;
 using Assets.Scripts.Developer.DebugDisplay;
 using Assets.Scripts.Tutorial;
@@ -80,6 +82,11 @@ namespace Tests.Battle
 				Assert.True(Server.RunUntil(() => toggle.sprite.name == "ToggleOn", 2));
 				Battle.Press(KeyCode.Tab);
 				Assert.False(menu.activeSelf);
+				// Fast building on: a building goes up in a tenth of its build time (three seconds), the builder robot's walk aside.
+				Battle.Drag(Battle.Card("basic-turret-building"), new Vector2(9, 2));
+				float placed = Time.time;
+				Assert.True(Server.RunUntil(() => Object.FindObjectsOfType<BuildTimer>().Any(b => b.GetComponent<Team>().Mine && b.GetComponent<Aimer>() != null && b.OnBuiltClient.Fired), 5), server.Log);
+				Assert.InRange(Time.time - placed, 0f, 1.5f);
 
 				// The debug read-outs, shown and hidden by a four-finger touch: income, map, server address and build hash.
 				GameObject income = GameObject.Find(Battle.Hud + "Debug/Income");

@@ -36,9 +36,8 @@ namespace Tests.Network
 				Client.StartIntoMetagame();
 				server.Join();
 				Assert.True(Server.RunUntil(() => NetworkingManager.Instance != null && NetworkingManager.Instance.OnClientConnectedEvent.Fired && Singletons.IsRegistered<PlayerSpawner>()
-					&& Singletons.Get<PlayerSpawner>().netId.Value != 0), "the client never got the battle's network objects:\n" + server.Log);
+					&& Singletons.Get<PlayerSpawner>().netId.Value != 0 && Singletons.Get<PlayerSpawner>().isClient), "the client never got the battle's network objects:\n" + server.Log);
 				var spawner = Singletons.Get<PlayerSpawner>();
-				Assert.True(spawner.isClient);
 				Assert.False(spawner.isServer);
 				Assert.False(NetworkServer.active);
 				Assert.True(ClientScene.ready);
