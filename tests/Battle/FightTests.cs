@@ -1,5 +1,7 @@
 using System.Linq;
 using Assets.Scripts.Battles.Entities;
+using Assets.Scripts.Battles.Entities.Bootstrapping;
+using Assets.Scripts.Battles.Entities.Visual;
 using Assets.Scripts.Battles.Entities.Healths;
 using Assets.Scripts.Battles.Maps;
 using Assets.Scripts.Battles.Missiles;
@@ -108,7 +110,7 @@ namespace Tests.Battle
 		}
 
 		[Fact]
-		public void B11_B12_B18_B19_B23_the_player_aims_a_turret_and_fires_it_its_missile_moves_hits_the_enemy_ship_and_damages_it_then_the_turret_is_salvaged()
+		public void B11_B12_B18_B19_B23_B24_the_player_aims_a_turret_with_its_visual_assembled_and_fires_it_its_missile_moves_hits_the_enemy_ship_and_damages_it_then_the_turret_is_salvaged()
 		{
 			Client.NewDevice();
 			using (var server = new Server("Training"))
@@ -121,6 +123,13 @@ namespace Tests.Battle
 				Health health = ship.GetComponent<Health>();
 				float full = health.CurrentHealth;
 				Assert.Equal(2000f, full);
+
+				// B24: the turret's visual assembled by its bootstrapper on the client: its Spine visual, playing its idle state, and its health bar.
+				Assert.True(turret.GetComponent<Bootstrapper>().OnBootstrapped.Fired);
+				Spine.Unity.SkeletonAnimation visual = turret.GetComponent<VisualSpine>().SkelAnimation;
+				Assert.Equal("Turret", visual.skeletonDataAsset.name);
+				Assert.Equal("idle", visual.AnimationState.GetCurrent(0).Animation.Name);
+				Assert.NotNull(turret.GetComponent<Bootstrapper>().TryGet(Resources.Load<Assets.Scripts.Battles.Entities.Bootstrapping.Data.BootstrapId>("Data/Battle/Bootstrap/HealthBar")));
 
 				AbilityManager ability = turret.GetComponent<AbilityManager>();
 				Assert.False(ability.IsOnCooldown);
