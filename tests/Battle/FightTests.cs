@@ -323,15 +323,9 @@ namespace Tests.Battle
 			Client.NewDevice();
 			using (var server = new Server("Multiplayer", "--development"))
 			{
-				Battle.AgainstAi(server, account => Deck(account, "machine-gun-turret-building", "basic-turret-building", "miner-building", "laser-turret-building"), "--development");
-				// A development build's cheats: the countdown skipped, the cooldown shortened.
-				Battle.Press(KeyCode.F5);
-				Battle.Start(server);
-				Assert.True(Server.RunUntil(() => Battle.Game.OnMatchEntranceEnd.Fired, 5));
-				Battle.Press(KeyCode.F8);
+				GameObject gun = FastGun(server);
 				var changes = new System.Collections.Generic.List<Vector2>();
 				Singletons.Get<TerrainManager>().OnTerrainChanged += (position, radius) => changes.Add(position);
-				GameObject gun = Build(server, "machine-gun-turret-building", new Vector2(9, 2));
 
 				// The AI's first tower, shot at until it dies: gone from the client, its explosion shown there, the ground beneath it stamped
 				// (by the explosion's Rpc, then by the server's own stamp, which found the ground there), the ground deeper down and far off whole.
@@ -357,16 +351,11 @@ namespace Tests.Battle
 			Client.NewDevice();
 			using (var server = new Server("Multiplayer", "--development"))
 			{
-				Battle.AgainstAi(server, account => Deck(account, "machine-gun-turret-building", "basic-turret-building", "miner-building", "laser-turret-building"), "--development");
-				// A development build's cheats: the countdown skipped, the time infinite, the cooldown shortened.
-				Battle.Press(KeyCode.F5);
-				Battle.Start(server);
-				Assert.True(Server.RunUntil(() => Battle.Game.OnMatchEntranceEnd.Fired, 5));
+				GameObject gun = FastGun(server);
+				// The time made infinite by its cheat.
 				Battle.Press(KeyCode.F6);
-				Battle.Press(KeyCode.F8);
 				GameObject ship = Theirs("ship-building");
 				Health health = ship.GetComponent<Health>();
-				GameObject gun = Build(server, "machine-gun-turret-building", new Vector2(9, 2));
 
 				// Lobbed onto the ship over the AI's towers: a star at two thirds of its health, then its death gives the player three and ends the match.
 				Vector2 lob = AimAt(gun.GetComponent<Aimer>(), ship.transform.position, 10, 90, 135);
@@ -379,6 +368,20 @@ namespace Tests.Battle
 				Assert.Equal(3, Singletons.Get<StarManager>().GetStarCount(mine));
 				Assert.False(health.Alive);
 			}
+		}
+
+		/// <summary>
+		/// A development build's match against the AI, its countdown skipped and its cooldown shortened by the cheats; returns the
+		/// player's machine gun, built.
+		/// </summary>
+		static GameObject FastGun(Server server)
+		{
+			Battle.AgainstAi(server, account => Deck(account, "machine-gun-turret-building", "basic-turret-building", "miner-building", "laser-turret-building"), "--development");
+			Battle.Press(KeyCode.F5);
+			Battle.Start(server);
+			Assert.True(Server.RunUntil(() => Battle.Game.OnMatchEntranceEnd.Fired, 5));
+			Battle.Press(KeyCode.F8);
+			return Build(server, "machine-gun-turret-building", new Vector2(9, 2));
 		}
 
 		/// <summary>The tower fired in this direction each time it is ready, until the condition holds (false if it never does in time).</summary>
