@@ -36,18 +36,17 @@ namespace Tests.Battle
 
 		static GameObject Mine(string id) { return Entities(id).SingleOrDefault(e => e.GetComponent<Team>().Mine); }
 
-		/// <summary>The damage the enemy's side has taken in all (its ship and the towers the AI opponent builds): a shot aimed at its ship
-		/// may hit a tower of the AI's in its way.</summary>
 		/// <summary>The enemies' health now, to weigh what they lose against it.</summary>
 		static System.Collections.Generic.Dictionary<Health, float> EnemyHealth()
 		{
 			return Enemies().ToDictionary(h => h, h => h.CurrentHealth);
 		}
 
-		/// <summary>What each enemy lost since then (a missile hits every enemy it touches in a step, so one shot may hit two).</summary>
+		/// <summary>What each enemy lost since then (a missile hits every enemy it touches in a step, so one shot may hit two). An enemy
+		/// placed since then counts from its full health once its health has reached the client.</summary>
 		static float[] Losses(System.Collections.Generic.Dictionary<Health, float> before)
 		{
-			return Enemies().Select(h => (before.TryGetValue(h, out float was) ? was : h.MaxHealth) - h.CurrentHealth).Where(d => d > 0).ToArray();
+			return Enemies().Where(h => before.ContainsKey(h) || h.CurrentHealth > 0).Select(h => (before.TryGetValue(h, out float was) ? was : h.MaxHealth) - h.CurrentHealth).Where(d => d > 0).ToArray();
 		}
 
 		static Health[] Enemies()
