@@ -1,7 +1,7 @@
 // Stand-in for Destructible2D (namespace Destructible2D), the game's modified version: the destructible terrain component with its
 // alpha data (a grid of cells over the box collider beside it at its scale on its first frame, in place of the sprite's pixels, solid at first), stamped through
-// with a circle by StampAll, which raises OnAlphaDataModifiedWorld; and the collider's threading switch. Nothing is drawn, and the
-// colliders keep their shapes.
+// with a circle by StampAll, which raises OnAlphaDataModifiedWorld; and the collider's threading switch. Nothing is drawn; the collider
+// is rebuilt from the solid cells (as D2D's generated colliders follow the alpha data) before the change is raised.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -40,6 +40,40 @@ namespace Destructible2D
 			AlphaHeight = Mathf.RoundToInt(size.y * CellsPerUnit);
 			AlphaData = new byte[AlphaWidth * AlphaHeight];
 			for (int i = 0; i < AlphaData.Length; i++) { AlphaData[i] = 255; }
+			RebuildCollider();
+		}
+
+		readonly List<BoxCollider2D> cellColliders = new List<BoxCollider2D>();
+
+		/// <summary>One box per run of solid cells in a row, joined with the same run in the rows above; the box that sizes the grid stands down.</summary>
+		void RebuildCollider()
+		{
+			GetComponent<BoxCollider2D>().enabled = false;
+			var boxes = new List<(int x0, int x1, int y0, int y1)>();
+			var open = new Dictionary<(int, int), int>();
+			for (int y = 0; y <= AlphaHeight; y++)
+			{
+				var runs = new Dictionary<(int, int), int>();
+				for (int x = 0; y < AlphaHeight && x < AlphaWidth; x++)
+				{
+					if (AlphaData[y * AlphaWidth + x] == 0) { continue; }
+					int start = x;
+					while (x < AlphaWidth && AlphaData[y * AlphaWidth + x] != 0) { x++; }
+					runs[(start, x)] = open.TryGetValue((start, x), out int from) ? from : y;
+				}
+				foreach (var run in open) { if (!runs.ContainsKey(run.Key)) { boxes.Add((run.Key.Item1, run.Key.Item2, run.Value, y)); } }
+				open = runs;
+			}
+			Vector2 origin = Origin, scale = transform.lossyScale;
+			for (int i = 0; i < Math.Max(boxes.Count, cellColliders.Count); i++)
+			{
+				if (i == cellColliders.Count) { cellColliders.Add(gameObject.AddComponent<BoxCollider2D>()); }
+				cellColliders[i].enabled = i < boxes.Count;
+				if (i >= boxes.Count) { continue; }
+				Vector2 min = origin + new Vector2(boxes[i].x0, boxes[i].y0) / CellsPerUnit, max = origin + new Vector2(boxes[i].x1, boxes[i].y1) / CellsPerUnit;
+				cellColliders[i].offset = transform.InverseTransformPoint((min + max) / 2);
+				cellColliders[i].size = new Vector2((max.x - min.x) / scale.x, (max.y - min.y) / scale.y);
+			}
 		}
 
 		void OnEnable() { all.Add(this); }
@@ -77,6 +111,10 @@ namespace Destructible2D
 						modified = true;
 					}
 				}
+			}
+			if (modified)
+			{
+				RebuildCollider();
 			}
 			if (modified && OnAlphaDataModifiedWorld != null)
 			{

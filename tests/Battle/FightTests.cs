@@ -345,6 +345,37 @@ namespace Tests.Battle
 		}
 
 		[Fact]
+		public void B25_a_tower_whose_ground_is_blown_away_falls_into_the_crater_and_lands_on_its_slope_turned_to_it()
+		{
+			Client.NewDevice();
+			using (var server = new Server("Training"))
+			{
+				Battle.Train(server);
+				Battle.Start(server);
+				Assert.True(Server.RunUntil(() => Battle.Game.OnMatchEntranceEnd.Fired, 5));
+				GameObject turret = Build(server, "basic-turret-building", new Vector2(9, 2));
+				GroundChecker ground = turret.GetComponent<GroundChecker>();
+				int started = 0, ended = 0;
+				ground.OnFallStarted += () => started++;
+				ground.OnFallEnded += () => ended++;
+				Vector2 stood = turret.transform.position;
+
+				// The ground beneath it blown away here as a death explosion does (on each side, from the server's Rpc): it falls until its
+				// ground collider finds the crater's floor, then stays there, its base turned to the slope it stands on.
+				Singletons.Get<D2dManager>().Stamp(stood + Vector2.left, 6);
+				Assert.True(Server.RunUntil(() => ended == 1, 3), turret.transform.position.ToString());
+				Assert.Equal(1, started);
+				float landed = turret.transform.position.y;
+				Assert.InRange(landed, stood.y - 3, stood.y - 0.5f);
+				Battle.Frames(30);
+				Assert.Equal(landed, turret.transform.position.y);
+				Assert.Equal(stood.x, turret.transform.position.x);
+				Transform visual = turret.GetComponent<Bootstrapper>().TryGet(Resources.Load<Assets.Scripts.Battles.Entities.Bootstrapping.Data.BootstrapId>("Data/Battle/Bootstrap/Visual")).transform;
+				Assert.True(visual.up.x < -0.1f, visual.up.ToString());
+			}
+		}
+
+		[Fact]
 		public void B23_the_enemy_ship_shot_down_gives_its_stars_as_it_loses_health_and_its_death_ends_the_match()
 		{
 			Client.NewDevice();
