@@ -114,10 +114,7 @@ namespace Tests.Battle
 			Client.NewDevice();
 			using (var server = new Server("Training"))
 			{
-				Battle.Train(server);
-				Battle.Start(server);
-				Assert.True(Server.RunUntil(() => Battle.Game.OnMatchEntranceEnd.Fired, 5));
-				GameObject turret = Build(server, "basic-turret-building", new Vector2(9, 2));
+				GameObject turret = TrainingTurret(server);
 				GameObject ship = Theirs("ship-building");
 				Health health = ship.GetComponent<Health>();
 				float full = health.CurrentHealth;
@@ -350,10 +347,7 @@ namespace Tests.Battle
 			Client.NewDevice();
 			using (var server = new Server("Training"))
 			{
-				Battle.Train(server);
-				Battle.Start(server);
-				Assert.True(Server.RunUntil(() => Battle.Game.OnMatchEntranceEnd.Fired, 5));
-				GameObject turret = Build(server, "basic-turret-building", new Vector2(9, 2));
+				GameObject turret = TrainingTurret(server);
 				GroundChecker ground = turret.GetComponent<GroundChecker>();
 				int started = 0, ended = 0;
 				ground.OnFallStarted += () => started++;
@@ -412,6 +406,15 @@ namespace Tests.Battle
 			Assert.True(Server.RunUntil(() => Battle.Game.OnMatchEntranceEnd.Fired, 5));
 			Battle.Press(KeyCode.F8);
 			return Build(server, "machine-gun-turret-building", new Vector2(9, 2));
+		}
+
+		/// <summary>A training match started, its entrance over; returns the player's turret, built in front of the ship.</summary>
+		static GameObject TrainingTurret(Server server)
+		{
+			Battle.Train(server);
+			Battle.Start(server);
+			Assert.True(Server.RunUntil(() => Battle.Game.OnMatchEntranceEnd.Fired, 5));
+			return Build(server, "basic-turret-building", new Vector2(9, 2));
 		}
 
 		/// <summary>The tower fired in this direction each time it is ready, until the condition holds (false if it never does in time).</summary>
