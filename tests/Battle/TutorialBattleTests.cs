@@ -86,6 +86,12 @@ namespace Tests.Battle
 				Assert.True(At(tutorial, "Fire"));
 				Health health = ship.GetComponent<Health>();
 				float full = health.CurrentHealth;
+				// A shot away from the enemy ship is held back, with the aim's message over the turret.
+				FightTests.Fire(turret, new Vector2(1, 1).normalized);
+				Battle.Frames(30);
+				Assert.False(turret.GetComponent<AbilityManager>().IsOnCooldown);
+				Assert.True(At(tutorial, "Fire"));
+				Assert.Contains(Object.FindObjectsOfType<TMPro.TextMeshPro>(), t => t.gameObject.activeInHierarchy && t.text == "Aim at the enemy ship!");
 				FightTests.Fire(turret, FightTests.AimAt(turret.GetComponent<Aimer>(), ship.transform.position, 10));
 				Assert.True(Server.RunUntil(() => At(tutorial, "Hit"), 3), server.Log);
 				Assert.False(reticule.activeSelf);

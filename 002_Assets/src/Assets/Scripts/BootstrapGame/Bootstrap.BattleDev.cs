@@ -235,6 +235,11 @@ namespace Assets.Scripts.BootstrapGame
             step = Step(tutorial, "Fire", "TutorialFire", ScreenSide.Left);
             TutorialReticuleEnabler aim = Add<TutorialReticuleEnabler>(step.gameObject, "reticuleObject", reticule);
             PersistOn((EmptyEvent)Field(step, "onStateStart"), aim.ShowReticule);
+            // From this step on, only a shot toward the enemy ship is let through (its aim enforcement on the placed turret).
+            Add<TutorialRegistryObject>(step.gameObject, "entityId", Asset<TutorialRegistryId>(TutorialData + "Turret"));
+            AddAimEnforcementComponent enforcement = Add<AddAimEnforcementComponent>(step.gameObject, "aimErrorMessage", Content("TutorialAimError"), "angle", 45f,
+                "targetPosition", enemySpot);
+            PersistOn((EmptyEvent)Field(step, "onStateStart"), enforcement.AddComponent);
             OnActivateAnyTower fired = Reaction<OnActivateAnyTower>(step, "teamId", TeamID.TeamTwo, "onActivateTower", new EmptyEvent());
             Next(step, (EmptyEvent)Field(fired, "onActivateTower"), aim.HideReticule);
 
