@@ -175,7 +175,7 @@ namespace Tests.Battle
 				var rounds = new System.Collections.Generic.HashSet<MissileCollision>();
 				Server.RunUntil(() => { rounds.UnionWith(Object.FindObjectsOfType<MissileCollision>().Where(m => m.GetComponentInParent<Team>().Mine)); return false; }, 1.5f);
 				Assert.Equal(3, rounds.Count);
-				Assert.True(FireUntil(gun, aim, () => Losses(before).Sum() >= 60, 10), server.Log);
+				Assert.True(FireUntil(gun, () => aim, () => Losses(before).Sum() >= 60, 10), server.Log);
 				Assert.All(Losses(before), loss => Assert.Equal(0f, loss % 20));
 
 				// The laser's shot simulated at once on the server, its path drawn on the client.
@@ -329,15 +329,16 @@ namespace Tests.Battle
 				Assert.True(Server.RunUntil(() => (tower = Object.FindObjectsOfType<EntityReference>().Select(e => e.gameObject)
 					.FirstOrDefault(e => e.GetComponent<Aimer>() != null && !e.GetComponent<Team>().Mine && e.GetComponent<EntityReference>().Entity.ID != "ship-building" && e.GetComponent<Health>().Alive)) != null, 20), server.Log);
 				Health health = tower.GetComponent<Health>();
-				Vector2 where = tower.transform.position;
-				Assert.True(FireUntil(gun, AimAt(gun.GetComponent<Aimer>(), where, 10), () => !health.Alive), health.CurrentHealth + server.Log);
+				// Aimed again at each burst: the tower falls if a neighbour's death blows its ground away.
+				Assert.True(FireUntil(gun, () => AimAt(gun.GetComponent<Aimer>(), tower.transform.position, 10), () => !health.Alive), health.CurrentHealth + server.Log);
+				Vector2 died = tower.transform.position;
 				Assert.True(Server.RunUntil(() => tower == null, 6), server.Log);
-				Assert.Contains(Object.FindObjectsOfType<Transform>(), t => t.name == "DeathExplosion" && Vector2.Distance(t.position, where) < 0.01f);
+				Vector2 where = Object.FindObjectsOfType<Transform>().Single(t => t.name == "DeathExplosion" && Vector2.Distance(t.position, died) < 0.5f).position;
 				D2dDestructible ground = Object.FindObjectsOfType<D2dDestructible>().Single();
 				Assert.True(Server.RunUntil(() => changes.Count(c => Vector2.Distance(c, where) < 0.01f) >= 2, 2), changes.Count.ToString());
 				Assert.False(Solid(ground, new Vector2(where.x, -0.1f)));
 				Assert.True(Solid(ground, new Vector2(25, -0.1f)));
-				Assert.True(Solid(ground, new Vector2(where.x, -5)));
+				Assert.True(Solid(ground, new Vector2(where.x, Mathf.Max(where.y - 3.5f, -5.9f))));
 			}
 		}
 
@@ -384,10 +385,10 @@ namespace Tests.Battle
 				// Lobbed onto the ship over the AI's towers: a star at two thirds of its health, then its death gives the player three and ends the match.
 				Vector2 lob = AimAt(gun.GetComponent<Aimer>(), ship.transform.position, 10, 90, 135);
 				TeamID mine = Singletons.Get<LocalPlayer>().GetComponent<Team>().TeamIdentifier;
-				Assert.True(FireUntil(gun, lob, () => health.CurrentHealth < health.MaxHealth * 0.66f, 30), health.CurrentHealth + server.Log);
+				Assert.True(FireUntil(gun, () => lob, () => health.CurrentHealth < health.MaxHealth * 0.66f, 30), health.CurrentHealth + server.Log);
 				Assert.True(Server.RunUntil(() => Singletons.Get<StarManager>().GetStarCount(mine) == 1, 2), server.Log);
 				Assert.False(Battle.Game.OnMatchEnd.Fired);
-				Assert.True(FireUntil(gun, lob, () => Battle.Game.OnMatchEnd.Fired, 40), health.CurrentHealth + server.Log);
+				Assert.True(FireUntil(gun, () => lob, () => Battle.Game.OnMatchEnd.Fired, 40), health.CurrentHealth + server.Log);
 				Assert.Equal(mine, Battle.Game.OnMatchEnd.SavedValue);
 				Assert.Equal(3, Singletons.Get<StarManager>().GetStarCount(mine));
 				Assert.False(health.Alive);
@@ -417,15 +418,15 @@ namespace Tests.Battle
 			return Build(server, "basic-turret-building", new Vector2(9, 2));
 		}
 
-		/// <summary>The tower fired in this direction each time it is ready, until the condition holds (false if it never does in time).</summary>
-		static bool FireUntil(GameObject tower, Vector2 direction, System.Func<bool> done, float seconds = 20)
+		/// <summary>The tower fired in the direction given each time it is ready, until the condition holds (false if it never does in time).</summary>
+		static bool FireUntil(GameObject tower, System.Func<Vector2> direction, System.Func<bool> done, float seconds = 20)
 		{
 			AbilityManager ability = tower.GetComponent<AbilityManager>();
 			var clock = System.Diagnostics.Stopwatch.StartNew();
 			while (!done() && clock.Elapsed.TotalSeconds < seconds)
 			{
 				if (ability.IsOnCooldown) { Battle.Frames(1); }
-				else { Fire(tower, direction, 3); }
+				else { Fire(tower, direction(), 3); }
 			}
 			return done();
 		}
