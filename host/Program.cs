@@ -1,7 +1,7 @@
 // The Unity player's part, and nothing more: hands the command line to the game's bootstrap, then runs the engine's frame loop
 // until the game quits or for the number of frames given with --frames N. A release player unless --development is given.
 // -batchmode goes through with the game's arguments: it runs the player as Unity's dedicated-server player runs (Application.isBatchMode).
-// Logs go to the console.
+// Logs go to the console, which is also the player's keyboard: a line naming a key (T, F5, Tab...) presses it for a frame.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -31,11 +31,22 @@ public static class Program
 		Engine.RunInitializers(RuntimeInitializeLoadType.BeforeSceneLoad);
 		Bootstrap.Start(Application.commandLine);
 		Engine.RunInitializers(RuntimeInitializeLoadType.AfterSceneLoad);
+		var typed = new System.Collections.Concurrent.ConcurrentQueue<KeyCode>();
+		new System.Threading.Thread(() =>
+		{
+			for (string line; (line = Console.ReadLine()) != null;)
+			{
+				if (Enum.TryParse(line.Trim(), true, out KeyCode key)) { typed.Enqueue(key); }
+			}
+		}) { IsBackground = true }.Start();
 		// Frames at the player's pace: each one lasts its 1/60 s of real time, as on a device.
 		var clock = System.Diagnostics.Stopwatch.StartNew();
 		for (int frame = 0; (frames < 0 || frame < frames) && !Engine.QuitRequested; frame++)
 		{
+			bool pressed = typed.TryDequeue(out KeyCode press);
+			if (pressed) { Input.SetKey(press, true); }
 			Engine.Frame();
+			if (pressed) { Input.SetKey(press, false); }
 			int ahead = (int)((frame + 1) * 1000L / 60 - clock.ElapsedMilliseconds);
 			if (ahead > 0) { System.Threading.Thread.Sleep(ahead); }
 		}

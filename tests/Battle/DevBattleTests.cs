@@ -56,6 +56,9 @@ namespace Tests.Battle
 				string time = Text("TopBar/Timer");
 				Battle.Frames(90);
 				Assert.Equal(time, Text("TopBar/Timer"));
+				// The server's own T key takes ten seconds off the round.
+				server.Press("T");
+				Assert.True(Server.RunUntil(() => System.TimeSpan.ParseExact(Text("TopBar/Timer"), @"m\:ss", null) == System.TimeSpan.ParseExact(time, @"m\:ss", null) - System.TimeSpan.FromSeconds(10), 2), Text("TopBar/Timer"));
 				// Brought on to its last step, the tutorial ends on the player's team's star.
 				TutorialComponent training = Object.FindObjectOfType<TutorialComponent>();
 				bool finished = false;

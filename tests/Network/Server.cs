@@ -36,7 +36,7 @@ namespace Tests.Network
 			string bin = AppContext.BaseDirectory;
 			string configuration = new DirectoryInfo(bin).Parent.Name;
 			string host = Path.GetFullPath(Path.Combine(bin, "..", "..", "..", "..", "host", "bin", configuration, "net10.0", "Helium.dll"));
-			var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false, WorkingDirectory = Client.Device };
+			var start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false, WorkingDirectory = Client.Device };
 			foreach (string a in new[] { host, "-batchmode", "-game_id", "test-lobby", "-game_mode", gameMode, "-server_host_port", Port.ToString(),
 				"-mms_auth", "test-token", "-logs_endpoint", "localhost", "-playfab_api_endpoint", "https://HELIUM.playfabapi.com" }) { start.ArgumentList.Add(a); }
 			foreach (string a in args) { start.ArgumentList.Add(a); }
@@ -61,6 +61,9 @@ namespace Tests.Network
 				Thread.Sleep(50);
 			}
 		}
+
+		/// <summary>A key pressed on the server's keyboard (its console).</summary>
+		public void Press(string key) { process.StandardInput.WriteLine(key); }
 
 		/// <summary>Whether the server logs the text within the time given.</summary>
 		public bool Logs(string text, float seconds = 5f)
