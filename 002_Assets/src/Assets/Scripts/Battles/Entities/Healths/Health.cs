@@ -219,6 +219,7 @@ namespace Assets.Scripts.Battles.Entities.Healths {
         void Start() {
             statLoader.Depend(maxHealthStat, s => {
                 maxHealth = s;
+                maxHealth.OnModify += OnMaxHealthModify;
 
                 healFloat.SetRange(0, maxHealth.Value);
 
