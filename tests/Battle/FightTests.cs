@@ -219,9 +219,10 @@ namespace Tests.Battle
 				Assert.True(Vector2.Angle(offset, aim) < 5, offset.ToString());
 				Assert.InRange(offset.magnitude, 5.5f, 6.5f);
 
-				// Fired again once ready: the old shield gone, a new one in its place.
+				// Fired again once ready: the old shield gone, a new one in its place (over the turret to come, which it shields from the
+				// AI's shots while the turret waits for a shield of the AI to fire at).
 				Assert.True(Server.RunUntil(() => !tower.GetComponent<AbilityManager>().IsOnCooldown, 4));
-				Fire(tower, Vector2.up);
+				Fire(tower, aim);
 				Assert.True(Server.RunUntil(() => shield == null, 3), server.Log);
 				Assert.True(Server.RunUntil(() => Shields(tower).Length == 1, 2));
 
