@@ -356,8 +356,8 @@ namespace Tests.Battle
 				ground.OnFallEnded += () => ended++;
 				Vector2 stood = turret.transform.position;
 
-				// The ground beneath it blown away here as a death explosion does (on each side, from the server's Rpc): it falls until its
-				// ground collider finds the crater's floor, then stays there, its base turned to the slope it stands on.
+				// The ground beside it blown away on this side, as a death explosion's stamp does on each side: it falls until its ground
+				// collider finds the crater's floor, then stays there, its base turned to the slope it stands on.
 				Singletons.Get<D2dManager>().Stamp(stood + Vector2.left, 6);
 				Assert.True(Server.RunUntil(() => ended == 1, 3), turret.transform.position.ToString());
 				Assert.Equal(1, started);
