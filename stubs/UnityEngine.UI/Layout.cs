@@ -1,6 +1,7 @@
 // Stand-in for Unity UI (UnityEngine.UI) layout: groups, elements and the canvas scaler keep their settings; sizes are answered from the values set.
 // A horizontal layout group lines its active children up side by side from its upper left corner (its padding, then each child at
-// its size, its spacing between them), each frame, as Unity's does with its default alignment.
+// its size, its spacing between them), each frame, as Unity's does with its default alignment; a child that is itself a horizontal
+// group is as wide as its own row.
 using System.Linq;
 using UnityEngine.EventSystems;
 
@@ -21,11 +22,21 @@ namespace UnityEngine.UI
 
 	public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup
 	{
+		RectTransform[] Row() { return transform.Children.Where(c => c.gameObject.activeSelf).OfType<RectTransform>().ToArray(); }
+
+		float Width()
+		{
+			RectTransform[] row = Row();
+			return padding.left + padding.right + row.Sum(c => c.GetComponent<HorizontalLayoutGroup>()?.Width() ?? c.sizeDelta.x) + spacing * Mathf.Max(0, row.Length - 1);
+		}
+
 		void LateUpdate()
 		{
 			float x = padding.left;
-			foreach (RectTransform child in transform.Children.Where(c => c.gameObject.activeSelf).OfType<RectTransform>())
+			foreach (RectTransform child in Row())
 			{
+				HorizontalLayoutGroup group = child.GetComponent<HorizontalLayoutGroup>();
+				if (group != null) { child.sizeDelta = new Vector2(group.Width(), child.sizeDelta.y); }
 				child.anchorMin = child.anchorMax = new Vector2(0, 1);
 				child.anchoredPosition = new Vector2(x + child.sizeDelta.x * child.pivot.x, -(padding.top + child.sizeDelta.y * (1 - child.pivot.y)));
 				x += child.sizeDelta.x + spacing;

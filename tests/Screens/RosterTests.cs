@@ -42,17 +42,6 @@ namespace Tests.Screens
 
 		static string[] Slots() { return Roster().transform.Find("Deck/Slots").GetComponentsInChildren<EntitySelectionEntry>().Select(e => e.Data?.ID).ToArray(); }
 
-		/// <summary>Places the deck slots in a row above the collection's sections, as the menu's layout groups do.</summary>
-		static void LayOut()
-		{
-			var rows = new[] { "Deck/Slots", "Collection/Content/Selection/Found", "Collection/Content/Selection/NotFound" };
-			for (int row = 0; row < rows.Length; row++)
-			{
-				int i = 0;
-				foreach (Transform card in Roster().transform.Find(rows[row])) { card.position = new Vector3(200 * i++, 300 - 300 * row, 0); }
-			}
-		}
-
 		/// <summary>The player drags a card onto another: pointer down, a first move upwards, then the drag to the other card and the release there.</summary>
 		static void Drag(EntitySelectionEntry card, EntitySelectionEntry onto)
 		{
@@ -151,22 +140,22 @@ namespace Tests.Screens
 			Assert.Equal(0, player.UserReadOnlyData.SelectedDeck.Value.Value);
 			Assert.Equal(new[] { "basic-turret-building", "machine-gun-turret-building", "miner-building", null }, Slots());
 
-			LayOut();
-			Drag(Card("laser-turret-building"), Slot(0));
-			Assert.Equal(new[] { "laser-turret-building", "machine-gun-turret-building", "miner-building", null }, Slots());
-			Assert.Equal(new[] { "basic-turret-building" }, Section("Found"));
+			// Each card lands on the slot it is dropped on, where the menu's rows place them.
+			Drag(Card("laser-turret-building"), Slot(1));
+			Assert.Equal(new[] { "basic-turret-building", "laser-turret-building", "miner-building", null }, Slots());
+			Assert.Equal(new[] { "machine-gun-turret-building" }, Section("Found"));
 			Drag(Slot(0), Slot(3));
-			Assert.Equal(new[] { null, "machine-gun-turret-building", "miner-building", "laser-turret-building" }, Slots());
+			Assert.Equal(new[] { null, "laser-turret-building", "miner-building", "basic-turret-building" }, Slots());
 			Drag(Slot(1), Slot(2));
-			Assert.Equal(new[] { null, "miner-building", "machine-gun-turret-building", "laser-turret-building" }, Slots());
-			Drag(Card("basic-turret-building"), Slot(0));
-			Assert.Equal(new[] { "basic-turret-building", "miner-building", "machine-gun-turret-building", "laser-turret-building" }, Slots());
+			Assert.Equal(new[] { null, "miner-building", "laser-turret-building", "basic-turret-building" }, Slots());
+			Drag(Card("machine-gun-turret-building"), Slot(0));
+			Assert.Equal(new[] { "machine-gun-turret-building", "miner-building", "laser-turret-building", "basic-turret-building" }, Slots());
 			Assert.Empty(Section("Found"));
 			Assert.Contains("laser-turret-building", decks.ClientDeck.Keys);
 
 			// A card not found yet is not taken by the deck: it goes back to the collection.
 			Drag(Card("shield-building"), Slot(0));
-			Assert.Equal("basic-turret-building", Slots()[0]);
+			Assert.Equal("machine-gun-turret-building", Slots()[0]);
 
 			// A sideways drag on a collection card scrolls the collection instead.
 			var shield = Card("shield-building");

@@ -56,9 +56,11 @@ namespace Assets.Scripts.BootstrapGame
             Add<EntityDragView>(drag, "shadow", Make("Shadow", drag.transform).transform, "cardPrefab", shown);
             var dragView = Add<DragView>(drag, "snapRadius", 150f, "lerpSpeed", 20f, "snappingControlFade", 0.5f, "controlFadeLerp", 10f, "hideAnimationTime", 0.25f);
 
+            // The deck's slots in a row above the collection, whose sections and cards are lined up side by side.
             GameObject deck = Make("Deck", root);
+            deck.AddComponent<RectTransform>().anchoredPosition = new Vector2(0, 300);
             Add<EntityCardDeployer>(deck, "dragView", dragView, "snapTarget", true, "prefab", slot);
-            var decks = Add<EntityDecks>(deck, "towerParent", Make("Slots", deck.transform).transform);
+            var decks = Add<EntityDecks>(deck, "towerParent", RosterRow("Slots", deck.transform));
 
             GameObject toggle = Prefab("DeckToggle");
             Add<Image>(toggle);
@@ -71,9 +73,9 @@ namespace Assets.Scripts.BootstrapGame
             GameObject collection = Make("Collection", root);
             GameObject content = Make("Content", collection.transform), cards = Make("Selection", content.transform);
             Add<ScrollRect>(collection, "content", content.AddComponent<RectTransform>());
-            cards.AddComponent<RectTransform>();
-            Transform found = Make("Found", cards.transform).transform, notFoundDivider = Make("NotFoundDivider", cards.transform).transform;
-            Transform notFound = Make("NotFound", cards.transform).transform, lockedDivider = Make("LockedDivider", cards.transform).transform;
+            RosterRow(cards);
+            Transform found = RosterRow("Found", cards.transform), notFoundDivider = Make("NotFoundDivider", cards.transform).transform;
+            Transform notFound = RosterRow("NotFound", cards.transform), lockedDivider = Make("LockedDivider", cards.transform).transform;
             var scroll = Add<CollectionScrollHandler>(collection, "notFoundContentDivider", notFoundDivider, "lockedContentDivider", lockedDivider,
                 "collectionLabel", Text("CollectionLabel", root, "RosterCollection"), "collectionContent", Content("RosterCollection"),
                 "toBeFoundContent", Content("RosterToBeFound"));
@@ -81,7 +83,7 @@ namespace Assets.Scripts.BootstrapGame
                 "snapTarget", true, "dragView", dragView, "scrollHandler", scroll, "prefab", card);
             Button sort = Add<Button>(Make("SortButton", root));
             var selection = Add<EntitySelection>(cards, "costStat", StatAsset("EnergyCost"), "foundContent", found, "notFoundContent", notFound,
-                "lockedContent", Make("Locked", cards.transform).transform, "notFoundContentDivider", notFoundDivider.gameObject, "lockedContentDivider", lockedDivider,
+                "lockedContent", RosterRow("Locked", cards.transform), "notFoundContentDivider", notFoundDivider.gameObject, "lockedContentDivider", lockedDivider,
                 "minimumShipReqStat", StatAsset("MinimumShipLevel"), "sortButtonText", Text("Label", sort.transform, "RosterSortCost"),
                 "sortTypeEntries", new[] { Sorting(SortType.Cost, "RosterSortCost"), Sorting(SortType.Name, "RosterSortName"), Sorting(SortType.Rarity, "RosterSortRarity") },
                 "unitsFoundText", Text("UnitsFound", root, "RosterUnitsFound"), "excludeInDeckCards", true,
@@ -136,6 +138,16 @@ namespace Assets.Scripts.BootstrapGame
                 TutorialTurretCard(card);
             }
             return card;
+        }
+
+        /// <summary>A row whose cards stand side by side.</summary>
+        private static Transform RosterRow(string name, Transform parent) { return RosterRow(Make(name, parent)); }
+
+        private static Transform RosterRow(GameObject row)
+        {
+            Transform t = row.AddComponent<RectTransform>();
+            Add<HorizontalLayoutGroup>(row).spacing = 20;
+            return t;
         }
 
         private static SortTypeEntry Sorting(SortType type, string label)
