@@ -11,6 +11,7 @@ using Assets.Scripts.Loading;
 using Assets.Scripts.Settings;
 using HeliumMetagame.Actions;
 using HeliumMetagame.Util;
+using NativePopUpPlugin;
 using Newtonsoft.Json.Linq;
 using PlayFab;
 using PlayFab.Backend;
@@ -191,14 +192,31 @@ namespace Tests.Start
 		}
 
 		[Fact]
-		public void S1_a_development_build_starts_into_the_metagame_on_its_own_title()
+		public void S1_a_development_build_starts_into_the_metagame_on_its_own_title_its_screen_awake_and_offline_it_shows_the_connection_alert()
 		{
 			Client.NewDevice();
-			StartIntoMetagame("--development");
+			Screen.sleepTimeout = SleepTimeout.SystemSetting;
+			Application.internetReachability = NetworkReachability.NotReachable;
+			NativeAlerts.Shown.Clear();
+			try
+			{
+				StartIntoMetagame("--development");
 
-			Assert.Equal("HELIUMDEV", PlayFabSettings.TitleId);
-			Assert.True(Singletons.Get<AssetManager>().SuccessfullyDoneLoading);
-			Assert.Null(Modal());
+				Assert.Equal("HELIUMDEV", PlayFabSettings.TitleId);
+				Assert.True(Singletons.Get<AssetManager>().SuccessfullyDoneLoading);
+				Assert.Null(Modal());
+				Assert.Equal(SleepTimeout.NeverSleep, Screen.sleepTimeout);
+
+				// With no network the native alert is shown; its button checks again, and shows it again while still offline.
+				NativeAlert[] Alerts() { return NativeAlerts.Shown.Where(a => a.Title == "Connection Error").ToArray(); }
+				Assert.Single(Alerts());
+				Alerts()[0].Press(0);
+				Assert.Equal(2, Alerts().Length);
+				Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+				Alerts()[1].Press(0);
+				Assert.Equal(2, Alerts().Length);
+			}
+			finally { Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork; }
 		}
 
 		[Fact]
