@@ -14,7 +14,7 @@ using Assets.Scripts.Battles.MatchManagement.GameModes;
 using Assets.Scripts.Metagame.Campaign.Selection;
 using Assets.Scripts.PlayFab;
 using Assets.Scripts.Tutorial;
-using Assets.Scripts.Settings;
+using Assets.Scripts.UI.Popup;
 using Assets.Scripts.UI.Hotbar;
 using Newtonsoft.Json.Linq;
 using RalneVia.SingletonSystem;
@@ -69,8 +69,10 @@ namespace Tests.Battle
 			using (var server = new Server("Training"))
 			{
 				Client.StartIntoMetagame();
-				// A left-handed player, who plays from the left of the screen.
-				Singletons.Get<GameConfiguration>().SetConfiguration(Resources.Load<Setting>("Data/Settings/Handedness"), Resources.Load<SettingChoice>("Data/Settings/Choices/LeftHand"));
+				// A left-handed player, who plays from the left of the screen, as chosen in the settings popup.
+				Client.Tap(GameObject.Find("MetagameCanvas/TopBar/Settings").GetComponent<Button>());
+				Assert.True(Client.RunUntil(() => Object.FindObjectsOfType<PopupRegistration>().Any(p => p.name.StartsWith("SettingsPopup"))));
+				Client.Tap(Object.FindObjectsOfType<PopupRegistration>().First(p => p.name.StartsWith("SettingsPopup")).transform.Find("Handedness/Choice").GetComponent<Button>());
 				server.Matchmaker();
 				Client.Tap(GameObject.Find("MetagameCanvas/MenuParent/HomeMenu(Clone)/Battle").GetComponent<Button>());
 				Assert.Equal("Preparing your training", Client.Find<TextMeshProUGUI>("Canvas/LoadingScreen/Description").text);

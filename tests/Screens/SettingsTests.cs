@@ -27,7 +27,7 @@ namespace Tests.Screens
 		}
 
 		[Fact]
-		public void S6_the_first_launch_asks_for_the_language_and_the_settings_popup_turns_the_music_off_for_good()
+		public void S6_the_first_launch_asks_for_the_language_and_the_settings_popup_turns_the_music_off_and_the_left_hand_on_for_good()
 		{
 			Client.NewDevice();
 			Client.StartIntoMetagame();
@@ -48,14 +48,20 @@ namespace Tests.Screens
 			Client.Tap(music.Find("Choice").GetComponent<Button>());
 			Assert.Equal("Désactivé", Text(music.gameObject, "Choice/Label"));
 			Assert.Equal(-80, Level("MusicVolume"));
+			var handedness = Popup("SettingsPopup").transform.Find("Handedness");
+			Assert.Equal("Main droite", Text(handedness.gameObject, "Choice/Label"));
+			Client.Tap(handedness.Find("Choice").GetComponent<Button>());
+			Assert.Equal("Main gauche", Text(handedness.gameObject, "Choice/Label"));
 
-			// The next start keeps both, and asks no more.
+			// The next start keeps them all, and asks no more.
 			Client.StartIntoMetagame();
 			Client.RunUntil(() => false, 30);
 			Assert.Null(Popup("LanguagePopup"));
 			Assert.Equal("Désactivé", Singletons.ExternalMainInstance.Get<Assets.External.Localization.Scripts.Localization.Core.LocalizationManager>()
 				.GetLocalizedTextString(Singletons.ExternalMainInstance.Get<GameConfiguration>().GetConfiguration(Resources.Load<Setting>("Data/Settings/Music")).DisplayName));
 			Assert.Equal(-80, Level("MusicVolume"));
+			Assert.Equal(Resources.Load<SettingChoice>("Data/Settings/Choices/LeftHand"),
+				Singletons.ExternalMainInstance.Get<GameConfiguration>().GetConfiguration(Resources.Load<Setting>("Data/Settings/Handedness")));
 
 			// The language popup opened again from the settings keeps the player's language.
 			Client.Tap(GameObject.Find("MetagameCanvas/TopBar/Settings").GetComponent<Button>());

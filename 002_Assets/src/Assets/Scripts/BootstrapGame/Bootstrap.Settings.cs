@@ -19,7 +19,7 @@ namespace Assets.Scripts.BootstrapGame
     /// </summary>
     public static partial class Bootstrap
     {
-        private static readonly string[] SettingNames = { "Music", "SoundEffects" };
+        private static readonly string[] SettingNames = { "Music", "SoundEffects", "Handedness" };
 
         /// <summary>What applies the chosen settings, beside the game configuration that keeps them.</summary>
         private static void SettingsStartup(GameObject audio)
