@@ -154,7 +154,8 @@ namespace UnityEngine.Analytics
 	public enum AnalyticsResult { Ok, NotInitialized, AnalyticsDisabled, TooManyItems, SizeLimitReached, TooManyRequests, InvalidData, UnsupportedPlatform }
 	public enum Gender { Male, Female, Unknown }
 
-	/// <summary>Unity Analytics: keeps the user id and each custom event it is given (sends nothing).</summary>
+	/// <summary>Unity Analytics: keeps the user id and each custom event it is given (sends nothing), and writes each event to the
+	/// console (its name and values), as the SDK's verbose logging does.</summary>
 	public static class Analytics
 	{
 		public static bool enabled { get; set; } = true;
@@ -168,6 +169,7 @@ namespace UnityEngine.Analytics
 		{
 			if (!enabled) { return AnalyticsResult.AnalyticsDisabled; }
 			customEvents.Add(new KeyValuePair<string, IDictionary<string, object>>(customEventName, eventData));
+			System.Console.WriteLine("Analytics: " + customEventName + (eventData == null ? "" : " {" + string.Join(", ", eventData.Select(d => d.Key + ": " + d.Value)) + "}"));
 			return AnalyticsResult.Ok;
 		}
 		public static AnalyticsResult SetUserId(string userId) { Analytics.userId = userId; return AnalyticsResult.Ok; }

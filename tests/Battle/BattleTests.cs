@@ -16,12 +16,15 @@ using Assets.Scripts.PlayFab;
 using Assets.Scripts.Tutorial;
 using Assets.Scripts.UI.Popup;
 using Assets.Scripts.UI.Hotbar;
+using Assets.Scripts.Metagame.Authentication;
+using GameAnalyticsSDK;
 using Newtonsoft.Json.Linq;
 using RalneVia.SingletonSystem;
 using Tests.Network;
 using Tests.Start;
 using TMPro;
 using UnityEngine;
+using UnityEngine.Analytics;
 using UnityEngine.UI;
 using Xunit;
 
@@ -63,9 +66,11 @@ namespace Tests.Battle
 		static string[] Hand { get { return Singletons.Get<HotbarManager>().EntryMap.Keys.Select(k => k.name).OrderBy(n => n).ToArray(); } }
 
 		[Fact]
-		public void B1_B2_B7_B28_B30_a_training_match_opens_on_its_map_and_starts_once_both_ships_are_placed()
+		public void B1_B2_B7_B28_B30_N10_a_training_match_opens_on_its_map_and_starts_once_both_ships_are_placed_reporting_its_analytics()
 		{
 			Client.NewDevice();
+			GameAnalytics.Events.Clear();
+			Analytics.customEvents.Clear();
 			using (var server = new Server("Training"))
 			{
 				Client.StartIntoMetagame();
@@ -108,6 +113,14 @@ namespace Tests.Battle
 				// The entrance ends after the match's start, with the bottom bar in and the ship placement's prompt gone.
 				Assert.True(Server.RunUntil(() => Battle.Game.OnMatchEntranceEnd.Fired, 5));
 				Assert.False(Hud("ShipPlacement/PlaceShip").activeInHierarchy);
+
+				// N10: a release build's events reach the analytics stand-ins: the login's and the battle's on the client, the server's BI.
+				string[] events = GameAnalytics.Events.Select(e => (string)e[1]).ToArray();
+				Assert.Contains("Login:Success", events);
+				Assert.Contains("Tutorial:BattleStart:Training", events);
+				Assert.Contains(Analytics.customEvents, e => e.Key == "Tutorial:BattleStart:Training");
+				Assert.True(server.Logs("Analytics: Towers Selected {session id: test-lobby, 1: basic-turret-building"), server.Log);
+				Assert.Contains("Analytics: Tower Placed {session id: test-lobby, player: " + Singletons.Get<PlayerLogin>().PlayfabID + ", name: ship-building", server.Log);
 			}
 		}
 
@@ -187,6 +200,8 @@ namespace Tests.Battle
 				Assert.True(Server.RunUntil(() => Battle.Game.OnMatchEnd.Fired, 5), server.Log);
 				Assert.Equal(TeamID.TeamTwo, Battle.Game.OnMatchEnd.SavedValue);
 				Assert.Equal("0:00", Text("TopBar/Timer"));
+				// N10: the server's BI of the game's end.
+				Assert.True(server.Logs("Analytics: Game Over {session id: test-lobby, player: " + Singletons.Get<PlayerLogin>().PlayfabID), server.Log);
 
 				// B4: the ending in slow motion with the outcome, then the end screen: the outcome on the player's panel, each deck's
 				// cards but the ship, at their levels, the rating won and the crate.

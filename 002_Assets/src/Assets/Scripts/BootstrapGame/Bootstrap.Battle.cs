@@ -27,6 +27,7 @@ using Assets.Scripts.Developer.Cheats;
 using Assets.Scripts.Loading;
 using Assets.Scripts.Metagame;
 using Assets.Scripts.Metagame.PlayfabStats;
+using Assets.Scripts.Metagame.Selection;
 using Assets.Scripts.UI.Hotbar;
 using Assets.Scripts.UI.RarityMapping;
 using Spine.Unity;
@@ -120,6 +121,11 @@ namespace Assets.Scripts.BootstrapGame
             Add<PlayerRater>(playerPrefab, "kFactor", 32, "ratingStat", Asset<PlayFabPlayerStatistic>("Data/Social/Skill Rating"));
             GameObject gold = Make("GoldDisplay", playerPrefab.transform);
             Add<GoldDisplay>(gold, "dynamicValue", Placeholder("Dynamic"), "goldDisplayPopUp", WorldText("GoldPopUp"));
+            // The server's BI on the player: its deck at the start, the towers it places, its gold and its game's end.
+            Add<EntitySelectionAnalytics>(playerPrefab);
+            Add<EntityDropperAnalytics>(playerPrefab);
+            Add<PlayerCurrencyAnalytics>(playerPrefab);
+            Add<PlayerGameEndAnalytics>(playerPrefab);
             // Last: what waits for the local player finds the player's other parts awake.
             Add<LocalPlayer>(playerPrefab);
 
@@ -193,6 +199,7 @@ namespace Assets.Scripts.BootstrapGame
             BattleDev(clientRoot.transform);
             BattleFight(clientRoot.transform);
             BattleCampaign(serverRoot.transform, clientRoot.transform);
+            Add<BattleStatusTracker>(Make("BattleStatus", clientRoot.transform));
 
             // The client plays the mode its matchmaking asked for (the server sets its own from its command line).
             ServerConnectionData server = PlayFabMatchmaking.GetPreviousServer();
