@@ -4,11 +4,13 @@ using Asset.Scripts.Tutorial.MetaGameTutorial;
 using Assets.External.Localization.Scripts.Localization.Components;
 using Assets.Scripts.Battles.Entities;
 using Assets.Scripts.Battles.Maps;
+using Assets.Scripts.Battles.MatchManagement.GameModes;
 using Assets.Scripts.Developer;
 using Assets.Scripts.Developer.Cheats;
 using Assets.Scripts.InAppPurchase;
 using Assets.Scripts.InAppPurchase.IAPTesting;
 using Assets.Scripts.Maps;
+using Assets.Scripts.Metagame.Campaign.Selection;
 using Assets.Scripts.Metagame.DeveloperCheats;
 using Assets.Scripts.Notifications.LocalNotifications;
 using Assets.Scripts.PlayFab;
@@ -44,13 +46,13 @@ namespace Assets.Scripts.BootstrapGame
         private const string MetaGameTutorialData = "Data/Tutorial/MetaGame/";
 
         /// <summary>The Metagame scene's developer menu and tutorial, over the menus.</summary>
-        private static void DevScene(Transform canvas)
+        private static void DevScene(Transform canvas, CampaignData campaign)
         {
-            DeveloperMenu(canvas, canvas.Find("TopBar"));
+            DeveloperMenu(canvas, canvas.Find("TopBar"), campaign);
             MetaGameTutorialScene(canvas);
         }
 
-        private static void DeveloperMenu(Transform canvas, Transform topBar)
+        private static void DeveloperMenu(Transform canvas, Transform topBar, CampaignData campaign)
         {
             GameObject menu = Make("DeveloperMenu", canvas);
             menu.SetActive(false);
@@ -76,7 +78,7 @@ namespace Assets.Scripts.BootstrapGame
                 return;
             }
 
-            DeveloperOptions(menu.transform);
+            DeveloperOptions(menu.transform, campaign);
             GameObject developer = Make("Developer", canvas);
             UnityEventTools.AddPersistentListener(SerializedField<UnityEngine.Events.UnityEvent>(
                 Add<ActionOnKey>(developer, "key", KeyCode.F2), "onPress"), open.Toggle);
@@ -89,9 +91,9 @@ namespace Assets.Scripts.BootstrapGame
 
         /// <summary>
         /// A development build's part of the menu: the forced tutorials, the PlayFab title, a new device identity, the IP override,
-        /// the AI deck and map for the next battle, and the tutorial turned off.
+        /// the AI deck and map for the next battle, the campaign's levels with the way into the chosen one's battle, and the tutorial turned off.
         /// </summary>
-        private static void DeveloperOptions(Transform menu)
+        private static void DeveloperOptions(Transform menu, CampaignData campaign)
         {
             GameObject options = Make("Options", menu);
             GameObject forceTutorials = Make("ForceTutorials", options.transform);
@@ -127,6 +129,18 @@ namespace Assets.Scripts.BootstrapGame
             GameObject maps = Make("Maps", options.transform);
             DevText("Label", maps.transform, "DevMaps");
             Add<MapSelection>(maps, "parent", Make("List", maps.transform).transform, "entryPrefab", map, "maps", Asset<MapCollection>(DeveloperData + "Maps"));
+
+            // A level of the campaign, chosen from the list, is played in the campaign mode (its battle server started in that mode).
+            GameObject level = Prefab("DevCampaignLevel");
+            Add<Button>(level);
+            Add<CampaignSelectionEntry>(level, "normalColor", Color.white, "selectedColor", Color.green, "background", Add<Image>(level),
+                "title", Add<Text>(Make("Text", level.transform)));
+            GameObject levels = Make("Campaign", options.transform);
+            DevText("Label", levels.transform, "DevCampaign");
+            Add<CampaignSelection>(levels, "parent", Make("List", levels.transform).transform, "data", campaign, "entryPrefab", level, "tutorialCollection", Tutorials());
+            Button play = DevButton("Play", levels.transform, "DevCampaignPlay");
+            UnityEventTools.AddPersistentListener(play.onClick,
+                Add<JoinBattle>(play.gameObject, "mode", Asset<GameMode>("Data/GameModes/Campaign"), "showCancelButton", true).Join);
 
             Button hideTutorial = DevButton("HideTutorial", options.transform, "DevHideTutorial");
             UnityEventTools.AddPersistentListener(hideTutorial.onClick, Add<MetaGameTutorialForceHide>(hideTutorial.gameObject).ForceHide);

@@ -117,7 +117,7 @@ namespace Assets.Scripts.BootstrapGame
         /// The Metagame scene's part of the battle menu: the player's planet, the campaign chosen for the next battle (kept into the
         /// battle, which clears it), the tutorials' progress, and the crate opener with its reveal overlay.
         /// </summary>
-        private static void HomeScene(Transform canvas)
+        private static CampaignData HomeScene(Transform canvas)
         {
             Add<PlayerPlanet>(Make("PlayerPlanet"), "planets", Json<List<Planet>>(string.Join(",", Enumerable.Range(1, 3).Select(i =>
                 "{\"name\":\"Localization/ContentIds/PlanetName" + i + "\",\"indexLabel\":\"Localization/ContentIds/PlanetIndex" + i + "\"}"))).ToArray());
@@ -130,6 +130,7 @@ namespace Assets.Scripts.BootstrapGame
                 "tutorialCollection", tutorials, "forceTutorials", Option("ForceTutorials"));
 
             CrateReveal(canvas);
+            return data;
         }
 
         private static IEnumerable<TooltipContent> HomeTooltips(Transform bubble)

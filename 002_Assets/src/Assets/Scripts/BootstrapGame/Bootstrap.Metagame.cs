@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Assets.External.Localization.Scripts.Localization.Components;
 using Assets.Scripts.Metagame;
+using Assets.Scripts.Metagame.Campaign.Selection;
 using Assets.Scripts.Tutorial.MetaGameTutorial;
 using Assets.Scripts.UI;
 using Assets.Scripts.UI.Metagame.Menus;
@@ -49,10 +50,10 @@ namespace Assets.Scripts.BootstrapGame
                 "toastPrefab", toast);
 
             RosterScene(canvas.transform);
-            HomeScene(canvas.transform);
+            CampaignData campaign = HomeScene(canvas.transform);
             ShopScene(canvas.transform);
             SocialScene(canvas.transform);
-            DevScene(canvas.transform);
+            DevScene(canvas.transform, campaign);
             JoinMetagame();
             Activate();
         }
