@@ -30,6 +30,14 @@ namespace PlayFab
             PlayFabClientAPI.Call(request, resultCallback, errorCallback, customData, false, _ => new GetTitleDataResult { Data = PlayFabBackend.TitleData(request.Keys) });
         }
 
+        /// <summary>Sets keys of a player's read-only data, which only a server writes; each keeps its permission.</summary>
+        public static void UpdateUserReadOnlyData(UpdateUserDataRequest request, Action<UpdateUserDataResult> resultCallback,
+            Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
+        {
+            PlayFabClientAPI.Call(request, resultCallback, errorCallback, customData, false,
+                _ => new UpdateUserDataResult { DataVersion = PlayFabBackend.UpdateUserReadOnlyData(PlayFabBackend.Get(request.PlayFabId), request.Data) });
+        }
+
         /// <summary>A CloudScript function run for the player PlayFabId names, as the client's own call runs it; FunctionResult arrives deserialized to TOut.</summary>
         public static void ExecuteCloudScript<TOut>(ExecuteCloudScriptServerRequest request, Action<ServerModels.ExecuteCloudScriptResult> resultCallback,
             Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
@@ -74,6 +82,17 @@ namespace PlayFab.ServerModels
     public class GetTitleDataResult : PlayFabResultCommon
     {
         public Dictionary<string, string> Data;
+    }
+
+    public class UpdateUserDataRequest : PlayFabRequestCommon
+    {
+        public string PlayFabId;
+        public Dictionary<string, string> Data;
+    }
+
+    public class UpdateUserDataResult : PlayFabResultCommon
+    {
+        public uint DataVersion;
     }
 
     public class ExecuteCloudScriptServerRequest : PlayFabRequestCommon

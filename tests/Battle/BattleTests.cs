@@ -296,7 +296,7 @@ namespace Tests.Battle
 		}
 
 		[Fact]
-		public void B3_B4_M5_a_training_level_tied_at_the_time_goes_to_overtime_where_the_next_star_wins_it_and_its_crate_and_progress()
+		public void B3_B4_M5_U15_D8_a_training_level_tied_at_the_time_goes_to_overtime_where_the_next_star_wins_it_its_crate_and_stored_progress_then_the_metagame_tutorial()
 		{
 			Client.NewDevice();
 			using (var server = new Server("Training", "--development"))
@@ -334,31 +334,46 @@ namespace Tests.Battle
 				Assert.Equal("SilverCrate", (string)JObject.Parse((string)stored["ReadOnlyData"]["CrateSlots"]["Value"])["Slots"]["list"][0]["CrateType"]["value"]);
 				Assert.True(Client.RunUntil(() => home.Find("CampaignProgress/Tutorial/Ratio").GetComponent<TMP_Text>().text == "1/2"));
 				Assert.True(Client.RunUntil(() => home.Find("CrateSlots/Slot1").GetComponentsInChildren<TMP_Text>().Any(t => t.text == "Silver Crate")));
+				// U15: the server stored the won training's campaign level.
+				Assert.Equal(1, (int)JObject.Parse((string)stored["ReadOnlyData"]["CampaignLevel"]["Value"])["value"]);
+
+				// D8: the metagame tutorial follows, to its end.
+				Tests.Screens.TutorialTests.AfterTheFirstTraining();
 			}
 		}
 
 		[Fact]
-		public void B31_the_campaign_server_plays_the_level_the_client_chose_on_its_map_against_its_ai()
+		public void B31_U15_the_campaign_server_plays_the_level_chosen_in_the_developers_list_on_its_map_against_its_ai_and_a_draw_keeps_the_campaign_level()
 		{
 			Client.NewDevice();
-			using (var server = new Server("Campaign"))
+			using (var server = new Server("Campaign", "--development"))
 			{
-				// A player done with the tutorials picks the second campaign level (as the developer's campaign list sets it), and its
-				// battle button joins in the campaign mode.
-				Client.StartIntoMetagame();
-				Client.RestartWith(a => a["ReadOnlyData"]["CampaignLevel"]["Value"] = "{\"value\":2}");
+				// A new player picks the second campaign level in the developer's campaign list and plays it from the list's button, in
+				// the campaign mode.
+				Client.StartIntoMetagame("--development");
 				server.Matchmaker();
+				Client.Tap(GameObject.Find("MetagameCanvas/TopBar/Developer").GetComponent<Button>());
+				Transform campaign = GameObject.Find("MetagameCanvas/DeveloperMenu/Options/Campaign").transform;
+				Assert.Equal(new[] { "1", "2", "Training" }, campaign.Find("List").GetComponentsInChildren<Text>().Select(t => t.text));
+				Client.Tap(campaign.Find("List").GetChild(1).GetComponent<Button>());
 				TutorialId level = Resources.Load<TutorialCollection>("Data/Tutorial/Campaign/Tutorials").Tutorials[1];
-				Singletons.Get<CampaignData>().Set(level);
-				GameObject battle = GameObject.Find("MetagameCanvas/MenuParent/HomeMenu(Clone)/Battle");
-				battle.GetComponent<JoinBattle>().SetMode(Resources.Load<GameMode>("Data/GameModes/Campaign"));
-				Client.Tap(battle.GetComponent<Button>());
+				Assert.Equal(level, Singletons.Get<CampaignData>().Campaign);
+				Client.Tap(campaign.Find("Play").GetComponent<Button>());
 				Battle.Entered(server);
 
 				// The server took the client's level (message 51), spawned its map, which the client shows, and plays it against the AI.
 				Assert.True(server.Logs("Selected campaign " + level), server.Log);
 				Assert.Equal("Map1", Singletons.Get<MapSelector>().OnMapSpawned.SavedValue.name.Replace("(Clone)", ""));
 				Assert.True(server.Logs("AI opponent with"), server.Log);
+
+				// U15: the time run out twice with no star (the development build's cheat): a draw, which leaves the stored campaign level as it was.
+				Battle.Start(server);
+				Battle.Press(KeyCode.F11);
+				Assert.True(Server.RunUntil(() => Text("TopBar/TimerHeader") == "Overtime", 3), server.Log);
+				Battle.Press(KeyCode.F11);
+				Assert.True(Server.RunUntil(() => Battle.Game.OnMatchEnd.Fired, 5), server.Log);
+				Assert.Equal(TeamID.None, Battle.Game.OnMatchEnd.SavedValue);
+				Assert.Equal(0, (int)JObject.Parse((string)Client.StoredAccount()["ReadOnlyData"]["CampaignLevel"]["Value"])["value"]);
 			}
 		}
 }

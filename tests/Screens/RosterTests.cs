@@ -87,7 +87,7 @@ namespace Tests.Screens
 			var laser = Card("laser-turret-building");
 			Assert.Equal("Level 1", Text(laser, "Level"));
 			Assert.Equal("4", Text(laser, "Energy/Cost"));
-			Assert.Equal("0/2", Text(laser, "Count/Text"));
+			Assert.Equal("2/2", Text(laser, "Count/Text"));
 			Assert.False(laser.transform.Find("Locked").gameObject.activeSelf);
 			var portal = Card("portal-building");
 			Assert.True(portal.transform.Find("Locked").gameObject.activeSelf);
@@ -188,7 +188,6 @@ namespace Tests.Screens
 		{
 			Client.NewDevice();
 			Client.StartIntoMetagame();
-			Client.RestartWith(account => Item(account, "laser-turret-building")["RemainingUses"] = 3);
 			OpenRoster();
 			var player = Singletons.Get<MetagameSystem>().Player;
 			var laser = player.UserInventory.list.Single(i => i.ItemId == "laser-turret-building");
@@ -224,11 +223,7 @@ namespace Tests.Screens
 		{
 			Client.NewDevice();
 			Client.StartIntoMetagame();
-			Client.RestartWith(account =>
-			{
-				account["VirtualCurrency"]["SO"] = 20;
-				Item(account, "laser-turret-building")["RemainingUses"] = 3;
-			});
+			Client.RestartWith(account => account["VirtualCurrency"]["SO"] = 20);
 			OpenRoster();
 			var player = Singletons.Get<MetagameSystem>().Player;
 			var laser = player.UserInventory.list.Single(i => i.ItemId == "laser-turret-building");
@@ -270,11 +265,7 @@ namespace Tests.Screens
 		{
 			Client.NewDevice();
 			Client.StartIntoMetagame();
-			Client.RestartWith(account =>
-			{
-				Item(account, "laser-turret-building")["RemainingUses"] = 3;
-				account["Statistics"]["XP"]["Value"] = 18;
-			});
+			Client.RestartWith(account => account["Statistics"]["XP"]["Value"] = 18);
 			OpenRoster();
 			var bar = Client.Find<Image>("MetagameCanvas/TopBar/XpBar");
 			Assert.Equal(0.9f, bar.fillAmount, 3);

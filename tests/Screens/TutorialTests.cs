@@ -48,15 +48,14 @@ namespace Tests.Screens
 		static string StoredUserData(string key) { return (string)Stored()["UserData"][key]?["Value"]; }
 
 		/// <summary>
-		/// The stored player after the first training battle, as the backend keeps it (its campaign level, copies of the turret to
-		/// upgrade, the tutorial's saved progress), then the client started again on it.
+		/// The stored player after the first training battle, as the backend keeps it (its campaign level, the tutorial's saved
+		/// progress), then the client started again on it.
 		/// </summary>
 		static void RestartAfterTraining(int campaignLevel = 1, string progress = null, params string[] args)
 		{
 			Client.RestartWith(account =>
 			{
 				account["ReadOnlyData"]["CampaignLevel"]["Value"] = "{\"value\":" + campaignLevel + "}";
-				account["Inventory"].Single(i => (string)i["ItemId"] == "laser-turret-building")["RemainingUses"] = 3;
 				if (progress != null)
 				{
 					account["UserData"]["MetaGameProgress"] = new JObject { ["Value"] = progress, ["Permission"] = "Public" };
@@ -69,13 +68,13 @@ namespace Tests.Screens
 			Assert.True(Client.RunUntil(() => Step == step && HandShown, 120), "the tutorial never pointed at " + step + " (at " + Step + ")");
 		}
 
-		[Fact]
-		public void D8_after_the_first_training_the_tutorial_points_the_player_through_the_roster_tab_the_turret_card_its_upgrade_and_the_battle_tab()
+		/// <summary>
+		/// D8, played on from a new player's first training won (the battle tests' training): the tutorial points the player through
+		/// the roster tab, the turret card (the laser turret, of which a new player holds the copies its first upgrade takes), its
+		/// upgrade and the battle tab, each stored, and is not shown again.
+		/// </summary>
+		public static void AfterTheFirstTraining()
 		{
-			Client.NewDevice();
-			Client.StartIntoMetagame();
-			RestartAfterTraining();
-
 			AssertStep("RosterTab");
 			Assert.False(Battle.interactable);
 
@@ -100,6 +99,7 @@ namespace Tests.Screens
 			Assert.True(Battle.interactable);
 			Assert.True(Card("shield-building").GetComponent<Button>().interactable);
 			Assert.Equal(2, Singletons.ExternalMainInstance.Get<MetagameSystem>().Player.UserInventory.list.Single(i => i.ItemId == "laser-turret-building").CustomData.Level.Value);
+			Assert.True(Client.RunUntil(() => (string)Stored()["Inventory"].Single(i => (string)i["ItemId"] == "laser-turret-building")["CustomData"]["Level"] == "2", 600), "the upgrade was never stored");
 
 			Client.Tap(Tab(2));
 			Assert.False(Canvas.Find("MetaGameTutorial").gameObject.activeSelf);

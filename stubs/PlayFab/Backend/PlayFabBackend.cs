@@ -281,6 +281,18 @@ namespace PlayFab.Backend
             return a.DataVersion;
         }
 
+        internal static uint UpdateUserReadOnlyData(Account a, Dictionary<string, string> data)
+        {
+            foreach (var pair in data)
+            {
+                a.ReadOnlyData.TryGetValue(pair.Key, out var record);
+                a.ReadOnlyData[pair.Key] = new DataRecord { Value = pair.Value, LastUpdated = Now(), Permission = record?.Permission ?? "Private" };
+            }
+            a.DataVersion++;
+            Accounts.Save();
+            return a.DataVersion;
+        }
+
         // ------------------------------------------------------------------ catalog, stores, purchases
 
         /// <summary>The items of a catalog version; the primary (first) catalog of Catalog.json when the version is not given or not known.</summary>

@@ -568,10 +568,11 @@ namespace Assets.Scripts.BootstrapGame
             GameObject crate = Inactive("Crate", rewards.transform);
             GameObject left = Inactive("LeftRating", rewards.transform);
             GameObject right = Inactive("RightRating", rewards.transform);
-            GameObject reward = Make("MatchReward", clientRoot);
+            // The match's reward and the campaign's progress on both sides: the server stores the progress, the client's reward goes to CloudScript.
+            GameObject reward = Make("MatchReward");
             Add<MatchRewardComponent>(reward);
             Add<UpdateCampaignProgress>(reward, "tutorials", Asset<Assets.Scripts.Tutorial.TutorialCollection>("Data/Tutorial/Campaign/Tutorials"));
-            Add<EndScreenMatchRewards>(reward, "leftRatingRoot", left, "rightRatingRoot", right, "rewardHeader", header, "crateRewardRoot", crate,
+            Add<EndScreenMatchRewards>(Make("MatchRewards", clientRoot), "leftRatingRoot", left, "rightRatingRoot", right, "rewardHeader", header, "crateRewardRoot", crate,
                 "leftTextSetter", Text("Text", left.transform, (string)null), "rightTextSetter", Text("Text", right.transform, (string)null),
                 "crateRewardText", Text("Name", crate.transform, (string)null), "playfabItems", Asset<PlayfabItemList>("Data/Home/Crates/Crates"),
                 "crateRewardIcon", Add<Image>(Make("Icon", crate.transform)), "plusDynamicContent", Content("BattleRatingUp"),
