@@ -1,7 +1,8 @@
 // Stand-in for Unity's UNet high-level API (UnityEngine.Networking): NetworkConnection, the link between the battle server and
-// a client, two programs on this machine joined by a TCP socket. A message goes out framed as UNet frames it (payload size,
-// message id, payload); each message read from the socket is handed to its handler on the engine's main thread, in its frames,
-// in the order it was sent. A side that disconnects says so first, and the other side's Disconnect comes with no error; a link
+// a client, two programs on this machine joined by a TCP socket. A message is framed as UNet frames it (payload size, message id,
+// payload); what a side sends in a frame leaves together at the frame's end, as UNet's channel buffer gathers a frame's messages
+// into one packet, and the far side hands the whole packet to its handlers on the engine's main thread, in one of its frames, in
+// the order it was sent. A side that disconnects says so first, and the other side's Disconnect comes with no error; a link
 // that ends without it (the other program gone, the link broken) gives a Disconnect with Timeout, as UNet reports a lost peer.
 using System;
 using System.Collections.Generic;
@@ -20,6 +21,8 @@ namespace UnityEngine.Networking
 		NetworkStream stream;
 		SynchronizationContext main;
 		readonly object sending = new object();
+		readonly MemoryStream pending = new MemoryStream();
+		bool flushing;
 
 		public int hostId;
 		public int connectionId;
@@ -45,15 +48,27 @@ namespace UnityEngine.Networking
 		{
 			if (!isConnected) { return false; }
 			byte[] data = writer.ToArray();
-			try
+			lock (sending)
 			{
-				lock (sending) { stream.Write(data, 0, data.Length); }
-				return true;
+				pending.Write(data, 0, data.Length);
+				if (!flushing) { flushing = true; Engine.AtEndOfFrame(Flush); }
 			}
-			catch (Exception e) when (e is IOException || e is ObjectDisposedException || e is SocketException)
+			return true;
+		}
+
+		// The frame's messages go out as one packet: its size, then the messages.
+		void Flush()
+		{
+			lock (sending)
 			{
-				Post(() => Close(NetworkError.Timeout));
-				return false;
+				flushing = false;
+				byte[] packet = new byte[4 + pending.Length];
+				BitConverter.GetBytes((int)pending.Length).CopyTo(packet, 0);
+				pending.ToArray().CopyTo(packet, 4);
+				pending.SetLength(0);
+				if (!isConnected || packet.Length == 4) { return; }
+				try { stream.Write(packet, 0, packet.Length); }
+				catch (Exception e) when (e is IOException || e is ObjectDisposedException || e is SocketException) { Post(() => Close(NetworkError.Timeout)); }
 			}
 		}
 
@@ -65,6 +80,7 @@ namespace UnityEngine.Networking
 			bye.StartMessage(MsgType.Disconnect);
 			bye.FinishMessage();
 			SendWriter(bye, 0);
+			Flush();
 			isConnected = false;
 			isReady = false;
 			socket.Close();
@@ -91,12 +107,29 @@ namespace UnityEngine.Networking
 				while (true)
 				{
 					if (!Fill(header)) { break; }
-					int size = BitConverter.ToUInt16(header, 0);
-					short msgType = BitConverter.ToInt16(header, 2);
-					var payload = new byte[size];
-					if (!Fill(payload)) { break; }
-					if (msgType == MsgType.Disconnect) { Post(() => Close(NetworkError.Ok)); return; }
-					Post(() => { if (isConnected) { Handle(msgType, new NetworkReader(payload), 0); } });
+					var packet = new byte[BitConverter.ToInt32(header, 0)];
+					if (!Fill(packet)) { break; }
+					var messages = new List<(short, byte[])>();
+					for (int at = 0; at < packet.Length;)
+					{
+						int size = BitConverter.ToUInt16(packet, at);
+						short msgType = BitConverter.ToInt16(packet, at + 2);
+						var payload = new byte[size];
+						Array.Copy(packet, at + 4, payload, 0, size);
+						messages.Add((msgType, payload));
+						at += 4 + size;
+					}
+					bool bye = messages.Exists(m => m.Item1 == MsgType.Disconnect);
+					Post(() =>
+					{
+						foreach (var (msgType, payload) in messages)
+						{
+							if (!isConnected) { return; }
+							if (msgType == MsgType.Disconnect) { Close(NetworkError.Ok); return; }
+							Handle(msgType, new NetworkReader(payload), 0);
+						}
+					});
+					if (bye) { return; }
 				}
 				Post(() => Close(NetworkError.Timeout));
 			}

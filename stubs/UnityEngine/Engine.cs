@@ -33,6 +33,7 @@ namespace UnityEngine
 		static readonly MainThreadContext context = new MainThreadContext();
 		static readonly List<Timer> timers = new List<Timer>();
 		static readonly List<Object> destroyQueue = new List<Object>();
+		static readonly ConcurrentQueue<Action> frameEnd = new ConcurrentQueue<Action>();
 		static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 
 		/// <summary>Set by Application.Quit; the host stops its loop.</summary>
@@ -41,7 +42,7 @@ namespace UnityEngine
 		/// <summary>Makes this thread the engine's main thread: posted work (web requests, service callbacks) runs in its frames.</summary>
 		public static void Attach() { SynchronizationContext.SetSynchronizationContext(context); }
 
-		/// <summary>Runs one frame: timers and posted work, Start, FixedUpdate, Update, coroutines, LateUpdate, end of frame, destroys, scene loads.</summary>
+		/// <summary>Runs one frame: timers and posted work, Start, FixedUpdate, Update, coroutines, LateUpdate, end of frame, destroys, scene loads, what the frame sent.</summary>
 		public static void Frame()
 		{
 			Attach();
@@ -66,7 +67,12 @@ namespace UnityEngine
 			Coroutines(Phase.EndOfFrame);
 			FlushDestroys();
 			SceneManager.LoadPending();
+			int ending = frameEnd.Count;
+			while (ending-- > 0 && frameEnd.TryDequeue(out posted)) { Run(posted); }
 		}
+
+		/// <summary>Work for the end of this frame, after its scene loads: what the frame sent over the network leaves then, together.</summary>
+		internal static void AtEndOfFrame(Action action) { frameEnd.Enqueue(action); }
 
 		/// <summary>Calls the [RuntimeInitializeOnLoadMethod] methods of the loaded assemblies for one load stage, as the player does at start.</summary>
 		public static void RunInitializers(RuntimeInitializeLoadType stage)
