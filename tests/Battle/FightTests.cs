@@ -25,9 +25,23 @@ using Xunit;
 namespace Tests.Battle
 {
 	// The towers' fight in a training match on a battle server of this machine: aiming and firing, the missiles on the fixed step,
-	// their hits and damage, and what dies of it.
-	public class FightTests
+	// their hits and damage, and what dies of it. No match may log an exception of the battle's code or a stat asked for that the
+	// client is not given.
+	public class FightTests : System.IDisposable
 	{
+		readonly System.Collections.Generic.List<string> errors = new System.Collections.Generic.List<string>();
+
+		void Keep(string message, string stack, LogType type)
+		{
+			if ((type == LogType.Exception && stack.Contains("Assets.Scripts.Battles")) || message.Contains("isn't synchronized")) { lock (errors) { errors.Add(message + "\n" + stack); } }
+		}
+
+		public FightTests() { Application.logMessageReceived += Keep; }
+
+		public void Dispose() { Application.logMessageReceived -= Keep; }
+
+		void AssertNoErrors() { lock (errors) { Assert.Empty(errors); } }
+
 		static Singletons Singletons { get { return Singletons.ExternalMainInstance; } }
 
 		static GameObject[] Entities(string id) { return Object.FindObjectsOfType<EntityReference>().Where(e => e.Entity != null && e.Entity.ID == id).Select(e => e.gameObject).ToArray(); }
@@ -151,6 +165,7 @@ namespace Tests.Battle
 				Assert.Equal("1", Object.FindObjectOfType<UserMenuInput>().transform.Find("Refund").GetComponent<TMPro.TMP_Text>().text);
 				Assert.InRange(Battle.Gold - gold, 1f, 2f);
 				Assert.False(menu.interactable);
+				AssertNoErrors();
 			}
 		}
 
@@ -189,6 +204,7 @@ namespace Tests.Battle
 				Assert.All(Losses(before), loss => Assert.Equal(26f, loss));
 				Assert.True(Server.RunUntil(() => beam.positionCount > 0, 1));
 				Assert.True(beam.GetPosition(beam.positionCount - 1).x < laser.transform.position.x - 5);
+				AssertNoErrors();
 			}
 		}
 
@@ -263,6 +279,7 @@ namespace Tests.Battle
 					Server.RunUntil(watch, 3);
 				}
 				Assert.True(deflected, server.Log);
+				AssertNoErrors();
 			}
 		}
 
@@ -295,6 +312,7 @@ namespace Tests.Battle
 				Fire(turret, AimAt(turret.GetComponent<Aimer>(), tower.transform.position, 10));
 				Assert.True(Server.RunUntil(() => teleported != null, 4), server.Log);
 				Assert.True(teleported.transform.position.x < -5, teleported.transform.position.ToString());
+				AssertNoErrors();
 			}
 		}
 
@@ -311,6 +329,7 @@ namespace Tests.Battle
 					.FirstOrDefault(e => e.GetComponent<Aimer>() != null && !e.GetComponent<Team>().Mine && e.GetComponent<EntityReference>().Entity.ID != "ship-building")) != null, 20), server.Log);
 				Assert.True(tower.transform.position.x < 0);
 				Assert.True(Server.RunUntil(() => Object.FindObjectsOfType<MissileCollision>().Any(m => !m.GetComponentInParent<Team>().Mine), 20), server.Log);
+				AssertNoErrors();
 			}
 		}
 
@@ -340,11 +359,12 @@ namespace Tests.Battle
 				Assert.False(Solid(ground, new Vector2(where.x, -0.1f)));
 				Assert.True(Solid(ground, new Vector2(25, -0.1f)));
 				Assert.True(Solid(ground, new Vector2(where.x, Mathf.Max(where.y - 3.5f, -5.9f))));
+				AssertNoErrors();
 			}
 		}
 
 		[Fact]
-		public void B25_a_tower_whose_ground_is_blown_away_falls_into_the_crater_and_lands_on_its_slope_turned_to_it()
+		public void B25_B11_a_tower_whose_ground_is_blown_away_falls_into_the_crater_and_lands_on_its_slope_turned_to_it_and_once_dead_draws_no_arc()
 		{
 			Client.NewDevice();
 			using (var server = new Server("Training"))
@@ -368,6 +388,12 @@ namespace Tests.Battle
 				Assert.Equal(stood.x, turret.transform.position.x);
 				Transform visual = turret.GetComponent<Bootstrapper>().TryGet(Resources.Load<Assets.Scripts.Battles.Entities.Bootstrapping.Data.BootstrapId>("Data/Battle/Bootstrap/Visual")).transform;
 				Assert.True(visual.up.x < -0.1f, visual.up.ToString());
+
+				// B11, B23: dead on the client (as the server's Rpc kills it there), the turret pressed and pulled in the second before it
+				// goes draws no arc: its arc drawer goes with its death, as the missile copy it simulates does.
+				turret.GetComponent<Health>().Die();
+				Fire(turret, Vector2.up, 10);
+				AssertNoErrors();
 			}
 		}
 
@@ -393,6 +419,7 @@ namespace Tests.Battle
 				Assert.Equal(mine, Battle.Game.OnMatchEnd.SavedValue);
 				Assert.Equal(3, Singletons.Get<StarManager>().GetStarCount(mine));
 				Assert.False(health.Alive);
+				AssertNoErrors();
 			}
 		}
 
