@@ -252,7 +252,7 @@ namespace Tests.Battle
 
 				// B9: a card the server's hand does not hold (the ship, once placed) is refused.
 				Singletons.Get<LocalUser>().GetComponent<UserHotbarInput>().CallCmdSpawnEntity("ship-building", new Vector2(9, 2));
-				Assert.True(server.Logs("Player tried to spawn an entity that wasn't in their hand!"), server.Log);
+				Assert.True(Server.RunUntil(() => server.Log.Contains("Player tried to spawn an entity that wasn't in their hand!"), 5), server.Log);
 				Assert.Equal(2, Ships.Length);
 
 				// B8: the deck's cards dealt at the entrance's end, each with its cost; B17: gold earned from the match's start.
