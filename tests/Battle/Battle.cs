@@ -48,6 +48,12 @@ namespace Tests.Battle
 		/// asks for an AI one (the developer's AI deck); returns once the players may place their ships.</summary>
 		public static void AgainstAi(Server server, Action<JObject> account, params string[] args)
 		{
+			AgainstAi(server, 1, account, args);
+		}
+
+		/// <summary>The same, against the AI deck given (0: turret, machine gun and miner; 1: with the laser and the shield).</summary>
+		public static void AgainstAi(Server server, int aiDeck, Action<JObject> account, params string[] args)
+		{
 			Client.StartIntoMetagame(args);
 			Client.RestartWith(a =>
 			{
@@ -55,7 +61,7 @@ namespace Tests.Battle
 				account(a);
 			}, args);
 			server.Matchmaker();
-			AiSelect.SelectedAiDeck = 1;
+			AiSelect.SelectedAiDeck = aiDeck;
 			try
 			{
 				Client.Tap(GameObject.Find("MetagameCanvas/MenuParent/HomeMenu(Clone)/Battle").GetComponent<Button>());

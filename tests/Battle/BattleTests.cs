@@ -366,7 +366,9 @@ namespace Tests.Battle
 				Assert.Equal("Map1", Singletons.Get<MapSelector>().OnMapSpawned.SavedValue.name.Replace("(Clone)", ""));
 				Assert.True(server.Logs("AI opponent with"), server.Log);
 
-				// U15: the time run out twice with no star (the development build's cheat): a draw, which leaves the stored campaign level as it was.
+				// U15: the time run out twice with no star (the development build's cheats, the countdown skipped): a draw, which leaves the
+				// stored campaign level as it was.
+				Battle.Press(KeyCode.F5);
 				Battle.Start(server);
 				Battle.Press(KeyCode.F11);
 				Assert.True(Server.RunUntil(() => Text("TopBar/TimerHeader") == "Overtime", 3), server.Log);

@@ -341,7 +341,12 @@ namespace Tests.Battle
 			{
 				GameObject gun = FastGun(server);
 				var changes = new System.Collections.Generic.List<Vector2>();
-				Singletons.Get<TerrainManager>().OnTerrainChanged += (position, radius) => changes.Add(position);
+				var stamps = new System.Collections.Generic.List<Vector2>();
+				Singletons.Get<TerrainManager>().OnTerrainChanged += (position, radius) =>
+				{
+					changes.Add(position);
+					if (radius >= 6) { stamps.Add(position); }
+				};
 
 				// The AI's first tower, shot at until it dies: gone from the client, its explosion shown there, the ground beneath it stamped
 				// (by the explosion's Rpc, then by the server's own stamp, which found the ground there), the ground deeper down and far off whole.
@@ -358,7 +363,9 @@ namespace Tests.Battle
 				Assert.True(Server.RunUntil(() => changes.Count(c => Vector2.Distance(c, where) < 0.01f) >= 2, 2), changes.Count.ToString());
 				Assert.False(Solid(ground, new Vector2(where.x, -0.1f)));
 				Assert.True(Solid(ground, new Vector2(25, -0.1f)));
-				Assert.True(Solid(ground, new Vector2(where.x, Mathf.Max(where.y - 3.5f, -5.9f))));
+				// Deeper down, where no other tower's explosion reached (the AI's towers may die side by side), the ground is whole.
+				Vector2 deeper = new Vector2(where.x, Mathf.Max(where.y - 3.5f, -5.9f));
+				Assert.True(stamps.Any(p => Vector2.Distance(p, where) > 0.01f && Vector2.Distance(p, deeper) < 6) || Solid(ground, deeper));
 				AssertNoErrors();
 			}
 		}
@@ -424,12 +431,12 @@ namespace Tests.Battle
 		}
 
 		/// <summary>
-		/// A development build's match against the AI, its countdown skipped and its cooldown shortened by the cheats; returns the
-		/// player's machine gun, built.
+		/// A development build's match against the AI (its deck without a shield, which would deflect the shots), its countdown skipped
+		/// and its cooldown shortened by the cheats; returns the player's machine gun, built.
 		/// </summary>
 		static GameObject FastGun(Server server)
 		{
-			Battle.AgainstAi(server, account => Deck(account, "machine-gun-turret-building", "basic-turret-building", "miner-building", "laser-turret-building"), "--development");
+			Battle.AgainstAi(server, 0, account => Deck(account, "machine-gun-turret-building", "basic-turret-building", "miner-building", "laser-turret-building"), "--development");
 			Battle.Press(KeyCode.F5);
 			Battle.Start(server);
 			Assert.True(Server.RunUntil(() => Battle.Game.OnMatchEntranceEnd.Fired, 5));
