@@ -322,7 +322,8 @@ namespace Tests.Battle
 			Client.NewDevice();
 			using (var server = new Server("Multiplayer"))
 			{
-				Battle.AgainstAi(server, account => { });
+				// The AI deck whose towers all fire missiles (turret, machine gun, miner).
+				Battle.AgainstAi(server, 0, account => { });
 				Battle.Start(server);
 				GameObject tower = null;
 				Assert.True(Server.RunUntil(() => (tower = Object.FindObjectsOfType<EntityReference>().Select(e => e.gameObject)
