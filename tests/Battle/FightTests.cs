@@ -340,7 +340,8 @@ namespace Tests.Battle
 			Client.NewDevice();
 			using (var server = new Server("Multiplayer", "--development"))
 			{
-				GameObject gun = FastGun(server);
+				// Against the AI deck without a shield, whose shields would deflect the shots at its tower.
+				GameObject gun = FastGun(server, 0);
 				var changes = new System.Collections.Generic.List<Vector2>();
 				var stamps = new System.Collections.Generic.List<Vector2>();
 				Singletons.Get<TerrainManager>().OnTerrainChanged += (position, radius) =>
@@ -411,7 +412,7 @@ namespace Tests.Battle
 			Client.NewDevice();
 			using (var server = new Server("Multiplayer", "--development"))
 			{
-				GameObject gun = FastGun(server);
+				GameObject gun = FastGun(server, 1);
 				// The time made infinite by its cheat.
 				Battle.Press(KeyCode.F6);
 				GameObject ship = Theirs("ship-building");
@@ -432,12 +433,12 @@ namespace Tests.Battle
 		}
 
 		/// <summary>
-		/// A development build's match against the AI (its deck without a shield, which would deflect the shots), its countdown skipped
-		/// and its cooldown shortened by the cheats; returns the player's machine gun, built.
+		/// A development build's match against the AI deck given, its countdown skipped and its cooldown shortened by the cheats;
+		/// returns the player's machine gun, built.
 		/// </summary>
-		static GameObject FastGun(Server server)
+		static GameObject FastGun(Server server, int aiDeck)
 		{
-			Battle.AgainstAi(server, 0, account => Deck(account, "machine-gun-turret-building", "basic-turret-building", "miner-building", "laser-turret-building"), "--development");
+			Battle.AgainstAi(server, aiDeck, account => Deck(account, "machine-gun-turret-building", "basic-turret-building", "miner-building", "laser-turret-building"), "--development");
 			Battle.Press(KeyCode.F5);
 			Battle.Start(server);
 			Assert.True(Server.RunUntil(() => Battle.Game.OnMatchEntranceEnd.Fired, 5));
