@@ -122,19 +122,13 @@ namespace Assets.Scripts.BootstrapGame
             DevText("Label", decks.transform, "DevAiDecks");
             Add<AiSelect>(decks, "deckSelectParent", Make("List", decks.transform).AddComponent<RectTransform>(), "selectEntryPrefab", deck);
 
-            GameObject map = Prefab("DevMap");
-            Add<Button>(map);
-            Add<MapSelectionEntry>(map, "normalColor", Color.white, "selectedColor", Color.green, "background", Add<Image>(map),
-                "label", Add<Text>(Make("Text", map.transform)));
+            GameObject map = DevEntry<MapSelectionEntry>("DevMap", "label");
             GameObject maps = Make("Maps", options.transform);
             DevText("Label", maps.transform, "DevMaps");
             Add<MapSelection>(maps, "parent", Make("List", maps.transform).transform, "entryPrefab", map, "maps", Asset<MapCollection>(DeveloperData + "Maps"));
 
             // A level of the campaign, chosen from the list, is played in the campaign mode (its battle server started in that mode).
-            GameObject level = Prefab("DevCampaignLevel");
-            Add<Button>(level);
-            Add<CampaignSelectionEntry>(level, "normalColor", Color.white, "selectedColor", Color.green, "background", Add<Image>(level),
-                "title", Add<Text>(Make("Text", level.transform)));
+            GameObject level = DevEntry<CampaignSelectionEntry>("DevCampaignLevel", "title");
             GameObject levels = Make("Campaign", options.transform);
             DevText("Label", levels.transform, "DevCampaign");
             Add<CampaignSelection>(levels, "parent", Make("List", levels.transform).transform, "data", campaign, "entryPrefab", level, "tutorialCollection", Tutorials());
@@ -144,6 +138,15 @@ namespace Assets.Scripts.BootstrapGame
 
             Button hideTutorial = DevButton("HideTutorial", options.transform, "DevHideTutorial");
             UnityEventTools.AddPersistentListener(hideTutorial.onClick, Add<MetaGameTutorialForceHide>(hideTutorial.gameObject).ForceHide);
+        }
+
+        /// <summary>An entry of a list of the options: a button, its background white or, selected, green, and its label.</summary>
+        private static GameObject DevEntry<T>(string name, string label) where T : Component
+        {
+            GameObject entry = Prefab(name);
+            Add<Button>(entry);
+            Add<T>(entry, "normalColor", Color.white, "selectedColor", Color.green, "background", Add<Image>(entry), label, Add<Text>(Make("Text", entry.transform)));
+            return entry;
         }
 
         /// <summary>A currency's amount, set by editing it.</summary>
