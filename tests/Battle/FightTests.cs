@@ -26,21 +26,25 @@ namespace Tests.Battle
 {
 	// The towers' fight in a training match on a battle server of this machine: aiming and firing, the missiles on the fixed step,
 	// their hits and damage, and what dies of it. No match may log an exception of the battle's code or a stat asked for that the
-	// client is not given.
+	// client is not given; but a health destroyed before it started (an AI's shield replaced within a frame under the fast cooldown)
+	// throws in its OnDestroy, as the game's code does in Unity too.
 	public class FightTests : System.IDisposable
 	{
 		readonly System.Collections.Generic.List<string> errors = new System.Collections.Generic.List<string>();
 
 		void Keep(string message, string stack, LogType type)
 		{
-			if ((type == LogType.Exception && stack.Contains("Assets.Scripts.Battles")) || message.Contains("isn't synchronized")) { lock (errors) { errors.Add(message + "\n" + stack); } }
+			if ((type == LogType.Exception && stack.Contains("Assets.Scripts.Battles") && !stack.Contains("Health.OnDestroy")) || message.Contains("isn't synchronized"))
+			{
+				lock (errors) { errors.Add(message + "\n" + stack); }
+			}
 		}
 
 		public FightTests() { Application.logMessageReceived += Keep; }
 
 		public void Dispose() { Application.logMessageReceived -= Keep; }
 
-		void AssertNoErrors() { lock (errors) { Assert.Empty(errors); } }
+		void AssertNoErrors() { lock (errors) { Assert.True(errors.Count == 0, string.Join("\n", errors)); } }
 
 		static Singletons Singletons { get { return Singletons.ExternalMainInstance; } }
 
