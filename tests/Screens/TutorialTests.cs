@@ -73,7 +73,7 @@ namespace Tests.Screens
 		/// the roster tab, the turret card (the laser turret, of which a new player holds the copies its first upgrade takes), its
 		/// upgrade and the battle tab, each stored, and is not shown again.
 		/// </summary>
-		public static void AfterTheFirstTraining()
+		internal static void AfterTheFirstTraining()
 		{
 			AssertStep("RosterTab");
 			Assert.False(Battle.interactable);
