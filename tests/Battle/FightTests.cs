@@ -359,9 +359,12 @@ namespace Tests.Battle
 				GameObject tower = null;
 				Assert.True(Server.RunUntil(() => (tower = Object.FindObjectsOfType<EntityReference>().Select(e => e.gameObject)
 					.FirstOrDefault(e => e.GetComponent<Aimer>() != null && !e.GetComponent<Team>().Mine && e.GetComponent<EntityReference>().Entity.ID != "ship-building" && e.GetComponent<Health>().Alive)) != null, 20), server.Log);
-				Health health = tower.GetComponent<Health>();
-				// Aimed again at each burst: the tower falls if a neighbour's death blows its ground away.
-				Assert.True(FireUntil(gun, () => AimAt(gun.GetComponent<Aimer>(), tower.transform.position, 10), () => !health.Alive), health.CurrentHealth + server.Log);
+				Health health = tower.GetComponent<Health>(), dead = null;
+				// Aimed again at each burst: the tower falls if a neighbour's death blows its ground away. A tower the AI placed in front of
+				// it takes the shots first: the first of the AI's towers to die is the one followed.
+				Assert.True(FireUntil(gun, () => AimAt(gun.GetComponent<Aimer>(), tower.transform.position, 10),
+					() => (dead = Enemies().FirstOrDefault(h => !h.Alive && h.GetComponent<EntityReference>()?.Entity.ID != "ship-building")) != null), health.CurrentHealth + server.Log);
+				tower = dead.gameObject;
 				Vector2 died = tower.transform.position;
 				Assert.True(Server.RunUntil(() => tower == null, 6), server.Log);
 				Vector2 where = Object.FindObjectsOfType<Transform>().Single(t => t.name == "DeathExplosion" && Vector2.Distance(t.position, died) < 0.5f).position;
