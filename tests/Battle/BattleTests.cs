@@ -167,7 +167,7 @@ namespace Tests.Battle
 		}
 	
 		[Fact]
-		public void B3_B4_B5_B6_M5_a_match_won_on_stars_when_the_time_runs_out_ends_on_its_end_screen_and_rewards_the_stored_player()
+		public void B3_B4_B5_B6_M5_U13_a_match_won_on_stars_when_the_time_runs_out_ends_on_its_end_screen_rewards_the_stored_player_and_keeps_the_cards_placed()
 		{
 			Client.NewDevice();
 			using (var server = new Server("Multiplayer", "--development"))
@@ -193,6 +193,10 @@ namespace Tests.Battle
 
 				// B3: a star for the player (the development build's cheat), then the time run out: the leader wins at the end of the round.
 				Assert.Equal("2:5", Text("TopBar/Timer").Substring(0, 3));
+				// U13: the player places a basic turret, which the match's card history keeps.
+				Assert.True(Server.RunUntil(() => Battle.Game.OnMatchEntranceEnd.Fired, 5));
+				Battle.Drag(Battle.Card("basic-turret-building"), new Vector2(9, 2));
+				Assert.True(Server.RunUntil(() => Mine("basic-turret-building").Length == 1, 3), server.Log);
 				Battle.Press(KeyCode.F10);
 				Assert.True(Server.RunUntil(() => Text("TopBar/Stars/TeamTwo") == "1", 5), server.Log);
 				Battle.Press(KeyCode.F11);
@@ -233,6 +237,15 @@ namespace Tests.Battle
 				GameObject slot = null;
 				Assert.True(Client.RunUntil(() => (slot = GameObject.Find("MetagameCanvas/MenuParent/HomeMenu(Clone)/CrateSlots/Slot1")) != null));
 				Assert.True(Client.RunUntil(() => slot.GetComponentsInChildren<TMP_Text>().Any(t => t.text == "Silver Crate")));
+
+				// U13: the stored card history holds the match's placed cards but the ship, and the player's own profile shows the
+				// most placed one as favourite.
+				Assert.Equal("{\"matches\":[{\"age\":1,\"entries\":[{\"name\":\"basic-turret-building\",\"count\":1}]}]}",
+					(string)Client.StoredAccount()["UserData"]["CardHistory"]["Value"]);
+				Tests.Screens.SocialTests.OpenLeaderboard();
+				Client.Tap(GameObject.Find("MetagameCanvas/MenuParent/SocialMenu(Clone)/Profile").GetComponent<Button>());
+				Assert.True(Client.RunUntil(Tests.Screens.SocialTests.ProfileShown, 10), "the player's profile was not shown");
+				Assert.Equal("Basic Turret", Tests.Screens.SocialTests.ProfileText("FavoriteCardName"));
 			}
 		}
 

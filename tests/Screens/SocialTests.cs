@@ -59,7 +59,7 @@ namespace Tests.Screens
 			PlayFabClientAPI.UpdateUserData(new UpdateUserDataRequest { Data = new Dictionary<string, string> { { "CardHistory", json } }, Permission = UserDataPermission.Public }, null, Fail);
 		}
 
-		static Leaderboard OpenLeaderboard()
+		internal static Leaderboard OpenLeaderboard()
 		{
 			var buttons = GameObject.Find("MetagameCanvas/NavigationBar").GetComponentsInChildren<MenuButton>();
 			Client.Tap(buttons[3].GetComponentInChildren<Button>());
@@ -113,9 +113,9 @@ namespace Tests.Screens
 		}
 			static PlayerObject Profile() { return GameObject.FindObjectsOfType<PlayerObject>().FirstOrDefault(); }
 
-		static string ProfileText(string child) { return Text(Profile(), "Content/" + child); }
+		internal static string ProfileText(string child) { return Text(Profile(), "Content/" + child); }
 
-		static bool ProfileShown() { var profile = Profile(); return profile != null && profile.transform.Find("Content").gameObject.activeSelf; }
+		internal static bool ProfileShown() { var profile = Profile(); return profile != null && profile.transform.Find("Content").gameObject.activeSelf; }
 
 		static void CloseProfile()
 		{

@@ -107,6 +107,8 @@ namespace Assets.Scripts.BootstrapGame
             Add<SyncCurrency>(playerPrefab);
             Add<PlayerCurrency>(playerPrefab, "costStat", Stat("EnergyCost"), "maxGoldStat", Stat("MaxGold"), "startingGoldStat", Stat("StartingGold"));
             Add<EntitySpawner>(playerPrefab);
+            // The cards this player drops, kept in its card history at the match's end; the ship, dropped in every match, is left out.
+            Add<CardPopularityTracker>(playerPrefab, "blacklist", new[] { Asset<EntityId>("Data/Towers/ship-building") });
             Add<EntityHandManager>(playerPrefab, "numCardsInRotation", 4);
             Add<EntityDropper>(playerPrefab, "placeOnWrenchId", Content("BattlePlaceOnWrench"), "notEnoughMoneyId", Content("BattleNotEnoughMoney"),
                 "lanternTag", Asset<Tag>(BattleData + "Tags/Lantern"));
