@@ -4,6 +4,8 @@ using Assets.Scripts.Battles.BattleData;
 using Assets.Scripts.Battles.CameraComponents;
 using Assets.Scripts.Battles.CameraComponents.Flipping;
 using Assets.Scripts.Battles.Entities;
+using Assets.Scripts.Battles.Entities.Bootstrapping;
+using Assets.Scripts.Battles.Entities.Bootstrapping.Data;
 using Assets.Scripts.Battles.Maps;
 using Assets.Scripts.Battles.Players;
 using Assets.Scripts.Battles.Players.PlayerInput;
@@ -124,7 +126,7 @@ namespace Tests.Battle
 		}
 
 		[Fact]
-		public void B10_B26_a_placed_card_is_carried_by_the_builder_robot_then_built_with_its_levels_stats_and_one_still_building_can_be_cancelled()
+		public void B10_B23_B26_a_placed_card_is_carried_by_the_builder_robot_then_built_with_its_levels_stats_and_badge_and_one_still_building_can_be_cancelled()
 		{
 			Client.NewDevice();
 			using (var server = new Server("Training"))
@@ -152,6 +154,9 @@ namespace Tests.Battle
 				Assert.Equal(330f, turret.GetComponent<StatLoader>().GetValue(Resources.Load<Stat>("Data/Stats/Health")));
 				Assert.Equal(10f, Singletons.Get<LocalPlayer>().GetComponent<StatLoader>().GetValue(Resources.Load<Stat>("Data/Stats/MaxGold")));
 				Assert.Equal(180f, GameObject.Find("RoundTimer").GetComponent<StatLoader>().GetValue(Resources.Load<Stat>("Data/Stats/GameLength")));
+				// B23: the turret's level on the badge of its health bar.
+				Transform bar = turret.GetComponent<Bootstrapper>().TryGet(Resources.Load<BootstrapId>("Data/Battle/Bootstrap/HealthBar")).transform;
+				Assert.True(Server.RunUntil(() => bar.Find("Level/Text").GetComponent<TMP_Text>().text == "2", 1), bar.Find("Level/Text").GetComponent<TMP_Text>().text);
 
 				// The cancel button of a building still being built: the building salvaged, half its cost back (in whole gold).
 				Assert.True(Server.RunUntil(() => Battle.Gold >= 3, 8));

@@ -12,7 +12,9 @@ using Assets.Scripts.Battles.Teams;
 using Assets.Scripts.Battles.Towers;
 using Assets.Scripts.Battles.Towers.Abilities;
 using Assets.Scripts.Battles.Towers.Portal;
+using Assets.Scripts.Metagame.Authentication;
 using Assets.Scripts.UI;
+using Assets.Scripts.UI.NestedUIFramework;
 using Assets.Scripts.Utilities;
 using Destructible2D;
 using Newtonsoft.Json.Linq;
@@ -66,6 +68,20 @@ namespace Tests.Battle
 		{
 			return Enemies().Where(h => before.ContainsKey(h) || h.CurrentHealth > 0).Select(h => (before.TryGetValue(h, out float was) ? was : h.MaxHealth) - h.CurrentHealth).Where(d => d > 0).ToArray();
 		}
+
+		/// <summary>A tap that fires the player's turret again, repeated while the server refuses it (its cooldown, counted on each side,
+		/// may end there a little after the client's); whether a missile of the player's flew.</summary>
+		static bool Refired(System.Action tap)
+		{
+			for (int i = 0; i < 5; i++)
+			{
+				tap();
+				if (Server.RunUntil(() => MyMissiles().Any(), 1)) { return true; }
+			}
+			return false;
+		}
+
+		static MissileCollision[] MyMissiles() { return Object.FindObjectsOfType<MissileCollision>().Where(m => m.GetComponentInParent<Team>().Mine).ToArray(); }
 
 		static Health[] Enemies()
 		{
@@ -127,7 +143,7 @@ namespace Tests.Battle
 		}
 
 		[Fact]
-		public void B11_B12_B18_B19_B23_B24_the_player_aims_a_turret_with_its_visual_assembled_and_fires_it_its_missile_moves_hits_the_enemy_ship_and_damages_it_then_the_turret_is_salvaged()
+		public void B11_B12_B18_B19_B23_B24_the_player_aims_a_turret_with_its_visual_assembled_and_fires_it_its_missile_moves_hits_the_enemy_ship_and_damages_it_then_the_turret_refires_and_is_salvaged()
 		{
 			Client.NewDevice();
 			using (var server = new Server("Training"))
@@ -155,20 +171,46 @@ namespace Tests.Battle
 				Assert.True(ability.IsOnCooldown);
 				Assert.True(Server.RunUntil(() => Losses(before).Any(), 5), server.Log);
 				Assert.All(Losses(before), loss => Assert.Equal(20f, loss));
+				// B23: the enemy hit shows it on its health bar, whose fill falls to its health, and in a "-20" popped up over it.
+				Health hit = Enemies().First(h => (before.TryGetValue(h, out float was) ? was : h.MaxHealth) > h.CurrentHealth && h.Alive);
+				Transform bar = hit.GetComponent<Bootstrapper>().TryGet(Resources.Load<Assets.Scripts.Battles.Entities.Bootstrapping.Data.BootstrapId>("Data/Battle/Bootstrap/HealthBar")).transform;
+				Assert.Equal(hit.HealthPercentage, bar.Find("Bar/Fill").GetComponent<SpriteRenderer>().size.x, 3);
+				Assert.True(Server.RunUntil(() => Object.FindObjectsOfType<TMPro.TextMeshPro>().Any(t => t.transform.parent.name == "CostPopUp(Clone)" && t.text == "-20"), 1));
 
-				// A tap on the turret opens its menu, whose salvage item salvages it: half its cost back at full health, in whole gold.
+				// B11: off cooldown, the refire button over the turret fires it again at its last aim; so does the refire item of its menu.
+				UnityEngine.UI.Button refire = turret.GetComponentInChildren<ButtonWrapper>().Button;
+				Assert.False(refire.interactable);
+				Assert.True(Server.RunUntil(() => refire.interactable && !MyMissiles().Any(), 5), server.Log);
+				Assert.True(Refired(() => Client.Tap(refire)), server.Log);
+				Assert.True(Server.RunUntil(() => !ability.IsOnCooldown && !MyMissiles().Any(), 5), server.Log);
+				CanvasGroup menu = Object.FindObjectOfType<UserMenuInput>().transform.Find("TowerMenu").GetComponent<CanvasGroup>();
+				Assert.True(Refired(() =>
+				{
+					Input.mousePosition = Camera.main.WorldToScreenPoint(turret.transform.position);
+					Client.Click();
+					Assert.True(menu.interactable);
+					PointerEvents again = menu.transform.Find("Refire").GetComponent<PointerEvents>();
+					Input.mousePosition = again.transform.position;
+					Client.Tap(again);
+					Assert.False(menu.interactable);
+				}), server.Log);
+
+				// A tap on the turret opens its menu, whose salvage item salvages it: half its cost back at full health, in whole gold (the
+				// client's gold, counted on between the server's updates, may be corrected by a frame's income).
+				Assert.True(Server.RunUntil(() => !MyMissiles().Any(), 5), server.Log);
 				Input.mousePosition = Camera.main.WorldToScreenPoint(turret.transform.position);
 				Client.Click();
-				CanvasGroup menu = Object.FindObjectOfType<UserMenuInput>().transform.Find("TowerMenu").GetComponent<CanvasGroup>();
 				Assert.True(menu.interactable);
-				PointerEvents salvage = menu.GetComponentInChildren<PointerEvents>();
+				PointerEvents salvage = menu.transform.Find("Salvage").GetComponent<PointerEvents>();
 				float gold = Battle.Gold;
 				Input.mousePosition = salvage.transform.position;
 				Client.Tap(salvage);
 				Assert.True(Server.RunUntil(() => Mine("basic-turret-building") == null, 3), server.Log);
 				Assert.Equal("1", Object.FindObjectOfType<UserMenuInput>().transform.Find("Refund").GetComponent<TMPro.TMP_Text>().text);
-				Assert.InRange(Battle.Gold - gold, 1f, 2f);
+				Assert.InRange(Battle.Gold - gold, 0.95f, 2f);
 				Assert.False(menu.interactable);
+				// N10: the server's BI of the salvage.
+				Assert.True(server.Logs("Analytics: Tower Salvaged {session id: test-lobby, player: " + Singletons.Get<PlayerLogin>().PlayfabID), server.Log);
 				AssertNoErrors();
 			}
 		}
@@ -213,7 +255,7 @@ namespace Tests.Battle
 		}
 
 		[Fact]
-		public void B14_B20_B22_a_shield_fired_stands_where_aimed_with_its_health_from_its_stat_and_replaces_the_last_one_an_enemy_shield_deflects_a_shot_a_miner_earns_a_healing_spell_lasts_its_time()
+		public void B14_B20_B22_B23_a_shield_fired_stands_where_aimed_with_its_health_from_its_stat_and_replaces_the_last_one_an_enemy_shield_deflects_a_shot_a_miner_earns_a_healing_spell_heals_a_damaged_tower_for_its_time()
 		{
 			Client.NewDevice();
 			using (var server = new Server("Multiplayer"))
@@ -246,18 +288,6 @@ namespace Tests.Battle
 				Assert.True(Server.RunUntil(() => shield == null, 3), server.Log);
 				Assert.True(Server.RunUntil(() => Shields(tower).Length == 1, 2));
 
-				// B20, B22: the healing spell cast over the towers regenerates them for its duration, then is gone.
-				Assert.True(Server.RunUntil(() => Battle.Gold >= 4, 10));
-				Battle.Drag(Battle.Card("healing-building"), tower.transform.position);
-				GameObject spell = null;
-				Assert.True(Server.RunUntil(() => (spell = Mine("healing-building")) != null, 3), server.Log);
-				float cast = Time.time;
-				SyncHealFloat regeneration = tower.GetComponent<SyncHealFloat>();
-				Assert.True(Server.RunUntil(() => regeneration.Increment == 40, 2), regeneration.Increment + server.Log);
-				Assert.True(Server.RunUntil(() => spell == null, 6), server.Log);
-				Assert.InRange(Time.time - cast, 2.5f, 4.5f);
-				Assert.Equal(0, regeneration.Increment);
-
 				// B14: a shield of the AI deflects the player's shot, which bounces off it (the deflection raised on the client too).
 				GameObject turret = Build(server, "basic-turret-building", new Vector2(5, 2));
 				var watched = new System.Collections.Generic.HashSet<Deflector>();
@@ -283,6 +313,22 @@ namespace Tests.Battle
 					Server.RunUntil(watch, 3);
 				}
 				Assert.True(deflected, server.Log);
+
+				// B20, B22: the healing spell cast over one of the towers the AI's shots damaged regenerates it for its duration, then is gone;
+				// B23: what it gets back pops up over it as "+N".
+				Health damaged = null;
+				Assert.True(Server.RunUntil(() => (damaged = Object.FindObjectsOfType<Health>().FirstOrDefault(h => h.gameObject.layer == LayerMask.NameToLayer("Building") && h.GetComponent<Team>().Mine && h.Alive && h.CurrentHealth < h.MaxHealth)) != null, 20), server.Log);
+				Assert.True(Server.RunUntil(() => Battle.Gold >= 4, 10));
+				Battle.Drag(Battle.Card("healing-building"), damaged.transform.position);
+				GameObject spell = null;
+				Assert.True(Server.RunUntil(() => (spell = Mine("healing-building")) != null, 3), server.Log);
+				float cast = Time.time;
+				SyncHealFloat regeneration = damaged.GetComponent<SyncHealFloat>();
+				Assert.True(Server.RunUntil(() => regeneration.Increment == 40, 2), regeneration.Increment + server.Log);
+				Assert.True(Server.RunUntil(() => Object.FindObjectsOfType<TMPro.TextMeshPro>().Any(t => t.transform.parent.name == "CostPopUp(Clone)" && t.text.StartsWith("+")), 3));
+				Assert.True(Server.RunUntil(() => spell == null, 6), server.Log);
+				Assert.InRange(Time.time - cast, 2.5f, 4.5f);
+				Assert.Equal(0, regeneration.Increment);
 				AssertNoErrors();
 			}
 		}
@@ -375,6 +421,10 @@ namespace Tests.Battle
 				// Deeper down, where no other tower's explosion reached (the AI's towers may die side by side), the ground is whole.
 				Vector2 deeper = new Vector2(where.x, Mathf.Max(where.y - 3.5f, -5.9f));
 				Assert.True(stamps.Any(p => Vector2.Distance(p, where) > 0.01f && Vector2.Distance(p, deeper) < 6) || Solid(ground, deeper));
+				// N10: the server's BI of its death, under the AI's player.
+				System.Text.RegularExpressions.Match death = null;
+				Assert.True(Server.RunUntil(() => (death = System.Text.RegularExpressions.Regex.Match(server.Log, @"Analytics: Tower Died \{session id: test-lobby, player: (\w+), name: [-\w]+\(Clone\), .*death reason: no hp\}")).Success, 2), server.Log);
+				Assert.NotEqual(Singletons.Get<PlayerLogin>().PlayfabID, death.Groups[1].Value);
 				AssertNoErrors();
 			}
 		}

@@ -58,7 +58,7 @@ namespace Assets.Scripts.BootstrapGame
 
         /// <summary>
         /// A tower's radial menu, opened by a tap on one of the player's towers: its starburst, and its items on a canvas in the world
-        /// by the tower, each pressed and released on its own button (the salvage item's button, with its refund).
+        /// by the tower, each pressed and released on its own button (the salvage item's button, with its refund, and the refire item's).
         /// </summary>
         private static void TowerMenu()
         {
@@ -70,18 +70,26 @@ namespace Assets.Scripts.BootstrapGame
             group.alpha = 0;
             group.interactable = false;
             group.blocksRaycasts = false;
-            GameObject salvage = Make("Salvage", menu.transform);
-            salvage.AddComponent<RectTransform>().sizeDelta = new Vector2(1.5f, 1.5f);
-            Add<Image>(salvage);
-            SalvageMenuItem item = userPrefab.GetComponent<SalvageMenuItem>();
-            foreach (var (field, value) in new (string, object)[] { ("button", Add<PointerEvents>(salvage)), ("root", salvage) })
-            {
-                typeof(UserMenuItem).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(item, value);
-            }
+            MenuItem(userPrefab.GetComponent<SalvageMenuItem>(), "Salvage", menu.transform, -1);
+            MenuItem(Add<RefireMenuItem>(userPrefab), "Refire", menu.transform, 1);
             GameObject starburst = Make("Starburst", userPrefab.transform);
             starburst.transform.localScale = Vector3.zero;
             Add<UserMenuInput>(userPrefab, "starurstRotateSpeed", 90f, "starburstScale", 2f, "starburst", Add<SpriteRenderer>(starburst), "menuGroup", group,
                 "popupOffset", new Vector2(0, 2));
+        }
+
+        /// <summary>A menu item's button, beside the others on the menu's canvas.</summary>
+        private static void MenuItem(UserMenuItem item, string name, Transform menu, float x)
+        {
+            GameObject root = Make(name, menu);
+            RectTransform rect = root.AddComponent<RectTransform>();
+            rect.sizeDelta = new Vector2(1.5f, 1.5f);
+            rect.anchoredPosition = new Vector2(x, 0);
+            Add<Image>(root);
+            foreach (var (field, value) in new (string, object)[] { ("button", Add<PointerEvents>(root)), ("root", root) })
+            {
+                typeof(UserMenuItem).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(item, value);
+            }
         }
     }
 }
