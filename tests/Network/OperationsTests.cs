@@ -15,6 +15,7 @@ namespace Tests.Network
 
 		internal static (HttpStatusCode, string) Post(Server server, string endpoint, string body)
 		{
+			server.Ready();
 			using (var http = new HttpClient())
 			{
 				HttpResponseMessage response = http.PostAsync("http://localhost:" + (server.Port + 2000) + "/" + endpoint,

@@ -47,17 +47,27 @@ namespace Tests.Network
 			process.ErrorDataReceived += (s, e) => { lock (output) { output.AppendLine(e.Data); } };
 			process.BeginOutputReadLine();
 			process.BeginErrorReadLine();
+			started = Stopwatch.StartNew();
+		}
+
+		readonly Stopwatch started;
+		bool ready;
+
+		/// <summary>Waits for the server started to listen and to hold its asset bundles (while the test starts its client meanwhile).</summary>
+		public void Ready()
+		{
+			if (ready) { return; }
+			ready = true;
 			// The server logs its operations port, then listens on its game port in the same step.
-			var clock = Stopwatch.StartNew();
 			while (!Log.Contains("Started HTTP server on port " + (Port + 2000)))
 			{
-				if (process.HasExited || clock.Elapsed > TimeSpan.FromSeconds(30)) { throw new Exception("the server never listened on port " + Port + ":\n" + Log); }
+				if (process.HasExited || started.Elapsed > TimeSpan.FromSeconds(30)) { throw new Exception("the server never listened on port " + Port + ":\n" + Log); }
 				Thread.Sleep(50);
 			}
 			// A battle server has its asset bundles (the entities' prefabs) long before its first player comes.
 			while (!Log.Contains("READY!!!"))
 			{
-				if (process.HasExited || clock.Elapsed > TimeSpan.FromSeconds(30)) { throw new Exception("the server never loaded its asset bundles:\n" + Log); }
+				if (process.HasExited || started.Elapsed > TimeSpan.FromSeconds(30)) { throw new Exception("the server never loaded its asset bundles:\n" + Log); }
 				Thread.Sleep(50);
 			}
 		}
@@ -100,6 +110,7 @@ namespace Tests.Network
 		/// <summary>The PlayFab stand-in's matchmaker answers with this server.</summary>
 		public void Matchmaker()
 		{
+			Ready();
 			Environment.SetEnvironmentVariable(PlayFabBackend.MatchmakerVariable, "localhost:" + Port);
 		}
 
