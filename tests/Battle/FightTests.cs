@@ -367,30 +367,13 @@ namespace Tests.Battle
 		}
 
 		[Fact]
-		public void B27_the_ai_opponent_places_a_tower_of_its_deck_on_its_side_and_fires_it()
-		{
-			Client.NewDevice();
-			using (var server = new Server("Multiplayer"))
-			{
-				// The AI deck whose towers all fire missiles (turret, machine gun, miner).
-				Battle.AgainstAi(server, 0, account => { });
-				Battle.Start(server);
-				GameObject tower = null;
-				Assert.True(Server.RunUntil(() => (tower = Object.FindObjectsOfType<EntityReference>().Select(e => e.gameObject)
-					.FirstOrDefault(e => e.GetComponent<Aimer>() != null && !e.GetComponent<Team>().Mine && e.GetComponent<EntityReference>().Entity.ID != "ship-building")) != null, 20), server.Log);
-				Assert.True(tower.transform.position.x < 0);
-				Assert.True(Server.RunUntil(() => Object.FindObjectsOfType<MissileCollision>().Any(m => !m.GetComponentInParent<Team>().Mine), 20), server.Log);
-				AssertNoErrors();
-			}
-		}
-
-		[Fact]
-		public void B23_B29_a_tower_of_the_ai_shot_down_dies_on_both_sides_and_its_explosion_stamps_the_ground_beneath_it_on_each_side()
+		public void B23_B27_B29_the_ai_opponent_places_a_tower_of_its_deck_on_its_side_and_fires_it_and_shot_down_it_dies_on_both_sides_and_its_explosion_stamps_the_ground_beneath_it_on_each_side()
 		{
 			Client.NewDevice();
 			using (var server = new Server("Multiplayer", "--development"))
 			{
-				// Against the AI deck without a shield, whose shields would deflect the shots at its tower.
+				// Against the AI deck without a shield, whose shields would deflect the shots at its tower (its towers all fire missiles:
+				// turret, machine gun, miner).
 				GameObject gun = FastGun(server, 0);
 				var changes = new System.Collections.Generic.List<Vector2>();
 				var stamps = new System.Collections.Generic.List<Vector2>();
@@ -400,16 +383,22 @@ namespace Tests.Battle
 					if (radius >= 6) { stamps.Add(position); }
 				};
 
-				// The AI's first tower, shot at until it dies: gone from the client, its explosion shown there, the ground beneath it stamped
-				// (by the explosion's Rpc, then by the server's own stamp, which found the ground there), the ground deeper down and far off whole.
+				// B27: the AI places a tower of its deck on its side, and fires it (seen while it is shot at, or after).
 				GameObject tower = null;
 				Assert.True(Server.RunUntil(() => (tower = Object.FindObjectsOfType<EntityReference>().Select(e => e.gameObject)
 					.FirstOrDefault(e => e.GetComponent<Aimer>() != null && !e.GetComponent<Team>().Mine && e.GetComponent<EntityReference>().Entity.ID != "ship-building" && e.GetComponent<Health>().Alive)) != null, 20), server.Log);
+				Assert.True(tower.transform.position.x < 0);
+				bool fired = false;
+				System.Func<bool> theirShot = () => fired |= Object.FindObjectsOfType<MissileCollision>().Any(m => !m.GetComponentInParent<Team>().Mine);
+
+				// The AI's first tower, shot at until it dies: gone from the client, its explosion shown there, the ground beneath it stamped
+				// (by the explosion's Rpc, then by the server's own stamp, which found the ground there), the ground deeper down and far off whole.
 				Health health = tower.GetComponent<Health>(), dead = null;
 				// Aimed again at each burst: the tower falls if a neighbour's death blows its ground away. A tower the AI placed in front of
 				// it takes the shots first: the first of the AI's towers to die is the one followed.
 				Assert.True(FireUntil(gun, () => AimAt(gun.GetComponent<Aimer>(), tower.transform.position, 10),
-					() => (dead = Enemies().FirstOrDefault(h => !h.Alive && h.GetComponent<EntityReference>()?.Entity.ID != "ship-building")) != null), health.CurrentHealth + server.Log);
+					() => { theirShot(); return (dead = Enemies().FirstOrDefault(h => !h.Alive && h.GetComponent<EntityReference>()?.Entity.ID != "ship-building")) != null; }),
+					health.CurrentHealth + server.Log);
 				tower = dead.gameObject;
 				Vector2 died = tower.transform.position;
 				Assert.True(Server.RunUntil(() => tower == null, 6), server.Log);
@@ -425,6 +414,7 @@ namespace Tests.Battle
 				System.Text.RegularExpressions.Match death = null;
 				Assert.True(Server.RunUntil(() => (death = System.Text.RegularExpressions.Regex.Match(server.Log, @"Analytics: Tower Died \{session id: test-lobby, player: (\w+), name: [-\w]+\(Clone\), .*death reason: no hp\}")).Success, 2), server.Log);
 				Assert.NotEqual(Singletons.Get<PlayerLogin>().PlayfabID, death.Groups[1].Value);
+				Assert.True(Server.RunUntil(theirShot, 20), server.Log);
 				AssertNoErrors();
 			}
 		}
