@@ -81,6 +81,12 @@ namespace Tests.Battle
 			return false;
 		}
 
+		/// <summary>Whether a health change popped up over a tower with a text like this one.</summary>
+		static bool PoppedUp(System.Func<string, bool> text)
+		{
+			return Object.FindObjectsOfType<TMPro.TextMeshPro>().Any(t => t.transform.parent.name == "CostPopUp(Clone)" && text(t.text));
+		}
+
 		static MissileCollision[] MyMissiles() { return Object.FindObjectsOfType<MissileCollision>().Where(m => m.GetComponentInParent<Team>().Mine).ToArray(); }
 
 		static Health[] Enemies()
@@ -167,7 +173,7 @@ namespace Tests.Battle
 				Vector2 direction = AimAt(aimer, ship.transform.position, 10);
 				var before = EnemyHealth();
 				Fire(turret, direction);
-				Assert.True(Server.RunUntil(() => Object.FindObjectsOfType<MissileCollision>().Any(m => m.GetComponentInParent<Team>().Mine) || Losses(before).Any(), 3), server.Log);
+				Assert.True(Server.RunUntil(() => MyMissiles().Any() || Losses(before).Any(), 3), server.Log);
 				Assert.True(ability.IsOnCooldown);
 				Assert.True(Server.RunUntil(() => Losses(before).Any(), 5), server.Log);
 				Assert.All(Losses(before), loss => Assert.Equal(20f, loss));
@@ -175,7 +181,7 @@ namespace Tests.Battle
 				Health hit = Enemies().First(h => (before.TryGetValue(h, out float was) ? was : h.MaxHealth) > h.CurrentHealth && h.Alive);
 				Transform bar = hit.GetComponent<Bootstrapper>().TryGet(Resources.Load<Assets.Scripts.Battles.Entities.Bootstrapping.Data.BootstrapId>("Data/Battle/Bootstrap/HealthBar")).transform;
 				Assert.Equal(hit.HealthPercentage, bar.Find("Bar/Fill").GetComponent<SpriteRenderer>().size.x, 3);
-				Assert.True(Server.RunUntil(() => Object.FindObjectsOfType<TMPro.TextMeshPro>().Any(t => t.transform.parent.name == "CostPopUp(Clone)" && t.text == "-20"), 1));
+				Assert.True(Server.RunUntil(() => PoppedUp(text => text == "-20"), 1));
 
 				// B11: off cooldown, the refire button over the turret fires it again at its last aim; so does the refire item of its menu.
 				UnityEngine.UI.Button refire = turret.GetComponentInChildren<ButtonWrapper>().Button;
@@ -325,7 +331,7 @@ namespace Tests.Battle
 				float cast = Time.time;
 				SyncHealFloat regeneration = damaged.GetComponent<SyncHealFloat>();
 				Assert.True(Server.RunUntil(() => regeneration.Increment == 40, 2), regeneration.Increment + server.Log);
-				Assert.True(Server.RunUntil(() => Object.FindObjectsOfType<TMPro.TextMeshPro>().Any(t => t.transform.parent.name == "CostPopUp(Clone)" && t.text.StartsWith("+")), 3));
+				Assert.True(Server.RunUntil(() => PoppedUp(text => text.StartsWith("+")), 3));
 				Assert.True(Server.RunUntil(() => spell == null, 6), server.Log);
 				Assert.InRange(Time.time - cast, 2.5f, 4.5f);
 				Assert.Equal(0, regeneration.Increment);
