@@ -281,6 +281,18 @@ namespace UnityEngine.Networking
 			readyConnection = null;
 		}
 
+		// The client's stop, as UNet's: the objects the server spawned here are destroyed and the scene's own deactivated.
+		internal static void DestroyAllClientObjects()
+		{
+			foreach (NetworkIdentity identity in objects.Values.ToArray())
+			{
+				if (identity == null) { continue; }
+				if (identity.sceneId == null) { Object.Destroy(identity.gameObject); }
+				else { identity.gameObject.SetActive(false); }
+			}
+			Shutdown();
+		}
+
 		internal static void Shutdown()
 		{
 			foreach (NetworkIdentity identity in objects.Values.ToArray()) { if (identity != null) { identity.Reset(); } }

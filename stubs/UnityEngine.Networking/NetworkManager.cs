@@ -81,7 +81,7 @@ namespace UnityEngine.Networking
 		{
 			OnStopClient();
 			if (client != null) { client.Shutdown(); client = null; }
-			ClientScene.Shutdown();
+			ClientScene.DestroyAllClientObjects();
 			isNetworkActive = false;
 		}
 

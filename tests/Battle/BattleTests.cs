@@ -239,6 +239,9 @@ namespace Tests.Battle
 
 				// The way back: the metagame's battle menu shows the crate won in its first slot.
 				Client.Tap(Hud("EndScreen/Panel/Continue").GetComponent<Button>());
+				// The client stopped: what the server spawned on it is gone before the Metagame scene is there.
+				Assert.Null(GameObject.Find("MetagameCanvas"));
+				Assert.Empty(Ships);
 				GameObject slot = null;
 				Assert.True(Client.RunUntil(() => (slot = GameObject.Find("MetagameCanvas/MenuParent/HomeMenu(Clone)/CrateSlots/Slot1")) != null));
 				Assert.True(Client.RunUntil(() => slot.GetComponentsInChildren<TMP_Text>().Any(t => t.text == "Silver Crate")));
