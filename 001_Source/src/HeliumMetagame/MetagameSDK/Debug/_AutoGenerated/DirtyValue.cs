@@ -311,6 +311,11 @@ namespace HeliumMetagame.DataModels
     {
         public void CloneArray(UserDataArray<T> data, Func<T, T> constructor)
         {
+            if (Host.IsNull(data))
+            {
+                Value = Factory.DirtyArrayList(new T[0]);
+                return;
+            }
             Value = Factory.DirtyArray((DirtyArray<T>)Host.ParseJson(data.Value), constructor);
             LastUpdated = data.LastUpdated;
             Permission = data.Permission;
@@ -323,6 +328,11 @@ namespace HeliumMetagame.DataModels
     {
         public void CloneDict(UserDataDict<TKey, TVal> data, Func<TVal, TVal> constructor)
         {
+            if (Host.IsNull(data))
+            {
+                Value = new DirtyDict<TKey, TVal> { dict = new Dictionary<TKey, TVal>() };
+                return;
+            }
             Value = Factory.DirtyDict((DirtyDict<TKey, TVal>)Host.ParseJson(data.Value), constructor);
             LastUpdated = data.LastUpdated;
             Permission = data.Permission;
