@@ -312,7 +312,7 @@ namespace HeliumMetagame.DataModels
             else if (data is float)
                 value = (float)data;
             else
-                value = int.Parse((string)data);
+                value = float.Parse((string)data, System.Globalization.CultureInfo.InvariantCulture);
 
             originalValue = value;
         }
