@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 
 
 namespace HeliumMetagame
@@ -49,7 +50,10 @@ namespace HeliumMetagame
         {
             foreach (var pair in other.Keys)
             {
-                Keys[pair.Key] = pair.Value;
+                if (pair.Value is string[] subs && Keys.TryGetValue(pair.Key, out var old) && old is string[] oldSubs)
+                    Keys[pair.Key] = oldSubs.Union(subs).ToArray();
+                else
+                    Keys[pair.Key] = pair.Value;
             }
         }
     }
