@@ -77,7 +77,7 @@ namespace HeliumMetagame.DataModels
 
         public void FixSerializationStructure()
         {
-            foreach(var key in EntityStats.Keys)
+            foreach(var key in EntityStats.Keys.ToList())
             {
                 EntityStats[key] = (StringEntityStats)Host.FlattenDictStructure(EntityStats[key]);
             }
