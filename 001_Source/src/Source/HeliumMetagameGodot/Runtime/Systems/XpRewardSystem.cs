@@ -26,7 +26,7 @@ namespace HeliumMetagame.Systems
             if (xp >= 100)
             {
                 player.PlayerStatistics.GetValueByName("XP").Subtract(100);
-                player.PlayerStatistics.GetValueByName("Level").Add(100);
+                player.PlayerStatistics.GetValueByName("Level").Add(1);
             }
         }
     }
