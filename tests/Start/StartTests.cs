@@ -220,7 +220,7 @@ namespace Tests.Start
 		}
 
 		[Fact]
-		public void S8_an_asset_bundle_server_that_does_not_answer_ends_in_the_download_error_modal()
+		public void S8_an_asset_bundle_server_that_does_not_answer_or_lacks_a_bundle_ends_in_the_download_error_modal()
 		{
 			Client.NewDevice();
 			Client.Start("-asset_bundle_server", "file://" + Path.Combine(Client.Device, "nothing-here") + "/");
@@ -229,6 +229,21 @@ namespace Tests.Start
 			Assert.Equal("InformationModalUI (CANT_DOWNLOAD_ASSET_BUNDLE)", Modal().name);
 			Assert.False(Singletons.Get<AssetManager>().SuccessfullyDoneLoading);
 			Assert.False(InMetagame());
+
+			// A server that serves the manifest but not one of the bundles it names ends there too.
+			Client.NewDevice();
+			string served = Path.Combine(Client.Device, "bundles");
+			foreach (string file in Directory.GetFiles(Path.Combine(System.AppContext.BaseDirectory, "AssetBundles"), "*", SearchOption.AllDirectories))
+			{
+				string to = Path.Combine(served, Path.GetRelativePath(Path.Combine(System.AppContext.BaseDirectory, "AssetBundles"), file));
+				if (to.Contains("shared_")) { continue; }
+				Directory.CreateDirectory(Path.GetDirectoryName(to));
+				File.Copy(file, to);
+			}
+			Client.Start("-asset_bundle_server", "file://" + served + "/");
+			Assert.True(Client.RunUntil(() => Modal() != null, 6000));
+			Assert.Equal("InformationModalUI (CANT_DOWNLOAD_ASSET_BUNDLE)", Modal().name);
+			Assert.False(Singletons.Get<AssetManager>().SuccessfullyDoneLoading);
 		}
 	}
 }

@@ -314,7 +314,7 @@ namespace Assets.Scripts.AssetBundles
                 www.Abort();
                 www.Dispose();
             }
-            if (tries >= 5)
+            if (bundle == null)
             {
                 failedAssets.Add(shortName);
             }
@@ -454,12 +454,12 @@ namespace Assets.Scripts.AssetBundles
             commonBundleDefn = allBundles.VGet("common");
             sharedBundleDefn = allBundles.VGet("shared");
 
-            Assert(commonBundleDefn.Bundle != null, "common bundle was null");
-            Assert(sharedBundleDefn.Bundle != null, "shared bundle was null");
+            Assert(commonBundleDefn.Bundle != null || failedAssets.Contains("common"), "common bundle was null");
+            Assert(sharedBundleDefn.Bundle != null || failedAssets.Contains("shared"), "shared bundle was null");
 
             coroutines.Clear();
 
-            foreach (string assetName in sharedBundleDefn.Bundle.GetAllAssetNames())
+            foreach (string assetName in sharedBundleDefn.Bundle != null ? sharedBundleDefn.Bundle.GetAllAssetNames() : new string[0])
             {
                 bool isEntityId = EntityDB.IDs.ContainsKey(assetName);
                 if (isEntityId)
