@@ -88,10 +88,10 @@ namespace Assets.Scripts.UI.Metagame.EntitySelectionMenu.EntitySelectionEntries 
             }
             costs = entry.Data.GlobalStats.Get(upgradeCostStat);
             cardCosts = entry.Data.GlobalStats.Get(upgradeCardCostStat);
-            if(!isActiveAndEnabled) {return;}
             level = entityData.CustomData.Level;
             updateCallback = level.OnChanged.Add(UpdateCostDisplay, this);
             this.costDisplay.AddReplacementAndUpdate(upgradeCost, () => currentCost);
+            if(!isActiveAndEnabled) {return;}
             UpdateCostDisplay();
         }
 
@@ -106,7 +106,7 @@ namespace Assets.Scripts.UI.Metagame.EntitySelectionMenu.EntitySelectionEntries 
         }
         
         public void UpdateAffordability() {
-            if(entry == null || entry.Data == null || !isActiveAndEnabled){ return;}
+            if(entry == null || entry.Data == null || entry.Data.PlayerData == null || !isActiveAndEnabled){ return;}
             canUpgrade = true;
             canUpgrade &= entry.Data.PlayerData.RemainingUses.Value-1 >= currentCardCost;
             canUpgrade &= entry.Data.PlayerData.CustomData.Level.value < entry.Data.GlobalStats.Get(upgradeCostStat).Length;
