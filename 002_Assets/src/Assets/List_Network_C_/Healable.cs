@@ -21,8 +21,8 @@ namespace Assets.Scripts.Battles.Entities.Healths
             }
 
             healFloat.PurgeEarners();
-            healer = healFloat.Register(amount / duration, false);
-            healFloat.DestroyEarnerAfterTime(healer, duration, null);
+            Earner current = healer = healFloat.Register(amount / duration, false);
+            healFloat.DestroyEarnerAfterTime(healer, duration, () => { if (healer == current) Healing = false; });
 
             Healing = true;
         }
