@@ -27,6 +27,7 @@ namespace UnityEngine.Networking
 	[AttributeUsage(AttributeTargets.Field)] public class SyncVarAttribute : Attribute { public string hook; }
 	[AttributeUsage(AttributeTargets.Method)] public class CommandAttribute : Attribute { public int channel; }
 	[AttributeUsage(AttributeTargets.Method)] public class ClientRpcAttribute : Attribute { public int channel; }
+	[AttributeUsage(AttributeTargets.Method)] public class TargetRpcAttribute : Attribute { public int channel; }
 	[AttributeUsage(AttributeTargets.Method)] public class ServerCallbackAttribute : Attribute { }
 
 	public static class NetworkCRC
@@ -187,6 +188,18 @@ namespace UnityEngine.Networking
 		}
 
 		/// <summary>
+		/// Called first in each woven [TargetRpc] method: on the server the call goes to the one connection that is its first argument,
+		/// whose client runs the body with its own connection there. With no network at all, the body runs as a plain call.
+		/// </summary>
+		public static bool WeavedTargetRpc(NetworkBehaviour target, string method, object[] args)
+		{
+			if (ReferenceEquals(arriving, target)) { arriving = null; return false; }
+			if (NetworkServer.active) { ((NetworkConnection)args[0]).SendWriter(target.Call(MsgType.Rpc, typeof(TargetRpcAttribute), method, args), 0); return true; }
+			if (NetworkClient.active) { Debug.LogError("TargetRPC Function " + method + " called on client."); return true; }
+			return false;
+		}
+
+		/// <summary>
 		/// Called first in each woven [Command] method: on the client that owns the object the call goes to the server and its body is
 		/// skipped; on the server it runs when it came from the owner. With no network at all, the body runs as a plain call.
 		/// </summary>
@@ -299,7 +312,7 @@ namespace UnityEngine.Networking
 			{
 				foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (m.IsDefined(kind)) { found[Hash(m)] = m; }
+					if (m.IsDefined(kind) || kind == typeof(ClientRpcAttribute) && m.IsDefined(typeof(TargetRpcAttribute))) { found[Hash(m)] = m; }
 				}
 			}
 			return networked[(type, kind)] = found;

@@ -139,6 +139,7 @@ namespace UnityEngine.Networking
 			else if (type == typeof(GameObject)) { Write((GameObject)value); }
 			else if (type == typeof(NetworkIdentity)) { Write((NetworkIdentity)value); }
 			else if (type == typeof(Transform)) { Write((Transform)value); }
+			else if (type == typeof(NetworkConnection)) { }
 			else if (typeof(MessageBase).IsAssignableFrom(type)) { ((MessageBase)value).Serialize(this); }
 			else if (type.IsArray)
 			{
@@ -231,6 +232,7 @@ namespace UnityEngine.Networking
 			if (type == typeof(GameObject)) { return ReadGameObject(); }
 			if (type == typeof(NetworkIdentity)) { return ReadNetworkIdentity(); }
 			if (type == typeof(Transform)) { return ReadTransform(); }
+			if (type == typeof(NetworkConnection)) { return ClientScene.readyConnection; }
 			if (typeof(MessageBase).IsAssignableFrom(type)) { var msg = (MessageBase)Activator.CreateInstance(type); msg.Deserialize(this); return msg; }
 			if (type.IsArray)
 			{

@@ -2,6 +2,7 @@
 // compiled game assembly in place so that its networked methods behave as UNet makes them behave, while the source stays
 // as written. Into each method marked
 //   [ClientRpc]      if (NetworkBehaviour.WeavedRpc(this, "RpcX", new object[] { args })) return;
+//   [TargetRpc]      if (NetworkBehaviour.WeavedTargetRpc(this, "TargetX", new object[] { connection, args })) return;
 //   [Command]        if (NetworkBehaviour.WeavedCommand(this, "CmdX", new object[] { args })) return;
 //   [ServerCallback] if (!NetworkServer.active) return default;
 // The UNet stand-in sends the call to the side that must run it and skips the body here, or lets the body run (a call that
@@ -47,7 +48,7 @@ public static class Program
 	sealed class Weaving
 	{
 		readonly ModuleDefinition module;
-		readonly MethodReference rpc, command, serverActive;
+		readonly MethodReference rpc, targetRpc, command, serverActive;
 
 		public Weaving(ModuleDefinition module, AssemblyNameReference stubs)
 		{
@@ -55,6 +56,7 @@ public static class Program
 			var behaviour = new TypeReference(Networking, "NetworkBehaviour", module, stubs);
 			var server = new TypeReference(Networking, "NetworkServer", module, stubs);
 			rpc = HandOn(behaviour, "WeavedRpc");
+			targetRpc = HandOn(behaviour, "WeavedTargetRpc");
 			command = HandOn(behaviour, "WeavedCommand");
 			serverActive = new MethodReference("get_active", module.TypeSystem.Boolean, server);
 		}
@@ -77,6 +79,7 @@ public static class Program
 		{
 			if (!method.HasBody || method.IsStatic) { return false; }
 			if (Marked(method, "ClientRpcAttribute")) { return HandOnCall(method, rpc); }
+			if (Marked(method, "TargetRpcAttribute")) { return HandOnCall(method, targetRpc); }
 			if (Marked(method, "CommandAttribute")) { return HandOnCall(method, command); }
 			if (Marked(method, "ServerCallbackAttribute")) { return ServerOnly(method); }
 			return false;

@@ -3,6 +3,7 @@ namespace Assets.Scripts.Battles.Maps
   using System.Collections;
   using System.Collections.Generic;
 
+  using Assets.Scripts.PlayFab;
   using Assets.Scripts.Pooling;
   using Assets.Scripts.Utilities;
 
@@ -50,6 +51,12 @@ namespace Assets.Scripts.Battles.Maps
       SpawnLandBlock(position, scale);
     }
 
+    [TargetRpc]
+    private void TargetSpawnLandBlock(NetworkConnection target, Vector2 position, float scale)
+    {
+      AddCommand(new SpawnCommand(position, scale));
+    }
+
     public void SpawnLandBlock(Vector2 position, float scale)
     {
       if (NetworkServer.active)
@@ -66,6 +73,12 @@ namespace Assets.Scripts.Battles.Maps
     private void RpcStamp(Vector2 position, float radius, bool threaded)
     {
       Stamp(position, radius, threaded);
+    }
+
+    [TargetRpc]
+    private void TargetStamp(NetworkConnection target, Vector2 position, float radius, bool threaded)
+    {
+      AddCommand(new StampCommand(position, radius, threaded));
     }
 
     public void Stamp(Vector2 position, float radius, bool threaded = true)
@@ -207,6 +220,8 @@ namespace Assets.Scripts.Battles.Maps
 
     private void OnReconnect(GameObject player)
     {
+      NetworkConnection connection = Singletons.Get<PlayFabPlayers>().GetPlayer(p => p.PlayerObject == player).Connection;
+
       foreach (LandChangeCommand command in allCommands)
       {
         StampCommand stamp = command as StampCommand;
@@ -214,11 +229,11 @@ namespace Assets.Scripts.Battles.Maps
 
         if (stamp != null)
         {
-          RpcStamp(stamp.Position, stamp.Radius, false);
+          TargetStamp(connection, stamp.Position, stamp.Radius, false);
         }
         else if (spawn != null)
         {
-          RpcSpawnLandBlock(spawn.Position, spawn.Scale);
+          TargetSpawnLandBlock(connection, spawn.Position, spawn.Scale);
         }
       }
     }
