@@ -24,7 +24,7 @@ namespace Assets.Scripts.Battles.Missiles
             if (visualTransform)
             {
                 float time = Time.time * rotationSpeed;
-                transform.up = new Vector2(Mathf.Sin(time), Mathf.Cos(time));
+                visualTransform.up = new Vector2(Mathf.Sin(time), Mathf.Cos(time));
             }
         }
     }
