@@ -97,6 +97,12 @@ namespace Assets.Scripts.Battles.Players.Placement
 					component.color = color;
 				}
 			}
+			if (activeWrenches < this.activeIcons.Count)
+			{
+				this.pool.EnqueueAll();
+				this.activeIcons.Clear();
+				this.RefreshWrenches(isInitialRefresh);
+			}
 		}
 
 		private void Update()
