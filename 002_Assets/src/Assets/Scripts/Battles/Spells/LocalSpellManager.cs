@@ -70,6 +70,8 @@ namespace Assets.Scripts.Battles.Spells
             //Local cleanup
             foreach (GameObject go in targets)
             {
+                if (!go)
+                    continue;
                 var target = go.GetComponent<SpellTarget>();
                 if (!target)
                     continue;
