@@ -47,7 +47,7 @@ namespace Assets.Scripts.Battles.Towers
         {
             base.Awake();
 
-            gravity.OnEnabled += () => enabled = true;
+            gravity.OnEnabled += () => enabled = NetworkServer.active;
         }
 
         private void OnEnable()
