@@ -43,6 +43,7 @@ namespace Assets.Scripts.Battles.Towers.HologramBuild
 
             if (blacklist.Any(b => entity.UnityID == b))
             {
+                hologram = null;
                 return;
             }
 
