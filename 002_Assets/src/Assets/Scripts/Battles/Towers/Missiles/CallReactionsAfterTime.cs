@@ -14,12 +14,14 @@ namespace Assets.Scripts.Battles.Towers.Missiles
 		private LocalPhysicsStep physics;
 
 		private float currentTime;
+		private bool reacted;
 
 		private void OnPhysicsStep(float dt)
 		{
 			currentTime += dt;
-			if(currentTime >= time)
+			if(!reacted && currentTime >= time)
 			{
+				reacted = true;
 				foreach(var reaction in reactions)
 				{
 					reaction.TryReact(new RaycastHit2D { point = transform.position });
@@ -30,6 +32,7 @@ namespace Assets.Scripts.Battles.Towers.Missiles
 		public override void Start()
 		{
 			currentTime = 0;
+			reacted = false;
 		}
 
 		private void OnEnable()
