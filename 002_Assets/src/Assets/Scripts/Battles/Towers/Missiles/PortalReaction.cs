@@ -21,9 +21,9 @@ namespace Assets.Scripts.Battles.Towers.Missiles
             if (hitObj != lazyGo)
             {
                 lazyGo = hitObj;
-                lazyResult = base.IsValid(hit) && curCooldown <= 0;
+                lazyResult = base.IsValid(hit);
             }
-            return lazyResult;
+            return lazyResult && curCooldown <= 0;
         }
 
         protected override void React(RaycastHit2D hit, bool simulating)
