@@ -37,7 +37,7 @@ namespace Assets.Scripts.Battles.Towers.Missiles
             {
                 var position = hit.point + hit.normal * normalOffset;
 
-                float localScale = scaleValue.Value;
+                float localScale = 1f;
                 if (scaleValue != null)
                 {
                     localScale = scaleValue.Value;
