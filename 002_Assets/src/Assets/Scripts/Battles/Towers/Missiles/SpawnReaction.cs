@@ -132,7 +132,7 @@ namespace Assets.Scripts.Battles.Towers.Missiles
             //Spawn the object with the Spine rotation of the the parent.
             if (spawnWithSpinesRotation)
             {
-                var skeletonTransform = gameObject.GetComponentInChildren<SkeletonAnimation>().gameObject;
+                var skeletonTransform = gameObject.GetComponentInChildren<SkeletonAnimation>();
                 if (skeletonTransform != null)
                 {
                     clone.transform.rotation = skeletonTransform.transform.rotation;
