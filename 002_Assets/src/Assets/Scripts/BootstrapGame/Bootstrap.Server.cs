@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using AssemblyCSharp;
 using Assets.Scripts.Developer;
 using Assets.Scripts.Developer.Info;
@@ -122,7 +123,7 @@ namespace Assets.Scripts.BootstrapGame
         /// <summary>The next match's server, once this match's players have left it (after their end screen).</summary>
         private static IEnumerator RecycleOnceLeft()
         {
-            while (NetworkServer.connections.Count > 0)
+            while (NetworkServer.connections.Any(connection => connection != null))
             {
                 yield return null;
             }
