@@ -46,7 +46,7 @@ namespace Assets.Scripts.Metagame.InfoScreen
             var osSplitup = TokenizedInfo.Split('-'); // os family '-' os string // Android OS-5.1.1 'API-{int}' // iOS iOS-12.4.9
             Assert(osSplitup.Length == 2);
 
-            var os = osSplitup[1];
+            var os = osSplitup.Length > 1 ? osSplitup[1] : String.Empty;
 
             string intVersion = String.Empty;
             for (int i = 0; i < os.Length; i++)
@@ -58,12 +58,21 @@ namespace Assets.Scripts.Metagame.InfoScreen
                     break;
             }
 
-            int osVersion = Int32.Parse(intVersion);
+            int osVersion;
+            Int32.TryParse(intVersion, out osVersion);
 
             LogInfo("Android SDK level: '%'", osVersion);
 
-            showUniWeb = Mathf.FloorToInt(osVersion) >= MinAndroidVersion;
-            text = androidMessage;
+            if (Application.platform == RuntimePlatform.Android)
+            {
+                showUniWeb = Mathf.FloorToInt(osVersion) >= MinAndroidVersion;
+                text = androidMessage;
+            }
+            else if (Application.platform == RuntimePlatform.IPhonePlayer)
+            {
+                showUniWeb = Mathf.FloorToInt(osVersion) >= MinIosVersion;
+                text = iosMessage;
+            }
 
             {
                 alternativeScreen.GetComponentInChildren<Assets.External.Localization.Scripts.Localization.Components.LocalizedTextSetter>().ContentId = text;
