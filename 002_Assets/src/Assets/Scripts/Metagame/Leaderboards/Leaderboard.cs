@@ -216,7 +216,8 @@ namespace Assets.Scripts.Metagame.Leaderboards
 
             if (!foundPlayer)
             {
-                self.Position = Mathf.Max(self.Position, leaderboard[leaderboard.Count - 1].Position + 1);
+                if (leaderboard.Count > 0)
+                    self.Position = Mathf.Max(self.Position, leaderboard[leaderboard.Count - 1].Position + 1);
 
                 LeaderboardEntry entry = entries[entries.Length - 1];
                 entry.gameObject.SetActive(true);
