@@ -172,6 +172,16 @@ namespace Tests.Screens
 
 			Assert.True(Client.RunUntil(() => StoredDeck(0).SequenceEqual(Slots()), 600), "the deck never reached the stored player");
 			Assert.Equal(0, (int)JObject.Parse((string)Client.StoredAccount()["ReadOnlyData"]["SelectedDeck"]["Value"])["value"]);
+
+			// A choice whose sending fails is sent again with the next.
+			PlayFabBackend.Offline = true;
+			Client.Tap(Roster().transform.Find("DeckSelector/Deck 2 Toggle").GetComponent<Toggle>());
+			bool sent = false;
+			Singletons.Get<MetagameSystem>().SendQueueASAP(() => sent = true);
+			Assert.True(Client.RunUntil(() => sent, 600), "the choice was never sent");
+			PlayFabBackend.Offline = false;
+			Assert.True(Client.RunUntil(() => (int)JObject.Parse((string)Client.StoredAccount()["ReadOnlyData"]["SelectedDeck"]["Value"])["value"] == 1, 600),
+				"the choice never reached the stored player");
 		}
 	
 		static Transform Window() { return Popup("UpgradeWindow").transform; }

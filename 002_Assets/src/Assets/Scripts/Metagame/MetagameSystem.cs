@@ -103,6 +103,7 @@ namespace Assets.Scripts.Metagame
                 FunctionParameter = queue
             };
 
+            actions.Clear();
             waitingForResponse = true;
             versionedCloudScript.ExecuteCloudScript(request,
                 (ok) =>
@@ -112,12 +113,11 @@ namespace Assets.Scripts.Metagame
                 },
                 (err) =>
                 {
+                    actions.InsertRange(0, actionArray);
                     Received(onComplete);
                     LogError("Error sending metagame actions to PlayFab:\n%", err.ToString());
                 }
             );
-
-            actions.Clear();
         }
 
         private void Received(Action onComplete)
