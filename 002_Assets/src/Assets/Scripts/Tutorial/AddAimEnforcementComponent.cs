@@ -21,7 +21,7 @@ namespace Assets.Scripts.Tutorial
 			GameObject go = GetComponent<IGameObject>().GameObject;
 			AimEnforcement forcement = go.AddComponent<AimEnforcement>();
 
-			forcement.TargetVector = targetPosition.transform.position;
+			forcement.TargetVector = targetPosition.transform.position - go.transform.position;
 			forcement.Angle = angle;
 			forcement.AimMessage = aimErrorMessage;
 		}
