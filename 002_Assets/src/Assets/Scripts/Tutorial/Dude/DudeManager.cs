@@ -138,12 +138,14 @@ namespace Assets.Scripts.Tutorial.Dude
 				else
 				{
 					yield return StartCoroutine(HideAll());
+					visible = true;
 					SetPositions(dudeAnchors, bubbleAnchors);
 					yield return StartCoroutine(ShowAll(screenSide, content, dudeAnchors, bubbleAnchors));
 				}
 			}
 			else
 			{
+				visible = true;
 				SetPositions(dudeAnchors, bubbleAnchors);
 				yield return StartCoroutine(ShowAll(screenSide, content, dudeAnchors, bubbleAnchors));
 			}
