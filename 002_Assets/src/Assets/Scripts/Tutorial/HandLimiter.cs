@@ -52,7 +52,7 @@ namespace Assets.Scripts.Tutorial
 		public void ShowCardAnimation(EntityId id, float delay)
 		{
 			if (enabled)
-				Singletons.Get<HotbarManager>().AnimateCardIn(id, 0f);
+				Singletons.Get<HotbarManager>().AnimateCardIn(id, delay);
 		}
 
 		public void CardActiveState(EntityId id, bool active)
