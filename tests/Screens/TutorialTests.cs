@@ -151,7 +151,7 @@ namespace Tests.Screens
 		}
 
 		[Fact]
-		public void D8_D3_the_tutorial_resumes_its_saved_step_a_developer_turns_it_off_and_it_is_not_shown_before_the_first_training_after_the_tutorials_or_when_they_are_not_forced()
+		public void D8_D3_the_tutorial_resumes_its_saved_step_or_finishes_past_its_last_a_developer_turns_it_off_and_it_is_not_shown_before_the_first_training_after_the_tutorials_or_when_they_are_not_forced()
 		{
 			Client.NewDevice();
 			Client.StartIntoMetagame();
@@ -172,6 +172,10 @@ namespace Tests.Screens
 			RestartAfterTraining(campaignLevel: 2);
 			Assert.True(Controller.CompletedTutorials);
 			Assert.False(Canvas.Find("MetaGameTutorial").gameObject.activeSelf);
+
+			// A step saved past the last one finishes the tutorial, which unlocks the metagame.
+			RestartAfterTraining(progress: "4");
+			Assert.True(Client.RunUntil(() => Controller.CompletedTutorials && Battle.interactable, 120), "the finished tutorial left the metagame locked");
 
 			// A development build whose developer turned the forced tutorials off.
 			DevTests.WithOptionValues(() =>

@@ -131,7 +131,7 @@ namespace Assets.Scripts.Tutorial.MetaGameTutorial
                         //Need to get their save location, or start from beginning of tutorial
                         ResolveCompletedCheck(false);
                     }
-                }, error => { });
+                }, error => { ResolveCompletedCheck(true); });
             }
             else
             {
@@ -181,7 +181,7 @@ namespace Assets.Scripts.Tutorial.MetaGameTutorial
                     StartTutorialAtStage(tutorialIndex);
                 }
             },
-            error => { });
+            error => { ResolveCompletedCheck(true); });
         }
 
         private void StartTutorialAtStage(int stage)
@@ -251,6 +251,8 @@ namespace Assets.Scripts.Tutorial.MetaGameTutorial
 
         private void FinishTutorial()
         {
+            CompletedTutorials = true;
+            CompletedTutorialCheck.Fire();
             TurnOffMetaGameTutorialObjects();
             WriteCompletion();
             biManager.RecordTutorialComplete(BIAnalyticsKey);
