@@ -47,7 +47,7 @@ namespace Assets.Scripts.Tutorial
                 yield return null;
             }
 
-            if (Singletons.Get<LocalPlayer>().GetComponent<PlacementLocationRestrictor>().CanPlace(prefab.GetComponent<PlacableLocationSelector>(), target.position))
+            if (!Done && Singletons.Get<LocalPlayer>().GetComponent<PlacementLocationRestrictor>().CanPlace(prefab.GetComponent<PlacableLocationSelector>(), target.position))
             {
                 Done = true;
                 onCanPlace.Invoke();
