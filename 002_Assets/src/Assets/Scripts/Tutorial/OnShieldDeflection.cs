@@ -116,6 +116,8 @@ namespace Assets.Scripts.Tutorial
                 deflector.OnDeflect -= OnDeflect;
                 deflector.GetComponent<Health>().OnDeathEvt -= OnKilled;
             }
+
+            deflectors.Clear();
         }
     }
 }
