@@ -53,7 +53,7 @@ namespace Assets.Scripts.UI.DragDrop
             var dir = (eventData.position - pointerDownPosition).normalized;
             var dot = Vector2.Dot(dir, TargetDirection);
 
-            if (dot < ProxyDot)
+            if (dot < ProxyDot && parent != null)
             {
                 proxying = true;
                 parent.OnBeginDrag(eventData);
