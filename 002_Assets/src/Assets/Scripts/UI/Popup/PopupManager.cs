@@ -202,6 +202,7 @@ namespace Assets.Scripts.UI.Popup {
         }
 
         private void ShowModal() {
+            modal.GetComponent<Image>().DOKill();
             modal.SetActive(true);
             if (OnModalShowingChanged != null) OnModalShowingChanged(true);
             modal.GetComponent<Image>().DOFade(0.7f, 0.25f);
