@@ -114,6 +114,7 @@ namespace Assets.Scripts.UI.Tooltip
                     showSequence.Kill();
                     showSequence = null;
                 }
+                showSequence = DOTween.Sequence();
             }
             showSequence.Append(tooltipContainer.DOScale(1f, bubbleOpenAnimDuration).SetEase(Ease.OutBack));
 
