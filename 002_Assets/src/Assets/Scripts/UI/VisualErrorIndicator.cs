@@ -21,6 +21,10 @@ namespace Assets.Scripts.UI {
             Application.logMessageReceived += MessageReceived;
         }
 
+        void OnDestroy() {
+            Application.logMessageReceived -= MessageReceived;
+        }
+
         void MessageReceived(string condition, string stackTrace, LogType type) {
             foreach (LogType logType in filterOnType) {
                 if (type == logType) {
