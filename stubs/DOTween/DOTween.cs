@@ -53,7 +53,7 @@ namespace DG.Tweening
 			playing = false;
 			DOTween.Remove(this);
 		}
-		internal void Complete() { if (!killed && !completed) { elapsed = loops < 0 ? delay + duration : FullDuration; if (loops < 0) { loops = 1; } Goto(elapsed); } }
+		public void Complete() { if (!killed && !completed) { elapsed = loops < 0 ? delay + duration : FullDuration; if (loops < 0) { loops = 1; } Goto(elapsed); } }
 		public void Play() { if (!completed) { playing = true; } }
 		public void Pause() { playing = false; }
 		public bool IsPlaying() { return playing && !killed && !completed; }

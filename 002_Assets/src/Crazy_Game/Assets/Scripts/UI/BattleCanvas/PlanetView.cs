@@ -88,6 +88,11 @@ namespace Assets.Scripts.UI.BattleCanvas
                 }
 
             }
+
+            if (instant)
+            {
+                tweenSequence.Complete();
+            }
         }
     }
 }
