@@ -36,12 +36,12 @@ namespace Assets.Scripts.Loading
             if (enableSessionWatching)
             {
                 if (pause)
-                    lastPauseTime = Time.time;
+                    lastPauseTime = Time.realtimeSinceStartup;
                 else
                 {
                     if (lastPauseTime.HasValue)
                     {
-                        float difference = Time.time - lastPauseTime.Value;
+                        float difference = Time.realtimeSinceStartup - lastPauseTime.Value;
 
                         if (difference >= maxSecondsForAppPause)
                             InitiateGameRestart(RestartCause.SessionTimeout);

@@ -17,11 +17,14 @@ namespace UnityEngine
 		public static float timeScale { get; set; } = 1f;
 		public static int frameCount { get; private set; }
 		public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
-		public static float realtimeSinceStartup { get { return (float)clock.Elapsed.TotalSeconds; } }
+		public static float realtimeSinceStartup { get { return (float)clock.Elapsed.TotalSeconds + away; } }
 		public static float smoothDeltaTime { get { return deltaTime; } }
 		internal static float levelLoadTime;
 
-		internal static void Skip(float seconds) { time += seconds; unscaledTime += seconds; }
+		static float away;
+
+		// The app in the background: the device's clock goes on, the game's time does not (the next frame's delta is as short as ever).
+		internal static void Skip(float seconds) { away += seconds; }
 
 		/// <summary>Each frame lasts 1/targetFrameRate seconds of game time (1/60 when unset), whatever the wall clock does.</summary>
 		internal static void Advance()
