@@ -66,20 +66,21 @@ namespace Assets.Scripts.Utilities
             {
                 value = Mathf.Clamp(value, this.min, this.max);
             }
-            this.Value = value;
             if (!NetworkServer.active)
             {
+                this.Value = value;
                 return;
             }
             if (!forceUpdate)
             {
+                this.Value = value;
                 return;
             }
             if (this.Spawned)
             {
-                this.RpcUpdate(Value, Increment);
+                this.RpcUpdate(value, Increment);
             }
-            this.ForceUpdate(Value, Increment);
+            this.ForceUpdate(value, Increment);
         }
         private void UpdateEarners()
         {
