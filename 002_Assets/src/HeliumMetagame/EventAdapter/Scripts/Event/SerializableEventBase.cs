@@ -110,7 +110,7 @@ namespace ZALNOZA.ZALROVIO
         {
             Initialize();
 
-            var subscribers = _subscribers;
+            var subscribers = new List<DelegateAdapter>(_subscribers);
 
             for (int i = 0, n = subscribers.Count; i < n; i++)
             {
