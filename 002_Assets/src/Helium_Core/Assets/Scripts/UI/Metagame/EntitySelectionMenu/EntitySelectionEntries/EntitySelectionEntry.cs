@@ -94,7 +94,7 @@ namespace Assets.Scripts.UI.Metagame.EntitySelectionMenu.EntitySelectionEntries
 
 		public void ShowQuickStatsTooltip()
 		{
-			if (this.Data.PlayerData != null)
+			if (this.Data != null && this.Data.PlayerData != null)
 			{
 				base.Singletons.Depend<TooltipManager>(manager =>
 													{
@@ -110,7 +110,7 @@ namespace Assets.Scripts.UI.Metagame.EntitySelectionMenu.EntitySelectionEntries
 
 		public void HideQuickStatsTooltip()
 		{
-			if (this.Data.PlayerData != null)
+			if (this.Data != null && this.Data.PlayerData != null)
 			{
 				base.Singletons.Depend<TooltipManager>(manager =>
 													{
