@@ -283,9 +283,9 @@ namespace Assets.Scripts.UI.Hotbar
                 ApplyState(cantAfford);
             }
 
-            if (doRadial)
+            if (doRadial && cost != null)
             {
-                charge.fillAmount = 1f - current / currency.Currency;
+                charge.fillAmount = 1f - current / cost.Value;
             }
         }
 
