@@ -120,7 +120,7 @@ namespace Assets.Scripts.Battles.MessagePopUp
 			}
 
 			messageAnimator.SetBool("show", false);
-			messageAnimator.Play("MessageShow");
+			messageAnimator.Play("MessageHide");
 		}
 	}
 }
