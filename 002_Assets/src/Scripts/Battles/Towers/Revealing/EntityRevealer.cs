@@ -27,7 +27,10 @@ namespace Assets.Scripts.Battles.Towers.Revealing
             if (revealed)
             {
                 if (NetworkClient.active)
-                    Reveal();
+                {
+                    gameObject.SetActive(hiddenOnStart, true);
+                    OnReveal.Fire();
+                }
             }
             else
                 gameObject.SetActive(hiddenOnStart, NetworkServer.active);
