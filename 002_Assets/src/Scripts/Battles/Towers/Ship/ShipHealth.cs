@@ -85,7 +85,8 @@ namespace Assets.Scripts.Battles.Towers.Ship {
                         //Award One Stars
                         starManager.UpdateStarCount (teamToAward, 1);
                     }
-                } else if (!twoStared && healthPercentage < twoStarThreshold) {
+                }
+                if (!twoStared && healthPercentage < twoStarThreshold) {
                     twoStared = true;
                     if (NetworkClient.active) {
                         progressDisplay.AnimateBar (selfId, 1);
