@@ -184,6 +184,7 @@ namespace Assets.Scripts.Tutorial.Pointer
 		private IEnumerator Tap()
 		{
 			frozen = true;
+			SetAlpha(1);
 			handAnimationController.SetAnimation(pointerDown);
 			yield return freezeWait;
 			handAnimationController.SetAnimation(pointerUp);
