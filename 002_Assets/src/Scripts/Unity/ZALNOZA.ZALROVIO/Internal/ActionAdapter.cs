@@ -153,11 +153,11 @@ namespace ZALNOZA.ZALROVIO.Internal
 					throw new ArgumentOutOfRangeException("Arguments.Length");
 			}
 
-			var genArguments = arguments.Select(x => {
+			var genArguments = arguments.Select((x, i) => {
 				if (x == null)
 				{
 					DJLog.LogWarning("Argument null in %, %", obj, methodInfo);
-					return null;
+					return methodInfo.GetParameters()[i].ParameterType;
 				}
 				return x.GetType();
 			}).ToArray();
