@@ -81,7 +81,7 @@ namespace Assets.Scripts.InAppPurchase
 			Assert(stores != null, "Stores have not been cached yet! They are supposed to be cached when loading the metagame.");
 			Assert (catalog != null, "Catalog has not been cached yet! It is supposed to be cached on game initialization.");
 
-			var storeItems = stores.VGet(storeID, null);
+			var storeItems = stores.VGet(storeID, null) ?? new List<StoreItem>();
 
 			var unifiedItems = new List<UnifiedItemData>();
 
