@@ -598,14 +598,17 @@ namespace Assets.Scripts.Metagame.Authentication
         public void UnlinkPlatformAccount(SocialAccountPlatform platform, Action<bool> resultCallback)
         {
             bool success = false;
+            bool pending = false;
             if (platform == SocialAccountPlatform.GAME_CENTER)
             {
                 if (LinkedToGameCenter)
                 {
+                    pending = true;
                     PlayFabClientAPI.UnlinkGameCenterAccount(new UnlinkGameCenterAccountRequest(), (UnlinkGameCenterAccountResult obj) =>
                     {
                         success = true;
                         gameCenterAccount = null;
+                        if (resultCallback != null) resultCallback(success);
                     }, err =>
                     {
                         LogError("Problem unlinking GameCenter account: %", err.ErrorMessage);
@@ -614,6 +617,7 @@ namespace Assets.Scripts.Metagame.Authentication
                             // Account is considered unlinked...
                             success = true;
                         }
+                        if (resultCallback != null) resultCallback(success);
                     });
                 }
             }
@@ -621,10 +625,12 @@ namespace Assets.Scripts.Metagame.Authentication
             {
                 if (LinkedToGoogle && LinkedToGoogle)
                 {
+                    pending = true;
                     PlayFabClientAPI.UnlinkGoogleAccount(new UnlinkGoogleAccountRequest(), (UnlinkGoogleAccountResult obj) =>
                     {
                         success = true;
                         googleAccount = null;
+                        if (resultCallback != null) resultCallback(success);
                     }, err =>
                     {
                         LogError("Problem unlinking Google account: %", err.ErrorMessage);
@@ -633,11 +639,12 @@ namespace Assets.Scripts.Metagame.Authentication
                             // Account is considered unlinked...
                             success = true;
                         }
+                        if (resultCallback != null) resultCallback(success);
                     });
                 }
             }
 
-            if (resultCallback != null)
+            if (resultCallback != null && !pending)
             {
                 resultCallback(success);
             }
