@@ -111,6 +111,10 @@ namespace Assets.Scripts.Utilities
 				
 				sb.Append(text[i]);
 			}
+			if (sb.Length > 0)
+			{
+				data.Add(sb.ToString());
+			}
 			return data;
 		}
 	}
