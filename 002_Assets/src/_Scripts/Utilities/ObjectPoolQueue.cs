@@ -24,6 +24,7 @@ namespace Assets.Scripts.Utilities {
         private bool registered = false;
         private Queue<GameObject> availablePool;
         private List<GameObject> allPool;
+        private Dictionary<GameObject, Coroutine> timeouts = new Dictionary<GameObject, Coroutine>();
 
 		public ObjectPoolQueue() {
 			availablePool = new Queue<GameObject>();
@@ -66,6 +67,7 @@ namespace Assets.Scripts.Utilities {
 
         private IEnumerator ObjectTimeout(float time, GameObject obj) {
             yield return new WaitForSeconds(time);
+            timeouts.Remove(obj);
             EnqueueGameObject(obj);
         }
 
@@ -76,12 +78,18 @@ namespace Assets.Scripts.Utilities {
             var obj = availablePool.Dequeue();
             obj.SetActive(true);
             if(timeout) {
-                StartCoroutine(ObjectTimeout(maxLifetime, obj));
+                timeouts[obj] = StartCoroutine(ObjectTimeout(maxLifetime, obj));
             }
             return obj;
         }
 
         public void EnqueueGameObject(GameObject obj) {
+            Coroutine running;
+            if (timeouts.TryGetValue(obj, out running)) {
+                StopCoroutine(running);
+                timeouts.Remove(obj);
+            }
+
             if (App.Closing) {
                 return;
             }
