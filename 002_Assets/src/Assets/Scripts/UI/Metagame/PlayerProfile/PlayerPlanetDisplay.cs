@@ -12,7 +12,8 @@ namespace Assets.Scripts.UI.Metagame.PlayerProfile {
 
         protected override void Setup(PlayerProfileData player) {
             base.Setup(player);
-            int planetValue = player.PlayerStatistics.FirstOrDefault(v => v.Name == "Planet").Value;
+            var planetStatistic = player.PlayerStatistics.FirstOrDefault(v => v.Name == "Planet");
+            int planetValue = planetStatistic != null ? planetStatistic.Value : 0;
             playerPlanetImage.sprite = planetData[planetValue].image;
             playerPlanetName.ContentId = planetData[planetValue].title;
         }
