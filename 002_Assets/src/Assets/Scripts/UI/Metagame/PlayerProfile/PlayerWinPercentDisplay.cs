@@ -10,8 +10,8 @@ namespace Assets.Scripts.UI.Metagame.PlayerProfile {
 
         protected override void Setup(PlayerProfileData player) {
             base.Setup(player);
-            var winsStat = player.PlayerStatistics.FirstOrDefault(stat => stat.Name == "Wins").Value;
-            var gamesStat = player.PlayerStatistics.FirstOrDefault(stat => stat.Name == "Games Played").Value;
+            var winsStat = player.PlayerStatistics.FirstOrDefault(stat => stat.Name == "Wins")?.Value ?? 0;
+            var gamesStat = player.PlayerStatistics.FirstOrDefault(stat => stat.Name == "Games Played")?.Value ?? 0;
             float winrate = gamesStat != 0 ? (float)winsStat / gamesStat : 0;
             text.AddReplacementAndUpdate(PlaceholderId.Dynamic, () => winrate);
         }
