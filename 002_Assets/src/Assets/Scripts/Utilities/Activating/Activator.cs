@@ -24,7 +24,9 @@ namespace Assets.Scripts.Utilities.Activating {
 
         public static void Request(object requestor, UnityEngine.Object[] subjectList, bool state) {
             foreach (var subject in subjectList) {
-                Request(requestor, subject, state);
+                if (subject != null) {
+                    Request(requestor, subject, state);
+                }
             }
         }
 
