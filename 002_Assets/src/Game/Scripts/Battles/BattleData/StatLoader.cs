@@ -82,6 +82,7 @@ namespace Assets.Scripts.Battles.BattleData
             {
                 var stat = synchronizedStats[i];
                 var statValue = Get(stat);
+                if (statValue == null) continue;
                 AlertStatDepends(stat, statValue);
 
                 if (NetworkServer.active)
