@@ -27,29 +27,29 @@ namespace HeliumMetagame.Actions
 		{
 			StringEntityStats entityDef = player.TitleData.EntityStats[entityID];
 
-			var ent = default(EntityItem);
+			var entity = default(EntityItem);
 			
-			var card = default(EntityItem);
+			var ship = default(EntityItem);
 			foreach (EntityItem i in player.UserInventory.GetAll())
 			{
 				if (i.ItemId == entityID)
 				{
-					ent = i;
+					entity = i;
 				}
 
 				if (i.ItemId == "ship-building")
 				{
-					card = i;
+					ship = i;
 				}
 
-				if (ent != null && card != null)
+				if (entity != null && ship != null)
 				{
 					break;
 				}
 			}
 			
 			Finish finish;
-			if (ent == null)
+			if (entity == null)
 			{
 				finish = Finish.Buy;
 			}
@@ -58,27 +58,27 @@ namespace HeliumMetagame.Actions
 				finish = Finish.Upgrade;
 			}
 
-			if (ReferenceEquals(ent, card) && (finish == Finish.Upgrade))
+			if (ReferenceEquals(entity, ship) && (finish == Finish.Upgrade))
 			{
-				if (StatGetter.GetValueByName(player.PlayerStatistics, "Level").value < player.TitleData.ShipLevels[ent.CustomData.Level.value - 1].MinimumPlayerLevel)
+				if (StatGetter.GetValueByName(player.PlayerStatistics, "Level").value < player.TitleData.ShipLevels[entity.CustomData.Level.value - 1].MinimumPlayerLevel)
 				{
 					return "Player tried to upgrade their ship but they didn't meet the player level requirement.";
 				}
 			}
 
-			int entityLevel = ent.CustomData.Level.Get();
-			int cardLevel = card.CustomData.Level.Get();
+			int entityLevel = entity.CustomData.Level.Get();
+			int shipLevel = ship.CustomData.Level.Get();
 
-			if (cardLevel < StringEntityStats.ByLevelStatic(entityDef, "MinimumShipLevel", entityLevel+1))
+			if (shipLevel < StringEntityStats.ByLevelStatic(entityDef, "MinimumShipLevel", entityLevel+1))
 			{
 				return "Player tried to upgrade entity that they didn't meet the minimum ship level requirement for.";
 			}
 
 			int cardCost = 0;
 			//check / use cards
-			if (finish == Finish.Upgrade && !ReferenceEquals(ent, card))
+			if (finish == Finish.Upgrade && !ReferenceEquals(entity, ship))
 			{
-				DInt remainingUses = ent.RemainingUses;
+				DInt remainingUses = entity.RemainingUses;
 				
 				float cardCostF = StringEntityStats.ByLevelStatic(entityDef, "UpgradeCardCost", entityLevel + 1);
 				cardCost = MathI.Round(cardCostF);
@@ -105,13 +105,13 @@ namespace HeliumMetagame.Actions
 			player.UserVirtualCurrency.Get("SO").Subtract(c);
 			if (cardCost > 0)
 			{
-				ent.RemainingUses.Subtract(cardCost);
+				entity.RemainingUses.Subtract(cardCost);
 			}
 
 			switch (finish)
 			{
 				case Finish.Upgrade:
-					ent.CustomData.Level.Add(1);
+					entity.CustomData.Level.Add(1);
 					break;
 				default:
 					throw new ArgumentOutOfRangeException(">:|");
