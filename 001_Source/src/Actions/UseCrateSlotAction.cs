@@ -23,10 +23,10 @@ namespace HeliumMetagame.Actions
 		{
 			PlayerCrateSlot[] slots = player.UserReadOnlyData.CrateSlots.Value.Slots.GetAll();
 			
-			PlayerCrateSlot s = slots.FirstOrDefault(announcement => announcement.UnlockTime.Value > TimeStamp);
-			if (s != null)
+			PlayerCrateSlot unlockingSlot = slots.FirstOrDefault(crateSlot => crateSlot.UnlockTime.Value > TimeStamp);
+			if (unlockingSlot != null)
 			{
-				return "Unlocking already in progress on slot " + s.ID + "!";
+				return "Unlocking already in progress on slot " + unlockingSlot.ID + "!";
 			}
 			
 			if (SlotID < 0 || SlotID >= slots.Length)
