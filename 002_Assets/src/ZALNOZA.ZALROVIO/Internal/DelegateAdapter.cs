@@ -80,10 +80,7 @@ namespace ZALNOZA.ZALROVIO.Internal
                 ctorArgs[i + suffixSize] = arguments[i];
 
             var ctor = type.GetConstructor(ctorParams);
-            var result = ctor.Invoke(ctorArgs);
-            var adapter = (DelegateAdapter)result;
-
-            return adapter;
+            return (DelegateAdapter)ctor.Invoke(ctorArgs);
         }
 
         public sealed override int GetHashCode()
