@@ -60,7 +60,7 @@ namespace ZALNOZA.ZALROVIO.Internal
 		/// <returns>New instance of delegate adapter without arguments.</returns>
 		public static DelegateAdapter Create(object obj, MethodInfo info, float delay)
 		{
-			return Mathf.Approximately(delay, 0.0f) ? new ActionAdapter(obj, info) : (DelegateAdapter)new DelayedActionAdapter(obj, info, delay);
+			return Mathf.Approximately(delay, 0.0f) ? new ActionAdapter(obj, info) : new DelayedActionAdapter(obj, info, delay);
 		}
 
 		/// <summary>
