@@ -129,11 +129,11 @@ public class Singletons{
 		if(!singletons.ContainsKey(typeof(TVal))){
 			throw new Exception(typeof(TVal).Name + " is not currently registered with the Singletons system.");
 		}
-		SingletonHolder localVal = singletons[typeof(TVal)];
-		if(localVal == null || localVal.Singleton == null){
+		SingletonHolder holder = singletons[typeof(TVal)];
+		if(holder == null || holder.Singleton == null){
 			throw new Exception(typeof(TVal).Name + " was registered but is now null. It has probably been destroyed without unregistering itself.");
 		}
-		return (TVal) localVal.Singleton;
+		return (TVal) holder.Singleton;
 	}
 
 	/// <summary>
