@@ -101,7 +101,7 @@ public class Singletons{
 		}
 
 		// register for the first time
-		holder = new SingletonHolder((Singleton) t);
+		holder = new SingletonHolder(t);
 		singletons[keyType] = holder;
 	}
 
