@@ -56,14 +56,12 @@ namespace RalneVia.Utils
 
 			for (int i = 0; i < toAdd.Count; i++)
 			{
-				var toAdd = this.toAdd[i];
-				this.subscribers.Add(toAdd);
+				this.subscribers.Add(this.toAdd[i]);
 			}
 
 			for (int i = 0; i < toRemove.Count; i++)
 			{
-				var toRemove = this.toRemove[i];
-				this.subscribers.Remove(toRemove);
+				this.subscribers.Remove(this.toRemove[i]);
 			}
 
 			toAdd.Clear();
