@@ -138,13 +138,12 @@ namespace HeliumMetagame.DataModels
 
         public void Add(T value)
         {
-            DirtyValue oldvalue = value;
-            oldvalue.Added = true;
-            oldvalue.Init();
+            value.Added = true;
+            value.Init();
 
             list = (T[])Host.ListAdd(list, value);
             Change1(new ArrayEvent<T>(CollectionEvent.Add, value));
-            oldvalue.OnChanged.Add(ChildModified, this);
+            value.OnChanged.Add(ChildModified, this);
         }
 
         protected override void ChildModified()
@@ -221,13 +220,12 @@ namespace HeliumMetagame.DataModels
 
         public void Add(TKey key, TVal value)
         {
-            DirtyValue oldvalue = value;
-            oldvalue.Added = true;
-            oldvalue.Init();
+            value.Added = true;
+            value.Init();
 
             dict.Add(key, value);
             Change1(new DictEvent<TKey, TVal>(CollectionEvent.Add, key, value));
-            oldvalue.OnChanged.Add(ChildModified, this);
+            value.OnChanged.Add(ChildModified, this);
         }
 
         public object Dict()
