@@ -19,12 +19,12 @@ namespace HeliumMetagame.DataModels
             AddGeneric(ItemGrants, id, count);
         }
 
-        private void AddGeneric(Dictionary<string, Actions.RewardGrant> list, string id, int count)
+        private void AddGeneric(Dictionary<string, Actions.RewardGrant> grants, string id, int count)
         {
-            if (list.ContainsKey(id))
-                list[id].count += count;
+            if (grants.ContainsKey(id))
+                grants[id].count += count;
             else
-                list[id] = new Actions.RewardGrant
+                grants[id] = new Actions.RewardGrant
                 {
                     id = id,
                     count = count
