@@ -175,9 +175,9 @@ namespace HeliumMetagame.DataModels
             return Evaluate(level - 1);
         }
 
-        public float ByIndex(int level)
+        public float ByIndex(int index)
         {
-            return Evaluate(level);
+            return Evaluate(index);
         }
 
         public float Evaluate(int index)
