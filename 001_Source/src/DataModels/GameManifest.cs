@@ -114,8 +114,7 @@ namespace HeliumMetagame.DataModels
 
         public DInt GetCurrentPlanet(Player player)
         {
-            DInt playerPlanet = StatGetter.GetValueByName(player.PlayerStatistics, "Planet");
-            return playerPlanet;
+            return StatGetter.GetValueByName(player.PlayerStatistics, "Planet");
         }
     }
 
