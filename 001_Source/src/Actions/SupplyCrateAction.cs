@@ -21,9 +21,9 @@ namespace HeliumMetagame.Actions
             long       nextTimeAllowedOpeningCrateSeconds = player.UserReadOnlyData.NextSupplyCrateTimeSeconds.Value.Value;
 
             int currentTimeInSeconds = TimeUtil.GetTime();
-            long timeDifferenceForSoupplyCrateInSeconds = currentTimeInSeconds - nextTimeAllowedOpeningCrateSeconds;
+            long timeDifferenceForSupplyCrateInSeconds = currentTimeInSeconds - nextTimeAllowedOpeningCrateSeconds;
 
-            if (timeDifferenceForSoupplyCrateInSeconds > 0)
+            if (timeDifferenceForSupplyCrateInSeconds > 0)
             {
                 int secondsToAdd = player.TitleData.Config.SupplyCrateIntervalHours * HoursToSeconds;
                 int nextTimeAllowedOpeningCrateInSeconds = currentTimeInSeconds + secondsToAdd;
