@@ -107,12 +107,12 @@ namespace HeliumMetagame.Actions
                     string crateType = NextCrateType(player);
 
                     string planet = "Planet:" + StatGetter.GetValueByName(player.PlayerStatistics, "Planet").Value;
-                    CrateDefinition[] matchingTags = CrateDefinition.GetVariants(player, OverrideType == "" ? crateType : OverrideType)
+                    CrateDefinition[] matchingCrates = CrateDefinition.GetVariants(player, OverrideType == "" ? crateType : OverrideType)
                                                     .Where(crate => crate.Tags.Contains(planet)).ToArray();
                     if (OverrideVariant == "")
-                        CrateRewarded = matchingTags[Host.Random(0, matchingTags.Length)];
+                        CrateRewarded = matchingCrates[Host.Random(0, matchingCrates.Length)];
                     else
-                        CrateRewarded = matchingTags.FirstOrDefault(variant => variant.Variant == OverrideVariant);
+                        CrateRewarded = matchingCrates.FirstOrDefault(variant => variant.Variant == OverrideVariant);
 
                     player.UserReadOnlyData.CrateCycle.Value.Add(1);
                     PlayerCrateSlot filledSlot = playerData.CrateSlots.Value.FillSlot(player, CrateRewarded);
