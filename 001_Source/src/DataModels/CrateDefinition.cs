@@ -113,15 +113,13 @@ namespace HeliumMetagame.DataModels
 
         public override object AsSerializable()
         {
-            var result = new Dictionary<string, object>()
+            return new Dictionary<string, object>()
             {
                 [nameof(ID)] = ID,
                 [nameof(CrateType)] = CrateType.AsSerializable(),
                 [nameof(CrateVariant)] = CrateVariant.AsSerializable(),
                 [nameof(UnlockTime)] = UnlockTime.AsSerializable()
             };
-
-            return result;
         }
 
         public string Key

@@ -129,12 +129,11 @@ namespace HeliumMetagame.DataModels
 
         public override object AsSerializable()
         {
-            var simpleObject = new Dictionary<string, object> // Keep serialized names
+            return new Dictionary<string, object> // Keep serialized names
             {
                 { "Level", Level.AsSerializable() },
                 { "Variant", Variant.AsSerializable() }
             };
-            return simpleObject;
         }
     }
 }
