@@ -63,8 +63,8 @@ namespace Assets.Scripts.Battles.Players.Placement
 				{
 					OnSelectedEntityChanged(InputState);
 				};
-				PlayerReference component = p.GetComponent<PlayerReference>();
-				UnityEngine.GameObject player = component.Player;
+				PlayerReference playerReference = p.GetComponent<PlayerReference>();
+				UnityEngine.GameObject player = playerReference.Player;
 				EntityStats = player.GetComponent<StaticEntityStatLoader>();
 				PlayerTeam = player.GetComponent<Team>();
 				Restrictor = player.GetComponent<PlacementLocationRestrictor>();

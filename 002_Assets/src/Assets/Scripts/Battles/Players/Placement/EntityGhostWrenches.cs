@@ -74,27 +74,27 @@ namespace Assets.Scripts.Battles.Players.Placement
 						activeIcon.GetComponent<BuildDotVisual>().Show();
 					}
 					activeIcon.transform.position = node.Position;
-					SpriteRenderer component = activeIcon.GetComponent<SpriteRenderer>();
-					component.sprite = visualSprite;
-					Color color = component.color;
-					float num = Vector3.Distance(node.Position, this.transform.position);
+					SpriteRenderer spriteRenderer = activeIcon.GetComponent<SpriteRenderer>();
+					spriteRenderer.sprite = visualSprite;
+					Color color = spriteRenderer.color;
+					float distance = Vector3.Distance(node.Position, this.transform.position);
 					color.a = this.baseWrenchTransparency;
-					if (num < this.highlightRadius)
+					if (distance < this.highlightRadius)
 					{
-						if (num <= 0.1f)
+						if (distance <= 0.1f)
 						{
 							color.a = 1f;
 						}
 						else
 						{
-							color.a = 1f - num / this.highlightRadius;
+							color.a = 1f - distance / this.highlightRadius;
 						}
 					}
 					if (color.a < this.baseWrenchTransparency)
 					{
 						color.a = this.baseWrenchTransparency;
 					}
-					component.color = color;
+					spriteRenderer.color = color;
 				}
 			}
 			if (activeWrenches < this.activeIcons.Count)
@@ -112,8 +112,8 @@ namespace Assets.Scripts.Battles.Players.Placement
 				return;
 			}
 			Vector3 position = this.transform.position;
-			float num = Vector3.Distance(position, this.lastPosition);
-			if (num >= this.requiredDifference)
+			float distance = Vector3.Distance(position, this.lastPosition);
+			if (distance >= this.requiredDifference)
 			{
 				this.RefreshWrenches(false);
 				this.lastPosition = position;

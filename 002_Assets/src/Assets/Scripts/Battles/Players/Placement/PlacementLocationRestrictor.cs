@@ -40,9 +40,9 @@ namespace Assets.Scripts.Battles.Players.Placement
 
 		public bool CanPlace(PlacableLocationSelector subject, Vector2 location)
 		{
-			int num = Physics2D.OverlapPointNonAlloc(location, this.pointResults, this.territoryLayer);
+			int hitCount = Physics2D.OverlapPointNonAlloc(location, this.pointResults, this.territoryLayer);
 			Collider2D collider2D = null;
-			if (num > 0)
+			if (hitCount > 0)
 			{
 				collider2D = this.pointResults[0];
 			}
@@ -65,13 +65,13 @@ namespace Assets.Scripts.Battles.Players.Placement
 
 		private bool IsWithinInfluence(Vector2 location)
 		{
-			int num = Physics2D.OverlapPointNonAlloc(location, this.collisionResults, this.aoeLayer);
-			if (num == 0)
+			int hitCount = Physics2D.OverlapPointNonAlloc(location, this.collisionResults, this.aoeLayer);
+			if (hitCount == 0)
 			{
 				return false;
 			}
 			bool result = false;
-			for (int i = 0; i < num; i++)
+			for (int i = 0; i < hitCount; i++)
 			{
 				Collider2D collider = this.collisionResults[i];
 				Team componentInParent = collider.GetComponentInParent<Team>();

@@ -14,16 +14,16 @@ namespace Assets.Scripts.Battles.Players.Placement.EntityGhostVisuals
 	{
 		public void SetUp(Entity entity)
 		{
-			bool flag = true;
+			bool showText = true;
 			if (entity == null)
 			{
-				flag = false;
+				showText = false;
 			}
 			else if (Enumerable.Contains<EntityId>(turretBlackList, entity.UnityID))
 			{
-				flag = false;
+				showText = false;
 			}
-			if (!flag)
+			if (!showText)
 			{
 				nameText.ContentId = ContentId.Empty;
 				levelText.ContentId = ContentId.Empty;

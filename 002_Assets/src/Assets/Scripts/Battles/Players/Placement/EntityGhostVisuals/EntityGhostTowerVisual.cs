@@ -31,16 +31,16 @@ namespace Assets.Scripts.Battles.Players.Placement.EntityGhostVisuals
 			entityAoiRadius = ghost.EntityStats.Get(entity.ID, aoiRadiusStat);
 			Vector2 mousePosition = PlayerInput.PlayerInput.MousePosition;
 			base.transform.position = mousePosition;
-			VisualSpine[] components = entity.Prefab.GetComponents<VisualSpine>();
-			VisualSpinePlacementOverride[] components2 = entity.Prefab.GetComponents<VisualSpinePlacementOverride>();
-			IVisualSpine visual = GetVisual(components2, components, visualHeadID);
-			IVisualSpine visual2 = GetVisual(components2, components, visualBaseID);
-			SetUpGhostVisual(visualGhostHead, visual);
-			SetUpGhostVisual(visualGhostBase, visual2);
-			GroundChecker component = newEntity.Prefab.GetComponent<GroundChecker>();
-			if (component)
+			VisualSpine[] visualSpines = entity.Prefab.GetComponents<VisualSpine>();
+			VisualSpinePlacementOverride[] placementOverrides = entity.Prefab.GetComponents<VisualSpinePlacementOverride>();
+			IVisualSpine headVisual = GetVisual(placementOverrides, visualSpines, visualHeadID);
+			IVisualSpine baseVisual = GetVisual(placementOverrides, visualSpines, visualBaseID);
+			SetUpGhostVisual(visualGhostHead, headVisual);
+			SetUpGhostVisual(visualGhostBase, baseVisual);
+			GroundChecker groundChecker = newEntity.Prefab.GetComponent<GroundChecker>();
+			if (groundChecker)
 			{
-				visualGhostBase.transform.up = Vector2.up * (int)component.Direction;
+				visualGhostBase.transform.up = Vector2.up * (int)groundChecker.Direction;
 			}
 		}
 
@@ -75,14 +75,14 @@ namespace Assets.Scripts.Battles.Players.Placement.EntityGhostVisuals
 			{
 				return;
 			}
-			bool flag = !ghost.InputState.PlacementIsBlocked;
-			if (towerVisual.activeSelf != flag)
+			bool placementAllowed = !ghost.InputState.PlacementIsBlocked;
+			if (towerVisual.activeSelf != placementAllowed)
 			{
-				towerVisual.SetActive(flag);
+				towerVisual.SetActive(placementAllowed);
 			}
 			Vector2 mousePosition = PlayerInput.PlayerInput.MousePosition;
-			bool flag2 = entityCost.Value <= ghost.PlayerCurrency.Currency;
-			if (flag && ghost.GameGrid.GetClosestPlaceableNode(entity.Prefab, mousePosition, out Vector2 newPosition, ghost.Restrictor, 4f))
+			bool canAfford = entityCost.Value <= ghost.PlayerCurrency.Currency;
+			if (placementAllowed && ghost.GameGrid.GetClosestPlaceableNode(entity.Prefab, mousePosition, out Vector2 newPosition, ghost.Restrictor, 4f))
 			{
 				base.transform.position = newPosition;
 				aoiLight.Radius = entityAoiRadius.Value;
@@ -95,11 +95,11 @@ namespace Assets.Scripts.Battles.Players.Placement.EntityGhostVisuals
 			}
 			else
 			{
-				flag2 = false;
+				canAfford = false;
 				aoiLight.gameObject.SetActive(false);
 				base.transform.position = mousePosition;
 			}
-			cantAffordGameObject.SetActive(flag && !flag2);
+			cantAffordGameObject.SetActive(placementAllowed && !canAfford);
 		}
 
 		private void OnEnable()
