@@ -74,12 +74,12 @@ namespace Assets.Scripts.Battles.Players.Placement
 			for (int i = 0; i < hitCount; i++)
 			{
 				Collider2D collider = this.collisionResults[i];
-				Team componentInParent = collider.GetComponentInParent<Team>();
-				if (componentInParent == null)
+				Team colliderTeam = collider.GetComponentInParent<Team>();
+				if (colliderTeam == null)
 				{
 					throw new Exception("Unable to find team on AreaOfInfluence: " + collider.gameObject.GetHierarchyPath());
 				}
-				if (componentInParent.TeamIdentifier != this.team.Origin.TeamIdentifier)
+				if (colliderTeam.TeamIdentifier != this.team.Origin.TeamIdentifier)
 				{
 					return false;
 				}
