@@ -91,9 +91,9 @@ namespace Assets.Scripts.Battles.Entities
 			{
 				curFreezeTime -= Time.deltaTime;
 
-				float temp = curFreezeTime < ability.TimeLeft ? curFreezeTime : ability.TimeLeft;
+				float remainingFreezeTime = curFreezeTime < ability.TimeLeft ? curFreezeTime : ability.TimeLeft;
 
-				if( !triggeredEndFreeze && temp < timeBeforeTriggerEndFreeze )
+				if( !triggeredEndFreeze && remainingFreezeTime < timeBeforeTriggerEndFreeze )
 				{
 					PlayEndFreezeEffect();
 				}
