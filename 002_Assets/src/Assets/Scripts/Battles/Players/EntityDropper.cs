@@ -57,8 +57,7 @@ namespace Assets.Scripts.Battles.Players {
       var data = GetEntity(id);
       grid.Generate(data);
       if (CanSpawnEntity(data, ref position, buffer)) {
-        var entity = spawner.SpawnEntity(data, position);
-        return entity;
+        return spawner.SpawnEntity(data, position);
       }
       RpcUnsuccessfulPlacement(id);
       return null;
