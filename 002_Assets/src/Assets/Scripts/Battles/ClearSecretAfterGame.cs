@@ -91,9 +91,9 @@ namespace Assets.Scripts.Battles
 
         public override bool OnSerialize(NetworkWriter writer, bool forceAll)
         {
-            bool flag = default(bool);
-            bool flag2 = base.OnSerialize(writer, forceAll);
-            return flag || flag2;
+            bool wrote = default(bool);
+            bool baseWrote = base.OnSerialize(writer, forceAll);
+            return wrote || baseWrote;
         }
 
         public override void OnDeserialize(NetworkReader reader, bool initialState)
