@@ -156,8 +156,8 @@ namespace Assets.Scripts.Battles.Teams
 				teamIdentifier = (TeamID)reader.ReadInt32();
 				return;
 			}
-			int num = (int)reader.ReadPackedUInt32();
-			if ((num & 1) != 0)
+			int dirtyBits = (int)reader.ReadPackedUInt32();
+			if ((dirtyBits & 1) != 0)
 			{
 				TeamHook((TeamID)reader.ReadInt32());
 			}
