@@ -73,7 +73,7 @@ namespace Assets.Scripts.Battles.Entities
 		private void Start()
 		{
 			this.visual = this.boot.Get(this.visualId);
-			this.Assert((bool)this.visual, "Couldn't get turret visual from bootstrapper.");
+			this.Assert(this.visual, "Couldn't get turret visual from bootstrapper.");
 		}
 
 		private void OnEnable()

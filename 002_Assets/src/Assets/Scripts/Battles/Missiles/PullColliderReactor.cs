@@ -32,7 +32,7 @@ namespace Assets.Scripts.Battles.Missiles
 
             //Only pull colliders cause the effect.
             PullCollider col = hit.collider.GetComponent<PullCollider>();
-            if (!(bool)col)
+            if (!col)
             {
                 return false;
             }
@@ -40,7 +40,7 @@ namespace Assets.Scripts.Battles.Missiles
 
             //If it's an opponent that we shouldn't do an effect to...
             Team teamRoot = hit.transform.root.GetComponent<Team>();
-            if (!(bool)teamRoot)
+            if (!teamRoot)
             {
                 return false;
             }

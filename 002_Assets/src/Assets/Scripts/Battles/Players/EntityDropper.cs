@@ -143,7 +143,7 @@ namespace Assets.Scripts.Battles.Players {
       var firingLantern = entity.GetComponent<EntityTags>().Has(lanternTag);
       foreach (var col in grid.GetCollisions(entity, ref collisionResults, out amount)) {
         var entityTags = col.GetComponent<EntityTags>();
-        if (!(bool)entityTags) continue;
+        if (!entityTags) continue;
         var collisionLantern = entityTags.Has(lanternTag);
         if (!collisionLantern) continue; //if this thing isn't lantern we don't care
         if (firingLantern && entity.transform.position.SqrDistance(col.transform.position) >= .1f) continue; //if we are firing lantern and it isn't directly under us.

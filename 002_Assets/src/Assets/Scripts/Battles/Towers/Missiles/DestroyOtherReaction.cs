@@ -12,7 +12,7 @@ namespace Assets.Scripts.Battles.Towers.Missiles
 			}
 			
 			var handler = hit.collider.gameObject.GetComponent<DestructionHandler>();
-			if ((bool)handler)
+			if (handler)
 			{
 				handler.MissileDestroy(hit, false);
 			}
