@@ -29,7 +29,7 @@ namespace Assets.Scripts.Battles.Entities
             }
 
             triggered = true;
-            GameObject sharedDeathEffectInstance = (GameObject)GameObject.Instantiate(explosion, gameObject.transform.position, Quaternion.identity);
+            GameObject sharedDeathEffectInstance = GameObject.Instantiate(explosion, gameObject.transform.position, Quaternion.identity);
             sharedDeathEffectInstance.transform.localScale = new Vector3(size, size, size);
         }
 
