@@ -107,9 +107,9 @@ namespace Assets.Scripts.Battles.Players.Placement
 
 		public OneTimeEvent OnSetup = new OneTimeEvent();
 
-		private Collider2D[] pointResults = new Collider2D[15];
+		private Collider2D[] pointResults = new Collider2D[NonAllocSize];
 
-		private Collider2D[] collisionResults = new Collider2D[15];
+		private Collider2D[] collisionResults = new Collider2D[NonAllocSize];
 
 		private MapData mapData;
 	}
