@@ -37,9 +37,9 @@ namespace Assets.Scripts.Battles.Players.Placement
 			{
 				return this.activeIcons[index];
 			}
-			GameObject gameObject = this.pool.DequeueGameObject();
-			this.activeIcons.Add(gameObject);
-			return gameObject;
+			GameObject icon = this.pool.DequeueGameObject();
+			this.activeIcons.Add(icon);
+			return icon;
 		}
 
 		private void RefreshWrenches(bool isInitialRefresh)

@@ -41,21 +41,21 @@ namespace Assets.Scripts.Battles.Players.Placement
 		public bool CanPlace(PlacableLocationSelector subject, Vector2 location)
 		{
 			int hitCount = Physics2D.OverlapPointNonAlloc(location, this.pointResults, this.territoryLayer);
-			Collider2D collider2D = null;
+			Collider2D territoryCollider = null;
 			if (hitCount > 0)
 			{
-				collider2D = this.pointResults[0];
+				territoryCollider = this.pointResults[0];
 			}
 			switch (subject.Location)
 			{
 			case PlaceLocation.AreaOfInfluence:
 				return this.IsWithinInfluence(location);
 			case PlaceLocation.OwnersSide:
-				return collider2D != null && collider2D.gameObject == this.MySide;
+				return territoryCollider != null && territoryCollider.gameObject == this.MySide;
 			case PlaceLocation.EnemysSide:
-				return collider2D != null && collider2D.gameObject == this.TheirSide;
+				return territoryCollider != null && territoryCollider.gameObject == this.TheirSide;
 			case PlaceLocation.AnywhereOnMap:
-				return collider2D != null && (collider2D.gameObject == this.MySide || collider2D.gameObject == this.TheirSide);
+				return territoryCollider != null && (territoryCollider.gameObject == this.MySide || territoryCollider.gameObject == this.TheirSide);
 			case PlaceLocation.Anywhere:
 				return true;
 			default:
