@@ -44,8 +44,7 @@ namespace Assets.Scripts.Battles.Teams
 
 		private void SetColor(Ownership owner)
 		{
-			var l = -(int)owner;
-			render.sortingOrder = l;
+			render.sortingOrder = -(int)owner;
 			UpdateSharedMaterial(owner);
 		}
 
@@ -101,8 +100,7 @@ namespace Assets.Scripts.Battles.Teams
 
 		private void UpdateSharedMaterial(Ownership owner)
 		{
-			var i = (int)owner;
-			render.material = colours[i];
+			render.material = colours[(int)owner];
 		}
 
 		private void AoiSpawnAnimationComplete()
