@@ -39,8 +39,7 @@ namespace Assets.Scripts.Battles.Players {
    
     public GameObject SpawnEntity(Entity entity, Vector2 position) {
       if (entity == null) return null;
-      var pos = position;
-      var entityGameObject = Instantiate(entity.Prefab, pos, Quaternion.identity);
+      var entityGameObject = Instantiate(entity.Prefab, position, Quaternion.identity);
       InitEntity(entityGameObject, entity);
       NetworkServer.Spawn(entityGameObject);
       if (Spawned) RpcSpawnEntity(entity.ID, entityGameObject);
