@@ -21,8 +21,7 @@ namespace Assets.Scripts.Battles.Entities.Healths {
 
         void Start() {
             if (NetworkServer.active) {
-                var getDamagePerSecond = statLoader.GetValue(damagePerSecond);
-                damage = syncHealth.Register(getDamagePerSecond);
+                damage = syncHealth.Register(statLoader.GetValue(damagePerSecond));
             }
         }
 
