@@ -41,8 +41,8 @@ namespace Assets.Scripts.Battles.Entities.Visual
                 skelAnimation.Skeleton.SetSkin(specificSkin);
             }
 
-            var teamNum = Singletons.Get<LocalPlayer>().GetComponent<Team>().TeamIdentifier;
-            if (teamNum == TeamID.TeamTwo)
+            var localTeam = Singletons.Get<LocalPlayer>().GetComponent<Team>().TeamIdentifier;
+            if (localTeam == TeamID.TeamTwo)
             {
                 skelAnimation.skeleton.FlipX = true;
             }
