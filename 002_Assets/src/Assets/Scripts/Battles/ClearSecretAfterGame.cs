@@ -91,7 +91,7 @@ namespace Assets.Scripts.Battles
 
         public override bool OnSerialize(NetworkWriter writer, bool forceAll)
         {
-            bool wrote = default(bool);
+            bool wrote = false;
             bool baseWrote = base.OnSerialize(writer, forceAll);
             return wrote || baseWrote;
         }
