@@ -40,7 +40,6 @@ namespace Assets.Scripts.Battles.Players.Placement
 			{
 				CurrentEntity = null;
 			}
-			CurrentEntity = CurrentEntity;
 			ghostText.SetUp(CurrentEntity);
 			this.OnNewEntity.Fire(CurrentEntity);
 		}
