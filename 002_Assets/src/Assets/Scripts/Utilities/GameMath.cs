@@ -11,14 +11,14 @@ namespace Assets.Scripts.Utilities {
 			Vector2 first;
 			Vector2 second;
 			
-			var num = FindLineCircleIntersections(circle, radius, lineStart, lineEnd, out first, out second);
+			var intersectionCount = FindLineCircleIntersections(circle, radius, lineStart, lineEnd, out first, out second);
 
-			if (num == 1) {
+			if (intersectionCount == 1) {
 				// Only one intersection, return it. 
 				result = first;
 				return true;
 			}
-			if (num == 2) {
+			if (intersectionCount == 2) {
 				// Otherwise, measure both and take the one that is closest.
 				var firstDist = Distance(first, lineStart);
 				var secondDist = Distance(second, lineStart);

@@ -290,24 +290,24 @@ namespace Assets.Scripts.Utilities
                 writer.Write(this.earning);
                 return true;
             }
-            bool flag = false;
+            bool wroteDirtyBits = false;
             if ((base.syncVarDirtyBits & 1u) != 0u)
             {
-                if (!flag)
+                if (!wroteDirtyBits)
                 {
                     writer.WritePackedUInt32(base.syncVarDirtyBits);
-                    flag = true;
+                    wroteDirtyBits = true;
                 }
                 unchecked
                 {
                     writer.Write(this.earning);
                 }
             }
-            if (!flag)
+            if (!wroteDirtyBits)
             {
                 writer.WritePackedUInt32(base.syncVarDirtyBits);
             }
-            return flag || result;
+            return wroteDirtyBits || result;
         }
 
         public override void OnDeserialize(NetworkReader reader, bool initialState)
@@ -318,8 +318,8 @@ namespace Assets.Scripts.Utilities
                 this.earning = reader.ReadBoolean();
                 return;
             }
-            int num = (int)reader.ReadPackedUInt32();
-            if ((num & 1) != 0)
+            int dirtyBits = (int)reader.ReadPackedUInt32();
+            if ((dirtyBits & 1) != 0)
             {
                 this.earning = reader.ReadBoolean();
             }
