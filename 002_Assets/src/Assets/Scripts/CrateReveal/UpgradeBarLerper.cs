@@ -66,7 +66,7 @@ namespace Assets.Scripts.CrateReveal
             float count = Mathf.Lerp(startCardCount, finishedCardCount, lerp);
             currentCardCount = (int) count;
             numCardsTextLocalizer.LocalPlaceholderMap[ownedCards] = () => 
-                localizationManager.GetLocalizedStringFromNumber((int) currentCardCount, "N0");
+                localizationManager.GetLocalizedStringFromNumber(currentCardCount, "N0");
             numCardsTextLocalizer.AddReplacementAndUpdate(neededCards, () =>
                 localizationManager.GetLocalizedStringFromNumber(Mathf.RoundToInt(neededCardCount), "N0"));
 

@@ -720,7 +720,7 @@ namespace Assets.Scripts.Utilities
                 LogWarning("Unable to load stat object: %", "Data/Stats/UpgradeCost");
                 return;
             }
-            var upgradeCost = (int)Mathf.RoundToInt(card.GlobalStats.ByLevel(valuesResource, cardLevel));
+            var upgradeCost = Mathf.RoundToInt(card.GlobalStats.ByLevel(valuesResource, cardLevel));
             RecordCurrencySpent(upgradeCost, CurrencyDefinition.Coin, CurrencySpendReason.CardUpgrade, new Dictionary<string, string>()
             {
                 {"card", cardId }
