@@ -29,8 +29,7 @@ namespace Assets.Scripts.Developer {
 			}
 
 			string path = MainPath + "/Values/" + this.name;
-			var value = Resources.Load<DeveloperOptionValue>(path);
-			return value;
+			return Resources.Load<DeveloperOptionValue>(path);
 		}
 
 		public bool Value {

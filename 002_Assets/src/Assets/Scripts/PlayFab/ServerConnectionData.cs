@@ -82,8 +82,7 @@ namespace Assets.Scripts.PlayFab
 
 		public string EncodeToString()
 		{
-			string data = JsonWrapper.SerializeObject(this);
-			return data;
+			return JsonWrapper.SerializeObject(this);
 		}
 
 		public static ServerConnectionData CreateFromEncodedString(string encodedData)

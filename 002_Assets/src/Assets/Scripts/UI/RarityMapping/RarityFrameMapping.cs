@@ -26,14 +26,12 @@ namespace Assets.Scripts.UI.RarityMapping {
         
         public Sprite GetFrame(EntityRarityDefinition rarity)
         {
-            Sprite activeSprite = GetMapping(rarity).ActiveSprite;
-            return activeSprite;
+            return GetMapping(rarity).ActiveSprite;
         }
         
         public Sprite GetPureFrame(EntityRarityDefinition rarity)
         {
-            Sprite pureFrame = GetMapping(rarity).PureFrame;
-            return pureFrame;
+            return GetMapping(rarity).PureFrame;
         }
 
         public FrameMapping GetMapping(EntityRarityDefinition rarity)

@@ -182,8 +182,7 @@ namespace Assets.Scripts.Utilities.Telemetry
 
         public override bool OnSerialize(NetworkWriter writer, bool forceAll)
         {
-            bool result = base.OnSerialize(writer, forceAll);
-            return result;
+            return base.OnSerialize(writer, forceAll);
         }
 
         public override void OnDeserialize(NetworkReader reader, bool initialState)

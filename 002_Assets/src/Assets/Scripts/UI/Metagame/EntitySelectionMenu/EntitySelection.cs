@@ -128,8 +128,7 @@ namespace Assets.Scripts.UI.Metagame.EntitySelectionMenu {
 						Entity e1 = this.entityDb.All[c1.name];
 						Entity e2 = this.entityDb.All[c2.name];
 
-						int ret = e1.Definition.Rarity - e2.Definition.Rarity;
-						return ret;
+						return e1.Definition.Rarity - e2.Definition.Rarity;
 					});
 					break;
 				default:
