@@ -246,7 +246,7 @@ namespace Assets.Scripts.Utilities
             }
             NetworkWriter networkWriter = new NetworkWriter();
             networkWriter.Write((short)0);
-            networkWriter.Write((short)2);
+            networkWriter.Write(MsgType.Rpc);
             networkWriter.WritePackedUInt32((uint)SyncEarners.kRpcRpcUpdate);
             networkWriter.Write(GetComponent<NetworkIdentity>().netId);
             networkWriter.Write(value);

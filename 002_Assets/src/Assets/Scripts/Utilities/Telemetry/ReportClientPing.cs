@@ -138,7 +138,7 @@ namespace Assets.Scripts.Utilities.Telemetry
             }
             NetworkWriter commandWriter = new NetworkWriter();
             commandWriter.Write((short)0);
-            commandWriter.Write((short)5);
+            commandWriter.Write(MsgType.Command);
             commandWriter.WritePackedUInt32((uint)kCmdCmdPingServer);
             commandWriter.Write(GetComponent<NetworkIdentity>().netId);
             commandWriter.WritePackedUInt32((uint)id);
@@ -164,7 +164,7 @@ namespace Assets.Scripts.Utilities.Telemetry
             }
             NetworkWriter rpcWriter = new NetworkWriter();
             rpcWriter.Write((short)0);
-            rpcWriter.Write((short)2);
+            rpcWriter.Write(MsgType.Rpc);
             rpcWriter.WritePackedUInt32((uint)kRpcRpcPingClient);
             rpcWriter.Write(GetComponent<NetworkIdentity>().netId);
             rpcWriter.WritePackedUInt32((uint)id);
