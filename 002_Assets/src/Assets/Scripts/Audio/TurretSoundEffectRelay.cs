@@ -85,8 +85,8 @@ namespace Assets.Scripts.Audio{
                 return;
             }
 
-            AudioSource source = audioSourceDictionary[2];
-            AudioSource source1 = audioSourceDictionary[3];
+            AudioSource source = audioSourceDictionary[(int)AudioSourceId.Charge];
+            AudioSource source1 = audioSourceDictionary[(int)AudioSourceId.UnreloadedCharge];
 
             source.Stop();
             source1.Stop();
