@@ -85,11 +85,11 @@ namespace Assets.Scripts.Audio{
                 return;
             }
 
-            AudioSource source = audioSourceDictionary[(int)AudioSourceId.Charge];
-            AudioSource source1 = audioSourceDictionary[(int)AudioSourceId.UnreloadedCharge];
+            AudioSource chargeSource = audioSourceDictionary[(int)AudioSourceId.Charge];
+            AudioSource unreloadedChargeSource = audioSourceDictionary[(int)AudioSourceId.UnreloadedCharge];
 
-            source.Stop();
-            source1.Stop();
+            chargeSource.Stop();
+            unreloadedChargeSource.Stop();
         }
     }
 }

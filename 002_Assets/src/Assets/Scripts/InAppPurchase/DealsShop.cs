@@ -146,14 +146,14 @@ namespace Assets.Scripts.InAppPurchase
                 }
             }
 
-            var localizedTextSetter1 = card.itemCost.GetComponent<LocalizedTextSetter>();
-            if (localizedTextSetter1 != null)
+            var costTextSetter = card.itemCost.GetComponent<LocalizedTextSetter>();
+            if (costTextSetter != null)
             {
-                localizedTextSetter1.ContentId = item.PaymentCode == LootEntryId.PREMIUM_CURRENCY ?
+                costTextSetter.ContentId = item.PaymentCode == LootEntryId.PREMIUM_CURRENCY ?
                     premiumCostId :
                     softCostId;
 
-                localizedTextSetter1.AddReplacementAndUpdate(PlaceholderId.Dynamic, () =>
+                costTextSetter.AddReplacementAndUpdate(PlaceholderId.Dynamic, () =>
                 {
                     return item.CatalogItem.VirtualCurrencyPrices[item.PaymentCode == LootEntryId.PREMIUM_CURRENCY ? LootEntryId.PREMIUM_CURRENCY : LootEntryId.SOFT_CURRENCY];
                 });

@@ -65,7 +65,7 @@ namespace Assets.Scripts.Metagame.Leaderboards
         LocalizationManager localizationManager;
 
         [ComponentRef]
-        ShowPlayerProfilePopup sppp;
+        ShowPlayerProfilePopup profilePopup;
 
         string GetCountryCode(PlayerLeaderboardEntry entry)
         {
@@ -100,7 +100,7 @@ namespace Assets.Scripts.Metagame.Leaderboards
 
             background.sprite = self ? selfSprite : normalSprite[count % normalSprite.Length];
 
-            sppp.UpdatePlayer(entry);
+            profilePopup.UpdatePlayer(entry);
         }
     }
 }
