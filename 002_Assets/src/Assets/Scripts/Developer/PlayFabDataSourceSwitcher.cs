@@ -27,9 +27,8 @@ namespace Assets.Scripts.Developer
                 var obj = Instantiate(radioPrefab, transform);
                 var button = obj.GetComponent<DevButtonReference>();
       
-                var source1 = source;
                 button.Text.text = source.name;
-                button.OnClick += () => OnChanged(button, source1);
+                button.OnClick += () => OnChanged(button, source);
                 buttons.Add(button);
 
                 if (source == setter.ClientDataSource)

@@ -22,7 +22,6 @@ namespace Assets.Scripts.Metagame.Campaign.Selection
                 var entry = go.GetComponent<CampaignSelectionEntry>();
                 entry.Set(campaign);
                 var button = go.GetComponent<Button>();
-                var campaign1 = campaign;
                 button.onClick.AddListener(() =>
                 {
                     if (selectedEntry != null)
@@ -32,7 +31,7 @@ namespace Assets.Scripts.Metagame.Campaign.Selection
 
                     entry.Select(true);
                     selectedEntry = entry;
-                    data.Set(campaign1);
+                    data.Set(campaign);
                 });
             }
         }
