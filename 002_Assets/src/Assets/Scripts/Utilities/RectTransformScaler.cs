@@ -14,12 +14,12 @@ namespace Assets.Scripts.Utilities
 
 		private void UpdateSize()
 		{
-			var xt = GetComponent<RectTransform>();
-			if (xt.parent != null)
+			var rectTransform = GetComponent<RectTransform>();
+			if (rectTransform.parent != null)
 			{
-				var parentCanvas = xt.parent.GetComponent<RectTransform>();
+				var parentCanvas = rectTransform.parent.GetComponent<RectTransform>();
 				var xSize = (parentCanvas.sizeDelta.y) * size;
-				xt.sizeDelta = new Vector2(xSize, xSize);
+				rectTransform.sizeDelta = new Vector2(xSize, xSize);
 			}
 		}
 

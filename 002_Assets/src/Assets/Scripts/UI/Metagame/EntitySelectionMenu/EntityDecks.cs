@@ -54,8 +54,8 @@ namespace Assets.Scripts.UI.Metagame.EntitySelectionMenu
             CreateSlots(0);
             
             var selectedDeck = player.UserReadOnlyData.SelectedDeck.Value;
-            var evt2 = selectedDeck.OnChangedValue.Add(ShowDeck, 0);
-            onDestroy += () => selectedDeck.OnChangedValue.Remove(evt2);
+            var selectedDeckEvt = selectedDeck.OnChangedValue.Add(ShowDeck, 0);
+            onDestroy += () => selectedDeck.OnChangedValue.Remove(selectedDeckEvt);
             ShowDeck(selectedDeck.Value);
 
             onLoaded.Invoke();
