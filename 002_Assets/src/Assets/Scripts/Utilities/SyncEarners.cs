@@ -298,10 +298,7 @@ namespace Assets.Scripts.Utilities
                     writer.WritePackedUInt32(base.syncVarDirtyBits);
                     wroteDirtyBits = true;
                 }
-                unchecked
-                {
-                    writer.Write(this.earning);
-                }
+                writer.Write(this.earning);
             }
             if (!wroteDirtyBits)
             {
