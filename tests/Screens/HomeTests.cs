@@ -200,7 +200,8 @@ namespace Tests.Screens
 
 			long next = Player.UserReadOnlyData.NextSupplyCrateTimeSeconds.Value.Value;
 			Assert.InRange(next - TimeUtil.GetTime(), 4 * 3600 - 5, 4 * 3600);
-			Assert.True(Client.RunUntil(() => (long)StoredData("NextSupplyCrateTimeSeconds")["value"] == next), "the claim never reached the stored player");
+			// The backend runs the claim again on its own clock, which may have moved on by a second.
+			Assert.True(Client.RunUntil(() => System.Math.Abs((long)StoredData("NextSupplyCrateTimeSeconds")["value"] - next) <= 5), "the claim never reached the stored player");
 			Assert.True(Shown("SupplyCrate/Timer"));
 			Assert.Matches(@"^(4h 0m 0s|3h 59m \d+s)$", Text(Menu.Find("SupplyCrate/Timer/Time")));
 			string id = PlayerPrefs.GetString("SupplyCrateReady");
@@ -277,7 +278,7 @@ namespace Tests.Screens
 			Assert.Matches(@"^(1h 0m 0s|0h 59m \d+s)$", Text(Menu.Find("CrateSlots/Slot1/Filled/Timer/Time")));
 			Assert.Equal("6", Text(Menu.Find("CrateSlots/Slot1/Filled/Unlocking/Gems/Cost")));
 			Assert.Equal("Your Silver Crate is ready to open!", NPBinding.NotificationService.Scheduled[PlayerPrefs.GetString("CrateSlot1Ready")].AlertBody);
-			Assert.True(Client.RunUntil(() => (int)StoredData("CrateSlots")["Slots"]["list"][0]["UnlockTime"]["value"] == unlock), "the unlock never reached the stored player");
+			Assert.True(Client.RunUntil(() => System.Math.Abs((int)StoredData("CrateSlots")["Slots"]["list"][0]["UnlockTime"]["value"] - unlock) <= 5), "the unlock never reached the stored player");
 
 			// Open: the slot whose timer has ended gives its crate to the opener.
 			int gold = Currency("SO");
