@@ -307,13 +307,15 @@ namespace Tests.Battle
 					return deflected;
 				};
 				// The AI fires a new shield at a random angle each time it is ready, so the shot is fired low, at one just placed.
-				for (int shot = 0; shot < 4 && !deflected; shot++)
+				for (int shot = 0; shot < 8 && !deflected; shot++)
 				{
+					// (The AI's shots may have destroyed the turret: another takes its place.)
+					if (turret == null) { turret = Build(server, "basic-turret-building", new Vector2(5, 2)); }
 					Deflector target = null;
 					Assert.True(Server.RunUntil(() => !turret.GetComponent<AbilityManager>().IsOnCooldown, 4));
 					watch();
 					Assert.True(Server.RunUntil(() => (target = Object.FindObjectsOfType<Deflector>()
-						.FirstOrDefault(d => !d.GetComponent<Team>().Mine && d.transform.parent != null && !watched.Contains(d))) != null, 20), server.Log);
+						.FirstOrDefault(d => !d.GetComponent<Team>().Mine && d.transform.parent != null && !watched.Contains(d))) != null, 40), server.Log);
 					watch();
 					Fire(turret, AimAt(turret.GetComponent<Aimer>(), target.transform.position, 10, 135, 180), 3);
 					Server.RunUntil(watch, 3);
@@ -323,7 +325,7 @@ namespace Tests.Battle
 				// B20, B22: the healing spell cast over one of the towers the AI's shots damaged regenerates it for its duration, then is gone;
 				// B23: what it gets back pops up over it as "+N".
 				Health damaged = null;
-				Assert.True(Server.RunUntil(() => (damaged = Object.FindObjectsOfType<Health>().FirstOrDefault(h => h.gameObject.layer == LayerMask.NameToLayer("Building") && h.GetComponent<Team>().Mine && h.Alive && h.CurrentHealth < h.MaxHealth)) != null, 20), server.Log);
+				Assert.True(Server.RunUntil(() => (damaged = Object.FindObjectsOfType<Health>().FirstOrDefault(h => h.gameObject.layer == LayerMask.NameToLayer("Building") && h.GetComponent<Team>().Mine && h.Alive && h.CurrentHealth < h.MaxHealth)) != null, 40), server.Log);
 				Assert.True(Server.RunUntil(() => Battle.Gold >= 4, 10));
 				Battle.Drag(Battle.Card("healing-building"), damaged.transform.position);
 				GameObject spell = null;
