@@ -410,7 +410,8 @@ namespace Tests.Battle
 				tower = dead.gameObject;
 				Vector2 died = tower.transform.position;
 				Assert.True(Server.RunUntil(() => tower == null, 6), server.Log);
-				Vector2 where = Object.FindObjectsOfType<Transform>().Single(t => t.name == "DeathExplosion" && Vector2.Distance(t.position, died) < 0.5f).position;
+				// (Another of the AI's towers may have died there in the last seconds, fallen into the same crater.)
+				Vector2 where = Object.FindObjectsOfType<Transform>().First(t => t.name == "DeathExplosion" && Vector2.Distance(t.position, died) < 0.5f).position;
 				D2dDestructible ground = Object.FindObjectsOfType<D2dDestructible>().Single();
 				Assert.True(Server.RunUntil(() => changes.Count(c => Vector2.Distance(c, where) < 0.01f) >= 2, 2), changes.Count.ToString());
 				Assert.False(Solid(ground, new Vector2(where.x, -0.1f)));
