@@ -61,12 +61,12 @@ namespace Assets.Scripts.Battles.Towers.Hologram
 
             head.SkelAnimation.skeletonDataAsset = headReplacement;
 
+            head.SkelAnimation.Initialize(true);
+
             if (team.TeamIdentifier == TeamID.TeamTwo)
             {
                 head.SkelAnimation.skeleton.FlipY = true;
             }
-
-            head.SkelAnimation.Initialize(true);
 
             VisualSpine visualBase = visualSpine.FirstOrDefault(v => v.BootstrapID == visualBaseID);
 
