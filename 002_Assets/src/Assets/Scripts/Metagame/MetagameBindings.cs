@@ -99,14 +99,14 @@ namespace Assets.Scripts.Metagame
             var oAction = action as Action<object>;
             var arrayAction = action as Action<ArrayEvent<EntityItem>>;
 
-            if (iAction != null)
+            if (oAction != null)
+                oAction(arg);
+            else if (iAction != null)
                 iAction((int) arg);
             else if (sAction != null)
                 sAction((string) arg);
             else if (fAction != null)
                 fAction((float) arg);
-            else if (oAction != null)
-                oAction(arg);
             else if (arrayAction != null)
                 arrayAction((ArrayEvent<EntityItem>)arg);
             else if (action is Delegate)
@@ -123,7 +123,9 @@ namespace Assets.Scripts.Metagame
             var oAction = action as Action<object, object>;
             var sIAction = action as Action<string, int>;
 
-            if (iAction != null)
+            if (oAction != null)
+                oAction(arg1, arg2);
+            else if (iAction != null)
                 iAction((int) arg1, (int) arg2);
             else if (sAction != null)
                 sAction((string) arg1, (string) arg2);
@@ -131,8 +133,6 @@ namespace Assets.Scripts.Metagame
                 fAction((float) arg1, (float) arg2);
             else if (sIAction != null)
                 sIAction((string) arg1, (int) arg2);
-            else if (oAction != null)
-                oAction(arg1, arg2);
             else if (action is Delegate)
                 Invoke((Delegate)action, arg1, arg2);
             else
