@@ -62,8 +62,8 @@ namespace Assets.Scripts.UI.Metagame.EntitySelectionMenu.EntitySelectionEntries.
                 entityItem.CustomData.Level.OnChanged.UnityEvt -= UpdateCard;
             }
             display.SetActive(newEntity != null);
-            if (newEntity == null) { return; }
             entityItem = newEntity;
+            if (newEntity == null) { return; }
             entityItem.RemainingUses.OnChanged.UnityEvt += UpdateCard;
             entityItem.CustomData.Level.OnChanged.UnityEvt += UpdateCard;
             UpdateCard();
