@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 
 namespace ZALNOZA.ZALROVIO
@@ -12,16 +13,34 @@ namespace ZALNOZA.ZALROVIO
         public Variant(Type type, object value)
         {
             _typeName = type.AssemblyQualifiedName;
-            _value = value;
+            Value = value;
         }
 
         [SerializeField]
         private string _typeName;
 
+        // The engine's serializer stores no field typed object: an engine object is kept as a reference, any other value as its text.
         [SerializeField]
-        private object _value;
+        private UnityEngine.Object _object;
 
-        public object Value { get { return _value; } set { _value = value; } }
+        [SerializeField]
+        private string _value;
+
+        public object Value
+        {
+            get
+            {
+                Type type = GetType();
+                if (typeof(UnityEngine.Object).IsAssignableFrom(type)) { return _object; }
+                if (string.IsNullOrEmpty(_value) && type != typeof(string)) { return null; }
+                return type.IsEnum ? Enum.Parse(type, _value) : Convert.ChangeType(_value, type, CultureInfo.InvariantCulture);
+            }
+            set
+            {
+                _object = value as UnityEngine.Object;
+                _value = value == null || _object != null ? null : Convert.ToString(value, CultureInfo.InvariantCulture);
+            }
+        }
 
         /// <summary>
         /// The type of the argument held, which the target method takes
